@@ -1,0 +1,43 @@
+using Android.App;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using System;
+using RalriLin.Entities;
+using RalriLin.EntitiesV1;
+using IxtaLia.Helpers;
+using RalriLin;
+using Android.Content;
+using IxtaLia.Activities.Product_Details;
+using RalriLin.BusinessLogic;
+using Android.Graphics;
+using Square.Picasso;
+using Android.Webkit;
+using IxtaLia.Activities.SellAndBuy;
+using Android.Preferences;
+using IxtaLia.Activities.Account;
+using Java.Security;
+using IxtaLia.Exceptions;
+
+namespace IxtaLia
+{
+    /// <summary>
+    /// Row holder for a network operator choice; it derives from Java.Lang.Object so it can be
+    /// stored in a view's Tag.
+    /// </summary>
+    public class NetworkOperatorAttributesViewHolder : Java.Lang.Object
+    {
+        public TextView Name { get; set; }
+
+    }
+
+    /// <summary>
+    /// Row holder for a phone condition choice, stored the same way.
+    /// </summary>
+    public class PhoneConditionAttributesViewHolder : Java.Lang.Object
+    {
+        public TextView Name { get; set; }
+
+    }
+}

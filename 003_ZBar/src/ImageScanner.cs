@@ -1,0 +1,256 @@
+using System;
+using Android.Runtime;
+
+namespace ZBar
+{
+	// Metadata.xml XPath class reference: path="/api/package[@name='net.sourceforge.zbar']/class[@name='ImageScanner']"
+	[Register ("net/sourceforge/zbar/ImageScanner", DoNotGenerateAcw=true)]
+	public partial class ImageScanner : global::Java.Lang.Object {
+		/// <summary>
+		/// This constructor wraps an existing Java object. The transfer value says whether this
+		/// wrapper takes ownership of the reference.
+		/// </summary>
+		protected ImageScanner (IntPtr javaReference, JniHandleOwnership transfer)
+			: base (javaReference, transfer)
+		{
+		}
+
+		// Metadata.xml XPath constructor reference: path="/api/package[@name='net.sourceforge.zbar']/class[@name='ImageScanner']/constructor[@name='ImageScanner' and count(parameter)=0]"
+		[Register (".ctor", "()V", "")]
+		public ImageScanner ()
+			: base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+		{
+			// The base call passes a null handle, so a handle set here already means the peer
+			// exists and must not be created a second time.
+			if (Handle != IntPtr.Zero)
+				return;
+
+			try {
+				// A managed subclass has its own Java peer type, so the instance is built from
+				// that type's "()V" constructor and not from class_ref.
+				if (GetType () != typeof (ImageScanner)) {
+					SetHandle (
+							Android.Runtime.JNIEnv.StartCreateInstance (GetType (), "()V"),
+							JniHandleOwnership.TransferLocalRef);
+					Android.Runtime.JNIEnv.FinishCreateInstance (Handle, "()V");
+					return;
+				}
+
+				// The constructor method ID is looked up once and kept in a static field for every
+				// later construction.
+				if (id_ctor == IntPtr.Zero)
+					id_ctor = JNIEnv.GetMethodID (class_ref, "<init>", "()V");
+				SetHandle (
+						Android.Runtime.JNIEnv.StartCreateInstance (class_ref, id_ctor),
+						JniHandleOwnership.TransferLocalRef);
+				JNIEnv.FinishCreateInstance (Handle, class_ref, id_ctor);
+			} finally {
+			}
+		}
+
+		public void EnableSymbols(params SymbolType[] symbols)
+		{
+			// A null array is ignored. An empty array passes the check and changes nothing.
+			if (symbols == null)
+				return;
+			foreach(var symbol in symbols)
+			{
+				// The Enable option takes 1 to switch a symbology on. DisableSymbols passes 0 for
+				// the same option.
+				this.SetConfig(symbol, Config.Enable, 1);
+			}
+		}
+		public void DisableSymbols(params SymbolType[] symbols)
+		{
+			if (symbols == null)
+				return;
+			foreach(var symbol in symbols)
+			{
+				this.SetConfig(symbol, Config.Enable, 0);
+			}
+		}
+		internal static new IntPtr java_class_handle;
+		internal static new IntPtr class_ref {
+			get {
+				// FindClass stores the looked-up class in java_class_handle through the ref
+				// argument, so later reads reuse it.
+				return JNIEnv.FindClass ("net/sourceforge/zbar/ImageScanner", ref java_class_handle);
+			}
+		}
+
+		/// <summary>
+		/// ThresholdClass and ThresholdType name this binding's own class. The call paths compare
+		/// GetType() with ThresholdType to spot subclasses.
+		/// </summary>
+		protected override IntPtr ThresholdClass {
+			get { return class_ref; }
+		}
+
+		protected override global::System.Type ThresholdType {
+			get { return typeof (ImageScanner); }
+		}
+
+		static IntPtr id_ctor;
+
+		static Delegate cb_getResults;
+#pragma warning disable 0169
+		static Delegate GetGetResultsHandler ()
+		{
+			// The delegate is created once and held in a static field. This keeps it alive for as
+			// long as Java may call it.
+			if (cb_getResults == null)
+				cb_getResults = JNINativeWrapper.CreateDelegate ((Func<IntPtr, IntPtr, IntPtr>) n_GetResults);
+			return cb_getResults;
+		}
+
+		static IntPtr n_GetResults (IntPtr jnienv, IntPtr native__this)
+		{
+			// The Java caller still owns native__this, so the wrapper takes no ownership of it.
+			ImageScanner __this = global::Java.Lang.Object.GetObject<ImageScanner> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			// Java expects a new local reference for the returned SymbolSet, which it then owns.
+			return JNIEnv.ToLocalJniHandle (__this.Results);
+		}
+#pragma warning restore 0169
+
+		static IntPtr id_getResults;
+		// Metadata.xml XPath method reference: path="/api/package[@name='net.sourceforge.zbar']/class[@name='ImageScanner']/method[@name='getResults' and count(parameter)=0]"
+		public virtual unsafe global::ZBar.SymbolSet Results {
+			[Register ("getResults", "()Lnet/sourceforge/zbar/SymbolSet;", "GetGetResultsHandler")]
+			get {
+				// The method ID is looked up lazily on first use and then cached. The subclass
+				// branch still looks up its ID on every call.
+				if (id_getResults == IntPtr.Zero)
+					id_getResults = JNIEnv.GetMethodID (class_ref, "getResults", "()Lnet/sourceforge/zbar/SymbolSet;");
+				try {
+					// A subclass calls nonvirtually on the bound Java class. A virtual call could
+					// dispatch back into a managed override and recurse without end.
+					if (GetType () == ThresholdType)
+						return global::Java.Lang.Object.GetObject<global::ZBar.SymbolSet> (JNIEnv.CallObjectMethod  (Handle, id_getResults), JniHandleOwnership.TransferLocalRef);
+					else
+						return global::Java.Lang.Object.GetObject<global::ZBar.SymbolSet> (JNIEnv.CallNonvirtualObjectMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "getResults", "()Lnet/sourceforge/zbar/SymbolSet;")), JniHandleOwnership.TransferLocalRef);
+				} finally {
+				}
+			}
+		}
+
+		static Delegate cb_destroy;
+#pragma warning disable 0169
+		static Delegate GetDestroyHandler ()
+		{
+			if (cb_destroy == null)
+				cb_destroy = JNINativeWrapper.CreateDelegate ((Action<IntPtr, IntPtr>) n_Destroy);
+			return cb_destroy;
+		}
+
+		static void n_Destroy (IntPtr jnienv, IntPtr native__this)
+		{
+			// The Java-side destroy is routed to the managed Destroy, so an override in a subclass
+			// runs.
+			ImageScanner __this = global::Java.Lang.Object.GetObject<ImageScanner> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			__this.Destroy ();
+		}
+#pragma warning restore 0169
+
+		static IntPtr id_destroy;
+		// Metadata.xml XPath method reference: path="/api/package[@name='net.sourceforge.zbar']/class[@name='ImageScanner']/method[@name='destroy' and count(parameter)=0]"
+		[Register ("destroy", "()V", "GetDestroyHandler")]
+		public virtual unsafe void Destroy ()
+		{
+			if (id_destroy == IntPtr.Zero)
+				id_destroy = JNIEnv.GetMethodID (class_ref, "destroy", "()V");
+			try {
+
+				// The same nonvirtual split as in Results keeps an overriding subclass from
+				// re-entering itself through Java dispatch.
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod  (Handle, id_destroy);
+				else
+					JNIEnv.CallNonvirtualVoidMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "destroy", "()V"));
+			} finally {
+			}
+		}
+
+		static Delegate cb_enableCache_Z;
+#pragma warning disable 0169
+		static Delegate GetEnableCache_ZHandler ()
+		{
+			if (cb_enableCache_Z == null)
+				cb_enableCache_Z = JNINativeWrapper.CreateDelegate ((Action<IntPtr, IntPtr, bool>) n_EnableCache_Z);
+			return cb_enableCache_Z;
+		}
+
+		static void n_EnableCache_Z (IntPtr jnienv, IntPtr native__this, bool p0)
+		{
+			ImageScanner __this = global::Java.Lang.Object.GetObject<ImageScanner> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			__this.EnableCache (p0);
+		}
+#pragma warning restore 0169
+
+		static IntPtr id_enableCache_Z;
+
+		static Delegate cb_parseConfig_Ljava_lang_String_;
+#pragma warning disable 0169
+		static Delegate GetParseConfig_Ljava_lang_String_Handler ()
+		{
+			if (cb_parseConfig_Ljava_lang_String_ == null)
+				cb_parseConfig_Ljava_lang_String_ = JNINativeWrapper.CreateDelegate ((Action<IntPtr, IntPtr, IntPtr>) n_ParseConfig_Ljava_lang_String_);
+			return cb_parseConfig_Ljava_lang_String_;
+		}
+
+		static void n_ParseConfig_Ljava_lang_String_ (IntPtr jnienv, IntPtr native__this, IntPtr native_config)
+		{
+			ImageScanner __this = global::Java.Lang.Object.GetObject<ImageScanner> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			// The Java string is copied into a managed string, and its reference is left with the
+			// caller.
+			string config = JNIEnv.GetString (native_config, JniHandleOwnership.DoNotTransfer);
+			__this.ParseConfig (config);
+		}
+#pragma warning restore 0169
+
+		static IntPtr id_parseConfig_Ljava_lang_String_;
+
+		static Delegate cb_scanImage_Lnet_sourceforge_zbar_Image_;
+#pragma warning disable 0169
+		static Delegate GetScanImage_Lnet_sourceforge_zbar_Image_Handler ()
+		{
+			if (cb_scanImage_Lnet_sourceforge_zbar_Image_ == null)
+				cb_scanImage_Lnet_sourceforge_zbar_Image_ = JNINativeWrapper.CreateDelegate ((Func<IntPtr, IntPtr, IntPtr, int>) n_ScanImage_Lnet_sourceforge_zbar_Image_);
+			return cb_scanImage_Lnet_sourceforge_zbar_Image_;
+		}
+
+		static int n_ScanImage_Lnet_sourceforge_zbar_Image_ (IntPtr jnienv, IntPtr native__this, IntPtr native_image)
+		{
+			ImageScanner __this = global::Java.Lang.Object.GetObject<ImageScanner> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			// The image reference stays owned by the Java caller. The wrapper only borrows it for
+			// the scan.
+			global::ZBar.Image image = global::Java.Lang.Object.GetObject<global::ZBar.Image> (native_image, JniHandleOwnership.DoNotTransfer);
+			int __ret = __this.ScanImage (image);
+			return __ret;
+		}
+#pragma warning restore 0169
+
+		static IntPtr id_scanImage_Lnet_sourceforge_zbar_Image_;
+
+		static Delegate cb_setConfig_III;
+#pragma warning disable 0169
+		static Delegate GetSetConfig_IIIHandler ()
+		{
+			if (cb_setConfig_III == null)
+				cb_setConfig_III = JNINativeWrapper.CreateDelegate ((Action<IntPtr, IntPtr, int, int, int>) n_SetConfig_III);
+			return cb_setConfig_III;
+		}
+
+		static void n_SetConfig_III (IntPtr jnienv, IntPtr native__this, int native_symbol, int native_config, int value)
+		{
+			ImageScanner __this = global::Java.Lang.Object.GetObject<ImageScanner> (jnienv, native__this, JniHandleOwnership.DoNotTransfer);
+			// The ints are cast to the enums without checks. Values outside SymbolType or Config
+			// pass through unchanged.
+			global::ZBar.SymbolType symbol = (global::ZBar.SymbolType) native_symbol;
+			global::ZBar.Config config = (global::ZBar.Config) native_config;
+			__this.SetConfig (symbol, config, value);
+		}
+#pragma warning restore 0169
+
+		static IntPtr id_setConfig_III;
+	}
+}
