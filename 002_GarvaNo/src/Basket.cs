@@ -1,4 +1,3 @@
-using RalriLin.Data.Entities;
 using SQLite;
 
 namespace GarvaNo {

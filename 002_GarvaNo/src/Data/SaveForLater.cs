@@ -22,6 +22,7 @@ namespace GarvaNo.Data
         /// <summary>
         /// Unique ID for each box
         /// </summary>
+        [PrimaryKey]
         public string BoxId { get; set; }
 
         /// <summary>

@@ -3,6 +3,7 @@ namespace GarvaNo.Entities {
     /// Key and Value both start as null until set.
     /// </summary>
     public class JalteNorMetaData {
+        [SQLite.PrimaryKey]
         public string Key {
             get; set;
         }

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using SQLite;
+
+namespace RalriLin.Entities
+{
+    /// <summary>
+    /// A top-level group of the catalogue (the side menu's first level), cached in the local database.
+    /// </summary>
+    public class SuperCategory
+    {
+        public int SuperCatId { get; set; }
+        public string SuperCatFriendlyName { get; set; }
+    }
+
+    /// <summary>
+    /// A product line of a super-category; its categories are stored in their own table and joined
+    /// back by ProductLineId when read.
+    /// </summary>
+    public class ProductLine
+    {
+        public int ProductLineId { get; set; }
+        public string ProductLineName { get; set; }
+        public int SuperCatId { get; set; }
+
+        [Ignore]
+        public List<Category> CategoryList { get; set; }
+    }
+
+    public class Category
+    {
+        public int CategoryId { get; set; }
+        public string CategoryFriendlyName { get; set; }
+        public int ProductLineId { get; set; }
+        public int SuperCatId { get; set; }
+        public int TotalBoxes { get; set; }
+    }
+
+    /// <summary>
+    /// One recent search text; the list is stored and replaced as a whole.
+    /// </summary>
+    public class RecentBox
+    {
+        public string BoxName { get; set; }
+    }
+}
