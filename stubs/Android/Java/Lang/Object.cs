@@ -1,0 +1,31 @@
+// Stand-in for Mono.Android's java.lang.Object peer: the base of every Java-side object the code
+// subclasses or holds. Here a "Java object" is a plain managed object; its Handle is a key that the
+// stand-in's JNI (Android.Runtime) maps back to it.
+using System;
+using Android.Runtime;
+
+namespace Java.Lang
+{
+    public partial class Object : IDisposable
+    {
+        public Object()
+        {
+        }
+
+        public Object(IntPtr handle, JniHandleOwnership transfer)
+        {
+            Handle = handle;
+        }
+
+        public IntPtr Handle { get; protected set; }
+
+        public void Dispose()
+        {
+            Dispose(true);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+    }
+}
