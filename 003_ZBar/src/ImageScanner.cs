@@ -187,6 +187,24 @@ namespace ZBar
 #pragma warning restore 0169
 
 		static IntPtr id_enableCache_Z;
+		// Metadata.xml XPath method reference: path="/api/package[@name='net.sourceforge.zbar']/class[@name='ImageScanner']/method[@name='enableCache' and count(parameter)=1 and parameter[1][@type='boolean']]"
+		[Register ("enableCache", "(Z)V", "GetEnableCache_ZHandler")]
+		public virtual unsafe void EnableCache (bool p0)
+		{
+			if (id_enableCache_Z == IntPtr.Zero)
+				id_enableCache_Z = JNIEnv.GetMethodID (class_ref, "enableCache", "(Z)V");
+			try {
+				// The arguments of a call are passed to JNI in a block on the stack, one JValue each.
+				JValue* __args = stackalloc JValue [1];
+				__args [0] = new JValue (p0);
+
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod  (Handle, id_enableCache_Z, __args);
+				else
+					JNIEnv.CallNonvirtualVoidMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "enableCache", "(Z)V"), __args);
+			} finally {
+			}
+		}
 
 		static Delegate cb_parseConfig_Ljava_lang_String_;
 #pragma warning disable 0169
@@ -208,6 +226,27 @@ namespace ZBar
 #pragma warning restore 0169
 
 		static IntPtr id_parseConfig_Ljava_lang_String_;
+		// Metadata.xml XPath method reference: path="/api/package[@name='net.sourceforge.zbar']/class[@name='ImageScanner']/method[@name='parseConfig' and count(parameter)=1 and parameter[1][@type='java.lang.String']]"
+		[Register ("parseConfig", "(Ljava/lang/String;)V", "GetParseConfig_Ljava_lang_String_Handler")]
+		public virtual unsafe void ParseConfig (string config)
+		{
+			if (id_parseConfig_Ljava_lang_String_ == IntPtr.Zero)
+				id_parseConfig_Ljava_lang_String_ = JNIEnv.GetMethodID (class_ref, "parseConfig", "(Ljava/lang/String;)V");
+			// The string is copied into a new Java string for the call. Its local reference is released
+			// afterwards, whatever the call does.
+			IntPtr native_config = JNIEnv.NewString (config);
+			try {
+				JValue* __args = stackalloc JValue [1];
+				__args [0] = new JValue (native_config);
+
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod  (Handle, id_parseConfig_Ljava_lang_String_, __args);
+				else
+					JNIEnv.CallNonvirtualVoidMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "parseConfig", "(Ljava/lang/String;)V"), __args);
+			} finally {
+				JNIEnv.DeleteLocalRef (native_config);
+			}
+		}
 
 		static Delegate cb_scanImage_Lnet_sourceforge_zbar_Image_;
 #pragma warning disable 0169
@@ -230,6 +269,27 @@ namespace ZBar
 #pragma warning restore 0169
 
 		static IntPtr id_scanImage_Lnet_sourceforge_zbar_Image_;
+		// Metadata.xml XPath method reference: path="/api/package[@name='net.sourceforge.zbar']/class[@name='ImageScanner']/method[@name='scanImage' and count(parameter)=1 and parameter[1][@type='net.sourceforge.zbar.Image']]"
+		[Register ("scanImage", "(Lnet/sourceforge/zbar/Image;)I", "GetScanImage_Lnet_sourceforge_zbar_Image_Handler")]
+		public virtual unsafe int ScanImage (global::ZBar.Image image)
+		{
+			if (id_scanImage_Lnet_sourceforge_zbar_Image_ == IntPtr.Zero)
+				id_scanImage_Lnet_sourceforge_zbar_Image_ = JNIEnv.GetMethodID (class_ref, "scanImage", "(Lnet/sourceforge/zbar/Image;)I");
+			try {
+				// The image goes by its handle, which stays owned by the Image wrapper. The result is
+				// the number of symbols found, 0 when there is none; the symbols are read from Results.
+				JValue* __args = stackalloc JValue [1];
+				__args [0] = new JValue (image);
+
+				int __ret;
+				if (GetType () == ThresholdType)
+					__ret = JNIEnv.CallIntMethod  (Handle, id_scanImage_Lnet_sourceforge_zbar_Image_, __args);
+				else
+					__ret = JNIEnv.CallNonvirtualIntMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "scanImage", "(Lnet/sourceforge/zbar/Image;)I"), __args);
+				return __ret;
+			} finally {
+			}
+		}
 
 		static Delegate cb_setConfig_III;
 #pragma warning disable 0169
@@ -252,5 +312,25 @@ namespace ZBar
 #pragma warning restore 0169
 
 		static IntPtr id_setConfig_III;
+		// Metadata.xml XPath method reference: path="/api/package[@name='net.sourceforge.zbar']/class[@name='ImageScanner']/method[@name='setConfig' and count(parameter)=3 and parameter[1][@type='int'] and parameter[2][@type='int'] and parameter[3][@type='int']]"
+		[Register ("setConfig", "(III)V", "GetSetConfig_IIIHandler")]
+		public virtual unsafe void SetConfig (global::ZBar.SymbolType symbol, global::ZBar.Config config, int value)
+		{
+			if (id_setConfig_III == IntPtr.Zero)
+				id_setConfig_III = JNIEnv.GetMethodID (class_ref, "setConfig", "(III)V");
+			try {
+				// Java takes both enums as their plain int values.
+				JValue* __args = stackalloc JValue [3];
+				__args [0] = new JValue ((int) symbol);
+				__args [1] = new JValue ((int) config);
+				__args [2] = new JValue (value);
+
+				if (GetType () == ThresholdType)
+					JNIEnv.CallVoidMethod  (Handle, id_setConfig_III, __args);
+				else
+					JNIEnv.CallNonvirtualVoidMethod  (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "setConfig", "(III)V"), __args);
+			} finally {
+			}
+		}
 	}
 }

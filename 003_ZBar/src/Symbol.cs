@@ -378,5 +378,18 @@ namespace ZBar
             // array.
             return JNIEnv.NewArray (symbol.GetLocationPoint (p0));
         }
+
+        [Register ("getLocationPoint", "(I)[I", "GetGetLocationPoint_IHandler")]
+        public virtual unsafe int[] GetLocationPoint (int p0)
+        {
+            if (id_getLocationPoint_I == IntPtr.Zero)
+                id_getLocationPoint_I = JNIEnv.GetMethodID (class_ref, "getLocationPoint", "(I)[I");
+            // The point's index is the one argument, passed to JNI in a JValue on the stack.
+            JValue* __args = stackalloc JValue [1];
+            __args [0] = new JValue (p0);
+            if (GetType () == ThresholdType)
+                return (int[]) JNIEnv.GetArray (JNIEnv.CallObjectMethod (Handle, id_getLocationPoint_I, __args), JniHandleOwnership.TransferLocalRef, typeof (int));
+            return (int[]) JNIEnv.GetArray (JNIEnv.CallNonvirtualObjectMethod (Handle, ThresholdClass, JNIEnv.GetMethodID (ThresholdClass, "getLocationPoint", "(I)[I"), __args), JniHandleOwnership.TransferLocalRef, typeof (int));
+        }
     }
 }
