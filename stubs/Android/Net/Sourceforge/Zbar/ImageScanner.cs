@@ -32,8 +32,8 @@ namespace Net.Sourceforge.Zbar
             { Symbol.Code128, BarcodeFormat.CODE_128 },
         };
 
-        // As in ZBar, every symbology starts enabled but the ISBNs, which are read as EAN-13 until they
-        // are enabled.
+        // Every symbology starts enabled but the ISBNs: until they are enabled, an ISBN is read as the
+        // EAN-13 it is, as ZBar does.
         readonly HashSet<int> enabled = new HashSet<int>(formats.Keys.Where(type => type != Symbol.Isbn10 && type != Symbol.Isbn13));
         SymbolSet results = new SymbolSet();
 
