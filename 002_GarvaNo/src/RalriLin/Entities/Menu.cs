@@ -26,6 +26,9 @@ namespace RalriLin.Entities
         public List<Category> CategoryList { get; set; }
     }
 
+    /// <summary>
+    /// A category of a product line; TotalBoxes is the number of boxes it holds.
+    /// </summary>
     public class Category
     {
         public int CategoryId { get; set; }
@@ -41,5 +44,59 @@ namespace RalriLin.Entities
     public class RecentBox
     {
         public string BoxName { get; set; }
+    }
+
+    /// <summary>
+    /// The answer of the super-category list: Response.SuperCatData.SuperCategoryList.
+    /// </summary>
+    public class SuperCategoryListRootResposne
+    {
+        public SuperCategoryListResponse Response { get; set; }
+    }
+
+    public class SuperCategoryListResponse
+    {
+        public SuperCategoryData SuperCatData { get; set; }
+    }
+
+    public class SuperCategoryData
+    {
+        public List<SuperCategory> SuperCategoryList { get; set; }
+    }
+
+    /// <summary>
+    /// The answer of the product line list: Response.ProdLineData.ProductLineList.
+    /// </summary>
+    public class ProductLineRootResposne
+    {
+        public ProductLineResponse Response { get; set; }
+    }
+
+    public class ProductLineResponse
+    {
+        public ProductLineData ProdLineData { get; set; }
+    }
+
+    public class ProductLineData
+    {
+        public List<ProductLine> ProductLineList { get; set; }
+    }
+
+    /// <summary>
+    /// The answer of the category list: Response.CatData.CategoryList.
+    /// </summary>
+    public class CategoryListRootResponse
+    {
+        public CategoryListResponse Response { get; set; }
+    }
+
+    public class CategoryListResponse
+    {
+        public CategoryData CatData { get; set; }
+    }
+
+    public class CategoryData
+    {
+        public List<Category> CategoryList { get; set; }
     }
 }
