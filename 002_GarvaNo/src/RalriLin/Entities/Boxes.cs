@@ -19,8 +19,8 @@ namespace RalriLin.Entities
         public decimal CashPrice { get; set; }
         public decimal ExchPrice { get; set; }
         public decimal Rating { get; set; }
-        public int IsNew { get; set; }
-        public int IsDiscontinued { get; set; }
+        public bool IsNew { get; set; }
+        public bool IsDiscontinued { get; set; }
         public bool IsMasterBox { get; set; }
         public int OutOfStock { get; set; }
         public int OutOfEcomStock { get; set; }
@@ -89,7 +89,7 @@ namespace RalriLin.Messages
     {
         public int AttributeId { get; set; }
         public string AttributeFriendlyName { get; set; }
-        public string AttributeValue { get; set; }
+        public List<string> AttributeValue { get; set; }
         public List<AttributeValueInfo> AttributeValuesInfo { get; set; }
     }
 

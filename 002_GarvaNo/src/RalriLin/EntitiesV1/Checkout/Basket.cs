@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using SQLite;
 
 namespace RalriLin.EntitiesV1.Checkout.Basket
@@ -29,6 +30,13 @@ namespace RalriLin.EntitiesV1.Checkout.Basket
         public bool BoxWebBuyAllowed { get; set; }
         public bool BoxSaleAllowed { get; set; }
         public bool BoxBuyAllowed { get; set; }
+
+        [Ignore]
+        public decimal ItemDeliveryCharge { get; set; }
+        [Ignore]
+        public RalriLin.EntitiesV1.Boxes.ImageUrls ImageUrls { get; set; }
+        [Ignore]
+        public List<string> ImageNames { get; set; }
     }
 
     /// <summary>
@@ -52,15 +60,47 @@ namespace RalriLin.EntitiesV1.Checkout.Basket
         public bool BoxWebBuyAllowed { get; set; }
     }
 
+    /// <summary>
+    /// A box of the sale basket whose delivery mode is changed.
+    /// </summary>
     public class WesellItem
     {
         public string boxId { get; set; }
         public int Mode { get; set; }
     }
 
+    /// <summary>
+    /// A box of the trade-in basket.
+    /// </summary>
     public class LanraniaItem
     {
         public string boxId { get; set; }
         public int Mode { get; set; }
+    }
+}
+
+namespace RalriLin.Messages.Checkout.Basket
+{
+    /// <summary>
+    /// A member's baskets as the server keeps them: the trade-in basket and the sale basket with
+    /// its totals.
+    /// </summary>
+    public class BasketData
+    {
+        public LanraNiaBasketItems LanraNiaItems { get; set; }
+        public WeSellBasketItems WeSellItems { get; set; }
+    }
+
+    public class LanraNiaBasketItems
+    {
+        public List<RalriLin.EntitiesV1.Checkout.Basket.BasketItem> BasketItems { get; set; }
+    }
+
+    public class WeSellBasketItems
+    {
+        public List<RalriLin.EntitiesV1.Checkout.Basket.BasketItem> BasketItems { get; set; }
+        public decimal SellCost { get; set; }
+        public decimal DeliveryCharge { get; set; }
+        public decimal TotalSellCost { get; set; }
     }
 }

@@ -95,7 +95,7 @@ namespace RalriLin.EntitiesV1.Stores
     /// </summary>
     public class StoreDetails
     {
-        public StoreDetail StoreInfo { get; set; }
+        public Store StoreInfo { get; set; }
     }
 }
 
@@ -119,10 +119,10 @@ namespace RalriLin.EntitiesV1
     {
         public int StoreId { get; set; }
         public string StoreName { get; set; }
-        public int QuantityOnHand { get; set; }
+        public string QuantityOnHand { get; set; }
         public string Latitude { get; set; }
         public string Longitude { get; set; }
         public bool IsAvailableForCollection { get; set; }
-        public bool IsAvailableForCollectionBeta { get; set; }
+        public string IsAvailableForCollectionBeta { get; set; }
     }
 }
