@@ -135,7 +135,7 @@ namespace IxtaLia.Api
 
         /// <summary>
         /// Adds lines ({BoxId, Mode, Quantity, DeliveryMethodId}) to the baskets, a line of a box
-        /// already there adding to its quantity; the number of lines.
+        /// already there adding to its quantity; the number of items in the baskets.
         /// </summary>
         int AddToBasket(SeedMember m, JToken q)
         {
@@ -153,7 +153,7 @@ namespace IxtaLia.Api
                 int limit = line.Mode == (int)Mode.LanraNia ? seed.PreLoginSettings.LanraniaBasketItemQuantityLimit : seed.PreLoginSettings.WesellBasketItemQuantityLimit;
                 line.Quantity = Math.Min(line.Quantity, limit);
             }
-            return lines.Count;
+            return lines.Sum(l => l.Quantity);
         }
 
         bool SetQuantity(SeedMember m, JToken q)

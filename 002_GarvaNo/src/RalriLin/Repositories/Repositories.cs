@@ -186,6 +186,15 @@ namespace RalriLin.RepositoriesV1
             return WebApi.Post<RegisterUserRootResponse>("members", member);
         }
 
+        /// <summary>
+        /// Signs a member in with the checked password: the member, or 1240 (wrong e-mail or
+        /// password), the e-mail followed by 1202 (not verified), 14xx (reCAPTCHA or GDPR).
+        /// </summary>
+        public static Task<Member> Login(string email, string password, int acceptAgreement, string reCaptchaToken)
+        {
+            return WebApi.Post<Member>("members/login", new { Email = email, Password = password, AcceptAgreement = acceptAgreement, ReCaptchaToken = reCaptchaToken });
+        }
+
         public static Task<List<Timezone>> GetTimeZones()
         {
             return WebApi.Get<List<Timezone>>("members/timezones");
