@@ -300,7 +300,7 @@ namespace IxtaLia.Activities
                             // "GBcexcard42".
                             string countryCode = IxtaLialication.Current.CountryCode + "cexcard" + MemberData.MemberId.ToString();
 
-                            JaltenorCardInfoObject objCardInfo = GarvaNo.App.Database.GetMemberShipDard(countryCode);
+                            var objCardInfo = GarvaNo.App.Database.GetMemberShipDard(countryCode);
                             if (objCardInfo != null)
                             {
                                 //show card

@@ -28,6 +28,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 using System.Globalization;
 using System.Linq;
 using System.Net;

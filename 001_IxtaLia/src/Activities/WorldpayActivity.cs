@@ -67,6 +67,7 @@ namespace IxtaLia.Activities
         protected async override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            IxtaLia.Helpers.Checkout.Checkout.objActivity = this;
             FindControls();
             InitVariables();
             btnRetry.Click += async (sender, args) =>

@@ -29,6 +29,7 @@ using RalriLin.Helpers.Models;
 using RalriLin.Messages.Checkout;
 using AndroidGestureTutorial;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 using Assets;
 using Microsoft.AppCenter.Crashes;
 using System.Linq;

@@ -19,7 +19,7 @@ namespace IxtaLia.Helpers
         /// Fetches one kind of home-screen data by name. An unknown name returns null, and no
         /// connection raises a WebException.
         /// </summary>
-        public static async Task<object> PerformTask(string methodName, Context context)
+        public static async Task<dynamic> PerformTask(string methodName, Context context)
         {
             try
             {

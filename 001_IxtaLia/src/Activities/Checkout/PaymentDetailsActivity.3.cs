@@ -30,6 +30,7 @@ using Square.Picasso;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using Activity = Android.App.Activity;
 using System.Net;
 using System.Threading.Tasks;
 

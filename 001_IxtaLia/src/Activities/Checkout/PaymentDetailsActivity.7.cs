@@ -32,15 +32,15 @@ namespace IxtaLia.Activities.Checkout
 
                 // Any missing link in the response chain, or an empty address, counts as no PayPal
                 // address and clears the value instead of keeping the email.
-                if (response != null && response.WalletAddressData != null &&
-                        response.WalletAddressData.Response != null &&
-                        !string.IsNullOrEmpty(response.WalletAddressData.Response.WalletAddress))
+                if (response != null && response.Response != null &&
+                        response.Response.WalletAddressData != null &&
+                        !string.IsNullOrEmpty(response.Response.WalletAddressData.WalletAddress))
                 {
                     // The address is cached encrypted in preferences only when the service returns
                     // a non-empty one.
                     PreferenceHelper.With(this).PutEncryptedString("memberPaypalWalletAddress",
-                    response.WalletAddressData.Response.WalletAddress);
-                    paypalAddress = response.WalletAddressData.Response.WalletAddress;
+                    response.Response.WalletAddressData.WalletAddress);
+                    paypalAddress = response.Response.WalletAddressData.WalletAddress;
                 }
                 else
                     paypalAddress = string.Empty;

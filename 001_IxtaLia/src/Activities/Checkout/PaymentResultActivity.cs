@@ -90,6 +90,7 @@ namespace IxtaLia.Activities.Checkout
             // effect.
             GetIntentDataAndSetTheme();
             base.OnCreate(savedInstanceState);
+            IxtaLia.Helpers.Checkout.Checkout.objActivity = this;
             FindControls();
             InitVariables();
             SetupActivity();
