@@ -1,0 +1,30 @@
+using System.Globalization;
+using IxtaLia.Helpers;
+
+namespace IxtaLia
+{
+    /// <summary>
+    /// Prices as the screens show them: in the country's price format, with the currency symbol
+    /// from the settings before the amount, or after it where the settings say postfix.
+    /// </summary>
+    public static class PriceExtensions
+    {
+        public static string AsString(this decimal price)
+        {
+            string amount = price.ToString(Common.GetPriceFormat(IxtaLialication.Current.CountryCode), CultureInfo.CurrentCulture);
+            if (IxtaLialication.Current.AppSettings.postfixCurrencySymbol)
+            {
+                return amount + " " + IxtaLialication.Current.CurrencySymbol;
+            }
+            return IxtaLialication.Current.CurrencySymbol + amount;
+        }
+
+        /// <summary>
+        /// A price the server left out shows as nothing rather than as zero.
+        /// </summary>
+        public static string AsString(this decimal? price)
+        {
+            return price.HasValue ? price.Value.AsString() : string.Empty;
+        }
+    }
+}
