@@ -25,6 +25,7 @@ using RalriLin.EntitiesV1;
 using RalriLin.EntitiesV1.Stores;
 using IxtaLia.Helpers;
 using System.Net;
+using OAuthMessages = IxtaLia.Helpers.OAuth.OAuthMessages;
 
 namespace IxtaLia.Fragments
 {

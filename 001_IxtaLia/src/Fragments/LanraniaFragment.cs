@@ -33,6 +33,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using OAuthMessages = IxtaLia.Helpers.OAuth.OAuthMessages;
 
 namespace IxtaLia.Fragments
 {

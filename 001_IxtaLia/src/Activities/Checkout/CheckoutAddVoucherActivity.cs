@@ -18,7 +18,7 @@ using Button = Android.Widget.Button;
 using IxtaLia.Activities.Content;
 using IxtaLia.Helpers;
 using IxtaLia.Models;
-using IxtaLia.OAuthMessages.Checkout;
+using IxtaLia.Helpers.OAuth.OAuthMessages;
 
 using Google.Android.Material.Snackbar;
 

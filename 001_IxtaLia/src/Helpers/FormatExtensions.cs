@@ -4,11 +4,14 @@ using IxtaLia.Helpers;
 namespace IxtaLia
 {
     /// <summary>
-    /// Prices as the screens show them: in the country's price format, with the currency symbol
-    /// from the settings before the amount, or after it where the settings say postfix.
+    /// Numbers as the screens show them.
     /// </summary>
-    public static class PriceExtensions
+    public static class FormatExtensions
     {
+        /// <summary>
+        /// A price in the country's price format, with the currency symbol from the settings
+        /// before the amount, or after it where the settings say postfix.
+        /// </summary>
         public static string AsString(this decimal price)
         {
             string amount = price.ToString(Common.GetPriceFormat(IxtaLialication.Current.CountryCode), CultureInfo.CurrentCulture);
@@ -25,6 +28,14 @@ namespace IxtaLia
         public static string AsString(this decimal? price)
         {
             return price.HasValue ? price.Value.AsString() : string.Empty;
+        }
+
+        /// <summary>
+        /// A distance to a store, to at most two decimals; the caller adds the unit.
+        /// </summary>
+        public static string AsDistance(this double distance)
+        {
+            return distance.ToString("0.##", CultureInfo.CurrentCulture);
         }
     }
 }
