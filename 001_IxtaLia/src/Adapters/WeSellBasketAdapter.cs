@@ -17,6 +17,7 @@ using AndroidX.RecyclerView.Widget;
 using IxtaLia.Activities;
 using IxtaLia.Activities.Checkout;
 using IxtaLia.Activities.MyAccount;
+using IxtaLia.Adapters.Checkout;
 using IxtaLia.Fragments;
 using IxtaLia.Helpers;
 using IxtaLia.Helpers.Commons;

@@ -295,9 +295,11 @@ namespace IxtaLia.Adapters.Checkout
     public class DeliveryTextViewHolder : RecyclerView.ViewHolder
     {
         public TextView tvDeliveryHeader { get; set; }
+        public Button btnChangeStore { get; set; }
         public DeliveryTextViewHolder(View itemView) : base(itemView)
         {
             tvDeliveryHeader = itemView.FindViewById<TextView>(Resource.Id.DeliveryHeader);
+            btnChangeStore = itemView.FindViewById<Button>(Resource.Id.btnChangeStore);
         }
     }
 
