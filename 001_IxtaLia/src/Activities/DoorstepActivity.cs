@@ -327,25 +327,25 @@ namespace IxtaLia.Activities
                 faqKeys.Add("doorstepdelivery/faqs/answer-" + i.ToString());
 
             }
-            List<Content> contentData = await ContentRepository.GetContent(faqKeys, 5);
+            List<RalriLin.EntitiesV1.Content.Content> contentData = await ContentRepository.GetContent(faqKeys, 5);
             if (contentData != null)
             {
                 displayCMSData(contentData);
             }
         }
 
-        public void displayCMSData(List<Content> contentData)
+        public void displayCMSData(List<RalriLin.EntitiesV1.Content.Content> contentData)
         {
             // Only the first entry for the heading key is used.
-            List<Content> headingData = contentData.FindAll(p => p.contentKey == ("doorstepdelivery/faqs/heading"));
+            List<RalriLin.EntitiesV1.Content.Content> headingData = contentData.FindAll(p => p.contentKey == ("doorstepdelivery/faqs/heading"));
             if (headingData != null && headingData.Count > 0)
             {
                 faqInfoText.Text = headingData[0].content.ToString();
             }
             for (int i = 1; i <= IxtaLialication.Current.AppSettings.DoorstepFaqCount; i++)
             {
-                List<Content> questionData = contentData.FindAll(p => p.contentKey == ("doorstepdelivery/faqs/question-" + i.ToString()));
-                List<Content> answerData = contentData.FindAll(p => p.contentKey == ("doorstepdelivery/faqs/answer-" + i.ToString()));
+                List<RalriLin.EntitiesV1.Content.Content> questionData = contentData.FindAll(p => p.contentKey == ("doorstepdelivery/faqs/question-" + i.ToString()));
+                List<RalriLin.EntitiesV1.Content.Content> answerData = contentData.FindAll(p => p.contentKey == ("doorstepdelivery/faqs/answer-" + i.ToString()));
                 // A pair is added only when both the question and the answer came back. An index
                 // that is missing either one is skipped.
                 if (answerData != null && questionData != null && answerData.Count > 0 && questionData.Count > 0)

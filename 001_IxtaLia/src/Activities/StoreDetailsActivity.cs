@@ -200,7 +200,7 @@ namespace IxtaLia.Activities
         {
 
             List<string> contentKeyList = new List<string>();
-            List<Content> contentData;
+            List<RalriLin.EntitiesV1.Content.Content> contentData;
             if (storeInfo != null && storeInfo.StoreInfo != null)
             {
                 int storeId = storeInfo.StoreInfo.StoreId;
@@ -271,7 +271,7 @@ namespace IxtaLia.Activities
         {
             
             List<string> contentKeyList = new List<string>();
-            List<Content> contentData;
+            List<RalriLin.EntitiesV1.Content.Content> contentData;
             if (storeInfo != null && storeInfo.StoreInfo != null)
             {
                 int storeId = storeInfo.StoreInfo.StoreId;

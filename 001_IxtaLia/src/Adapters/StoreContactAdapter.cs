@@ -14,6 +14,7 @@ using IxtaLia.Helpers;
 using IxtaLia.Models;
 using RalriLin.EntitiesV1.Stores;
 using Uri = Android.Net.Uri;
+using NearestStore = IxtaLia.Models.NearestStore;
 
 namespace IxtaLia.Adapters
 {

@@ -1239,7 +1239,7 @@ namespace IxtaLia.Activities.Checkout
             {
                 // 5 is passed as the platform identifier, the same value used for the post-login
                 // settings request.
-                List<Content> objContent = await ContentRepository.GetContent(contentkeylist, 5);
+                List<RalriLin.EntitiesV1.Content.Content> objContent = await ContentRepository.GetContent(contentkeylist, 5);
                 if (objContent != null)
                 {
                     // Each content key is matched exactly; keys the server does not return leave

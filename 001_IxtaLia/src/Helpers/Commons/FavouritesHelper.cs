@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using GarvaNo;
 using GarvaNo.Data;
 using Constants = RalriLin.Common.Constants;
+using FavouriteBoxes = RalriLin.EntitiesV1.Members.FavouriteBoxes;
 
 namespace IxtaLia.Helpers.Commons
 {
