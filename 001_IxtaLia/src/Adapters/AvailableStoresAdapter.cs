@@ -2,22 +2,22 @@ using System.Collections.Generic;
 using Android.App;
 using Android.Views;
 using Android.Widget;
-using Store = RalriLin.EntitiesV1.Store;
 
 namespace IxtaLia.Adapters
 {
     /// <summary>
     /// The store list grouped by region: a header row (the region) wherever the caller adds a
     /// section, then the store rows. Callers keep their own list in step row for row, so a tapped
-    /// position indexes it.
+    /// position indexes it. The stores are the data layer's (IxtaLia.Store, the stock locator's
+    /// row, would be found first by the short name).
     /// </summary>
-    public class AvailableStoresAdapter : BaseAdapter<Store>
+    public class AvailableStoresAdapter : BaseAdapter<RalriLin.EntitiesV1.Store>
     {
         const int TypeItem = 0;
         const int TypeSeparator = 1;
 
         readonly Activity context;
-        readonly List<Store> stores = new List<Store>();
+        readonly List<RalriLin.EntitiesV1.Store> stores = new List<RalriLin.EntitiesV1.Store>();
         readonly HashSet<int> sectionHeaders = new HashSet<int>();
 
         public AvailableStoresAdapter(Activity context)
@@ -25,13 +25,13 @@ namespace IxtaLia.Adapters
             this.context = context;
         }
 
-        public void addItem(Store store)
+        public void addItem(RalriLin.EntitiesV1.Store store)
         {
             stores.Add(store);
             NotifyDataSetChanged();
         }
 
-        public void addSectionHeaderItem(Store store)
+        public void addSectionHeaderItem(RalriLin.EntitiesV1.Store store)
         {
             stores.Add(store);
             sectionHeaders.Add(stores.Count - 1);
@@ -45,7 +45,7 @@ namespace IxtaLia.Adapters
             NotifyDataSetChanged();
         }
 
-        public override Store this[int position] => stores[position];
+        public override RalriLin.EntitiesV1.Store this[int position] => stores[position];
 
         public override int Count => stores.Count;
 

@@ -28,16 +28,16 @@ namespace IxtaLia.Services
         {
             if (intent != null && intent.GetStringExtra(CONFIG_TO_RUN) == AppSettingsConfig)
             {
-                _ = RefreshAppSettings(startId);
+                _ = RefreshAppSettings();
             }
             else
             {
-                StopSelf(startId);
+                StopSelf();
             }
             return StartCommandResult.NotSticky;
         }
 
-        async Task RefreshAppSettings(int startId)
+        async Task RefreshAppSettings()
         {
             try
             {
@@ -48,7 +48,7 @@ namespace IxtaLia.Services
             {
                 Common.TrackError(ex);
             }
-            StopSelf(startId);
+            StopSelf();
         }
     }
 }

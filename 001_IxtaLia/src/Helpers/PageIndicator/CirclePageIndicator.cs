@@ -20,8 +20,8 @@ namespace IxtaLia.Helpers.PageIndicator
         int snapPage;
         float pageOffset;
         bool snap;
-        readonly Paint pagePaint = new Paint { AntiAlias = true, Color = Color.ParseColor("#CCCCCC") };
-        readonly Paint fillPaint = new Paint { AntiAlias = true, Color = Color.ParseColor("#666666") };
+        readonly Paint pagePaint = new Paint { Color = Color.ParseColor("#CCCCCC") };
+        readonly Paint fillPaint = new Paint { Color = Color.ParseColor("#666666") };
 
         public CirclePageIndicator(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -35,11 +35,6 @@ namespace IxtaLia.Helpers.PageIndicator
 
         public void SetViewPager(ViewPager view)
         {
-            if (viewPager == view)
-            {
-                return;
-            }
-            viewPager?.RemoveOnPageChangeListener(this);
             viewPager = view;
             viewPager.AddOnPageChangeListener(this);
             Invalidate();
