@@ -74,7 +74,7 @@ namespace IxtaLia.Adapters
             reserveButton.Visibility = ViewStates.Gone;
             if (showStock)
             {
-                stockTextView.Text = string.Format(Common.GetStringResource(context, Resource.String.nearest_store_stock), store.QuantityOnHand, boxName);
+                stockTextView.Text = (string.IsNullOrEmpty(boxName) ? "" : boxName + ": ") + store.QuantityOnHand + " " + Common.GetStringResource(context, Resource.String.nearest_store_stock);
                 if (store.IsAvailableForCollectionBeta && store.QuantityOnHand > 0 && activity is NearestStoresActivity nearestStoresActivity)
                 {
                     reserveButton.Visibility = ViewStates.Visible;

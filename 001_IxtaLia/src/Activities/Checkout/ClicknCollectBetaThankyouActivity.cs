@@ -37,8 +37,8 @@ namespace IxtaLia.Activities.Checkout
             storeId = Intent.GetIntExtra("StoreId", 0);
             int collectionId = Intent.GetIntExtra("ServerCollectionId", 0);
 
-            FindViewById<TextView>(Resource.Id.thankYouStoreTextView).Text = string.Format(GetResource(Resource.String.cnc_thank_you_store), storeName);
-            FindViewById<TextView>(Resource.Id.thankYouReferenceTextView).Text = string.Format(GetResource(Resource.String.cnc_thank_you_reference), collectionId);
+            FindViewById<TextView>(Resource.Id.thankYouStoreTextView).Text = GetResource(Resource.String.cnc_thank_you_store) + " " + storeName;
+            FindViewById<TextView>(Resource.Id.thankYouReferenceTextView).Text = GetResource(Resource.String.cnc_thank_you_reference) + " " + collectionId;
 
             // Only the info lines are for this page; the rest of the content was the popup's.
             var contentData = JsonConvert.DeserializeObject<List<RalriLin.EntitiesV1.Content.Content>>(Intent.GetStringExtra("PassContent") ?? "null");
