@@ -21,6 +21,7 @@ using IxtaLia.Helpers;
 using IxtaLia.Models;
 using RalriLin.Entities;
 using RalriLin.Helpers.Models;
+using AppAnalytics = IxtaLia.Helpers.AppAnalytics;
 
 
 namespace IxtaLia.Activities.Checkout
