@@ -77,9 +77,9 @@ namespace IxtaLia
             CheckoutData = new CheckoutData();
             basketData = new BasketData();
 
-            DependencyService.Register<ISQLite, SQLiteNative>();
             if (!Forms.IsInitialized)
                 Forms.Init(this, null);
+            DependencyService.Register<ISQLite, SQLiteNative>();
         }
     }
 }
