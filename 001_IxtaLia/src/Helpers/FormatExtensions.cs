@@ -9,25 +9,26 @@ namespace IxtaLia
     public static class FormatExtensions
     {
         /// <summary>
-        /// A price in the country's price format, with the currency symbol from the settings
-        /// before the amount, or after it where the settings say postfix.
+        /// A price in the country's price format, with the currency symbol before the amount, or
+        /// after it where the settings say postfix. A null symbol is the one from the settings.
         /// </summary>
-        public static string AsString(this decimal price)
+        public static string AsString(this decimal price, string currencySymbol = null)
         {
             string amount = price.ToString(Common.GetPriceFormat(IxtaLialication.Current.CountryCode), CultureInfo.CurrentCulture);
+            string symbol = currencySymbol ?? IxtaLialication.Current.CurrencySymbol;
             if (IxtaLialication.Current.AppSettings.postfixCurrencySymbol)
             {
-                return amount + " " + IxtaLialication.Current.CurrencySymbol;
+                return amount + " " + symbol;
             }
-            return IxtaLialication.Current.CurrencySymbol + amount;
+            return symbol + amount;
         }
 
         /// <summary>
         /// A price the server left out shows as nothing rather than as zero.
         /// </summary>
-        public static string AsString(this decimal? price)
+        public static string AsString(this decimal? price, string currencySymbol = null)
         {
-            return price.HasValue ? price.Value.AsString() : string.Empty;
+            return price.HasValue ? price.Value.AsString(currencySymbol) : string.Empty;
         }
 
         /// <summary>

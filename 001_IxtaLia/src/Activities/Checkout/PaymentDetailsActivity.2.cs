@@ -22,6 +22,7 @@ using IxtaLia.Models;
 using RalriLin.Entities;
 using RalriLin.Helpers.Models;
 using AppAnalytics = IxtaLia.Helpers.AppAnalytics;
+using Voucher = IxtaLia.Models.Voucher;
 
 
 namespace IxtaLia.Activities.Checkout

@@ -18,6 +18,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using NearestStore = IxtaLia.Models.NearestStore;
 
 namespace IxtaLia.Activities.ProductListing
 {
