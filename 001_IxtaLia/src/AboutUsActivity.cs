@@ -3,8 +3,6 @@ using Android.Preferences;
 using Android.Runtime;
 using Android.Widget;
 using Android.Content;
-using IxtaLia.Activities.Account;
-using IxtaLia.Activities.Orders;
 using Android.OS;
 using System;
 using IxtaLia.Helpers;

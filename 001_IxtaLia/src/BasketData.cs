@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RalriLin;
 using RalriLin.EntitiesV1;
 using RalriLin.Entities;
-using RalriLin.BusinessLogic;
 
 namespace IxtaLia
 {

@@ -9,16 +9,11 @@ using RalriLin.EntitiesV1;
 using IxtaLia.Helpers;
 using RalriLin;
 using Android.Content;
-using IxtaLia.Activities.Product_Details;
-using RalriLin.BusinessLogic;
 using Android.Graphics;
 using Square.Picasso;
 using Android.Webkit;
-using IxtaLia.Activities.SellAndBuy;
 using Android.Preferences;
-using IxtaLia.Activities.Account;
 using Java.Security;
-using IxtaLia.Exceptions;
 
 namespace IxtaLia
 {

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Webkit;
 using Android.Widget;
 using IxtaLia.Helpers;
-using RalriLin.Models;
 
 namespace IxtaLia.Activities
 {

@@ -26,7 +26,6 @@ using Google.Android.Material.Snackbar;
 using IxtaLia.Helpers;
 using AndroidX.SwipeRefreshLayout.Widget;
 using IxtaLia.Helpers.Commons;
-using IxtaLia.DroidClasses;
 using IxtaLia.Helpers.AppAnalytics;
 using System.Net;
 

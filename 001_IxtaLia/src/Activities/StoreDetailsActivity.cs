@@ -17,7 +17,6 @@ using RalriLin.EntitiesV1.Stores;
 using RalriLin.Messages.Stores;
 using RalriLin.RepositoriesV1;
 using RalriLin.RepositoriesV1.Content;
-using RalriLin.RepositoriesV1.Stores;
 using Google.Android.Material.Snackbar;
 using Newtonsoft.Json;
 using Square.Picasso;

@@ -17,20 +17,12 @@ using AndroidX.DrawerLayout.Widget;
 using AndroidX.RecyclerView.Widget;
 using IxtaLia.Activities.MyAccount;
 using IxtaLia.Adapters;
-using IxtaLia.Animations;
-using IxtaLia.DecoratorClasses;
 using IxtaLia.Helpers;
-using IxtaLia.Helpers.SwipeRecyclerView;
-using IxtaLia.Listners;
-using IxtaLia.Resources;
-using IxtaLia.Resources.Custom;
 using RalriLin;
-using RalriLin.EntitiesV2;
 using RalriLin.Helpers;
 using RalriLin.Helpers.Models;
 using Google.Android.Material.Snackbar;
 using ZXing;
-using ZXing.Mobile;
 using XmlNodeList = System.Xml.XmlNodeList;
 
 namespace IxtaLia.Activities

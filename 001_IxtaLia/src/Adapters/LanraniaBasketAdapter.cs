@@ -10,7 +10,6 @@ using IxtaLia.Activities;
 using IxtaLia.Fragments;
 using IxtaLia.Helpers;
 using IxtaLia.Helpers.Commons;
-using IxtaLia.Helpers.Constants;
 using IxtaLia.Helpers.Models;
 using GarvaNo.Data;
 using Com.Squareup.Picasso;

@@ -12,7 +12,6 @@ using AndroidX.AppCompat.App;
 using IxtaLia.Activities;
 using IxtaLia.Activities.Content;
 using IxtaLia.Activities.OrderTracking;
-using IxtaLia.Controllers;
 using IxtaLia.Fragments;
 using IxtaLia.Helpers;
 using IxtaLia.Helpers.Wrappers;

@@ -12,8 +12,6 @@ using Android.Gms.Maps;
 using Android.Text;
 using Android.Util;
 using IxtaLia.Adapters;
-using IxtaLia.Resources.Models.Common;
-using RalriLin.BusinessLogic.Network;
 using RalriLin.EntitiesV1;
 using RalriLin.EntitiesV1.Stores;
 using RalriLin.Messages;
@@ -42,9 +40,7 @@ using IxtaLia.Activities;
 using Xamarin.Essentials;
 using Google.Android.Material.Internal;
 using static Android.Widget.TextView;
-using RalriLin.Stores;
 using IxtaLia.Helpers;
-using IxtaLia.Resources.Models.BarCodes;
 
 namespace IxtaLia.Fragments
 {

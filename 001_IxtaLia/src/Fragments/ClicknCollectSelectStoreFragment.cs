@@ -33,7 +33,6 @@ using static Android.Widget.TextView;
 using Task = Android.Gms.Tasks.Task;
 using Path = System.IO.Path;
 using RalriLin.Entities;
-using RalriLin.BusinessLayer;
 using System.Threading;
 using static Android.Widget.AdapterView;
 using System.Timers;

@@ -11,14 +11,11 @@ using Xamarin.Essentials;
 using Android.Content;
 using IxtaLia.Helpers;
 using GarvaNo;
-using GarvaNo.Views;
 using Android.Webkit;
 using Android.Text.Method;
 using Android.Text;
 using Android.Views.InputMethods;
-using RalriLin.EntitiesV1.Loyalty;
 using RalriLin.Helpers;
-using RalriLin.Entities.CashConverters;
 using static AndroidX.RecyclerView.Widget.RecyclerView;
 
 namespace IxtaLia.Fragments

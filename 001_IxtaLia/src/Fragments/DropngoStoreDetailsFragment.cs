@@ -22,43 +22,24 @@ using Android.Text;
 using Google.Android.Material;
 using Google.Android.Material.Snackbar;
 
-using RalriLin.Internal.Settings;
-using RalriLin.Internal.Web.Infrastructure;
-using RalriLin.RepositoriesV1.ContentManagent;
-using RalriLin.ViewModelsV1.Pages;
 using Square.Picasso;
 using Common = IxtaLia.Helpers.Common;
 
 using RalriLin.Entities;
-using RalriLin.Entities.SearchAndFilters.SearchData;
-using RalriLin.Messages.ContentManagement;
 using RalriLin.EntitiesV1.Stores;
 using RalriLin.RepositoriesV1;
 
-using IxtaLia.Activities.Account.Address;
-using IxtaLia.Activities.Account.Stores;
-using IxtaLia.Activities.Account.Settings;
-using IxtaLia.Activities.Account.Membership;
-using IxtaLia.Activities.Account.CollectInStore;
 using IxtaLia.Activities.Checkout;
-using IxtaLia.Activities.Cards;
-using IxtaLia.Activities.Stores;
-using IxtaLia.Activities.ProductInformation;
 using IxtaLia.Helpers;
 using IxtaLia.Activities;
-using IxtaLia.Adapter;
 using RalriLin.EntitiesV1;
-using RalriLin.Internal.Helpers;
 using RalriLin.Messages.Stores;
 using Android.Gms.Maps;
 using Android.Gms.Maps.Model;
 using Android.Gms.Common.Apis;
 using Android.Gms.Location;
 using Android.Gms.Common;
-using IxtaLia.Activities.Search;
-using RalriLin.EntitiesV1.Dropngo;
 using Newtonsoft.Json.Linq;
-using IxtaLia.Activities.Stores.Dropngo;
 #endregion
 
 namespace IxtaLia.Fragments

@@ -14,7 +14,6 @@ using IxtaLia.Adapters;
 using IxtaLia.Activities.OrderTracking;
 using IxtaLia.Helpers;
 using Android.Content;
-using IxtaLia.Activities.Account;
 using RalriLin.Entities;
 using Fragment = AndroidX.Fragment.App.Fragment;
 

@@ -31,7 +31,6 @@ using Android.Text.Method;
 using Newtonsoft.Json;
 using Google.Android.Material.Snackbar;
 using RalriLin.Helpers.Models;
-using RalriLin.Helpers.Models.SessionModel;
 using Android.Opengl;
 using Microsoft.AppCenter.Analytics;
 using System.Linq;

@@ -7,7 +7,6 @@ using Android.OS;
 using Android.Util;
 using Android.Widget;
 using AndroidX.Fragment.App;
-using IxtaLia.Activities.Inventory;
 using IxtaLia.Fragments;
 using IxtaLia.Helpers;
 using Google.Android.Material.Dialog;

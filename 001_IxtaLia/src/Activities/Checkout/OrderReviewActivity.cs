@@ -15,7 +15,6 @@ using AndroidX.RecyclerView.Widget;
 
 using IxtaLia.Adapters.Checkout;
 using IxtaLia.Helpers;
-using IxtaLia.Helpers.Constants;
 
 using RalriLin.Entities;
 using RalriLin.RepositoriesV1.Checkout;

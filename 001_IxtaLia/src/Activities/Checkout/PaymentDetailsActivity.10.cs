@@ -13,7 +13,6 @@ using RalriLin;
 using RalriLin.Entities;
 using RalriLin.EntitiesV1;
 using RalriLin.EntitiesV1.Members;
-using RalriLin.RepositoriesV1.Member;
 
 namespace IxtaLia.Activities.Checkout
 {

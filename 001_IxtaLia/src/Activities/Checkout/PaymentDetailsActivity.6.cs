@@ -7,12 +7,9 @@ using Android.Content;
 using System;
 using Newtonsoft.Json;
 using Android.Content.PM;
-using RalriLin.AppModels;
-using IxtaLia.FragmentClasses;
 using IxtaLia.Helpers;
 using RalriLin.EntitiesV1;
 using RalriLin.EntitiesV1.Members;
-using RalriLin.ViewModels;
 
 namespace IxtaLia.Activities.Checkout
 {

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using IxtaLia.Activities.UserAccount.Overview;
 using IxtaLia.Helpers;
 using System;
 

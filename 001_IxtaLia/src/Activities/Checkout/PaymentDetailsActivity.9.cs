@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using RalriLin.Entities;
 using System.Linq;
 using IxtaLia.Helpers;
-using IxtaLia.API;
 using Android.Gms.Location;
 using Android.Gms.Common.Apis;
 using Android.Net;
@@ -22,8 +21,6 @@ using AndroidX.Fragment.App;
 using AndroidX.Core.Content;
 using Android.Views.InputMethods;
 using IxtaLia.Helpers.Models;
-using IxtaLia.Activities.SideMenu;
-using IxtaLia.Fragments.Checkout;
 using Uri = Android.Net.Uri;
 
 namespace IxtaLia.Activities.Checkout

@@ -12,8 +12,6 @@ using System.Linq;
 using IxtaLia.Adapters.Checkout;
 using AndroidX.RecyclerView.Widget;
 using System.Net;
-using RalriLin.Entities.Outputs;
-using RalriLin.Entities.Inputs;
 using Android.Content.PM;
 using Android.Graphics;
 using Google.Android.Material.Snackbar;

@@ -16,16 +16,13 @@ using Android.Widget;
 using IxtaLia.Adapters;
 using IxtaLia.Fragments;
 using IxtaLia.Helpers;
-using IxtaLia.Models.Base;
 using RalriLin;
 using RalriLin.EntitiesV1;
-using RalriLin.Exceptions;
 using RalriLin.EntitiesV1.Members;
 using Newtonsoft.Json;
 using Square.Picasso;
 using Android.Views.InputMethods;
 using Android.Graphics.Drawables;
-using RalriLin.Messages.Members;
 using Google.Android.Material.Snackbar;
 
 namespace IxtaLia.Activities.MyAccount

@@ -16,10 +16,7 @@ namespace IxtaLia.Activities.OrderTracking
     using IxtaLia.Activities.Content;
     using IxtaLia.Adapters;
     using IxtaLia.Helpers;
-    using IxtaLia.Helpers.Constants;
-    using IxtaLia.Helpers.Extensions;
     using IxtaLia.Helpers.Models;
-    using IxtaLia.Helpers.Models.Profile.OrderTracking;
     using RalriLin;
     using RalriLin.Entities;
     using RalriLin.EntitiesV1;
@@ -32,7 +29,6 @@ namespace IxtaLia.Activities.OrderTracking
     using System.Linq;
     using System.Net;
     using System.Threading.Tasks;
-    using IxtaLia.Activities.HelpSupport;
 
     [Activity(Label = "", ScreenOrientation = Android.Content.PM.ScreenOrientation.Portrait, LaunchMode = Android.Content.PM.LaunchMode.SingleTop)]
     public class LanraNiaOrderDetailsActivity : BaseActivity

@@ -1,16 +1,8 @@
 using AndroidX.RecyclerView.Widget;
 using IxtaLia.Helpers;
-using IxtaLia.Module.Exceptions;
-using RalriLin.CacheOperation;
 using RalriLin.Common;
-using RalriLin.CoreLibrary.Messages;
-using RalriLin.CRMEntities;
-using RalriLin.CRMMessages;
 using RalriLin.EntitiesV1;
-using RalriLin.Extensions;
-using RalriLin.Integration.Messages;
 using RalriLin.Messages;
-using RalriLin.Messages.Extensions;
 using RalriLin.Messages.OrderTracking;
 using Google.Android.Material.Snackbar;
 using System;

@@ -11,12 +11,10 @@ using AndroidX.RecyclerView.Widget;
 using IxtaLia.Helpers;
 using IxtaLia.Helpers.Models;
 using IxtaLia.Models;
-using IxtaLia.Models.Item;
 using RalriLin.Entities;
 using RalriLin.EntitiesV1.Content;
 using RalriLin.EntitiesV1.Stores;
 using RalriLin.RepositoriesV1.Content;
-using RalriLin.ModelV1.CommonModels;
 using Jsoup;
 
 

@@ -13,7 +13,6 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using IxtaLia.Activities;
-using IxtaLia.Activities.CheckoutActivities;
 using IxtaLia.Helpers;
 using IxtaLia.Helpers.Commons;
 using IxtaLia.ViewHolders;

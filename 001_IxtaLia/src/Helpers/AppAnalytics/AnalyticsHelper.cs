@@ -4,7 +4,6 @@ using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using JalteNorEcomAndroid;
 using IxtaLia.Helpers.Models;
 using RalriLin.Entities;
 using Firebase.Analytics;

@@ -6,7 +6,6 @@ using Android.Widget;
 using IxtaLia.Helpers.AppAnalytics;
 using IxtaLia.Helpers.Models;
 using IxtaLia.Helpers.OAuth.OAuthMessages;
-using IxtaLia.Helpers.Session;
 using RalriLin.Common;
 using RalriLin.Entities;
 using RalriLin.EntitiesV1.Members;

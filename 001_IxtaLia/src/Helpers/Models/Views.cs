@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Newtonsoft.Json;
-using RalriLin.EntitiesV1.Baskets;
 
 namespace IxtaLia.Helpers.Models
 {
