@@ -19,6 +19,12 @@ namespace Java.Lang
 
         public IntPtr Handle { get; protected set; }
 
+        // java.lang.Object.getClass(): the class of the managed type.
+        public Class Class
+        {
+            get { return new Class(GetType()); }
+        }
+
         public void Dispose()
         {
             Dispose(true);
@@ -26,6 +32,17 @@ namespace Java.Lang
 
         protected virtual void Dispose(bool disposing)
         {
+        }
+
+        // Plain values handed to Java where an object is asked for (an adapter's item).
+        public static implicit operator Object(int value)
+        {
+            return new Integer(value);
+        }
+
+        public static implicit operator Object(string value)
+        {
+            return value == null ? null : new String(value);
         }
     }
 }

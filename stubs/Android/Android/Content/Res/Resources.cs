@@ -1,0 +1,115 @@
+// Stand-in for android.content.res: the app's resources (strings, arrays, colours, dimensions, raw
+// files) read from the files embedded in the app assembly (AndroidStandIn.AppResources), the
+// phone's configuration and display, styled attributes and colour state lists.
+using System.IO;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Util;
+using AndroidStandIn;
+
+namespace Android.Content.Res
+{
+    public sealed class Resources : Java.Lang.Object
+    {
+        internal static readonly Resources Instance = new Resources();
+
+        readonly Configuration configuration = new Configuration();
+        readonly DisplayMetrics displayMetrics = DisplayMetrics.Phone();
+
+        public class NotFoundException : Java.Lang.Exception
+        {
+            public NotFoundException(string message) : base(message)
+            {
+            }
+        }
+
+        public Configuration Configuration
+        {
+            get { return configuration; }
+        }
+
+        public DisplayMetrics DisplayMetrics
+        {
+            get { return displayMetrics; }
+        }
+
+        public string GetString(int id)
+        {
+            return Device.Resources.GetString(id);
+        }
+
+        public string[] GetStringArray(int id)
+        {
+            return Device.Resources.GetStringArray(id);
+        }
+
+        public int GetDimensionPixelSize(int id)
+        {
+            return (int)(Device.Resources.GetDimension(id) + 0.5f);
+        }
+
+        public Stream OpenRawResource(int id)
+        {
+            return Device.Resources.Open(id);
+        }
+
+        public int GetIdentifier(string name, string defType, string defPackage)
+        {
+            return Device.Resources.IdOf(defType, defPackage == "android" ? "android:" + name : name);
+        }
+
+        public void UpdateConfiguration(Configuration config, DisplayMetrics metrics)
+        {
+        }
+    }
+
+    public sealed class Configuration : Java.Lang.Object
+    {
+        // The stand-in phone is a 411 dp wide handset.
+        public int SmallestScreenWidthDp
+        {
+            get { return 411; }
+        }
+    }
+
+    // Theme attributes asked for by ObtainStyledAttributes; the stand-in's theme defines none, so
+    // each gives its default, and drawables are blank.
+    public sealed class TypedArray : Java.Lang.Object
+    {
+        readonly int length;
+
+        internal TypedArray(int length)
+        {
+            this.length = length;
+        }
+
+        public int GetResourceId(int index, int defValue)
+        {
+            return defValue;
+        }
+
+        public Drawable GetDrawable(int index)
+        {
+            return index < length ? new ColorDrawable(Color.Transparent) : null;
+        }
+
+        public void Recycle()
+        {
+        }
+    }
+
+    public sealed class ColorStateList : Java.Lang.Object
+    {
+        ColorStateList(Color color)
+        {
+            DefaultColor = color.ToArgb();
+        }
+
+        public int DefaultColor { get; }
+
+        public static ColorStateList ValueOf(Color color)
+        {
+            return new ColorStateList(color);
+        }
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for android.graphics' plain values and tools: Point, Rect, Paint, Canvas, Typeface,
+// PorterDuff modes. The stand-in draws nothing; these hold what the code sets.
+namespace Android.Graphics
+{
+    public class Point : Java.Lang.Object
+    {
+        public int X;
+        public int Y;
+    }
+
+    public sealed class Rect : Java.Lang.Object
+    {
+        public int Left;
+        public int Top;
+        public int Right;
+        public int Bottom;
+
+        public Rect()
+        {
+        }
+
+        public Rect(int left, int top, int right, int bottom)
+        {
+            Left = left;
+            Top = top;
+            Right = right;
+            Bottom = bottom;
+        }
+    }
+
+    public enum PaintFlags
+    {
+        Left = 0,
+        StrikeThruText = 16
+    }
+
+    public class Paint : Java.Lang.Object
+    {
+        public Color Color { get; set; }
+
+        public bool UnderlineText { get; set; }
+    }
+
+    public sealed class Canvas : Java.Lang.Object
+    {
+    }
+
+    public enum TypefaceStyle
+    {
+        Normal = 0,
+        Bold = 1
+    }
+
+    public sealed class Typeface : Java.Lang.Object
+    {
+        Typeface(TypefaceStyle style)
+        {
+            Style = style;
+        }
+
+        public TypefaceStyle Style { get; }
+
+        public static Typeface DefaultBold { get; } = new Typeface(TypefaceStyle.Bold);
+    }
+
+    public static class PorterDuff
+    {
+        public enum Mode
+        {
+            SrcIn = 5,
+            SrcAtop = 9,
+            Multiply = 13
+        }
+    }
+}

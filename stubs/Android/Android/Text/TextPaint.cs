@@ -1,0 +1,10 @@
+// Stand-in for android.text.TextPaint: the paint a span may change before its text is drawn.
+using Android.Graphics;
+
+namespace Android.Text
+{
+    public class TextPaint : Paint
+    {
+        public int LinkColor { get; set; }
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in for android.text's TextWatcher and InputFilter and the Xamarin event args of a
+// TextView's text changes.
+using System;
+using System.Collections.Generic;
+using Java.Lang;
+
+namespace Android.Text
+{
+    public interface ITextWatcher
+    {
+        void BeforeTextChanged(ICharSequence s, int start, int count, int after);
+
+        void OnTextChanged(ICharSequence s, int start, int before, int count);
+
+        void AfterTextChanged(IEditable s);
+    }
+
+    public interface IInputFilter
+    {
+        ICharSequence FilterFormatted(ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend);
+    }
+
+    public class TextChangedEventArgs : EventArgs
+    {
+        public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
+        {
+            Text = text;
+            Start = start;
+            BeforeCount = beforeCount;
+            AfterCount = afterCount;
+        }
+
+        public IEnumerable<char> Text { get; }
+
+        public int Start { get; }
+
+        public int BeforeCount { get; }
+
+        public int AfterCount { get; }
+    }
+
+    public class AfterTextChangedEventArgs : EventArgs
+    {
+        public AfterTextChangedEventArgs(IEditable editable)
+        {
+            Editable = editable;
+        }
+
+        public IEditable Editable { get; }
+    }
+
+    public static class TextUtils
+    {
+        public enum TruncateAt
+        {
+            End = 2
+        }
+    }
+}

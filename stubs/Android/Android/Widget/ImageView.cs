@@ -1,0 +1,87 @@
+// Stand-in for android.widget.ImageView and ImageButton: the picture is kept (a resource, a bitmap
+// or a drawable), not drawn. A picture loaded from a URL keeps its URL (see the image loaders).
+using Android.Content;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Util;
+using AndroidStandIn;
+
+namespace Android.Widget
+{
+    public class ImageView : Android.Views.View
+    {
+        public enum ScaleType
+        {
+            FitXy = 1,
+            FitCenter = 3
+        }
+
+        public ImageView(Context context) : base(context)
+        {
+        }
+
+        public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public Drawable Drawable { get; private set; }
+
+        internal Bitmap Bitmap { get; private set; }
+
+        public void SetImageResource(int resId)
+        {
+            Drawable = resId == 0 ? null : new Drawable(resId);
+            Bitmap = null;
+        }
+
+        public void SetImageBitmap(Bitmap bm)
+        {
+            Bitmap = bm;
+            Drawable = bm == null ? null : new Drawable();
+        }
+
+        public void SetImageDrawable(Drawable drawable)
+        {
+            Drawable = drawable;
+            Bitmap = null;
+        }
+
+        public void SetScaleType(ScaleType scaleType)
+        {
+        }
+
+        internal override void ApplyAttributes(LayoutAttributes attrs)
+        {
+            base.ApplyAttributes(attrs);
+            int src = Device.Resources.IdOfReference(attrs.Get("src"));
+            if (src != 0)
+            {
+                Drawable = new Drawable(src);
+            }
+        }
+
+        internal override string DescribeState()
+        {
+            if (Bitmap != null)
+            {
+                return "picture " + Bitmap.Width + "x" + Bitmap.Height;
+            }
+            return Drawable != null && Drawable.ResourceId != 0 ? "@" + Device.Resources.KindOf(Drawable.ResourceId) + "/" + Device.Resources.NameOf(Drawable.ResourceId) : null;
+        }
+    }
+
+    public class ImageButton : ImageView
+    {
+        public ImageButton(Context context) : base(context)
+        {
+            Focusable = true;
+            Background = new Drawable();
+        }
+
+        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Focusable = true;
+            Background = new Drawable();
+        }
+    }
+}

@@ -1,0 +1,102 @@
+// Stand-in for androidx.drawerlayout.widget.DrawerLayout: the main content and a drawer (a child
+// with layout_gravity start/left/end/right) that opens over it. A closed drawer is off screen.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Util;
+using Android.Views;
+using AndroidStandIn;
+
+namespace AndroidX.DrawerLayout.Widget
+{
+    public class DrawerLayout : ViewGroup
+    {
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+
+            public GravityFlags Gravity { get; set; }
+        }
+
+        public class DrawerOpenedEventArgs : EventArgs
+        {
+            public DrawerOpenedEventArgs(View drawerView)
+            {
+                DrawerView = drawerView;
+            }
+
+            public View DrawerView { get; }
+        }
+
+        public class DrawerClosedEventArgs : EventArgs
+        {
+            public DrawerClosedEventArgs(View drawerView)
+            {
+                DrawerView = drawerView;
+            }
+
+            public View DrawerView { get; }
+        }
+
+        readonly HashSet<View> open = new HashSet<View>();
+
+        public DrawerLayout(Context context) : base(context)
+        {
+        }
+
+        public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public event EventHandler<DrawerOpenedEventArgs> DrawerOpened;
+
+        public event EventHandler<DrawerClosedEventArgs> DrawerClosed;
+
+        internal override ViewGroup.LayoutParams GenerateLayoutParams(LayoutAttributes attrs)
+        {
+            var lp = attrs.LayoutParams(new LayoutParams(0, 0));
+            lp.Gravity = attrs.GetGravity("layout_gravity");
+            return lp;
+        }
+
+        static bool IsDrawer(View child)
+        {
+            return child.LayoutParameters is LayoutParams lp && lp.Gravity != GravityFlags.NoGravity;
+        }
+
+        // The (first) drawer of the layout.
+        internal View Drawer
+        {
+            get { return Children.FirstOrDefault(IsDrawer); }
+        }
+
+        public bool IsDrawerOpen(View drawer)
+        {
+            return open.Contains(drawer);
+        }
+
+        public void OpenDrawer(View drawerView)
+        {
+            if (drawerView != null && open.Add(drawerView))
+            {
+                DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs(drawerView));
+            }
+        }
+
+        public void CloseDrawer(View drawerView)
+        {
+            if (drawerView != null && open.Remove(drawerView))
+            {
+                DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(drawerView));
+            }
+        }
+
+        internal override IEnumerable<View> ShownChildren
+        {
+            get { return Children.Where(c => !IsDrawer(c) || open.Contains(c)); }
+        }
+    }
+}
