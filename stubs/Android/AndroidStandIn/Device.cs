@@ -24,6 +24,8 @@ namespace AndroidStandIn
         static readonly List<Activity> stack = new List<Activity>();
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter, Context Context)> receivers = new List<(BroadcastReceiver, IntentFilter, Context)>();
         static readonly Dictionary<Type, Service> services = new Dictionary<Type, Service>();
+        // Each running service's latest start id.
+        static readonly Dictionary<Service, int> lastStart = new Dictionary<Service, int>();
         static readonly List<Dialog> dialogs = new List<Dialog>();
         static readonly HashSet<string> granted = new HashSet<string>();
         static readonly Dictionary<string, PreferencesFile> preferences = new Dictionary<string, PreferencesFile>();
@@ -232,28 +234,15 @@ namespace AndroidStandIn
             SettleBelow(activity);
         }
 
-        // After a launch: a launched activity that finished at once goes and the one below comes
-        // back; everything under the front activity is stopped, and finishing ones (and ones that
-        // keep no history, once covered) are destroyed.
+        // After a launch: everything under the front activity is stopped, and finishing ones (and
+        // ones that keep no history, once covered) are destroyed. (A launched activity that
+        // finished at once goes when its finish comes round, and the one below comes back then.)
         static void SettleBelow(Activity launched)
         {
-            if (launched.IsFinishing && stack.Contains(launched))
-            {
-                if (launched.LifeState == Activity.State.Resumed)
-                {
-                    Pause(launched);
-                }
-                if (launched.LifeState == Activity.State.Paused || launched.LifeState == Activity.State.Started)
-                {
-                    Stop(launched);
-                }
-                ResumeAfterFinish(launched);
-                Destroy(launched);
-            }
             var front = Front;
             foreach (var activity in stack.ToList())
             {
-                if (activity == front)
+                if (activity == front || activity == launched)
                 {
                     continue;
                 }
@@ -558,17 +547,24 @@ namespace AndroidStandIn
                     services[type] = service;
                     service.OnCreate();
                 }
-                service.OnStartCommand(intent, StartCommandFlags.None, ++startId);
+                lastStart[service] = ++startId;
+                service.OnStartCommand(intent, StartCommandFlags.None, startId);
             }, 0, null);
             return new ComponentName(Resources.PackageName, type.FullName);
         }
 
-        public static void StopService(Service service)
+        // Stops a service (given a start id: only if it was the service's latest start).
+        public static void StopService(Service service, int startId = -1)
         {
             UiLooper.Instance.Post(() =>
             {
+                if (startId >= 0 && lastStart.TryGetValue(service, out int latest) && latest != startId)
+                {
+                    return;
+                }
                 if (services.Remove(service.GetType()))
                 {
+                    lastStart.Remove(service);
                     service.OnDestroy();
                 }
             }, 0, null);

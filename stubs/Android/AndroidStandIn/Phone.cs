@@ -23,11 +23,12 @@ namespace AndroidStandIn
         const int IdleMillis = 300;
         const int BoundMillis = 10000;
 
-        // Starts the app: HOME is dataDir (the app's files and its database go there, preferences
-        // under it), then the Application and the launcher activity.
+        // Starts the app: HOME is dataDir, so the app's files (SpecialFolder.MyDocuments, its
+        // database) go to dataDir/Documents, and its preferences under dataDir; then the Application
+        // and the launcher activity.
         public static void Start(Assembly app, string dataDir)
         {
-            Directory.CreateDirectory(dataDir);
+            Directory.CreateDirectory(Path.Combine(dataDir, "Documents"));
             Environment.SetEnvironmentVariable("HOME", dataDir);
             UiLooper.Start().Send(() => Device.Boot(app, dataDir));
             Wait();

@@ -62,6 +62,12 @@ namespace Android.App
             Device.StopService(this);
         }
 
+        // Stops the service if startId is its latest start.
+        public void StopSelf(int startId)
+        {
+            Device.StopService(this, startId);
+        }
+
         public abstract IBinder OnBind(Intent intent);
     }
 }

@@ -297,9 +297,15 @@ namespace Android.App
 
         public static ProgressDialog Show(Context context, string title, string message)
         {
-            var dialog = new ProgressDialog(context);
+            return Show(context, title, message, true, false);
+        }
+
+        public static ProgressDialog Show(Context context, string title, string message, bool indeterminate, bool cancelable)
+        {
+            var dialog = new ProgressDialog(context) { Indeterminate = indeterminate };
             dialog.SetTitle(title);
             dialog.SetMessage(message);
+            dialog.SetCancelable(cancelable);
             dialog.Show();
             return dialog;
         }

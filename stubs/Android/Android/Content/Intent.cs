@@ -239,4 +239,19 @@ namespace Android.Content
             return actions.Contains(action);
         }
     }
+
+    // android.content.IntentSender: what a resolution starts; here only its exception is named.
+    public sealed class IntentSender : Java.Lang.Object
+    {
+        IntentSender()
+        {
+        }
+
+        public class SendIntentException : Java.Lang.Exception
+        {
+            public SendIntentException(string message) : base(message)
+            {
+            }
+        }
+    }
 }

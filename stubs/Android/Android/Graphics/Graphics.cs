@@ -1,4 +1,4 @@
-// Stand-in for android.graphics' plain values and tools: Point, Rect, Paint, Canvas, Typeface,
+// Stand-in for android.graphics' plain values and tools: Point, Paint, Canvas, Typeface,
 // PorterDuff modes. The stand-in draws nothing; these hold what the code sets.
 namespace Android.Graphics
 {
@@ -6,26 +6,6 @@ namespace Android.Graphics
     {
         public int X;
         public int Y;
-    }
-
-    public sealed class Rect : Java.Lang.Object
-    {
-        public int Left;
-        public int Top;
-        public int Right;
-        public int Bottom;
-
-        public Rect()
-        {
-        }
-
-        public Rect(int left, int top, int right, int bottom)
-        {
-            Left = left;
-            Top = top;
-            Right = right;
-            Bottom = bottom;
-        }
     }
 
     public enum PaintFlags
@@ -39,10 +19,15 @@ namespace Android.Graphics
         public Color Color { get; set; }
 
         public bool UnderlineText { get; set; }
+
+        public bool AntiAlias { get; set; }
     }
 
     public sealed class Canvas : Java.Lang.Object
     {
+        public void DrawCircle(float cx, float cy, float radius, Paint paint)
+        {
+        }
     }
 
     public enum TypefaceStyle

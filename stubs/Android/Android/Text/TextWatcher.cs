@@ -49,6 +49,14 @@ namespace Android.Text
         public IEditable Editable { get; }
     }
 
+    [Flags]
+    public enum InputTypes
+    {
+        ClassText = 1,
+        TextVariationPassword = 0x80,
+        TextVariationVisiblePassword = 0x90
+    }
+
     public static class TextUtils
     {
         public enum TruncateAt

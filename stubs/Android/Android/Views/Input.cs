@@ -5,7 +5,9 @@ namespace Android.Views
     public enum MotionEventActions
     {
         Down = 0,
-        Up = 1
+        Up = 1,
+        Move = 2,
+        Cancel = 3
     }
 
     public enum KeyEventActions
@@ -28,6 +30,17 @@ namespace Android.Views
         }
 
         public MotionEventActions Action { get; }
+
+        // The host's taps land at the view's top left corner.
+        public float GetX()
+        {
+            return 0;
+        }
+
+        public float GetY()
+        {
+            return 0;
+        }
     }
 
     public sealed class KeyEvent : Java.Lang.Object

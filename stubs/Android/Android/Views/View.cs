@@ -43,6 +43,7 @@ namespace Android.Views
 
     public interface IViewParent
     {
+        void RequestDisallowInterceptTouchEvent(bool disallowIntercept);
     }
 
     public partial class View : Java.Lang.Object
@@ -447,6 +448,11 @@ namespace Android.Views
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             SetMeasuredDimension(MeasureSpec.GetSize(widthMeasureSpec), Height);
+        }
+
+        // Nothing is drawn on the stand-in's screen: no one calls it.
+        protected virtual void OnDraw(Canvas canvas)
+        {
         }
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)

@@ -58,6 +58,10 @@ namespace Android.Views
         {
         }
 
+        public void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
+        {
+        }
+
         public int ChildCount
         {
             get { return children.Count; }

@@ -272,7 +272,13 @@ namespace Android.Webkit
 
         public void LoadUrl(string url)
         {
-            Navigate(url, false);
+            Navigate(url, false, null);
+        }
+
+        // Loads url with a POST of the form data given.
+        public void PostUrl(string url, byte[] postData)
+        {
+            Navigate(url, false, postData);
         }
 
         public void LoadData(string data, string mimeType, string encoding)
@@ -348,7 +354,7 @@ namespace Android.Webkit
                 return false;
             }
             string target = Url != null && Uri.TryCreate(new Uri(Url, UriKind.Absolute), href, out var absolute) ? absolute.ToString() : href;
-            Navigate(target, true);
+            Navigate(target, true, null);
             return true;
         }
 
@@ -359,9 +365,10 @@ namespace Android.Webkit
                 && (uri.Host == "localhost" || uri.Host == "127.0.0.1");
         }
 
-        // Loads url (asked by the user when byUser: the client may take it first), following
-        // redirects: each new address goes to ShouldOverrideUrlLoading first.
-        void Navigate(string url, bool byUser)
+        // Loads url (asked by the user when byUser: the client may take it first; posting the
+        // form data when given), following redirects: each new address goes to
+        // ShouldOverrideUrlLoading first, and is fetched with GET.
+        void Navigate(string url, bool byUser, byte[] postData)
         {
             int load = ++loads;
             UiLooper.Instance.Post(async () =>
@@ -384,7 +391,14 @@ namespace Android.Webkit
                     string body;
                     try
                     {
-                        response = await Http.SendAsync(new HttpRequestMessage(HttpMethod.Get, url));
+                        var request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, url);
+                        if (postData != null)
+                        {
+                            request.Content = new ByteArrayContent(postData);
+                            request.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
+                            postData = null;
+                        }
+                        response = await Http.SendAsync(request);
                         body = await response.Content.ReadAsStringAsync();
                     }
                     catch (Exception e)

@@ -67,6 +67,16 @@ namespace Android.Widget
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
 
+        public virtual int ViewTypeCount
+        {
+            get { return 1; }
+        }
+
+        public virtual int GetItemViewType(int position)
+        {
+            return 0;
+        }
+
         public void NotifyDataSetChanged()
         {
             Observers.Changed();

@@ -204,6 +204,10 @@ namespace Android.Widget
         {
         }
 
+        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom)
+        {
+        }
+
         public void Append(string value)
         {
             SetText(new Java.Lang.String(Text + value));
@@ -328,6 +332,8 @@ namespace Android.Widget
         }
 
         public int SelectionStart { get; private set; }
+
+        public InputTypes InputType { get; set; } = InputTypes.ClassText;
 
         public void SetSelection(int index)
         {

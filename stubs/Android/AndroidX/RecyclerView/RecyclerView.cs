@@ -37,6 +37,9 @@ namespace AndroidX.RecyclerView.Widget
 
             public int ItemViewType { get; internal set; }
 
+            // A holder that may not be recycled is made anew for each bind.
+            public bool IsRecyclable { get; set; } = true;
+
             public int LayoutPosition { get; internal set; } = -1;
 
             public int AdapterPosition
@@ -272,7 +275,7 @@ namespace AndroidX.RecyclerView.Widget
             for (int position = FirstPosition; position <= LastPosition; position++)
             {
                 int type = adapter.GetItemViewType(position);
-                var holder = spare.FirstOrDefault(h => h.ItemViewType == type);
+                var holder = spare.FirstOrDefault(h => h.ItemViewType == type && h.IsRecyclable);
                 if (holder != null)
                 {
                     spare.Remove(holder);

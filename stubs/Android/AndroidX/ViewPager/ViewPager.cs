@@ -155,6 +155,11 @@ namespace AndroidX.ViewPager.Widget
             listeners.Add(listener);
         }
 
+        public void RemoveOnPageChangeListener(IOnPageChangeListener listener)
+        {
+            listeners.Remove(listener);
+        }
+
         // A tab layout set up with this pager remakes its tabs.
         internal event Action AdapterChanged;
 
