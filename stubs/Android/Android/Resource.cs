@@ -2,36 +2,36 @@
 // the platform's values. The stand-in's own layouts for them are in AndroidStandIn.AppResources.
 namespace Android
 {
-    public sealed class Resource
+    public static class Resource
     {
-        public sealed class Id
+        public static class Id
         {
             public const int Message = 0x0102000b;
             public const int Text1 = 0x01020014;
             public const int Home = 0x0102002c;
         }
 
-        public sealed class Attribute
+        public static class Attribute
         {
             public const int ListDivider = 0x01010214;
             public const int SelectableItemBackground = 0x0101030e;
         }
 
-        public sealed class Color
+        public static class Color
         {
             public const int Transparent = 0x0106000d;
         }
 
-        public sealed class Layout
+        public static class Layout
         {
             public const int SimpleSpinnerDropDownItem = 0x01090009;
         }
     }
 
     // android.Manifest.permission: the permissions the app asks for.
-    public sealed class Manifest
+    public static class Manifest
     {
-        public sealed class Permission
+        public static class Permission
         {
             public const string AccessCoarseLocation = "android.permission.ACCESS_COARSE_LOCATION";
             public const string AccessFineLocation = "android.permission.ACCESS_FINE_LOCATION";

@@ -119,6 +119,10 @@ namespace AndroidStandIn
             {
                 text += " type=" + intent.Type;
             }
+            if (intent.Categories.Count > 0)
+            {
+                text += " category=" + string.Join(",", intent.Categories);
+            }
             var extras = intent.Extras;
             if (extras != null)
             {
@@ -195,10 +199,6 @@ namespace AndroidStandIn
             {
                 activity.ResultTo = caller;
                 activity.RequestCode = requestCode;
-            }
-            if (attr?.WindowSoftInputMode != null)
-            {
-                activity.Window.SetSoftInputMode(attr.WindowSoftInputMode);
             }
             stack.Add(activity);
             activity.LifeState = Activity.State.Created;
@@ -372,7 +372,7 @@ namespace AndroidStandIn
                 return;
             }
             var menu = new Menu();
-            activity.OptionsMenu = activity.OnCreateOptionsMenu(menu) && activity.OnPrepareOptionsMenu(menu) ? menu : null;
+            activity.OptionsMenu = activity.OnCreateOptionsMenu(menu) ? menu : null;
         }
 
         // The back key: an open dialog is cancelled (if it may be), an open drawer closes, else the
@@ -385,7 +385,7 @@ namespace AndroidStandIn
             {
                 if (dialog.Cancelable)
                 {
-                    dialog.Cancel();
+                    dialog.Dismiss();
                 }
                 return;
             }
@@ -545,27 +545,22 @@ namespace AndroidStandIn
                 {
                     service = Create<Service>(type);
                     services[type] = service;
-                    service.OnCreate();
                 }
                 lastStart[service] = ++startId;
-                service.OnStartCommand(intent, StartCommandFlags.None, startId);
+                service.OnStartCommand(intent, 0, startId);
             }, 0, null);
-            return new ComponentName(Resources.PackageName, type.FullName);
+            return new ComponentName();
         }
 
-        // Stops a service (given a start id: only if it was the service's latest start).
-        public static void StopService(Service service, int startId = -1)
+        // Stops a service if startId was its latest start.
+        public static void StopService(Service service, int startId)
         {
             UiLooper.Instance.Post(() =>
             {
-                if (startId >= 0 && lastStart.TryGetValue(service, out int latest) && latest != startId)
+                if (lastStart.TryGetValue(service, out int latest) && latest == startId)
                 {
-                    return;
-                }
-                if (services.Remove(service.GetType()))
-                {
+                    services.Remove(service.GetType());
                     lastStart.Remove(service);
-                    service.OnDestroy();
                 }
             }, 0, null);
         }

@@ -201,7 +201,7 @@ namespace AndroidStandIn
                     return;
                 }
                 int id = Device.Resources.IdOf("id", item);
-                var menuItem = front.OptionsMenu?.FindItem(id) ?? throw new AppException("No menu item " + item + " in " + front.GetType().Name);
+                var menuItem = (MenuItem)front.OptionsMenu?.FindItem(id) ?? throw new AppException("No menu item " + item + " in " + front.GetType().Name);
                 if (!menuItem.IsVisible)
                 {
                     throw new AppException("Menu item " + item + " is hidden");

@@ -56,14 +56,9 @@ namespace Android.App
 
         public bool IsFinishing { get; internal set; }
 
-        public Application Application
-        {
-            get { return Device.Application; }
-        }
-
         public Window Window
         {
-            get { return window ?? (window = new Window(this)); }
+            get { return window ?? (window = new Window()); }
         }
 
         public IWindowManager WindowManager
@@ -102,11 +97,6 @@ namespace Android.App
             Window.SetContent(LayoutInflater.Inflate(layoutResID, null));
         }
 
-        public virtual void SetContentView(View view)
-        {
-            Window.SetContent(view);
-        }
-
         public View FindViewById(int id)
         {
             return Window.Content?.FindViewById(id);
@@ -120,10 +110,6 @@ namespace Android.App
         public bool RequestWindowFeature(WindowFeatures featureId)
         {
             return true;
-        }
-
-        public void SetVisible(bool visible)
-        {
         }
 
         public void RunOnUiThread(Action action)
@@ -141,11 +127,6 @@ namespace Android.App
         public virtual void StartActivityForResult(Intent intent, int requestCode)
         {
             Device.StartActivity(this, intent, this, requestCode);
-        }
-
-        public void SetResult(Result resultCode)
-        {
-            ResultCode = resultCode;
         }
 
         public void SetResult(Result resultCode, Intent data)
@@ -227,11 +208,6 @@ namespace Android.App
         }
 
         public virtual bool OnCreateOptionsMenu(IMenu menu)
-        {
-            return true;
-        }
-
-        public virtual bool OnPrepareOptionsMenu(IMenu menu)
         {
             return true;
         }

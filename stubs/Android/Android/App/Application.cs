@@ -1,6 +1,6 @@
 // Stand-in for android.app.Application and android.app.Service: the app's process-wide object
 // (created once by the stand-in phone, which calls its OnCreate) and its background services
-// (created on the first StartService, then OnStartCommand for each).
+// (created on the first StartService, then OnStartCommand for each start).
 using System;
 using Android.Content;
 using Android.OS;
@@ -11,7 +11,7 @@ namespace Android.App
 {
     public class Application : ContextWrapper
     {
-        public Application()
+        internal Application()
         {
         }
 
@@ -32,34 +32,19 @@ namespace Android.App
 
     public enum StartCommandResult
     {
-        NotSticky = 2,
-        Sticky = 1
+        NotSticky = 2
     }
 
     [Flags]
     public enum StartCommandFlags
     {
-        None = 0
     }
 
     public abstract class Service : ContextWrapper
     {
-        public virtual void OnCreate()
-        {
-        }
-
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
         {
-            return StartCommandResult.Sticky;
-        }
-
-        public virtual void OnDestroy()
-        {
-        }
-
-        public void StopSelf()
-        {
-            Device.StopService(this);
+            return StartCommandResult.NotSticky;
         }
 
         // Stops the service if startId is its latest start.

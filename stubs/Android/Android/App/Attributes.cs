@@ -18,15 +18,11 @@ namespace Android.App
         public string Theme { get; set; }
         public SoftInput WindowSoftInputMode { get; set; }
         public bool HardwareAccelerated { get; set; }
-        public string Icon { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public sealed class ApplicationAttribute : Attribute
     {
-        public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
@@ -38,15 +34,10 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
     public sealed class IntentFilterAttribute : Attribute
     {
+        // The actions go to the manifest; the stand-in delivers broadcasts to registered receivers.
         public IntentFilterAttribute(string[] actions)
         {
-            Actions = actions;
         }
-
-        public string[] Actions { get; }
-        public string[] Categories { get; set; }
-        public string DataScheme { get; set; }
-        public string DataHost { get; set; }
     }
 }
 

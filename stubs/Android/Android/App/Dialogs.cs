@@ -22,11 +22,11 @@ namespace Android.App
             Context = context;
         }
 
-        public Context Context { get; }
+        internal Context Context { get; }
 
         public Window Window
         {
-            get { return window ?? (window = new Window(Context)); }
+            get { return window ?? (window = new Window()); }
         }
 
         public bool IsShowing { get; private set; }
@@ -34,8 +34,6 @@ namespace Android.App
         internal bool Cancelable { get; private set; } = true;
 
         internal string Title { get; private set; }
-
-        public event EventHandler DismissEvent;
 
         public void SetTitle(string title)
         {
@@ -56,19 +54,9 @@ namespace Android.App
             Window.SetContent(LayoutInflater.From(Context).Inflate(layoutResID, null));
         }
 
-        public void SetContentView(View view)
-        {
-            Window.SetContent(view);
-        }
-
         public View FindViewById(int id)
         {
             return Window.Content?.FindViewById(id);
-        }
-
-        public T FindViewById<T>(int id) where T : View
-        {
-            return (T)FindViewById(id);
         }
 
         public void Show()
@@ -93,21 +81,12 @@ namespace Android.App
 
         public void Dismiss()
         {
-            bool wasShown = Device.RemoveDialog(this);
+            Device.RemoveDialog(this);
             IsShowing = false;
-            if (wasShown)
-            {
-                DismissEvent?.Invoke(this, EventArgs.Empty);
-            }
-        }
-
-        public void Cancel()
-        {
-            Dismiss();
         }
 
         // Builds the dialog's own views (AlertDialog's title, message and buttons).
-        protected virtual void OnCreate(Bundle savedInstanceState)
+        internal virtual void OnCreate(Bundle savedInstanceState)
         {
         }
 
@@ -138,18 +117,6 @@ namespace Android.App
             public Builder SetMessage(string message)
             {
                 dialog.SetMessage(message);
-                return this;
-            }
-
-            public Builder SetView(View view)
-            {
-                dialog.SetView(view);
-                return this;
-            }
-
-            public Builder SetCancelable(bool cancelable)
-            {
-                dialog.SetCancelable(cancelable);
                 return this;
             }
 
@@ -237,7 +204,7 @@ namespace Android.App
             return buttonViews.TryGetValue(whichButton, out var button) ? button : null;
         }
 
-        protected override void OnCreate(Bundle savedInstanceState)
+        internal override void OnCreate(Bundle savedInstanceState)
         {
             var root = new LinearLayout(Context) { Orientation = Orientation.Vertical };
             if (customTitle != null)
@@ -263,7 +230,7 @@ namespace Android.App
                 var handler = spec.Handler;
                 button.Click += (sender, e) =>
                 {
-                    handler?.Invoke(this, new DialogClickEventArgs((int)which));
+                    handler?.Invoke(this, new DialogClickEventArgs());
                     Dismiss();
                 };
                 buttonViews[(int)which] = button;
@@ -295,11 +262,6 @@ namespace Android.App
         {
         }
 
-        public static ProgressDialog Show(Context context, string title, string message)
-        {
-            return Show(context, title, message, true, false);
-        }
-
         public static ProgressDialog Show(Context context, string title, string message, bool indeterminate, bool cancelable)
         {
             var dialog = new ProgressDialog(context) { Indeterminate = indeterminate };
@@ -320,14 +282,12 @@ namespace Android.App
 
         public DatePickerDialog(Context context, IOnDateSetListener listener, int year, int month, int dayOfMonth) : base(context)
         {
-            DatePicker = new DatePicker(context);
-            DatePicker.UpdateDate(year, month, dayOfMonth);
-            SetView(DatePicker);
-            SetButton((int)DialogButtonType.Positive, "OK", (sender, e) => listener?.OnDateSet(DatePicker, DatePicker.Year, DatePicker.Month, DatePicker.DayOfMonth));
+            var picker = new DatePicker(context);
+            picker.UpdateDate(year, month, dayOfMonth);
+            SetView(picker);
+            SetButton((int)DialogButtonType.Positive, "OK", (sender, e) => listener?.OnDateSet(picker, picker.Year, picker.Month, picker.DayOfMonth));
             SetButton((int)DialogButtonType.Negative, "Cancel", null);
         }
-
-        public DatePicker DatePicker { get; }
     }
 
     // The legacy (android.app) fragment manager of an activity: it only shows dialog fragments.
@@ -345,21 +305,16 @@ namespace Android.App
     {
         public Activity Activity { get; private set; }
 
-        public Dialog Dialog { get; private set; }
-
         public virtual Dialog OnCreateDialog(Bundle savedInstanceState)
         {
             return new Dialog(Activity);
         }
 
+        // Shown on the UI thread after the current work, as a committed fragment is.
         public void Show(FragmentManager manager, string tag)
         {
             Activity = manager.Activity;
-            UiLooper.Instance.Post(() =>
-            {
-                Dialog = OnCreateDialog(null);
-                Dialog.Show();
-            }, 0, null);
+            UiLooper.Instance.Post(() => OnCreateDialog(null).Show(), 0, null);
         }
     }
 }
@@ -375,11 +330,8 @@ namespace Android.Content
 
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which)
+        internal DialogClickEventArgs()
         {
-            Which = which;
         }
-
-        public int Which { get; }
     }
 }

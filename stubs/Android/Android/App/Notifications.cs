@@ -56,10 +56,7 @@ namespace Android.App
     {
         public NotificationChannel(string id, string name, NotificationImportance importance)
         {
-            Id = id;
         }
-
-        public string Id { get; }
     }
 
     public class NotificationManager : Java.Lang.Object

@@ -8,11 +8,6 @@ using AndroidStandIn;
 
 namespace Android.Content
 {
-    public enum FileCreationMode
-    {
-        Private = 0
-    }
-
     public abstract class Context : Java.Lang.Object
     {
         public const string InputMethodService = "input_method";
@@ -50,11 +45,6 @@ namespace Android.Content
         public TypedArray ObtainStyledAttributes(int[] attrs)
         {
             return new TypedArray(attrs.Length);
-        }
-
-        public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
-        {
-            return Device.Preferences(name);
         }
 
         public virtual Java.Lang.Object GetSystemService(string name)
@@ -108,18 +98,12 @@ namespace Android.Content
         }
     }
 
-    // The class that a started component answers to (Intent.ResolveActivity, StartService).
+    // The component an intent resolves to (Intent.ResolveActivity, StartService).
     public sealed class ComponentName : Java.Lang.Object
     {
-        public ComponentName(string packageName, string className)
+        internal ComponentName()
         {
-            PackageName = packageName;
-            ClassName = className;
         }
-
-        public string PackageName { get; }
-
-        public string ClassName { get; }
     }
 
     public class ActivityNotFoundException : Java.Lang.Exception

@@ -27,13 +27,13 @@ namespace Android.Content
         public const string ActionDial = "android.intent.action.DIAL";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        public const string ActionChooser = "android.intent.action.CHOOSER";
+        internal const string ActionChooser = "android.intent.action.CHOOSER";
         public const string CategoryOpenable = "android.intent.category.OPENABLE";
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
-        public const string ExtraIntent = "android.intent.extra.INTENT";
-        public const string ExtraTitle = "android.intent.extra.TITLE";
+        internal const string ExtraIntent = "android.intent.extra.INTENT";
+        internal const string ExtraTitle = "android.intent.extra.TITLE";
 
         Bundle extras;
         readonly List<string> categories = new List<string>();
@@ -55,20 +55,20 @@ namespace Android.Content
         // The managed class of the component this intent names (null for an implicit intent).
         internal Type ComponentType { get; set; }
 
-        public string Action { get; set; }
+        internal string Action { get; set; }
 
-        public ActivityFlags Flags { get; set; }
+        internal ActivityFlags Flags { get; set; }
 
-        public string Type { get; set; }
+        internal string Type { get; set; }
 
-        public IList<string> Categories
+        internal Bundle Extras
         {
-            get { return categories; }
+            get { return extras; }
         }
 
-        public Bundle Extras
+        internal IList<string> Categories
         {
-            get { return extras == null ? null : new Bundle(extras); }
+            get { return categories; }
         }
 
         Bundle Writable
@@ -118,11 +118,7 @@ namespace Android.Content
         // for one of this app's screens resolves to that screen.
         public ComponentName ResolveActivity(PM.PackageManager pm)
         {
-            if (ComponentType != null)
-            {
-                return new ComponentName(Device.Resources.PackageName, ComponentType.FullName);
-            }
-            return Action == null ? null : new ComponentName("android", Action);
+            return ComponentType != null || Action != null ? new ComponentName() : null;
         }
 
         public bool HasExtra(string name)
@@ -171,15 +167,6 @@ namespace Android.Content
             return this;
         }
 
-        public Intent PutExtras(Bundle bundle)
-        {
-            foreach (var key in bundle.KeySet().ToList())
-            {
-                Writable.Put(key, bundle.Get(key));
-            }
-            return this;
-        }
-
         T Read<T>(string name, T defaultValue)
         {
             return GetExtra(name) is T value ? value : defaultValue;
@@ -209,11 +196,6 @@ namespace Android.Content
         {
             return Read<IList<string>>(name, null);
         }
-
-        public override string ToString()
-        {
-            return "Intent { " + (ComponentType != null ? ComponentType.Name : Action) + " }";
-        }
     }
 
     public class IntentFilter : Java.Lang.Object
@@ -229,12 +211,7 @@ namespace Android.Content
             actions.Add(action);
         }
 
-        public void AddAction(string action)
-        {
-            actions.Add(action);
-        }
-
-        public bool HasAction(string action)
+        internal bool HasAction(string action)
         {
             return actions.Contains(action);
         }
@@ -249,9 +226,6 @@ namespace Android.Content
 
         public class SendIntentException : Java.Lang.Exception
         {
-            public SendIntentException(string message) : base(message)
-            {
-            }
         }
     }
 }

@@ -8,38 +8,14 @@ namespace Android.Graphics
     {
         readonly int argb;
 
-        public Color(int argb)
+        Color(int argb)
         {
             this.argb = argb;
         }
 
-        public Color(int r, int g, int b) : this(r, g, b, 255)
+        Color(int r, int g, int b)
         {
-        }
-
-        public Color(int r, int g, int b, int a)
-        {
-            argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
-        }
-
-        public byte A
-        {
-            get { return (byte)(argb >> 24); }
-        }
-
-        public byte R
-        {
-            get { return (byte)(argb >> 16); }
-        }
-
-        public byte G
-        {
-            get { return (byte)(argb >> 8); }
-        }
-
-        public byte B
-        {
-            get { return (byte)argb; }
+            argb = unchecked((int)0xff000000) | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
         }
 
         public int ToArgb()
@@ -100,11 +76,6 @@ namespace Android.Graphics
                     return Transparent;
             }
             throw new ArgumentException("Unknown color");
-        }
-
-        public override string ToString()
-        {
-            return "#" + argb.ToString("X8", CultureInfo.InvariantCulture);
         }
     }
 }

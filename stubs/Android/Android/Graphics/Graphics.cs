@@ -25,6 +25,10 @@ namespace Android.Graphics
 
     public sealed class Canvas : Java.Lang.Object
     {
+        Canvas()
+        {
+        }
+
         public void DrawCircle(float cx, float cy, float radius, Paint paint)
         {
         }
@@ -38,14 +42,11 @@ namespace Android.Graphics
 
     public sealed class Typeface : Java.Lang.Object
     {
-        Typeface(TypefaceStyle style)
+        Typeface()
         {
-            Style = style;
         }
 
-        public TypefaceStyle Style { get; }
-
-        public static Typeface DefaultBold { get; } = new Typeface(TypefaceStyle.Bold);
+        public static Typeface DefaultBold { get; } = new Typeface();
     }
 
     public static class PorterDuff

@@ -9,10 +9,6 @@ namespace Android.Graphics
         public int Right;
         public int Bottom;
 
-        public Rect()
-        {
-        }
-
         public Rect(int left, int top, int right, int bottom)
         {
             Left = left;

@@ -16,23 +16,12 @@ namespace Android.OS
         {
         }
 
-        public Bundle(Bundle other)
-        {
-            if (other != null)
-            {
-                foreach (var pair in other.values)
-                {
-                    values[pair.Key] = pair.Value;
-                }
-            }
-        }
-
-        public bool ContainsKey(string key)
+        internal bool ContainsKey(string key)
         {
             return values.ContainsKey(key);
         }
 
-        public ICollection<string> KeySet()
+        internal ICollection<string> KeySet()
         {
             return values.Keys;
         }

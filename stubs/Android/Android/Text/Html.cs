@@ -7,19 +7,9 @@ using HtmlAgilityPack;
 
 namespace Android.Text
 {
-    public enum FromHtmlOptions
-    {
-        ModeLegacy = 0
-    }
-
     public static class Html
     {
         public static ISpanned FromHtml(string source)
-        {
-            return FromHtml(source, FromHtmlOptions.ModeLegacy);
-        }
-
-        public static ISpanned FromHtml(string source, FromHtmlOptions flags)
         {
             var doc = new HtmlDocument();
             doc.LoadHtml(source ?? "");

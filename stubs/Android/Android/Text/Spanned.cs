@@ -20,17 +20,12 @@ namespace Android.Text
     {
     }
 
-    public interface ISpannable : ISpanned
-    {
-        void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags);
-    }
-
-    public interface IEditable : ISpannable
+    public interface IEditable : ISpanned
     {
     }
 
     // Text with spans: the base of the stand-in's spanned sequences.
-    public class SpannableString : Java.Lang.Object, ISpannable
+    public class SpannableString : Java.Lang.Object, ISpanned
     {
         internal sealed class Span
         {

@@ -5,6 +5,10 @@ namespace Android.Text
 {
     public class TextPaint : Paint
     {
+        internal TextPaint()
+        {
+        }
+
         public int LinkColor { get; set; }
     }
 }

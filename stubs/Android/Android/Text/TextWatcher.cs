@@ -1,7 +1,6 @@
 // Stand-in for android.text's TextWatcher and InputFilter and the Xamarin event args of a
 // TextView's text changes.
 using System;
-using System.Collections.Generic;
 using Java.Lang;
 
 namespace Android.Text
@@ -22,31 +21,9 @@ namespace Android.Text
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
+        internal TextChangedEventArgs()
         {
-            Text = text;
-            Start = start;
-            BeforeCount = beforeCount;
-            AfterCount = afterCount;
         }
-
-        public IEnumerable<char> Text { get; }
-
-        public int Start { get; }
-
-        public int BeforeCount { get; }
-
-        public int AfterCount { get; }
-    }
-
-    public class AfterTextChangedEventArgs : EventArgs
-    {
-        public AfterTextChangedEventArgs(IEditable editable)
-        {
-            Editable = editable;
-        }
-
-        public IEditable Editable { get; }
     }
 
     [Flags]

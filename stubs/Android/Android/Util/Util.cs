@@ -77,7 +77,6 @@ namespace Android.Util
 
     public enum ComplexUnitType
     {
-        Px = 0,
         Dip = 1,
         Sp = 2
     }

@@ -10,12 +10,6 @@ namespace Android.Views
         Cancel = 3
     }
 
-    public enum KeyEventActions
-    {
-        Down = 0,
-        Up = 1
-    }
-
     public enum Keycode
     {
         Back = 4,
@@ -45,13 +39,10 @@ namespace Android.Views
 
     public sealed class KeyEvent : Java.Lang.Object
     {
-        internal KeyEvent(KeyEventActions action, Keycode keyCode)
+        internal KeyEvent(Keycode keyCode)
         {
-            Action = action;
             KeyCode = keyCode;
         }
-
-        public KeyEventActions Action { get; }
 
         public Keycode KeyCode { get; }
     }

@@ -7,12 +7,12 @@ namespace Android.Views
 {
     public class LayoutInflater : Java.Lang.Object
     {
+        readonly Context context;
+
         LayoutInflater(Context context)
         {
-            Context = context;
+            this.context = context;
         }
-
-        public Context Context { get; }
 
         public static LayoutInflater From(Context context)
         {
@@ -26,13 +26,13 @@ namespace Android.Views
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            return new LayoutBuilder(Context).Inflate(resource, root, attachToRoot);
+            return new LayoutBuilder(context).Inflate(resource, root, attachToRoot);
         }
     }
 
     public class InflateException : Java.Lang.Exception
     {
-        public InflateException(string message, System.Exception inner) : base(message, inner)
+        internal InflateException(string message, System.Exception inner) : base(message, inner)
         {
         }
     }

@@ -11,10 +11,6 @@ namespace Android.Views
     {
         int ItemId { get; }
 
-        string Title { get; }
-
-        bool IsVisible { get; }
-
         IMenuItem SetVisible(bool visible);
 
         IMenuItem SetIcon(int iconRes);
@@ -23,10 +19,6 @@ namespace Android.Views
     public interface IMenu
     {
         IMenuItem FindItem(int id);
-
-        int Size();
-
-        IMenuItem GetItem(int index);
     }
 
     internal sealed class MenuItem : Java.Lang.Object, IMenuItem
@@ -59,16 +51,6 @@ namespace Android.Views
         public IMenuItem FindItem(int id)
         {
             return Items.FirstOrDefault(i => i.ItemId == id);
-        }
-
-        public int Size()
-        {
-            return Items.Count;
-        }
-
-        public IMenuItem GetItem(int index)
-        {
-            return Items[index];
         }
     }
 

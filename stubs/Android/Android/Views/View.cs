@@ -23,21 +23,18 @@ namespace Android.Views
 
     public enum LayerType
     {
-        None = 0,
         Software = 1,
         Hardware = 2
     }
 
     public enum TextAlignment
     {
-        Inherit = 0,
         TextEnd = 3
     }
 
     public enum MeasureSpecMode
     {
         Unspecified = 0,
-        Exactly = 0x40000000,
         AtMost = int.MinValue
     }
 
@@ -76,55 +73,13 @@ namespace Android.Views
             }
         }
 
-        public class TouchEventArgs : EventArgs
-        {
-            public TouchEventArgs(bool handled, MotionEvent e)
-            {
-                Handled = handled;
-                Event = e;
-            }
-
-            public bool Handled { get; set; }
-
-            public MotionEvent Event { get; }
-        }
-
-        public class FocusChangeEventArgs : EventArgs
-        {
-            public FocusChangeEventArgs(bool handled, bool hasFocus)
-            {
-                Handled = handled;
-                HasFocus = hasFocus;
-            }
-
-            public bool Handled { get; set; }
-
-            public bool HasFocus { get; }
-        }
-
-        public class KeyEventArgs : EventArgs
-        {
-            public KeyEventArgs(bool handled, Keycode keyCode, KeyEvent e)
-            {
-                Handled = handled;
-                KeyCode = keyCode;
-                Event = e;
-            }
-
-            public bool Handled { get; set; }
-
-            public Keycode KeyCode { get; }
-
-            public KeyEvent Event { get; }
-        }
-
         IOnClickListener clickListener;
         IOnTouchListener touchListener;
         ViewTreeObserver treeObserver;
         int measuredWidth, measuredHeight;
         int scrollX, scrollY;
 
-        public const int NoId = -1;
+        internal const int NoId = -1;
 
         public View(Context context)
         {
@@ -241,12 +196,6 @@ namespace Android.Views
             remove { ClickHandlers -= value; }
         }
 
-        public event EventHandler<TouchEventArgs> Touch;
-
-        public event EventHandler<FocusChangeEventArgs> FocusChange;
-
-        public event EventHandler<KeyEventArgs> KeyPress;
-
         public void SetOnClickListener(IOnClickListener listener)
         {
             clickListener = listener;
@@ -258,7 +207,7 @@ namespace Android.Views
             touchListener = listener;
         }
 
-        public bool PerformClick()
+        internal bool PerformClick()
         {
             bool handled = false;
             if (clickListener != null)
@@ -274,11 +223,11 @@ namespace Android.Views
             return handled;
         }
 
-        // A finger on the view: its touch listeners see DOWN and UP; unless they consume it, the
+        // A finger on the view: its touch listener sees DOWN and UP; unless it consumes them, the
         // view takes the tap (a click, or what the widget does with it).
         internal bool DispatchTap()
         {
-            if (SendTouch(MotionEventActions.Down) | SendTouch(MotionEventActions.Up))
+            if (touchListener != null && (touchListener.OnTouch(this, new MotionEvent(MotionEventActions.Down)) | touchListener.OnTouch(this, new MotionEvent(MotionEventActions.Up))))
             {
                 return true;
             }
@@ -289,37 +238,15 @@ namespace Android.Views
             return OnTap();
         }
 
-        bool SendTouch(MotionEventActions action)
-        {
-            var e = new MotionEvent(action);
-            if (touchListener != null && touchListener.OnTouch(this, e))
-            {
-                return true;
-            }
-            if (Touch != null)
-            {
-                var args = new TouchEventArgs(true, e);
-                Touch(this, args);
-                return args.Handled;
-            }
-            return false;
-        }
-
         internal virtual bool OnTap()
         {
             return PerformClick();
         }
 
-        // A key from the host's keyboard: the view's key listeners first.
+        // A key from the host's keyboard; a plain view does nothing with it.
         internal virtual bool DispatchKey(Keycode code)
         {
-            if (KeyPress == null)
-            {
-                return false;
-            }
-            var args = new KeyEventArgs(true, code, new KeyEvent(KeyEventActions.Down, code));
-            KeyPress(this, args);
-            return args.Handled;
+            return false;
         }
 
         public View FindViewById(int id)
@@ -337,7 +264,7 @@ namespace Android.Views
             return Id == id ? this : null;
         }
 
-        public bool IsFocused
+        internal bool IsFocused
         {
             get { return AttachedWindow?.Focused == this; }
         }
@@ -365,7 +292,6 @@ namespace Android.Views
         internal void NotifyFocus(bool hasFocus)
         {
             OnFocusChangeListener?.OnFocusChange(this, hasFocus);
-            FocusChange?.Invoke(this, new FocusChangeEventArgs(true, hasFocus));
         }
 
         public void SetBackgroundColor(Color color)
@@ -378,20 +304,8 @@ namespace Android.Views
             Background = resid == 0 ? null : new Drawable(resid);
         }
 
-        public int PaddingLeft { get; private set; }
-
-        public int PaddingTop { get; private set; }
-
-        public int PaddingRight { get; private set; }
-
-        public int PaddingBottom { get; private set; }
-
         public void SetPadding(int left, int top, int right, int bottom)
         {
-            PaddingLeft = left;
-            PaddingTop = top;
-            PaddingRight = right;
-            PaddingBottom = bottom;
         }
 
         public void SetLayerType(LayerType layerType, Paint paint)
@@ -399,7 +313,7 @@ namespace Android.Views
         }
 
         // Nominal geometry: a view is as wide as the screen unless its layout params say a size,
-        // and as tall as they say (else 0); it sits where its measured height puts it.
+        // and as tall as they say (else 0); it sits at the top left.
         public int Width
         {
             get { return measuredWidth > 0 ? measuredWidth : LayoutParameters != null && LayoutParameters.Width > 0 ? LayoutParameters.Width : DisplayMetrics.PhoneWidth; }
@@ -410,29 +324,14 @@ namespace Android.Views
             get { return measuredHeight > 0 ? measuredHeight : LayoutParameters != null && LayoutParameters.Height > 0 ? LayoutParameters.Height : 0; }
         }
 
-        public int Left
-        {
-            get { return 0; }
-        }
-
-        public int Top
-        {
-            get { return 0; }
-        }
-
-        public int Right
-        {
-            get { return Left + Width; }
-        }
-
         public int Bottom
         {
-            get { return Top + Height; }
+            get { return Height; }
         }
 
         public float GetY()
         {
-            return Top;
+            return 0;
         }
 
         public int MeasuredHeight
@@ -455,7 +354,7 @@ namespace Android.Views
         {
         }
 
-        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
+        void SetMeasuredDimension(int measuredWidth, int measuredHeight)
         {
             this.measuredWidth = measuredWidth;
             this.measuredHeight = measuredHeight;
@@ -488,11 +387,6 @@ namespace Android.Views
         // Nothing moves on the stand-in's screen: the view is at once where the animation ends.
         public void StartAnimation(Animation animation)
         {
-        }
-
-        public static View Inflate(Context context, int resource, ViewGroup root)
-        {
-            return LayoutInflater.From(context).Inflate(resource, root);
         }
 
         // The layout XML's attributes for this view (the inflater applies them once it is made).

@@ -84,12 +84,12 @@ namespace Android.Views
             return index >= 0 && index < children.Count ? children[index] : null;
         }
 
-        public virtual void AddView(View child)
+        public void AddView(View child)
         {
             AddView(child, -1);
         }
 
-        public virtual void AddView(View child, int index)
+        internal virtual void AddView(View child, int index)
         {
             if (child.ParentGroup != null)
             {
@@ -127,7 +127,7 @@ namespace Android.Views
             return attrs.LayoutParams(new MarginLayoutParams(0, 0));
         }
 
-        public virtual void RemoveView(View view)
+        internal void RemoveView(View view)
         {
             if (children.Remove(view))
             {
@@ -135,7 +135,7 @@ namespace Android.Views
             }
         }
 
-        public virtual void RemoveAllViews()
+        public void RemoveAllViews()
         {
             foreach (var child in children.ToArray())
             {

@@ -22,11 +22,6 @@ namespace Android.Views
             scrollListeners.Add(listener);
         }
 
-        public void RemoveOnScrollChangedListener(IOnScrollChangedListener listener)
-        {
-            scrollListeners.Remove(listener);
-        }
-
         internal void DispatchScrollChanged()
         {
             foreach (var listener in scrollListeners.ToArray())

@@ -12,7 +12,6 @@ namespace Android.Views
     [Flags]
     public enum SoftInput
     {
-        StateUnspecified = 0,
         StateHidden = 2,
         StateAlwaysHidden = 3,
         StateVisible = 4,
@@ -33,19 +32,14 @@ namespace Android.Views
 
     public sealed class Window : Java.Lang.Object, IBinder
     {
-        internal Window(Context context)
+        internal Window()
         {
-            Context = context;
         }
-
-        public Context Context { get; }
 
         // The view set by SetContentView (null before).
         internal View Content { get; private set; }
 
         internal View Focused { get; private set; }
-
-        public SoftInput SoftInputMode { get; private set; }
 
         internal void SetContent(View view)
         {
@@ -74,7 +68,6 @@ namespace Android.Views
 
         public void SetSoftInputMode(SoftInput mode)
         {
-            SoftInputMode = mode;
         }
 
         public void SetBackgroundDrawable(Drawable drawable)

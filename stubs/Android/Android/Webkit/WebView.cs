@@ -21,7 +21,6 @@ namespace Android.Webkit
 {
     public enum ClientError
     {
-        Unknown = -1,
         HostLookup = -2,
         Timeout = -8
     }
@@ -93,66 +92,33 @@ namespace Android.Webkit
         void OnReceiveValue(Java.Lang.Object value);
     }
 
+    // A request of the page (the stand-in loads only the page itself, no parts of it).
     public interface IWebResourceRequest
     {
-        bool IsForMainFrame { get; }
-
-        string Method { get; }
     }
 
     internal sealed class WebResourceRequest : Java.Lang.Object, IWebResourceRequest
     {
-        public bool IsForMainFrame
-        {
-            get { return true; }
-        }
-
-        public string Method
-        {
-            get { return "GET"; }
-        }
     }
 
     public class WebResourceResponse : Java.Lang.Object
     {
-        internal WebResourceResponse(int statusCode, string reasonPhrase)
+        internal WebResourceResponse()
         {
-            StatusCode = statusCode;
-            ReasonPhrase = reasonPhrase;
         }
-
-        public int StatusCode { get; }
-
-        public string ReasonPhrase { get; }
     }
 
-    public abstract class WebResourceError : Java.Lang.Object
+    public class WebResourceError : Java.Lang.Object
     {
-        public abstract ClientError ErrorCode { get; }
-
-        public abstract string Description { get; }
-    }
-
-    internal sealed class LoadError : WebResourceError
-    {
-        readonly ClientError code;
-        readonly string description;
-
-        public LoadError(ClientError code, string description)
+        internal WebResourceError(ClientError code, string description)
         {
-            this.code = code;
-            this.description = description;
+            ErrorCode = code;
+            Description = description;
         }
 
-        public override ClientError ErrorCode
-        {
-            get { return code; }
-        }
+        internal ClientError ErrorCode { get; }
 
-        public override string Description
-        {
-            get { return description; }
-        }
+        internal string Description { get; }
     }
 
     public class WebViewClient : Java.Lang.Object
@@ -186,10 +152,7 @@ namespace Android.Webkit
         // The newer form; for the page itself it hands on to the older one, as Android does.
         public virtual void OnReceivedError(WebView view, IWebResourceRequest request, WebResourceError error)
         {
-            if (request.IsForMainFrame)
-            {
-                OnReceivedError(view, error.ErrorCode, error.Description, view.Url);
-            }
+            OnReceivedError(view, error.ErrorCode, error.Description, view.Url);
         }
 
         public virtual void OnReceivedHttpError(WebView view, IWebResourceRequest request, WebResourceResponse errorResponse)
@@ -201,6 +164,9 @@ namespace Android.Webkit
     {
         public abstract class FileChooserParams : Java.Lang.Object
         {
+            internal FileChooserParams()
+            {
+            }
         }
 
         public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
@@ -254,9 +220,7 @@ namespace Android.Webkit
 
         public WebSettings Settings { get; } = new WebSettings();
 
-        public string Url { get; private set; }
-
-        public string Title { get; private set; }
+        internal string Url { get; private set; }
 
         // The page's HTML as loaded (null while none is).
         internal string Html { get; private set; }
@@ -298,7 +262,7 @@ namespace Android.Webkit
                 }
                 Url = url;
                 client.OnPageStarted(this, url, null);
-                Show(data, url);
+                Html = data;
                 client.OnPageFinished(this, url);
             }, 0, this);
         }
@@ -331,14 +295,6 @@ namespace Android.Webkit
         {
             loads++;
             UiLooper.Instance.RemoveAll(this);
-        }
-
-        void Show(string html, string url)
-        {
-            Html = html;
-            var doc = new HtmlDocument();
-            doc.LoadHtml(html ?? "");
-            Title = WebUtility.HtmlDecode(doc.DocumentNode.SelectSingleNode("//title")?.InnerText?.Trim() ?? url);
         }
 
         // The host taps a link of the page: the client may take it (ShouldOverrideUrlLoading), else
@@ -406,7 +362,7 @@ namespace Android.Webkit
                         if (load == loads)
                         {
                             bool timeout = e is TaskCanceledException;
-                            client.OnReceivedError(this, new WebResourceRequest(), new LoadError(timeout ? ClientError.Timeout : ClientError.HostLookup, e.Message));
+                            client.OnReceivedError(this, new WebResourceRequest(), new WebResourceError(timeout ? ClientError.Timeout : ClientError.HostLookup, e.Message));
                             client.OnPageFinished(this, url);
                         }
                         return;
@@ -426,10 +382,10 @@ namespace Android.Webkit
                         url = next;
                         continue;
                     }
-                    Show(body, url);
+                    Html = body;
                     if (status >= 400)
                     {
-                        client.OnReceivedHttpError(this, new WebResourceRequest(), new WebResourceResponse(status, response.ReasonPhrase));
+                        client.OnReceivedHttpError(this, new WebResourceRequest(), new WebResourceResponse());
                     }
                     client.OnPageFinished(this, url);
                     return;

@@ -15,7 +15,6 @@ namespace Android.Widget
 {
     public enum ChoiceMode
     {
-        None = 0,
         Single = 1
     }
 
@@ -31,40 +30,22 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            internal ItemClickEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
-            public AdapterView Parent { get; }
-
-            public View View { get; }
-
             public int Position { get; }
-
-            public long Id { get; }
         }
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            internal ItemSelectedEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
 
-            public AdapterView Parent { get; }
-
-            public View View { get; }
-
             public int Position { get; }
-
-            public long Id { get; }
         }
 
         bool rowsRequested;
@@ -89,7 +70,7 @@ namespace Android.Widget
         }
 
         // The first row shown (the list scrolls when the host asks for a row further down).
-        public int FirstVisiblePosition { get; internal set; }
+        internal int FirstVisiblePosition { get; set; }
 
         public int LastVisiblePosition
         {
@@ -135,17 +116,12 @@ namespace Android.Widget
                 view.PerformClick();
                 return;
             }
-            PerformItemClick(view, row, RawAdapter.GetItemId(row));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(row));
         }
 
-        internal void PerformItemClick(View view, int position, long id)
+        internal void FireItemSelected(int position)
         {
-            ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
-        }
-
-        internal void FireItemSelected(View view, int position, long id)
-        {
-            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, id));
+            ItemSelected?.Invoke(this, new ItemSelectedEventArgs(position));
         }
 
         // Scrolls so that row is on screen (a drag to it, when always: even if it is shown); scroll
@@ -363,7 +339,7 @@ namespace Android.Widget
             if (notifiedPosition != SelectedItemPosition)
             {
                 notifiedPosition = SelectedItemPosition;
-                FireItemSelected(view, SelectedItemPosition, adapter.GetItemId(SelectedItemPosition));
+                FireItemSelected(SelectedItemPosition);
             }
         }
 
@@ -390,10 +366,6 @@ namespace Android.Widget
 
     public class Spinner : AbsSpinner
     {
-        public Spinner(Context context) : base(context)
-        {
-        }
-
         public Spinner(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -403,32 +375,20 @@ namespace Android.Widget
     {
         public class ChildClickEventArgs : EventArgs
         {
-            public ChildClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
+            internal ChildClickEventArgs(int groupPosition, int childPosition)
             {
-                Handled = handled;
-                Parent = parent;
-                ClickedView = clickedView;
                 GroupPosition = groupPosition;
                 ChildPosition = childPosition;
-                Id = id;
             }
-
-            public bool Handled { get; set; }
-
-            public ExpandableListView Parent { get; }
-
-            public View ClickedView { get; }
 
             public int GroupPosition { get; }
 
             public int ChildPosition { get; }
-
-            public long Id { get; }
         }
 
         public class GroupExpandEventArgs : EventArgs
         {
-            public GroupExpandEventArgs(int groupPosition)
+            internal GroupExpandEventArgs(int groupPosition)
             {
                 GroupPosition = groupPosition;
             }
@@ -440,10 +400,6 @@ namespace Android.Widget
         readonly HashSet<int> expanded = new HashSet<int>();
         // What each shown row is: a group (child -1) or a child of a group.
         readonly List<(int Group, int Child)> shown = new List<(int, int)>();
-
-        public ExpandableListView(Context context) : base(context)
-        {
-        }
 
         public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -543,8 +499,7 @@ namespace Android.Widget
                 }
                 return;
             }
-            var view = Rows[row];
-            ChildClick?.Invoke(this, new ChildClickEventArgs(true, this, view, group, child, child));
+            ChildClick?.Invoke(this, new ChildClickEventArgs(group, child));
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for android.widget's two-state buttons (CompoundButton, CheckBox, RadioButton, Switch)
+// Stand-in for android.widget's two-state buttons (CompoundButton, CheckBox, RadioButton)
 // and RadioGroup: a tap flips the state (a radio button only turns on, and turns its group's
 // others off) and the checked-change listeners hear it, then the click listeners.
 using System;
@@ -19,7 +19,7 @@ namespace Android.Widget
 
         public class CheckedChangeEventArgs : EventArgs
         {
-            public CheckedChangeEventArgs(bool isChecked)
+            internal CheckedChangeEventArgs(bool isChecked)
             {
                 IsChecked = isChecked;
             }
@@ -63,7 +63,7 @@ namespace Android.Widget
             checkedListener = listener;
         }
 
-        public virtual void Toggle()
+        internal virtual void Toggle()
         {
             Checked = !Checked;
         }
@@ -90,10 +90,6 @@ namespace Android.Widget
 
     public class CheckBox : CompoundButton
     {
-        public CheckBox(Context context) : base(context)
-        {
-        }
-
         public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -110,23 +106,12 @@ namespace Android.Widget
         }
 
         // A checked radio button stays checked when tapped again.
-        public override void Toggle()
+        internal override void Toggle()
         {
             if (!Checked)
             {
                 Checked = true;
             }
-        }
-    }
-
-    public class Switch : CompoundButton
-    {
-        public Switch(Context context) : base(context)
-        {
-        }
-
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
         }
     }
 
@@ -143,7 +128,7 @@ namespace Android.Widget
         // The id of the checked radio button, -1 when none is.
         public int CheckedRadioButtonId { get; private set; } = -1;
 
-        public override void AddView(View child, int index)
+        internal override void AddView(View child, int index)
         {
             base.AddView(child, index);
             if (child is RadioButton radio && radio.Checked)

@@ -1,4 +1,4 @@
-// Stand-in for android.widget.ImageView and ImageButton: the picture is kept (a resource, a bitmap
+// Stand-in for android.widget.ImageView: the picture is kept (a resource, a bitmap
 // or a drawable), not drawn. A picture loaded from a URL keeps its URL (see the image loaders).
 using Android.Content;
 using Android.Graphics;
@@ -40,12 +40,6 @@ namespace Android.Widget
             Drawable = bm == null ? null : new Drawable();
         }
 
-        public void SetImageDrawable(Drawable drawable)
-        {
-            Drawable = drawable;
-            Bitmap = null;
-        }
-
         public void SetScaleType(ScaleType scaleType)
         {
         }
@@ -67,21 +61,6 @@ namespace Android.Widget
                 return "picture " + Bitmap.Width + "x" + Bitmap.Height;
             }
             return Drawable != null && Drawable.ResourceId != 0 ? "@" + Device.Resources.KindOf(Drawable.ResourceId) + "/" + Device.Resources.NameOf(Drawable.ResourceId) : null;
-        }
-    }
-
-    public class ImageButton : ImageView
-    {
-        public ImageButton(Context context) : base(context)
-        {
-            Focusable = true;
-            Background = new Drawable();
-        }
-
-        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            Focusable = true;
-            Background = new Drawable();
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for android.widget's layouts (LinearLayout, RelativeLayout, FrameLayout, TableLayout,
-// TableRow, ScrollView, HorizontalScrollView) with their layout params. They hold children in
+// Stand-in for android.widget's layouts (LinearLayout, RelativeLayout, FrameLayout, TableRow,
+// ScrollView, HorizontalScrollView) with their layout params. They hold children in
 // order; nothing is measured or drawn.
 using Android.Content;
 using Android.Util;
@@ -28,8 +28,6 @@ namespace Android.Widget
             }
 
             public float Weight { get; set; }
-
-            public GravityFlags Gravity { get; set; }
         }
 
         public LinearLayout(Context context) : base(context)
@@ -42,11 +40,8 @@ namespace Android.Widget
 
         public Orientation Orientation { get; set; }
 
-        public GravityFlags Gravity { get; private set; }
-
         public void SetGravity(GravityFlags gravity)
         {
-            Gravity = gravity;
         }
 
         internal override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
@@ -60,7 +55,6 @@ namespace Android.Widget
         {
             var lp = attrs.LayoutParams(new LayoutParams(0, 0));
             lp.Weight = attrs.GetFloat("layout_weight", 0);
-            lp.Gravity = attrs.GetGravity("layout_gravity");
             return lp;
         }
 
@@ -73,24 +67,8 @@ namespace Android.Widget
 
     public class RelativeLayout : ViewGroup
     {
-        public new class LayoutParams : MarginLayoutParams
-        {
-            public LayoutParams(int width, int height) : base(width, height)
-            {
-            }
-        }
-
-        public RelativeLayout(Context context) : base(context)
-        {
-        }
-
         public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-        }
-
-        internal override ViewGroup.LayoutParams GenerateLayoutParams(LayoutAttributes attrs)
-        {
-            return attrs.LayoutParams(new LayoutParams(0, 0));
         }
     }
 
@@ -101,8 +79,6 @@ namespace Android.Widget
             public LayoutParams(int width, int height) : base(width, height)
             {
             }
-
-            public GravityFlags Gravity { get; set; }
         }
 
         public FrameLayout(Context context) : base(context)
@@ -115,22 +91,7 @@ namespace Android.Widget
 
         internal override ViewGroup.LayoutParams GenerateLayoutParams(LayoutAttributes attrs)
         {
-            var lp = attrs.LayoutParams(new LayoutParams(0, 0));
-            lp.Gravity = attrs.GetGravity("layout_gravity");
-            return lp;
-        }
-    }
-
-    public class TableLayout : LinearLayout
-    {
-        public TableLayout(Context context) : base(context)
-        {
-            Orientation = Orientation.Vertical;
-        }
-
-        public TableLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-            Orientation = Orientation.Vertical;
+            return attrs.LayoutParams(new LayoutParams(0, 0));
         }
     }
 
@@ -154,10 +115,6 @@ namespace Android.Widget
 
     public class ScrollView : FrameLayout
     {
-        public ScrollView(Context context) : base(context)
-        {
-        }
-
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -170,10 +127,6 @@ namespace Android.Widget
 
     public class HorizontalScrollView : FrameLayout
     {
-        public HorizontalScrollView(Context context) : base(context)
-        {
-        }
-
         public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

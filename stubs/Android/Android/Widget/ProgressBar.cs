@@ -24,12 +24,6 @@ namespace Android.Widget
 
     public class RatingBar : ProgressBar
     {
-        public RatingBar(Context context) : base(context)
-        {
-            Indeterminate = false;
-            ProgressDrawable = new LayerDrawable(new[] { new Drawable(), new Drawable(), new Drawable() });
-        }
-
         public RatingBar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             Indeterminate = false;

@@ -25,14 +25,9 @@ namespace Android.Widget
             Normal = 0
         }
 
-        public interface IOnEditorActionListener
-        {
-            bool OnEditorAction(TextView v, ImeAction actionId, KeyEvent e);
-        }
-
         public class EditorActionEventArgs : EventArgs
         {
-            public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
+            internal EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
             {
                 Handled = handled;
                 ActionId = actionId;
@@ -60,8 +55,6 @@ namespace Android.Widget
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
 
-        public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
-
         public event EventHandler<EditorActionEventArgs> EditorAction;
 
         public string Text
@@ -70,16 +63,8 @@ namespace Android.Widget
             set { SetText(value); }
         }
 
-        public ICharSequence TextFormatted
-        {
-            get { return text; }
-            set { SetText(value); }
-        }
-
         public string Hint { get; set; }
 
-        // The error shown beside the text (null: none).
-        public string Error { get; set; }
 
         public float TextSize { get; set; } = 14;
 
@@ -93,12 +78,6 @@ namespace Android.Widget
 
         public TextUtils.TruncateAt Ellipsize { get; set; }
 
-        public Typeface Typeface { get; private set; }
-
-        public int Length()
-        {
-            return text.Length();
-        }
 
         public IEditable EditableText
         {
@@ -143,12 +122,11 @@ namespace Android.Widget
             {
                 watcher.OnTextChanged(next, 0, old.Length(), next.Length());
             }
-            TextChanged?.Invoke(this, new TextChangedEventArgs(next, 0, old.Length(), next.Length()));
+            TextChanged?.Invoke(this, new TextChangedEventArgs());
             foreach (var watcher in watchers.ToArray())
             {
                 watcher.AfterTextChanged(EditableText);
             }
-            AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(EditableText));
         }
 
         public void AddTextChangedListener(ITextWatcher watcher)
@@ -184,12 +162,6 @@ namespace Android.Widget
 
         public void SetTypeface(Typeface tf, TypefaceStyle style)
         {
-            Typeface = tf;
-        }
-
-        public void SetTypeface(Typeface tf)
-        {
-            Typeface = tf;
         }
 
         public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
@@ -200,17 +172,8 @@ namespace Android.Widget
         {
         }
 
-        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(int start, int top, int end, int bottom)
-        {
-        }
-
         public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom)
         {
-        }
-
-        public void Append(string value)
-        {
-            SetText(new Java.Lang.String(Text + value));
         }
 
         // The host types: the text replaces what the box held, through the input filters.
@@ -240,22 +203,13 @@ namespace Android.Widget
             {
                 return false;
             }
-            var e = new KeyEvent(KeyEventActions.Down, Keycode.Enter);
-            bool handled = editorListener != null && editorListener.OnEditorAction(this, ImeAction.Done, e);
-            if (!handled && EditorAction != null)
+            if (EditorAction == null)
             {
-                var args = new EditorActionEventArgs(true, ImeAction.Done, e);
-                EditorAction(this, args);
-                handled = args.Handled;
+                return false;
             }
-            return handled;
-        }
-
-        IOnEditorActionListener editorListener;
-
-        public void SetOnEditorActionListener(IOnEditorActionListener listener)
-        {
-            editorListener = listener;
+            var args = new EditorActionEventArgs(true, ImeAction.Done, new KeyEvent(Keycode.Enter));
+            EditorAction(this, args);
+            return args.Handled;
         }
 
         // A tap on text with links runs the first link when nothing else takes the tap.
@@ -300,10 +254,6 @@ namespace Android.Widget
             {
                 words.Add("hint=" + Quote(Hint));
             }
-            if (!string.IsNullOrEmpty(Error))
-            {
-                words.Add("error=" + Quote(Error));
-            }
             foreach (var link in Links)
             {
                 words.Add("link=" + Quote(link.Text));
@@ -319,29 +269,20 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context)
-        {
-            Focusable = true;
-            Background = new Drawable();
-        }
-
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             Focusable = true;
             Background = new Drawable();
         }
 
-        public int SelectionStart { get; private set; }
-
         public InputTypes InputType { get; set; } = InputTypes.ClassText;
 
         public void SetSelection(int index)
         {
-            if (index < 0 || index > Length())
+            if (index < 0 || index > Text.Length)
             {
-                throw new IndexOutOfBoundsException("setSpan (" + index + " ... " + index + ") ends beyond length " + Length());
+                throw new IndexOutOfBoundsException("setSpan (" + index + " ... " + index + ") ends beyond length " + Text.Length);
             }
-            SelectionStart = index;
         }
     }
 

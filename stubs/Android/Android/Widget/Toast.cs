@@ -45,7 +45,7 @@ namespace Android.Widget
                 throw new Java.Lang.RuntimeException("setView must have been called");
             }
             window?.SetContent(null);
-            window = new Window(context);
+            window = new Window();
             window.SetContent(View);
             var shownWindow = window;
             Device.ShowToast(this);
@@ -63,17 +63,17 @@ namespace Android.Widget
     // The date a DatePickerDialog shows (month 0-based, as Android counts).
     public class DatePicker : FrameLayout
     {
-        public DatePicker(Context context) : base(context)
+        internal DatePicker(Context context) : base(context)
         {
         }
 
-        public int Year { get; private set; }
+        internal int Year { get; private set; }
 
-        public int Month { get; private set; }
+        internal int Month { get; private set; }
 
-        public int DayOfMonth { get; private set; }
+        internal int DayOfMonth { get; private set; }
 
-        public void UpdateDate(int year, int month, int dayOfMonth)
+        internal void UpdateDate(int year, int month, int dayOfMonth)
         {
             Year = year;
             Month = month;

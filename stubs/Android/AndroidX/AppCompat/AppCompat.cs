@@ -62,15 +62,13 @@ namespace AndroidX.AppCompat.App
             }
         }
 
-        public bool DrawerIndicatorEnabled { get; set; } = true;
-
         public void SyncState()
         {
         }
 
         public bool OnOptionsItemSelected(IMenuItem item)
         {
-            if (item != null && item.ItemId == Android.Resource.Id.Home && DrawerIndicatorEnabled)
+            if (item != null && item.ItemId == Android.Resource.Id.Home)
             {
                 Toggle();
                 return true;
@@ -101,10 +99,6 @@ namespace AndroidX.AppCompat.Widget
 {
     public class Toolbar : ViewGroup
     {
-        public Toolbar(Context context) : base(context)
-        {
-        }
-
         public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -115,10 +109,6 @@ namespace AndroidX.AppCompat.Widget
 
     public class SwitchCompat : CompoundButton
     {
-        public SwitchCompat(Context context) : base(context)
-        {
-        }
-
         public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -126,10 +116,6 @@ namespace AndroidX.AppCompat.Widget
 
     public class SearchView : LinearLayout
     {
-        public SearchView(Context context) : base(context)
-        {
-        }
-
         public SearchView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

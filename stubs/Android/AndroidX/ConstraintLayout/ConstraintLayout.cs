@@ -8,10 +8,6 @@ namespace AndroidX.ConstraintLayout.Widget
 {
     public class ConstraintLayout : ViewGroup
     {
-        public ConstraintLayout(Context context) : base(context)
-        {
-        }
-
         public ConstraintLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

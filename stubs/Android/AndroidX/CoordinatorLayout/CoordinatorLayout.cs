@@ -8,10 +8,6 @@ namespace AndroidX.CoordinatorLayout.Widget
 {
     public class CoordinatorLayout : ViewGroup
     {
-        public CoordinatorLayout(Context context) : base(context)
-        {
-        }
-
         public CoordinatorLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

@@ -37,7 +37,7 @@ namespace AndroidX.Core.App
         }
     }
 
-    public class NotificationCompat
+    public static class NotificationCompat
     {
         public const int PriorityHigh = 1;
 
@@ -139,9 +139,9 @@ namespace AndroidX.Core.App
                 ActionIntent = intent;
             }
 
-            public string Title { get; }
+            internal string Title { get; }
 
-            public PendingIntent ActionIntent { get; }
+            internal PendingIntent ActionIntent { get; }
         }
 
         public abstract class Style : Java.Lang.Object
@@ -192,7 +192,7 @@ namespace AndroidX.Core.Text
 
         public static ISpanned FromHtml(string source, int flags)
         {
-            return Html.FromHtml(source, (FromHtmlOptions)flags);
+            return Html.FromHtml(source);
         }
     }
 }
@@ -201,10 +201,6 @@ namespace AndroidX.Core.Widget
 {
     public class NestedScrollView : FrameLayout
     {
-        public NestedScrollView(Context context) : base(context)
-        {
-        }
-
         public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }

@@ -12,7 +12,8 @@ namespace AndroidX.DrawerLayout.Widget
 {
     public class DrawerLayout : ViewGroup
     {
-        public new class LayoutParams : MarginLayoutParams
+        // A child's side: a drawer has one (start, left, end, right).
+        internal new class LayoutParams : MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)
             {
@@ -23,29 +24,19 @@ namespace AndroidX.DrawerLayout.Widget
 
         public class DrawerOpenedEventArgs : EventArgs
         {
-            public DrawerOpenedEventArgs(View drawerView)
+            internal DrawerOpenedEventArgs()
             {
-                DrawerView = drawerView;
             }
-
-            public View DrawerView { get; }
         }
 
         public class DrawerClosedEventArgs : EventArgs
         {
-            public DrawerClosedEventArgs(View drawerView)
+            internal DrawerClosedEventArgs()
             {
-                DrawerView = drawerView;
             }
-
-            public View DrawerView { get; }
         }
 
         readonly HashSet<View> open = new HashSet<View>();
-
-        public DrawerLayout(Context context) : base(context)
-        {
-        }
 
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -78,11 +69,11 @@ namespace AndroidX.DrawerLayout.Widget
             return open.Contains(drawer);
         }
 
-        public void OpenDrawer(View drawerView)
+        internal void OpenDrawer(View drawerView)
         {
             if (drawerView != null && open.Add(drawerView))
             {
-                DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs(drawerView));
+                DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs());
             }
         }
 
@@ -90,7 +81,7 @@ namespace AndroidX.DrawerLayout.Widget
         {
             if (drawerView != null && open.Remove(drawerView))
             {
-                DrawerClosed?.Invoke(this, new DrawerClosedEventArgs(drawerView));
+                DrawerClosed?.Invoke(this, new DrawerClosedEventArgs());
             }
         }
 

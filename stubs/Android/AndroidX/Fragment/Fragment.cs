@@ -46,12 +46,12 @@ namespace AndroidX.Fragment.App
 
         public Bundle Arguments { get; set; }
 
-        public View View { get; internal set; }
+        internal View View { get; set; }
 
         // The id of the container view the fragment's view is in.
         public int Id { get; internal set; }
 
-        public string Tag { get; internal set; }
+        internal string Tag { get; set; }
 
         public FragmentManager FragmentManager { get; internal set; }
 
@@ -76,18 +76,6 @@ namespace AndroidX.Fragment.App
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             return null;
-        }
-
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnActivityCreated(Bundle savedInstanceState)
-        {
-        }
-
-        public virtual void OnStart()
-        {
         }
 
         public virtual void OnResume()

@@ -2,7 +2,8 @@
 // activity. A committed transaction runs on the UI thread after the current work (as on Android);
 // its fragments are brought to the activity's state (attached, created, their view made and put in
 // the container, started, resumed) and removed ones are taken down. A transaction added to the back
-// stack is undone by PopBackStack (and by Back).
+// stack is undone by PopBackStack (and by Back). The app's transactions replace what a container
+// holds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,24 +47,9 @@ namespace AndroidX.Fragment.App
             get { return backStack.Count; }
         }
 
-        public IList<Fragment> Fragments
-        {
-            get { return added.ToList(); }
-        }
-
         public FragmentTransaction BeginTransaction()
         {
             return new FragmentTransaction(this);
-        }
-
-        public Fragment FindFragmentById(int id)
-        {
-            return added.LastOrDefault(f => f.Id == id);
-        }
-
-        public Fragment FindFragmentByTag(string tag)
-        {
-            return added.LastOrDefault(f => f.Tag == tag);
         }
 
         internal void Enqueue(FragmentTransaction transaction)
@@ -96,30 +82,13 @@ namespace AndroidX.Fragment.App
             var record = new Record { Name = transaction.BackStackName };
             foreach (var op in transaction.Ops)
             {
-                switch (op.Kind)
+                foreach (var old in added.Where(f => f.Id == op.ContainerId).ToList())
                 {
-                    case FragmentTransaction.OpKind.Replace:
-                        foreach (var old in added.Where(f => f.Id == op.ContainerId).ToList())
-                        {
-                            Detach(old, transaction.AddedToBackStack);
-                            record.Done.Add(new Op { Add = false, Fragment = old, ContainerId = old.Id, Tag = old.Tag });
-                        }
-                        Attach(op.Fragment, op.ContainerId, op.Tag);
-                        record.Done.Add(new Op { Add = true, Fragment = op.Fragment, ContainerId = op.ContainerId, Tag = op.Tag });
-                        break;
-                    case FragmentTransaction.OpKind.Add:
-                        Attach(op.Fragment, op.ContainerId, op.Tag);
-                        record.Done.Add(new Op { Add = true, Fragment = op.Fragment, ContainerId = op.ContainerId, Tag = op.Tag });
-                        break;
-                    case FragmentTransaction.OpKind.Remove:
-                        if (added.Contains(op.Fragment))
-                        {
-                            var f = op.Fragment;
-                            Detach(f, transaction.AddedToBackStack);
-                            record.Done.Add(new Op { Add = false, Fragment = f, ContainerId = f.Id, Tag = f.Tag });
-                        }
-                        break;
+                    Detach(old, transaction.AddedToBackStack);
+                    record.Done.Add(new Op { Add = false, Fragment = old, ContainerId = old.Id, Tag = old.Tag });
                 }
+                Attach(op.Fragment, op.ContainerId, null);
+                record.Done.Add(new Op { Add = true, Fragment = op.Fragment, ContainerId = op.ContainerId });
             }
             if (transaction.AddedToBackStack)
             {
@@ -261,7 +230,6 @@ namespace AndroidX.Fragment.App
                         break;
                     case Fragment.State.ViewCreated:
                         f.LifeState = Fragment.State.Started;
-                        f.OnStart();
                         break;
                     case Fragment.State.Started:
                         f.LifeState = Fragment.State.Resumed;
@@ -302,9 +270,7 @@ namespace AndroidX.Fragment.App
                 {
                     container.AddView(view);
                 }
-                f.OnViewCreated(view, null);
             }
-            f.OnActivityCreated(null);
         }
 
         void DestroyView(Fragment f)
@@ -322,14 +288,11 @@ namespace AndroidX.Fragment.App
 
     public class FragmentTransaction : Java.Lang.Object
     {
-        internal enum OpKind { Add, Replace, Remove }
-
+        // A fragment to put in a container (in place of what it holds).
         internal sealed class Op
         {
-            public OpKind Kind;
             public Fragment Fragment;
             public int ContainerId;
-            public string Tag;
         }
 
         readonly FragmentManager manager;
@@ -345,31 +308,9 @@ namespace AndroidX.Fragment.App
 
         internal string BackStackName { get; private set; }
 
-        public FragmentTransaction Add(int containerViewId, Fragment fragment)
-        {
-            return Add(containerViewId, fragment, null);
-        }
-
-        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
-        {
-            Ops.Add(new Op { Kind = OpKind.Add, Fragment = fragment, ContainerId = containerViewId, Tag = tag });
-            return this;
-        }
-
         public FragmentTransaction Replace(int containerViewId, Fragment fragment)
         {
-            return Replace(containerViewId, fragment, null);
-        }
-
-        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
-        {
-            Ops.Add(new Op { Kind = OpKind.Replace, Fragment = fragment, ContainerId = containerViewId, Tag = tag });
-            return this;
-        }
-
-        public FragmentTransaction Remove(Fragment fragment)
-        {
-            Ops.Add(new Op { Kind = OpKind.Remove, Fragment = fragment });
+            Ops.Add(new Op { Fragment = fragment, ContainerId = containerViewId });
             return this;
         }
 

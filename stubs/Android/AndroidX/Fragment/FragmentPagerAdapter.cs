@@ -21,11 +21,6 @@ namespace AndroidX.Fragment.App
 
         public abstract Fragment GetItem(int position);
 
-        public virtual long GetItemId(int position)
-        {
-            return position;
-        }
-
         // Whether a page's fragment is dropped entirely (state adapter) or kept for later.
         internal virtual bool KeepsFragments
         {
@@ -34,7 +29,7 @@ namespace AndroidX.Fragment.App
 
         public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
         {
-            long id = GetItemId(position);
+            long id = position;
             if (!kept.TryGetValue(id, out var fragment))
             {
                 fragment = GetItem(position);
@@ -54,7 +49,7 @@ namespace AndroidX.Fragment.App
             manager.Detach(fragment, KeepsFragments);
             if (KeepsFragments)
             {
-                kept[GetItemId(position)] = fragment;
+                kept[position] = fragment;
             }
         }
 

@@ -35,17 +35,12 @@ namespace AndroidX.RecyclerView.Widget
 
             public View ItemView { get; set; }
 
-            public int ItemViewType { get; internal set; }
+            internal int ItemViewType { get; set; }
 
             // A holder that may not be recycled is made anew for each bind.
             public bool IsRecyclable { get; set; } = true;
 
             public int LayoutPosition { get; internal set; } = -1;
-
-            public int AdapterPosition
-            {
-                get { return LayoutPosition; }
-            }
 
             public int Position
             {
@@ -110,15 +105,13 @@ namespace AndroidX.RecyclerView.Widget
         public abstract class LayoutManager : Java.Lang.Object
         {
             internal RecyclerView Owner { get; set; }
-
-            public int ItemCount
-            {
-                get { return Owner?.adapter?.ItemCount ?? 0; }
-            }
         }
 
         public class State : Java.Lang.Object
         {
+            internal State()
+            {
+            }
         }
 
         public abstract class ItemDecoration : Java.Lang.Object
@@ -158,10 +151,6 @@ namespace AndroidX.RecyclerView.Widget
         readonly List<ItemDecoration> decorations = new List<ItemDecoration>();
         // Holders bound last time, reused for the same view type.
         readonly List<ViewHolder> holders = new List<ViewHolder>();
-
-        public RecyclerView(Context context) : base(context)
-        {
-        }
 
         public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
@@ -335,10 +324,7 @@ namespace AndroidX.RecyclerView.Widget
 
         public LinearLayoutManager(Context context, int orientation, bool reverseLayout)
         {
-            Orientation = orientation;
         }
-
-        public int Orientation { get; }
 
         public int FindFirstVisibleItemPosition()
         {
@@ -360,10 +346,7 @@ namespace AndroidX.RecyclerView.Widget
 
         public GridLayoutManager(Context context, int spanCount) : base(context)
         {
-            SpanCount = spanCount;
         }
-
-        public int SpanCount { get; }
 
         public void SetSpanSizeLookup(SpanSizeLookup spanSizeLookup)
         {

@@ -1,7 +1,7 @@
 // Stand-in for androidx.viewpager.widget.ViewPager and PagerAdapter: pages side by side, of which
 // the current one is on screen. The pager asks its adapter for the current page and its neighbours
-// (OffscreenPageLimit each side) after its adapter is set or its data changes, and tells its page
-// change listeners when the current page changes.
+// (OffscreenPageLimit each side) after its adapter is set, and tells its page change listeners
+// when the current page changes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,10 +15,6 @@ namespace AndroidX.ViewPager.Widget
 {
     public abstract class PagerAdapter : Java.Lang.Object
     {
-        public const int PositionNone = -2;
-
-        internal readonly List<ViewPager> Observers = new List<ViewPager>();
-
         public abstract int Count { get; }
 
         public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position)
@@ -37,26 +33,9 @@ namespace AndroidX.ViewPager.Widget
         {
         }
 
-        public virtual void FinishUpdate(ViewGroup container)
-        {
-        }
-
-        public virtual int GetItemPosition(Java.Lang.Object @object)
-        {
-            return -1;
-        }
-
         public virtual ICharSequence GetPageTitleFormatted(int position)
         {
             return null;
-        }
-
-        public void NotifyDataSetChanged()
-        {
-            foreach (var pager in Observers.ToArray())
-            {
-                pager.DataSetChanged();
-            }
         }
     }
 
@@ -78,10 +57,6 @@ namespace AndroidX.ViewPager.Widget
         readonly Dictionary<int, Java.Lang.Object> pages = new Dictionary<int, Java.Lang.Object>();
         readonly List<IOnPageChangeListener> listeners = new List<IOnPageChangeListener>();
 
-        public ViewPager(Context context) : base(context)
-        {
-        }
-
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -93,18 +68,15 @@ namespace AndroidX.ViewPager.Widget
             {
                 if (adapter != null)
                 {
-                    adapter.Observers.Remove(this);
                     foreach (var page in pages.ToList())
                     {
                         adapter.DestroyItem(this, page.Key, page.Value);
                     }
-                    adapter.FinishUpdate(this);
                     pages.Clear();
                     RemoveAllViews();
                 }
                 adapter = value;
                 current = 0;
-                adapter?.Observers.Add(this);
                 PostPopulate();
                 AdapterChanged?.Invoke();
             }
@@ -182,26 +154,6 @@ namespace AndroidX.ViewPager.Widget
             }, 0, null);
         }
 
-        internal void DataSetChanged()
-        {
-            if (adapter == null)
-            {
-                return;
-            }
-            foreach (var page in pages.ToList())
-            {
-                if (adapter.GetItemPosition(page.Value) == PagerAdapter.PositionNone || page.Key >= adapter.Count)
-                {
-                    adapter.DestroyItem(this, page.Key, page.Value);
-                    pages.Remove(page.Key);
-                }
-            }
-            adapter.FinishUpdate(this);
-            current = Math.Max(0, Math.Min(current, adapter.Count - 1));
-            PostPopulate();
-            AdapterChanged?.Invoke();
-        }
-
         // The current page and its neighbours are made; pages further away are let go.
         void Populate()
         {
@@ -228,7 +180,6 @@ namespace AndroidX.ViewPager.Widget
             {
                 adapter.SetPrimaryItem(this, current, primary);
             }
-            adapter.FinishUpdate(this);
         }
 
         // Only the current page is on screen.

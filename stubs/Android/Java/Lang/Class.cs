@@ -8,7 +8,7 @@ namespace Java.Lang
     {
         readonly Type type;
 
-        public Class(Type type)
+        internal Class(Type type)
         {
             this.type = type;
         }

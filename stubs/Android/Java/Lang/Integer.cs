@@ -5,14 +5,9 @@ namespace Java.Lang
     {
         readonly int value;
 
-        public Integer(int value)
+        internal Integer(int value)
         {
             this.value = value;
-        }
-
-        public int IntValue()
-        {
-            return value;
         }
 
         public override string ToString()

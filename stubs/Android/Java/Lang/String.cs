@@ -33,11 +33,6 @@ namespace Java.Lang
             return value.Length;
         }
 
-        public bool Contains(ICharSequence text)
-        {
-            return value.Contains(text.ToString());
-        }
-
         public override string ToString()
         {
             return value;

@@ -12,9 +12,10 @@ namespace Java.Lang
         {
         }
 
-        public Throwable(string message, System.Exception inner) : base(message, inner)
+        internal Throwable(string message, System.Exception inner) : base(message, inner)
         {
         }
+
     }
 
     public class Exception : Throwable
@@ -27,7 +28,7 @@ namespace Java.Lang
         {
         }
 
-        public Exception(string message, System.Exception inner) : base(message, inner)
+        internal Exception(string message, System.Exception inner) : base(message, inner)
         {
         }
     }

@@ -27,7 +27,6 @@ namespace Android.Content.PM
 
     public enum ScreenOrientation
     {
-        Unspecified = -1,
         Portrait = 1,
         SensorPortrait = 7
     }
@@ -35,6 +34,10 @@ namespace Android.Content.PM
     public class PackageManager : Java.Lang.Object
     {
         internal static readonly PackageManager Instance = new PackageManager();
+
+        PackageManager()
+        {
+        }
 
         public class NameNotFoundException : Java.Lang.Exception
         {
@@ -56,7 +59,6 @@ namespace Android.Content.PM
             Check(packageName);
             return new PackageInfo
             {
-                PackageName = packageName,
                 VersionCode = Device.Resources.VersionCode,
                 VersionName = Device.Resources.VersionName
             };
@@ -65,7 +67,7 @@ namespace Android.Content.PM
         public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags)
         {
             Check(packageName);
-            var info = new ApplicationInfo { PackageName = packageName };
+            var info = new ApplicationInfo();
             if ((flags & PackageInfoFlags.MetaData) != 0)
             {
                 info.MetaData = new Bundle();
@@ -97,18 +99,19 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
-        public int VersionCode { get; set; }
-        public string VersionName { get; set; }
+        public int VersionCode { get; internal set; }
+        public string VersionName { get; internal set; }
     }
 
     public class ApplicationInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
-        public Bundle MetaData { get; set; }
+        public Bundle MetaData { get; internal set; }
     }
 
     public class ResolveInfo : Java.Lang.Object
     {
+        ResolveInfo()
+        {
+        }
     }
 }

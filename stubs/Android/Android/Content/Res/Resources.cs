@@ -11,6 +11,10 @@ namespace Android.Content.Res
 {
     public sealed class Resources : Java.Lang.Object
     {
+        Resources()
+        {
+        }
+
         internal static readonly Resources Instance = new Resources();
 
         readonly Configuration configuration = new Configuration();
@@ -65,6 +69,10 @@ namespace Android.Content.Res
 
     public sealed class Configuration : Java.Lang.Object
     {
+        internal Configuration()
+        {
+        }
+
         // The stand-in phone is a 411 dp wide handset.
         public int SmallestScreenWidthDp
         {
@@ -100,16 +108,13 @@ namespace Android.Content.Res
 
     public sealed class ColorStateList : Java.Lang.Object
     {
-        ColorStateList(Color color)
+        ColorStateList()
         {
-            DefaultColor = color.ToArgb();
         }
-
-        public int DefaultColor { get; }
 
         public static ColorStateList ValueOf(Color color)
         {
-            return new ColorStateList(color);
+            return new ColorStateList();
         }
     }
 }

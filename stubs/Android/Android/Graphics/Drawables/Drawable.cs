@@ -5,7 +5,7 @@ namespace Android.Graphics.Drawables
 {
     public class Drawable : Java.Lang.Object
     {
-        public Drawable()
+        internal Drawable()
         {
         }
 
@@ -38,17 +38,14 @@ namespace Android.Graphics.Drawables
     {
         public ColorDrawable(Color color)
         {
-            Color = color;
         }
-
-        public Color Color { get; }
     }
 
     public class LayerDrawable : Drawable
     {
         readonly Drawable[] layers;
 
-        public LayerDrawable(Drawable[] layers)
+        internal LayerDrawable(Drawable[] layers)
         {
             this.layers = layers;
         }

@@ -10,6 +10,10 @@ namespace Android.Text.Method
     {
         static readonly LinkMovementMethod instance = new LinkMovementMethod();
 
+        LinkMovementMethod()
+        {
+        }
+
         public static IMovementMethod Instance
         {
             get { return instance; }

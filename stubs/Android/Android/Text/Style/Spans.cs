@@ -21,18 +21,18 @@ namespace Android.Text.Style
     }
 
     // A link of HTML text: tapping it opens the address in the phone's browser.
-    public class URLSpan : ClickableSpan
+    internal sealed class URLSpan : ClickableSpan
     {
-        public URLSpan(string url)
-        {
-            URL = url;
-        }
+        readonly string url;
 
-        public string URL { get; }
+        internal URLSpan(string url)
+        {
+            this.url = url;
+        }
 
         public override void OnClick(View widget)
         {
-            Device.OpenExternal("VIEW " + URL);
+            Device.OpenExternal("VIEW " + url);
         }
     }
 
@@ -40,20 +40,14 @@ namespace Android.Text.Style
     {
         public ForegroundColorSpan(Color color)
         {
-            ForegroundColor = color.ToArgb();
         }
-
-        public int ForegroundColor { get; }
     }
 
     public class RelativeSizeSpan : CharacterStyle
     {
         public RelativeSizeSpan(float proportion)
         {
-            SizeChange = proportion;
         }
-
-        public float SizeChange { get; }
     }
 
     public class UnderlineSpan : CharacterStyle

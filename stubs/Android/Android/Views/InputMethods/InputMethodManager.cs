@@ -4,7 +4,6 @@ namespace Android.Views.InputMethods
 {
     public enum ImeAction
     {
-        Unspecified = 0,
         Done = 6
     }
 

@@ -15,7 +15,7 @@ namespace Google.Android.Material.Snackbar
     public abstract class BaseTransientBottomBar : Java.Lang.Object
     {
         public const int LengthIndefinite = -2;
-        public const int LengthShort = -1;
+        internal const int LengthShort = -1;
         public const int LengthLong = 0;
     }
 
@@ -67,7 +67,7 @@ namespace Google.Android.Material.Snackbar
             get { return action.Visibility == ViewStates.Visible ? action : null; }
         }
 
-        public bool IsShown
+        internal bool IsShown
         {
             get { return window != null; }
         }
@@ -96,7 +96,7 @@ namespace Google.Android.Material.Snackbar
 
         public void Show()
         {
-            window = new Window(view.Context);
+            window = new Window();
             window.SetContent(view);
             Device.ShowSnackbar(this);
             if (duration != LengthIndefinite)
@@ -105,7 +105,7 @@ namespace Google.Android.Material.Snackbar
             }
         }
 
-        public void Dismiss()
+        internal void Dismiss()
         {
             UiLooper.Instance.RemoveAll(this);
             window?.SetContent(null);
@@ -142,14 +142,14 @@ namespace Google.Android.Material.Tabs
 
             internal TextView Label { get; }
 
-            public int Position { get; internal set; }
+            internal int Position { get; }
 
-            public string Text
+            internal string Text
             {
                 get { return Label.Text; }
             }
 
-            public bool IsSelected
+            internal bool IsSelected
             {
                 get { return Parent.selected == this; }
             }
@@ -164,16 +164,6 @@ namespace Google.Android.Material.Tabs
             {
                 Parent.SelectTab(this);
             }
-        }
-
-        public class TabSelectedEventArgs : EventArgs
-        {
-            public TabSelectedEventArgs(Tab tab)
-            {
-                Tab = tab;
-            }
-
-            public Tab Tab { get; }
         }
 
         sealed class PagerListener : Java.Lang.Object, AndroidX.ViewPager.Widget.ViewPager.IOnPageChangeListener
@@ -208,17 +198,11 @@ namespace Google.Android.Material.Tabs
         Tab selected;
         AndroidX.ViewPager.Widget.ViewPager pager;
 
-        public TabLayout(Context context) : this(context, null)
-        {
-        }
-
         public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             strip = new LinearLayout(context);
             AddView(strip);
         }
-
-        public event EventHandler<TabSelectedEventArgs> TabSelected;
 
         public int TabCount
         {
@@ -269,7 +253,6 @@ namespace Google.Android.Material.Tabs
                 return;
             }
             selected = tab;
-            TabSelected?.Invoke(this, new TabSelectedEventArgs(tab));
             if (pager != null && pager.CurrentItem != tab.Position)
             {
                 pager.SetCurrentItem(tab.Position, true);
@@ -287,10 +270,6 @@ namespace Google.Android.Material.TextField
 {
     public class TextInputLayout : LinearLayout
     {
-        public TextInputLayout(Context context) : base(context)
-        {
-        }
-
         public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
