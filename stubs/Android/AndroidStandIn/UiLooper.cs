@@ -89,6 +89,15 @@ namespace AndroidStandIn
             get { return Thread.CurrentThread == thread; }
         }
 
+        // Dialogs and the like need a looper: only the UI thread has one.
+        public static void CheckLooperThread()
+        {
+            if (Instance != null && !Instance.IsCurrentThread)
+            {
+                throw new Java.Lang.RuntimeException("Can't create handler inside thread " + Thread.CurrentThread.ManagedThreadId + " that has not called Looper.prepare()");
+            }
+        }
+
         public long Now
         {
             get { return clock.ElapsedMilliseconds; }

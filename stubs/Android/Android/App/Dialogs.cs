@@ -61,6 +61,7 @@ namespace Android.App
 
         public void Show()
         {
+            UiLooper.CheckLooperThread();
             if (!created)
             {
                 created = true;

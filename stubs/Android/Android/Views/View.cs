@@ -96,7 +96,26 @@ namespace Android.Views
 
         public virtual int Id { get; set; }
 
-        public virtual ViewStates Visibility { get; set; }
+        ViewStates visibility;
+
+        public virtual ViewStates Visibility
+        {
+            get { return visibility; }
+            set
+            {
+                CheckThread();
+                visibility = value;
+            }
+        }
+
+        // A view on a screen may be changed only on the UI thread, as on Android.
+        internal void CheckThread()
+        {
+            if (AttachedWindow != null && UiLooper.Instance != null && !UiLooper.Instance.IsCurrentThread)
+            {
+                throw new AndroidRuntimeException("Only the original thread that created a view hierarchy can touch its views.");
+            }
+        }
 
         public virtual bool Enabled { get; set; }
 

@@ -91,6 +91,7 @@ namespace Android.Views
 
         internal virtual void AddView(View child, int index)
         {
+            CheckThread();
             if (child.ParentGroup != null)
             {
                 throw new Java.Lang.Exception("The specified child already has a parent. You must call removeView() on the child's parent first.");
@@ -129,6 +130,7 @@ namespace Android.Views
 
         internal void RemoveView(View view)
         {
+            CheckThread();
             if (children.Remove(view))
             {
                 Detach(view);
@@ -137,6 +139,7 @@ namespace Android.Views
 
         public void RemoveAllViews()
         {
+            CheckThread();
             foreach (var child in children.ToArray())
             {
                 Detach(child);

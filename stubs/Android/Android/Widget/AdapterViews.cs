@@ -88,6 +88,7 @@ namespace Android.Widget
         // times they are requested.
         internal void RequestRows()
         {
+            CheckThread();
             if (rowsRequested)
             {
                 return;

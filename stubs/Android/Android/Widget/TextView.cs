@@ -107,6 +107,7 @@ namespace Android.Widget
         // New text replaces the old: watchers hear before, on and after the change.
         public virtual void SetText(ICharSequence value)
         {
+            CheckThread();
             var old = text;
             var next = value ?? new Java.Lang.String("");
             if (this is EditText && !(next is Editable))

@@ -40,6 +40,10 @@ namespace Android.Widget
 
         public void Show()
         {
+            if (!UiLooper.Instance.IsCurrentThread)
+            {
+                throw new Java.Lang.RuntimeException("Can't toast on a thread that has not called Looper.prepare()");
+            }
             if (View == null)
             {
                 throw new Java.Lang.RuntimeException("setView must have been called");

@@ -237,6 +237,7 @@ namespace AndroidX.RecyclerView.Widget
 
         void RequestRows()
         {
+            CheckThread();
             if (rowsRequested)
             {
                 return;

@@ -94,8 +94,15 @@ namespace Google.Android.Material.Snackbar
             return this;
         }
 
+        // Shown on the UI thread (from another thread it is posted there, as Android's snackbar
+        // manager does).
         public void Show()
         {
+            if (!UiLooper.Instance.IsCurrentThread)
+            {
+                UiLooper.Instance.Post(Show, 0, null);
+                return;
+            }
             window = new Window();
             window.SetContent(view);
             Device.ShowSnackbar(this);
