@@ -244,8 +244,8 @@ namespace AndroidStandIn
         public Stream Open(int id)
         {
             var kind = KindOf(id);
-            string name = kind + "/" + NameOf(id) + ".";
-            var file = files.FirstOrDefault(f => f.Key.StartsWith(name, StringComparison.Ordinal)).Value;
+            string name = kind + "/" + NameOf(id);
+            var file = files.FirstOrDefault(f => f.Key == name || f.Key.StartsWith(name + ".", StringComparison.Ordinal)).Value;
             if (kind == null || file == null)
             {
                 throw new Android.Content.Res.Resources.NotFoundException("No file for resource 0x" + id.ToString("x8"));

@@ -28,13 +28,6 @@ namespace Android.App
         }
     }
 
-    public class ContextThemeWrapper : ContextWrapper
-    {
-        public virtual void SetTheme(int resId)
-        {
-        }
-    }
-
     public class Activity : ContextThemeWrapper
     {
         internal enum State { New, Created, Started, Resumed, Paused, Stopped, Destroyed }
