@@ -55,8 +55,33 @@ namespace AndroidStandIn
         }
 
         // The app's process starts: its resources, its Application (OnCreate), then its launcher.
+        // Started again, the old process is gone first, as when Android kills it: its activities,
+        // dialogs, receivers and services go without a word (granted permissions and the
+        // preference files stay).
         public static void Boot(Assembly app, string dataDir)
         {
+            stack.Clear();
+            dialogs.Clear();
+            services.Clear();
+            lastStart.Clear();
+            lock (receivers)
+            {
+                receivers.Clear();
+            }
+            lock (preferences)
+            {
+                preferences.Clear();
+            }
+            Toast = null;
+            Snackbar = null;
+            lock (External)
+            {
+                External.Clear();
+            }
+            lock (Notifications)
+            {
+                Notifications.Clear();
+            }
             DataDir = dataDir;
             Resources = new AppResources(app);
             var types = app.GetTypes();

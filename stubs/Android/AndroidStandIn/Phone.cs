@@ -25,12 +25,15 @@ namespace AndroidStandIn
 
         // Starts the app: HOME is dataDir, so the app's files (SpecialFolder.MyDocuments, its
         // database) go to dataDir/Documents, and its preferences under dataDir; then the Application
-        // and the launcher activity.
+        // and the launcher activity. Starting it again is a restart (the app's process was killed;
+        // its static fields, in this process, stay).
         public static void Start(Assembly app, string dataDir)
         {
             Directory.CreateDirectory(Path.Combine(dataDir, "Documents"));
             Environment.SetEnvironmentVariable("HOME", dataDir);
-            UiLooper.Start().Send(() => Device.Boot(app, dataDir));
+            var looper = UiLooper.Start();
+            looper.Clear();
+            looper.Send(() => Device.Boot(app, dataDir));
             Wait();
         }
 

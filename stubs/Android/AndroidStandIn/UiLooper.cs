@@ -21,6 +21,8 @@ namespace AndroidStandIn
         sealed class Context : SynchronizationContext
         {
             readonly UiLooper looper;
+            // The async void methods under way that started with this context.
+            public int PendingOperations;
 
             public Context(UiLooper looper)
             {
@@ -41,13 +43,13 @@ namespace AndroidStandIn
             // until it completes, so Wait does not return in the middle of it.
             public override void OperationStarted()
             {
-                Interlocked.Increment(ref looper.pendingOperations);
+                Interlocked.Increment(ref PendingOperations);
                 looper.Touch();
             }
 
             public override void OperationCompleted()
             {
-                Interlocked.Decrement(ref looper.pendingOperations);
+                Interlocked.Decrement(ref PendingOperations);
                 looper.Touch();
             }
 
@@ -66,7 +68,9 @@ namespace AndroidStandIn
         long seq;
         long lastActivity;
         bool running;
-        int pendingOperations;
+        // The UI thread's context: a new one for each start of the app, so that the old run's
+        // async methods do not count.
+        volatile Context context;
         readonly List<Exception> crashes = new List<Exception>();
 
         UiLooper()
@@ -124,6 +128,25 @@ namespace AndroidStandIn
             }
         }
 
+        // Drops all pending work, forgets crashes and the async methods under way (the app's
+        // process is restarted).
+        public void Clear()
+        {
+            lock (gate)
+            {
+                queue.Clear();
+            }
+            lock (crashes)
+            {
+                crashes.Clear();
+            }
+            Send(() =>
+            {
+                context = new Context(this);
+                SynchronizationContext.SetSynchronizationContext(context);
+            });
+        }
+
         public void RemoveAll(object token)
         {
             lock (gate)
@@ -168,7 +191,8 @@ namespace AndroidStandIn
 
         void Loop()
         {
-            SynchronizationContext.SetSynchronizationContext(new Context(this));
+            context = new Context(this);
+            SynchronizationContext.SetSynchronizationContext(context);
             while (true)
             {
                 Work next;
@@ -239,7 +263,7 @@ namespace AndroidStandIn
                 {
                     long now = Now;
                     quiet = !running
-                        && Volatile.Read(ref pendingOperations) <= 0
+                        && (context == null || Volatile.Read(ref context.PendingOperations) <= 0)
                         && (queue.Count == 0 || queue[0].Due > now + idleMillis)
                         && now - Interlocked.Read(ref lastActivity) >= idleMillis;
                 }

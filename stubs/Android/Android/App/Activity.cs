@@ -20,7 +20,7 @@ namespace Android.App
     // The platform action bar; the app only names its layout params (through `using static`).
     public abstract class ActionBar : Java.Lang.Object
     {
-        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        public class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height)
             {
