@@ -1,6 +1,6 @@
 // Stand-in for the Xamarin.Android attributes that declare the app's components (what the build
-// writes into AndroidManifest.xml). The stand-in phone reads them at run time: the launcher
-// activity, launch modes, the Application class, receivers' intent filters.
+// writes into AndroidManifest.xml). The stand-in phone reads some at run time: the launcher
+// activity, launch modes and NoHistory, the Application class.
 using System;
 using Android.Content.PM;
 using Android.Views;
