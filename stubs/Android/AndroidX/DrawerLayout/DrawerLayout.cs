@@ -55,7 +55,7 @@ namespace AndroidX.DrawerLayout.Widget
 
         static bool IsDrawer(View child)
         {
-            return child.LayoutParameters is LayoutParams lp && lp.Gravity != GravityFlags.NoGravity;
+            return child != null && child.LayoutParameters is LayoutParams lp && lp.Gravity != GravityFlags.NoGravity;
         }
 
         // The (first) drawer of the layout.
@@ -64,14 +64,25 @@ namespace AndroidX.DrawerLayout.Widget
             get { return Children.FirstOrDefault(IsDrawer); }
         }
 
+        // As on Android, the view asked about must be one of the layout's drawers.
+        static void CheckDrawer(View view)
+        {
+            if (!IsDrawer(view))
+            {
+                throw new Java.Lang.IllegalArgumentException("View " + view + " is not a drawer (a child of the DrawerLayout with android:layout_gravity)");
+            }
+        }
+
         public bool IsDrawerOpen(View drawer)
         {
+            CheckDrawer(drawer);
             return open.Contains(drawer);
         }
 
         internal void OpenDrawer(View drawerView)
         {
-            if (drawerView != null && open.Add(drawerView))
+            CheckDrawer(drawerView);
+            if (open.Add(drawerView))
             {
                 DrawerOpened?.Invoke(this, new DrawerOpenedEventArgs());
             }
@@ -79,7 +90,8 @@ namespace AndroidX.DrawerLayout.Widget
 
         public void CloseDrawer(View drawerView)
         {
-            if (drawerView != null && open.Remove(drawerView))
+            CheckDrawer(drawerView);
+            if (open.Remove(drawerView))
             {
                 DrawerClosed?.Invoke(this, new DrawerClosedEventArgs());
             }
