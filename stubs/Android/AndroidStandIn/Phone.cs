@@ -47,16 +47,21 @@ namespace AndroidStandIn
         // UI work is thrown here.
         public static bool Wait()
         {
-            bool settled = UiLooper.Instance.WaitIdle(IdleMillis, BoundMillis);
-            UiLooper.Instance.ThrowCrash();
+            bool settled = Looper.WaitIdle(IdleMillis, BoundMillis);
+            Looper.ThrowCrash();
             return settled;
         }
 
         public static string Screen()
         {
             string text = null;
-            UiLooper.Instance.Send(() => text = ScreenDump.Write());
+            Looper.Send(() => text = ScreenDump.Write());
             return text;
+        }
+
+        static UiLooper Looper
+        {
+            get { return UiLooper.Instance ?? throw new AppException("The phone is not started (Phone.Start)"); }
         }
 
         public static void Tap(string view)
@@ -244,8 +249,8 @@ namespace AndroidStandIn
 
         static void Input(Action action)
         {
-            UiLooper.Instance.ThrowCrash();
-            UiLooper.Instance.Send(action);
+            Looper.ThrowCrash();
+            Looper.Send(action);
             Wait();
         }
 

@@ -14,12 +14,10 @@ namespace Android.Widget
 
     public class Toast : Java.Lang.Object
     {
-        readonly Context context;
         Window window;
 
         public Toast(Context context)
         {
-            this.context = context;
         }
 
         public ToastLength Duration { get; set; }

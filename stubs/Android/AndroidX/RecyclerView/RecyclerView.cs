@@ -148,7 +148,6 @@ namespace AndroidX.RecyclerView.Widget
         LayoutManager layoutManager;
         bool rowsRequested;
         readonly List<OnScrollListener> scrollListeners = new List<OnScrollListener>();
-        readonly List<ItemDecoration> decorations = new List<ItemDecoration>();
         // Holders bound last time, reused for the same view type.
         readonly List<ViewHolder> holders = new List<ViewHolder>();
 
@@ -205,9 +204,9 @@ namespace AndroidX.RecyclerView.Widget
         {
         }
 
+        // Decorations draw; nothing is drawn on the stand-in's screen.
         public void AddItemDecoration(ItemDecoration decor)
         {
-            decorations.Add(decor);
         }
 
         public void AddOnScrollListener(OnScrollListener listener)
