@@ -80,8 +80,14 @@ namespace Android.App
             IsShowing = false;
         }
 
+        // From another thread the dismissal is posted to the UI thread, as Android's dialog does.
         public void Dismiss()
         {
+            if (!UiLooper.Instance.IsCurrentThread)
+            {
+                UiLooper.Instance.Post(Dismiss, 0, null);
+                return;
+            }
             Device.RemoveDialog(this);
             IsShowing = false;
         }
