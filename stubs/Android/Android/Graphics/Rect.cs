@@ -1,6 +1,5 @@
-// Stand-in for Mono.Android's Android.Graphics.Rect (android.graphics.Rect): a rectangle's four edges.
-// Written on the zbar branch only so that 003_ZBar (Symbol.Bounds) builds there; the android branch owns
-// Android.Graphics, and its Rect takes this one's place when the branches are merged.
+// Stand-in for android.graphics.Rect: a rectangle's four edges (a symbol's bounds, a list item's
+// offsets).
 namespace Android.Graphics
 {
     public class Rect : Java.Lang.Object
