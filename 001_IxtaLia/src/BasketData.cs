@@ -26,7 +26,7 @@ namespace IxtaLia
         public int RecycleId;
         public int PaymentId { get; set; }
         public int CartId { get; set; }
-        public PaypalData PaypalData { get; set; }
+        public RalriLin.EntitiesV1.Checkout.PaypalData PaypalData { get; set; }
         public int WebOrderNumber { get; set; }
         public DateTime WebOrderExpiry { get; set; }
         public string PaymentTypeName { get; set; }
