@@ -4,7 +4,7 @@ using RalriLin;
 using RalriLin.EntitiesV1;
 using RalriLin.Entities;
 
-namespace IxtaLia
+namespace IxtaLia.Helpers.Checkout
 {
     /// <summary>
     /// Checkout state carried between payment steps; several members are plain fields instead of

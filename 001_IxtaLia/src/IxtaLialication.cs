@@ -33,7 +33,7 @@ namespace IxtaLia
         public string CountryCode { get; set; }
         public string CurrencySymbol { get; set; }
         public int basketCount { get; set; }
-        public BasketData basketData { get; set; }
+        public Helpers.Checkout.BasketData basketData { get; set; }
         public Context CurrentContext { get; set; }
         public Activity TempActivity { get; set; }
         public List<Timezone> timeZones { get; set; }
@@ -75,7 +75,7 @@ namespace IxtaLia
             AppSettings = new AppSetting();
             GlobalSaveForLaterItems = new List<SaveForLater>();
             CheckoutData = new CheckoutData();
-            basketData = new BasketData();
+            basketData = new Helpers.Checkout.BasketData();
 
             if (!Forms.IsInitialized)
                 Forms.Init(this, null);

@@ -1,4 +1,4 @@
-namespace IxtaLia
+namespace IxtaLia.ProductListing
 {
     /// <summary>
     /// A store and its stock; coordinates are kept as strings.

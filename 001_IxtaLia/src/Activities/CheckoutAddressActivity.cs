@@ -45,7 +45,7 @@ namespace IxtaLia.Activities
         private LinearLayout pcaLinearLayout;
 
         private string jsonBasket;
-        private BasketData intentBasket;
+        private Helpers.Models.BasketData intentBasket;
         private string countryInformation;
         private bool isNextButtonClicked;
         private PCAAddressChoiceRootResponse pcaAddressChoiceRootResponse;

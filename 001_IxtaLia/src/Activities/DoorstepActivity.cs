@@ -37,6 +37,7 @@ using System.Threading.Tasks;
 using Timer = System.Timers.Timer;
 using Task = System.Threading.Tasks.Task;
 using NearestStore = IxtaLia.Models.NearestStore;
+using Store = RalriLin.EntitiesV1.Store;
 
 namespace IxtaLia.Activities
 {

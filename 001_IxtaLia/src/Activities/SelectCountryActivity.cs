@@ -19,6 +19,7 @@ using RalriLin.Entities;
 using RalriLin.Helpers.Models;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using Store = RalriLin.EntitiesV1.Store;
 
 namespace IxtaLia.Activities
 {
@@ -204,7 +205,7 @@ namespace IxtaLia.Activities
                             var isLoggedFirstTime = PreferenceHelper.With(this).GetBoolean("isLoggedFirstTime", true);
 
                             IxtaLialication.Current.CheckoutData = new CheckoutData();
-                            IxtaLialication.Current.basketData = new BasketData();
+                            IxtaLialication.Current.basketData = new Helpers.Checkout.BasketData();
                             // Wipes every stored preference; anything needed afterwards must be
                             // captured above and written back below.
                             PreferenceHelper.With(this).Clear();

@@ -8,8 +8,7 @@ namespace IxtaLia.Adapters
     /// <summary>
     /// The store list grouped by region: a header row (the region) wherever the caller adds a
     /// section, then the store rows. Callers keep their own list in step row for row, so a tapped
-    /// position indexes it. The stores are the data layer's (IxtaLia.Store, the stock locator's
-    /// row, would be found first by the short name).
+    /// position indexes it. The stores are the data layer's.
     /// </summary>
     public class AvailableStoresAdapter : BaseAdapter<RalriLin.EntitiesV1.Store>
     {

@@ -15,6 +15,7 @@ using IxtaLia.Models;
 using RalriLin.EntitiesV1.Stores;
 using Uri = Android.Net.Uri;
 using NearestStore = IxtaLia.Models.NearestStore;
+using Store = RalriLin.EntitiesV1.Store;
 
 namespace IxtaLia.Adapters
 {

@@ -36,6 +36,7 @@ using RalriLin.Entities;
 using System.Threading;
 using static Android.Widget.AdapterView;
 using System.Timers;
+using Store = RalriLin.EntitiesV1.Store;
 
 namespace IxtaLia.Fragments
 {

@@ -37,6 +37,7 @@ using GarvaNo.Entities;
 using Google.Android.Material.Snackbar;
 
 using Newtonsoft.Json;
+using Store = RalriLin.EntitiesV1.Store;
 
 namespace IxtaLia.Fragments
 {

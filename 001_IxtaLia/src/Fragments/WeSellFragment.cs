@@ -346,7 +346,7 @@ namespace IxtaLia.Fragments
                                 if ((Activity.PackageManager.GetPackageInfo(Activity.PackageName, 0).VersionCode != 0) && Activity.PackageManager.GetPackageInfo(Activity.PackageName, 0).VersionCode >= settings.minVersion)
                                 {
                                     Intent i = new Intent(Activity.ApplicationContext, typeof(IxtaLia.Activities.Checkout.PaymentDetailsActivity));
-                                    BasketData basketData = new BasketData();
+                                    Helpers.Checkout.BasketData basketData = new Helpers.Checkout.BasketData();
                                     basketData.Basket = weSellBasketData;
                                     basketData.OrderType = EnumOrderType.We_Sell;
                                     basketData.UserId = userId;

@@ -25,6 +25,7 @@ using System.Net;
 using System.Threading.Tasks;
 using System.Timers;
 using NearestStore = IxtaLia.Models.NearestStore;
+using Store = RalriLin.EntitiesV1.Store;
 
 namespace IxtaLia.Activities.ProductListing
 {

@@ -19,6 +19,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using NearestStore = IxtaLia.Models.NearestStore;
+using Store = RalriLin.EntitiesV1.Store;
 
 namespace IxtaLia.Activities.ProductListing
 {
