@@ -664,7 +664,7 @@ namespace IxtaLia.Helpers
             }
         }
 
-        public static void ShowToast(Android.Content.Context context, string text, ToastLength length)
+        public static void ShowToast(Android.Content.Context context, string text, ToastLength length = ToastLength.Short)
         {
             try
             {

@@ -61,7 +61,7 @@ namespace IxtaLia.Helpers
             preferences.Edit().Remove(key).Commit();
         }
 
-        public string GetString(string key, string defaultValue)
+        public string GetString(string key, string defaultValue = null)
         {
             return preferences.GetString(key, defaultValue);
         }
@@ -77,7 +77,7 @@ namespace IxtaLia.Helpers
         /// The stored value is decrypted even when it was written unencrypted with PutString; the
         /// default is returned only when the key is absent.
         /// </summary>
-        public string GetDecryptedString(string key, string defaultValue)
+        public string GetDecryptedString(string key, string defaultValue = "")
         {
             if(preferences.Contains(key))
             return Common.Decrypt(preferences.GetString(key, defaultValue));
@@ -131,7 +131,7 @@ namespace IxtaLia.Helpers
             return singleton;
         }
 
-        public bool GetDecryptedBoolean(string key, bool defaultValue)
+        public bool GetDecryptedBoolean(string key, bool defaultValue = false)
         {
             if (preferences.Contains(key))
             {
