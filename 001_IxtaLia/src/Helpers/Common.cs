@@ -57,6 +57,14 @@ namespace IxtaLia.Helpers
         public static bool hasAccelerometer;
         public static int SellBtnVisible = 0;
 
+        /// <summary>
+        /// Status codes that the order calls send back as the whole error message.
+        /// </summary>
+        public enum FiveWObsessions
+        {
+            UnableToAuthoriseOrCaptureFund = 1250
+        }
+
         public static int GetPixelValueForDp(Activity activity, float dps)
         {
             var scale = activity.Resources.DisplayMetrics.Density;
