@@ -255,15 +255,15 @@ namespace IxtaLia.Helpers
                     }
                     
 
-                    Document objDoc = Jsoup.Parse(weburl);
+                    Document objWebDoc = Jsoup.Parse(weburl);
 
                     if (url.Contains("blogDetails"))
                     {
-                        tmpClassElements = objDoc.GetElementsByClass("blogpageCexblogdetails");
+                        tmpClassElements = objWebDoc.GetElementsByClass("blogpageCexblogdetails");
                     }
                     else
                     {
-                        tmpClassElements = objDoc.GetElementsByClass("otherpageContent");
+                        tmpClassElements = objWebDoc.GetElementsByClass("otherpageContent");
                     }
                 }
                 else
