@@ -31,6 +31,7 @@ using RalriLin.RepositoriesV1.Content;
 using RalriLin.RepositoriesV1.Stock;
 using Google.Android.Material.Snackbar;
 using Newtonsoft.Json;
+using StoreDetail = RalriLin.EntitiesV1.Stores.StoreDetail;
 
 
 namespace IxtaLia.Activities

@@ -35,6 +35,7 @@ using System.Globalization;
 using System.Net;
 using RalriLin.RepositoriesV1;
 using RalriLin.Entities;
+using StoreDetail = RalriLin.EntitiesV1.Stores.StoreDetail;
 
 namespace IxtaLia.Fragments
 {

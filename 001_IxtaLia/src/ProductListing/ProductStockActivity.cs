@@ -34,6 +34,7 @@ using Android.Util;
 using System.Linq;
 using Java.Util.Prefs;
 using TomerGoldst.TooltipsLib;
+using Address = Android.Locations.Address;
 
 namespace IxtaLia.ProductListing
 {
@@ -1369,7 +1370,7 @@ namespace IxtaLia.ProductListing
         {
             try
             {
-                RalriLin.Entities.StoreDetail storeDetailNew;
+                RalriLin.EntitiesV1.Stores.StoreDetail storeDetailNew;
                 if (!searchedByLatLong)
                 {
 
@@ -1381,7 +1382,7 @@ namespace IxtaLia.ProductListing
                         IList<Address> addresses = geocoder.GetFromLocationName(query + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
                         // Only the first geocoder match is used. With no match, both values are
                         // empty and the later check shows "no results".
-                        storeDetailNew = new RalriLin.Entities.StoreDetail { Latitude = addresses.Count > 0 ? addresses[0].Latitude.ToString() : "", Longitude = addresses.Count > 0 ? addresses[0].Longitude.ToString() : "" };
+                        storeDetailNew = new RalriLin.EntitiesV1.Stores.StoreDetail { Latitude = addresses.Count > 0 ? addresses[0].Latitude.ToString() : "", Longitude = addresses.Count > 0 ? addresses[0].Longitude.ToString() : "" };
                     }
                     else
                     {
@@ -1394,7 +1395,7 @@ namespace IxtaLia.ProductListing
                     // so index 0 is the latitude and index 1 the longitude. A culture that uses a
                     // comma for decimals would break this split.
                     var splitItem = query.Split(',');
-                    storeDetailNew = new RalriLin.Entities.StoreDetail()
+                    storeDetailNew = new RalriLin.EntitiesV1.Stores.StoreDetail()
                     {
                         Latitude = splitItem[0],
                         Longitude = splitItem[1],
