@@ -738,7 +738,7 @@ namespace IxtaLia.Activities
 
             if (userId == 0)
             {
-                if (getBasketType == EnumBasketType.LanraNia)
+                if (getBasketType == EnumBasketType.Lanrania)
                 {
                     lanraNiaBasketData = await GetItemsFromLocalBasket(Mode.LanraNia);
                 }
@@ -1209,7 +1209,7 @@ namespace IxtaLia.Activities
         /// </summary>
         public void refreshSaveForLaterBackground(EnumBasketType getBasket)
         {
-            if (getBasket == EnumBasketType.LanraNia && viewPager.CurrentItem == 0)
+            if (getBasket == EnumBasketType.Lanrania && viewPager.CurrentItem == 0)
             {
                 int favImg = isFavouriteAvailable ? Resource.Drawable.basket_tab1_save_for_later_enabled_selector_middle : Resource.Drawable.basket_tab1_save_for_later_selector_middle;
                 mainTabSaveForLater.SetBackgroundResource(favImg);

@@ -195,7 +195,7 @@ namespace IxtaLia.Fragments
                             if (await UserSession.PerformTask("UpdateBasketItemDeliveryStatus", swapItemParms, this.Activity))
                             {
                                 Intent basketActivity = new Intent(objActvity, typeof(BasketActivity));
-                                basketActivity.PutExtra("basketType", (int)EnumBasketType.WebSale);
+                                basketActivity.PutExtra("basketType", (int)WeSellCheckOutState.WeSellOrder);
                                 this.StartActivity(basketActivity);
                                 objActvity.Finish();
                             }
