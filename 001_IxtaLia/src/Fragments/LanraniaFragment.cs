@@ -34,6 +34,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using OAuthMessages = IxtaLia.Helpers.OAuth.OAuthMessages;
+using Member = RalriLin.Helpers.Models.Member;
 
 namespace IxtaLia.Fragments
 {

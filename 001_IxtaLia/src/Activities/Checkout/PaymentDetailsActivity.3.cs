@@ -26,6 +26,7 @@ using System.Diagnostics;
 using Activity = Android.App.Activity;
 using System.Net;
 using System.Threading.Tasks;
+using Member = RalriLin.Helpers.Models.Member;
 
 namespace IxtaLia.Activities.Checkout
 {
