@@ -18,6 +18,7 @@ using RalriLin;
 using Google.Android.Material.Snackbar;
 using Google.Android.Material.TextField;
 using Newtonsoft.Json;
+using RalriLin.RepositoriesV1.Content;
 
 // ReSharper disable once CheckNamespace
 namespace IxtaLia.Activities
