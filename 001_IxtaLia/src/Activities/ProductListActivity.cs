@@ -1435,7 +1435,7 @@ namespace IxtaLia.Activities
                     {
                         loadMoreBoxes = false;
                     }
-                    searchRecyclerViewAdapter.FeedData(previousSearchResult.BoxList, loadmoreboxes: loadMoreBoxes);
+                    searchRecyclerViewAdapter.FeedData(previousSearchResult.BoxList, loadMoreBoxes: loadMoreBoxes);
 
                     if (searchRecyclerView.Visibility == ViewStates.Gone)
                     {

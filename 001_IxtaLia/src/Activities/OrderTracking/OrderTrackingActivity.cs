@@ -192,7 +192,7 @@ namespace IxtaLia.Activities.OrderTracking
             if (viewPager != null)
             {
                 SetupViewPager(viewPager);
-                viewPager.AddOnPageChangeListener(new ViewPagerTwoTabOnChangeListener(this, tabLayout, toolbar, activeOrderCountTextView: null));
+                viewPager.AddOnPageChangeListener(new ViewPagerTwoTabOnChangeListener(this, tabLayout, toolbar));
             }
 
             tabLayout.SetupWithViewPager(viewPager);
