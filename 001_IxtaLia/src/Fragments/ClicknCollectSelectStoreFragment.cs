@@ -492,8 +492,8 @@ namespace IxtaLia.Fragments
                 progressBar.Visibility = ViewStates.Gone;
                 Store storeLocation = new Store()
                 {
-                    Latitude = mCurrentLocation.Latitude,
-                    Longitude = mCurrentLocation.Longitude,
+                    Latitude = mCurrentLocation.Latitude.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                    Longitude = mCurrentLocation.Longitude.ToString(System.Globalization.CultureInfo.InvariantCulture),
                     SearchClicknCollectByLatlong = true
                 };
                 string jsonStoreDetails = JsonConvert.SerializeObject(storeLocation);
@@ -618,8 +618,8 @@ namespace IxtaLia.Fragments
                             Store storeLocationObj = new Store()
                             {
                                 StoreName = edSearchView.Text.Trim(),
-                                Latitude = Convert.ToDouble(storeLocation.Latitude),
-                                Longitude = Convert.ToDouble(storeLocation.Longitude),
+                                Latitude = Convert.ToDouble(storeLocation.Latitude).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                                Longitude = Convert.ToDouble(storeLocation.Longitude).ToString(System.Globalization.CultureInfo.InvariantCulture),
                                 SearchClicknCollectByLatlong = false
                             };
                             string jsonStoreDetails = JsonConvert.SerializeObject(storeLocationObj);
@@ -676,8 +676,8 @@ namespace IxtaLia.Fragments
                     Store storeLocationObj = new Store()
                     {
                         StoreName = getText,
-                        Latitude = Convert.ToDouble(storeLocation.Latitude),
-                        Longitude = Convert.ToDouble(storeLocation.Longitude),
+                        Latitude = Convert.ToDouble(storeLocation.Latitude).ToString(System.Globalization.CultureInfo.InvariantCulture),
+                        Longitude = Convert.ToDouble(storeLocation.Longitude).ToString(System.Globalization.CultureInfo.InvariantCulture),
                         SearchClicknCollectByLatlong = false
                     };
                     string jsonStoreDetails = JsonConvert.SerializeObject(storeLocationObj);
