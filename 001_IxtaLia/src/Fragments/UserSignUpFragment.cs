@@ -768,7 +768,7 @@ namespace IxtaLia.Fragments
                     // The spinner was filled from the same cached timeZones list in ShowTimeZones,
                     // so the positions line up. Sign-up stays disabled while that list is null for
                     // these countries.
-                    member.Timezone = IxtaLialication.Current.timeZones[spTimeZones.SelectedItemPosition].TimezoneId;
+                    member.Timezone = IxtaLialication.Current.timeZones[spTimeZones.SelectedItemPosition].TimezoneId.ToString();
                 }
 
                 if (termsAndConditionCheckBox.Checked)

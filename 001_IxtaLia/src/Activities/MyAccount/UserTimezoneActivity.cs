@@ -165,7 +165,7 @@ namespace IxtaLia.Activities.MyAccount
                 Member = new Member()
                 {
                     MemberId = member.MemberId,
-                    Timezone = IxtaLialication.Current.timeZones[spTimezones.SelectedItemPosition].TimezoneId
+                    Timezone = IxtaLialication.Current.timeZones[spTimezones.SelectedItemPosition].TimezoneId.ToString()
                 }
             };
 
