@@ -256,7 +256,7 @@ namespace IxtaLia.Api
                     OrderStatus = o.Status,
                     PaymentTypeName = payments.Count > 1 ? "Split" : payments.FirstOrDefault()?.PaymentTypeName,
                     Amount = Total(o),
-                    CollectionStoreInfo = store == null ? null : new CollectionStoreInfo { StoreId = store.StoreId, StoreName = store.StoreName, AddressLine1 = store.AddressLine1, AddressLine2 = store.AddressLine2, City = store.City, Postcode = store.Postcode, StoreTiming = store.Timings?.Open?.Monday + " - " + store.Timings?.Close?.Monday },
+                    CollectionStoreInfo = store == null ? null : new CollectionStoreInfo { StoreId = store.StoreId, StoreName = store.StoreName, AddressLine1 = store.AddressLine1, AddressLine2 = store.AddressLine2, City = store.City, Postcode = store.Postcode, StoreTiming = store.Timings },
                     WesellAddressInfo = o.Address == null ? null : new WeSellAddressInfo { CustomerName = o.Address.Name, AddressLine1 = o.Address.AddressLine1, AddressLine2 = o.Address.AddressLine2, Town = o.Address.Town, County = o.Address.County, Postcode = o.Address.Postcode, Country = o.Address.Country },
                     WeSellOrderBoxes = o.Lines.Select(l =>
                     {

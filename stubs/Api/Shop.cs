@@ -185,18 +185,18 @@ namespace IxtaLia.Api
         /// <summary>
         /// The great-circle distance in km between a point and a store.
         /// </summary>
-        static decimal Distance(string latitude, string longitude, StoreDetail store)
+        static double Distance(string latitude, string longitude, StoreDetail store)
         {
             double rad = Math.PI / 180, lat1 = Number(latitude) * rad, lat2 = Number(store.Latitude) * rad;
             double dLat = lat2 - lat1, dLng = (Number(store.Longitude) - Number(longitude)) * rad;
             double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Sin(dLng / 2) * Math.Sin(dLng / 2);
-            return Math.Round((decimal)(6371 * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a))), 1);
+            return Math.Round(6371 * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a)), 1);
         }
 
         /// <summary>
         /// The country's stores within 50 km of the point, nearest first; none is error 1005.
         /// </summary>
-        public List<(SeedStore Store, decimal Distance)> Nearest(string country, string latitude, string longitude, Func<SeedStore, bool> keep = null)
+        public List<(SeedStore Store, double Distance)> Nearest(string country, string latitude, string longitude, Func<SeedStore, bool> keep = null)
         {
             var found = Stores(country).Where(s => keep == null || keep(s))
                 .Select(s => (Store: s, Distance: Distance(latitude, longitude, s)))
@@ -208,7 +208,7 @@ namespace IxtaLia.Api
             return found;
         }
 
-        public NearestStore NearestStore(SeedStore store, decimal distance) => new NearestStore
+        public NearestStore NearestStore(SeedStore store, double distance) => new NearestStore
         {
             StoreId = store.StoreId,
             StoreName = store.StoreName,
@@ -230,6 +230,7 @@ namespace IxtaLia.Api
             Latitude = store.Latitude,
             Longitude = store.Longitude,
             PhoneNumber = store.PhoneNumber,
+            RegionImageUrls = store.StoreImageUrls,
             SearchClicknCollectByLatlong = true
         };
     }

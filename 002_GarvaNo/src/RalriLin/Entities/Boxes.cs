@@ -4,20 +4,21 @@ namespace RalriLin.Entities
 {
     /// <summary>
     /// A box (a product) as the catalogue lists it: in search results and the home carousels.
-    /// Prices are decimals; OutOfStock and OutOfEcomStock are 1 when no stock is left.
+    /// Prices and the category id may be missing (null); OutOfStock and OutOfEcomStock are 1 when
+    /// no stock is left.
     /// </summary>
     public class NewBox
     {
         public string BoxId { get; set; }
         public string BoxName { get; set; }
-        public int CategoryId { get; set; }
+        public int? CategoryId { get; set; }
         public string CategoryName { get; set; }
         public string CategoryFriendlyName { get; set; }
         public string SuperCatName { get; set; }
         public string SuperCatFriendlyName { get; set; }
-        public decimal SellPrice { get; set; }
-        public decimal CashPrice { get; set; }
-        public decimal ExchPrice { get; set; }
+        public decimal? SellPrice { get; set; }
+        public decimal? CashPrice { get; set; }
+        public decimal? ExchPrice { get; set; }
         public decimal Rating { get; set; }
         public bool IsNew { get; set; }
         public bool IsDiscontinued { get; set; }
@@ -135,7 +136,7 @@ namespace RalriLin.EntitiesV1.Boxes
     {
         public int StoreId { get; set; }
         public string StoreName { get; set; }
-        public decimal Distance { get; set; }
+        public double Distance { get; set; }
         public List<string> StoreImageUrls { get; set; }
         public int QuantityOnHand { get; set; }
         public bool IsAvailableForCollection { get; set; }

@@ -33,13 +33,13 @@ namespace RalriLin.EntitiesV1.Content
     }
 
     /// <summary>
-    /// A press clipping: title, thumbnail, date and content (HTML).
+    /// A press clipping: title, thumbnails, date and content (HTML).
     /// </summary>
     public class PressFeed
     {
         public string Id { get; set; }
         public string Title { get; set; }
-        public string Thumbnail { get; set; }
+        public List<string> Thumbnail { get; set; }
         public string PublishedDate { get; set; }
         public string Content { get; set; }
     }

@@ -73,7 +73,7 @@ namespace RalriLin.EntitiesV1.Checkout.OrderTracking
         public string AddressLine2 { get; set; }
         public string City { get; set; }
         public string Postcode { get; set; }
-        public string StoreTiming { get; set; }
+        public RalriLin.EntitiesV1.Stores.Timings StoreTiming { get; set; }
     }
 
     /// <summary>

@@ -9,7 +9,7 @@ namespace RalriLin.EntitiesV1.Stores
     {
         public int StoreId { get; set; }
         public string StoreName { get; set; }
-        public decimal Distance { get; set; }
+        public double Distance { get; set; }
         public string Latitude { get; set; }
         public string Longitude { get; set; }
         public string PhoneNumber { get; set; }
@@ -47,7 +47,7 @@ namespace RalriLin.EntitiesV1.Stores
         public string Country { get; set; }
         public string Latitude { get; set; }
         public string Longitude { get; set; }
-        public decimal Distance { get; set; }
+        public double Distance { get; set; }
         public List<string> StoreImageUrls { get; set; }
         public string NearestStation { get; set; }
         public string StationType { get; set; }
