@@ -113,6 +113,7 @@ namespace IxtaLia.Api
             Get("members/titles", c => seed.Titles);
             Get("members/timezones", c => seed.Timezones);
             Post("members/emailtoken", c => shop.SendEmailToken(c.Body));
+            Post("members/forgotpassword", c => shop.ForgotPassword((string)c.Body["Email"]));
             Post("members/validateemail", c => shop.ValidateEmail(c.Body));
             Post("oauth/token", c => shop.TokenFor(c.Body));
             Post("member/{task}", c => shop.MemberTask(c.Route("task"), shop.MemberOfToken(c.AccessToken), c.Body, c.Country, c.BaseUrl));

@@ -287,6 +287,20 @@ namespace IxtaLia.Api
         }
 
         /// <summary>
+        /// Sends the member of an e-mail a link token to set a new password.
+        /// </summary>
+        public bool ForgotPassword(string email)
+        {
+            var member = MemberByEmail(email);
+            if (member == null || member.Cancelled)
+            {
+                throw new ApiError(ErrorReasonCodes.NotFound, "There is no member with the e-mail address " + email + ".", 404);
+            }
+            emailTokens[Guid.NewGuid().ToString("N")] = member;
+            return true;
+        }
+
+        /// <summary>
         /// The token of the last link sent to a member (what the e-mail would carry).
         /// </summary>
         public string LastEmailToken(string email) => emailTokens.LastOrDefault(t => string.Equals(t.Value.Email, email, StringComparison.OrdinalIgnoreCase)).Key;

@@ -209,6 +209,15 @@ namespace RalriLin.RepositoriesV1
             return WebApi.Post<bool>("members/emailtoken", new { EmailOrMemberId = emailOrMemberId, ReCaptchaToken = reCaptchaToken });
         }
 
+        /// <summary>
+        /// Sends the member of an e-mail a link to set a new password: true, or 1004 when no
+        /// member has that e-mail.
+        /// </summary>
+        public static Task<bool> ForgotPassword(string email)
+        {
+            return WebApi.Post<bool>("members/forgotpassword", new { Email = email });
+        }
+
         public static Task<bool> ValidateEmail(string token, int withId = 0)
         {
             return WebApi.Post<bool>("members/validateemail", new { Token = token, WithId = withId });
