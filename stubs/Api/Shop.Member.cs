@@ -43,6 +43,7 @@ namespace IxtaLia.Api
                 case "DeleteBackInStockAlerts": return MarkAlerts(m, (int?)q["StockAlertId"] ?? 0, true);
                 case "RestoreDeleteBackInStockAlerts": return MarkAlerts(m, (int?)q["StockAlertId"] ?? 0, false);
                 case "GetBankDetails": return new BankDetailRootResponse { Response = new BankDetailResponse { BankDetails = m.BankDetails } };
+                case "SaveBankDetails": return SaveBankDetails(m, q);
                 case "GetDropNGoMemberShipDetails":
                     return new MembershipCardRootResponse { Response = new MembershipCardData { MembershipCardResponse = new MembershipCard { MembershipCardNumber = m.MembershipCardNumber } } };
                 case "ChangeMemberOrderAddress": return ChangeOrderAddress(m, q);
@@ -328,6 +329,25 @@ namespace IxtaLia.Api
                 m.TimezoneId = zone.TimezoneId;
                 m.Timezone = zone.TimezoneName;
             }
+            return true;
+        }
+
+        /// <summary>
+        /// Keeps the member's bank account: name, sort code and number are needed, and unless
+        /// duplicates are allowed no other member may have the same account.
+        /// </summary>
+        bool SaveBankDetails(SeedMember m, JToken q)
+        {
+            var details = q["BankDetails"]?.ToObject<BankDetails>();
+            if (details == null || string.IsNullOrWhiteSpace(details.AccountName) || string.IsNullOrWhiteSpace(details.SortCode) || string.IsNullOrWhiteSpace(details.AccountNumber))
+            {
+                throw new ApiError(ErrorReasonCodes.InvalidRequest, "The account name, sort code and account number are needed.");
+            }
+            if (!((bool?)q["IsDuplicateAllowed"] ?? false) && seed.Members.Any(o => o != m && o.BankDetails != null && o.BankDetails.SortCode == details.SortCode && o.BankDetails.AccountNumber == details.AccountNumber))
+            {
+                throw new ApiError(ErrorReasonCodes.InvalidRequest, "This bank account is already another member's.");
+            }
+            m.BankDetails = details;
             return true;
         }
 

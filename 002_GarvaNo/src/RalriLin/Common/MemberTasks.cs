@@ -48,6 +48,7 @@ namespace RalriLin.Common
             { "DeleteBackInStockAlerts", typeof(bool) },
             { "RestoreDeleteBackInStockAlerts", typeof(bool) },
             { "GetBankDetails", typeof(BankDetailRootResponse) },
+            { "SaveBankDetails", typeof(bool) },
             { "GetDropNGoMemberShipDetails", typeof(MembershipCardRootResponse) },
             { "ChangeMemberOrderAddress", typeof(bool) },
             { "ValidateVouchers", typeof(bool) },
