@@ -324,12 +324,20 @@ namespace IxtaLia.Api
             if (q["IdentityData"] != null) m.IdentityData = changes.IdentityData;
             if (q["Timezone"] != null)
             {
-                var zone = seed.Timezones.FirstOrDefault(z => z.TimezoneName == changes.Timezone || z.TimezoneId.ToString() == changes.Timezone)
-                    ?? throw new ApiError(ErrorReasonCodes.InvalidRequest, "There is no time zone " + changes.Timezone + ".");
-                m.TimezoneId = zone.TimezoneId;
-                m.Timezone = zone.TimezoneName;
+                SetTimezone(m, changes.Timezone);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Sets a member's time zone, given by its name or its id.
+        /// </summary>
+        void SetTimezone(SeedMember m, string nameOrId)
+        {
+            var zone = seed.Timezones.FirstOrDefault(z => z.TimezoneName == nameOrId || z.TimezoneId.ToString() == nameOrId)
+                ?? throw new ApiError(ErrorReasonCodes.InvalidRequest, "There is no time zone " + nameOrId + ".");
+            m.TimezoneId = zone.TimezoneId;
+            m.Timezone = zone.TimezoneName;
         }
 
         /// <summary>

@@ -185,6 +185,10 @@ namespace IxtaLia.Api
             {
                 throw new ApiError(ErrorReasonCodes.InvalidRequest, "The password must have at least 6 characters.");
             }
+            if (member.Timezone != null)
+            {
+                SetTimezone(member, member.Timezone);
+            }
             member.MemberId = seed.Members.Max(m => m.MemberId) + 1;
             member.Verified = !seed.PreLoginSettings.IsSignUpEmailVerificationEnabled;
             seed.Members.Add(member);
