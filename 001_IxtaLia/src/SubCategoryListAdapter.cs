@@ -59,7 +59,7 @@ namespace IxtaLia
         /// </summary>
         public override void OnGroupExpanded(int groupPosition)
         {
-            ExpandableListView listView = context.FindViewById<ExpandableListView>(Resource.Id.lvstoreCategories);
+            ExpandableListView listView = context.FindViewById<ExpandableListView>(Resource.Id.list);
             int groupCount = this.GroupCount;
             for (int i = 0; i < groupCount; i++)
             {

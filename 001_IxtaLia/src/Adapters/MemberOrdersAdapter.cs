@@ -91,7 +91,7 @@ return view;
 /// </summary>
 public override void OnGroupExpanded(int groupPosition)
 {
-ExpandableListView listView = context.FindViewById<ExpandableListView>(Resource.Id.webOrderExpListView);
+ExpandableListView listView = orderType == EnumOrderType.LanraNia ? lanraNiaOrderTrackingFragmentRef.menuList : weSellOrderTrackingFragmentRef.menuList;
 for (int i = 0, count = GroupCount; i < count; i++)
 {
 if (i != groupPosition)
