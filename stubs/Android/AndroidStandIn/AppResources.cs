@@ -38,6 +38,9 @@ namespace AndroidStandIn
         // <meta-data> of <application>, typed as Android types them (int, bool, float, else string).
         public Dictionary<string, object> MetaData { get; } = new Dictionary<string, object>();
 
+        // The authorities of the content providers the manifest declares.
+        public HashSet<string> ProviderAuthorities { get; } = new HashSet<string>();
+
         public AppResources(Assembly app)
         {
             this.app = app;
@@ -154,6 +157,10 @@ namespace AndroidStandIn
                         typed = real;
                     }
                     MetaData[(string)meta.Attribute(AndroidNs + "name") ?? ""] = typed;
+                }
+                foreach (var provider in application.Elements("provider"))
+                {
+                    ProviderAuthorities.UnionWith(((string)provider.Attribute(AndroidNs + "authorities") ?? "").Split(';'));
                 }
             }
         }

@@ -24,8 +24,6 @@ namespace AndroidStandIn
         static readonly List<Activity> stack = new List<Activity>();
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter, Context Context)> receivers = new List<(BroadcastReceiver, IntentFilter, Context)>();
         static readonly Dictionary<Type, Service> services = new Dictionary<Type, Service>();
-        // Each running service's latest start id.
-        static readonly Dictionary<Service, int> lastStart = new Dictionary<Service, int>();
         static readonly List<Dialog> dialogs = new List<Dialog>();
         static readonly HashSet<string> granted = new HashSet<string>();
         static readonly Dictionary<string, PreferencesFile> preferences = new Dictionary<string, PreferencesFile>();
@@ -39,12 +37,18 @@ namespace AndroidStandIn
 
         public static Type LauncherActivity { get; private set; }
 
+        // The app's classes.
+        static Type[] appTypes = new Type[0];
+
         public static Toast Toast { get; private set; }
 
         public static Snackbar Snackbar { get; private set; }
 
         // What the app asked of other apps of the phone (a browser, the dialer...): recorded only.
         public static List<string> External { get; } = new List<string>();
+
+        // What the app reported to analytics and crash reporting: recorded only.
+        public static List<string> Reports { get; } = new List<string>();
 
         public static SortedDictionary<int, Notification> Notifications { get; } = new SortedDictionary<int, Notification>();
 
@@ -63,7 +67,6 @@ namespace AndroidStandIn
             stack.Clear();
             dialogs.Clear();
             services.Clear();
-            lastStart.Clear();
             lock (receivers)
             {
                 receivers.Clear();
@@ -82,9 +85,17 @@ namespace AndroidStandIn
             {
                 Notifications.Clear();
             }
+            lock (Reports)
+            {
+                Reports.Clear();
+            }
+            PhoneLocation.Reset();
+            Android.Hardware.Camera.Reset();
+            Xamarin.Essentials.Accelerometer.Reset();
             DataDir = dataDir;
             Resources = new AppResources(app);
             var types = app.GetTypes();
+            appTypes = types;
             var applicationType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null && typeof(Application).IsAssignableFrom(t));
             LauncherActivity = types.FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Application = applicationType == null ? new Application() : Create<Application>(applicationType);
@@ -133,6 +144,18 @@ namespace AndroidStandIn
             UiLooper.Instance.Post(() => Launch(intent, caller, requestCode), 0, null);
         }
 
+        // The system starts an activity for the app (a notification's pending intent): in the
+        // app's task, as a new task would be.
+        public static void StartFromSystem(Intent intent)
+        {
+            if (intent.ComponentType == null)
+            {
+                OpenExternal(Describe(intent));
+                return;
+            }
+            UiLooper.Instance.Post(() => Launch(intent, null, -1), 0, null);
+        }
+
         static string Describe(Intent intent)
         {
             if (intent.Action == Intent.ActionChooser && intent.GetExtra(Intent.ExtraIntent) is Intent target)
@@ -140,6 +163,10 @@ namespace AndroidStandIn
                 return "CHOOSER " + Describe(target);
             }
             string text = intent.Action ?? "(no action)";
+            if (intent.Data != null)
+            {
+                text += " " + intent.Data;
+            }
             if (intent.Type != null)
             {
                 text += " type=" + intent.Type;
@@ -495,6 +522,10 @@ namespace AndroidStandIn
                     return Android.Views.WindowManager.Instance;
                 case Context.NotificationService:
                     return NotificationManager.Instance;
+                case Context.ConnectivityService:
+                    return Android.Net.ConnectivityManager.Instance;
+                case Context.PrintService:
+                    return Android.Print.PrintManager.Instance;
                 default:
                     return null;
             }
@@ -566,26 +597,39 @@ namespace AndroidStandIn
             }
             UiLooper.Instance.Post(() =>
             {
-                if (!services.TryGetValue(type, out var service))
-                {
-                    service = Create<Service>(type);
-                    services[type] = service;
-                }
-                lastStart[service] = ++startId;
-                service.OnStartCommand(intent, 0, startId);
+                RunningService(type).OnStartCommand(intent, 0, ++startId);
             }, 0, null);
             return new ComponentName();
         }
 
-        // Stops a service if startId was its latest start.
-        public static void StopService(Service service, int startId)
+        // The running instance of a service class, made if it is not running (without a start).
+        static Service RunningService(Type type)
+        {
+            if (!services.TryGetValue(type, out var service))
+            {
+                service = Create<Service>(type);
+                services[type] = service;
+            }
+            return service;
+        }
+
+        // The app's messaging service: the [Service] class whose intent filter has the messaging
+        // event (null if the app has none).
+        public static Firebase.Messaging.FirebaseMessagingService MessagingService()
+        {
+            var type = appTypes.FirstOrDefault(t => typeof(Firebase.Messaging.FirebaseMessagingService).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetCustomAttribute<ServiceAttribute>() != null
+                && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions != null && f.Actions.Contains(Firebase.Messaging.FirebaseMessagingService.MessagingEvent)));
+            return type == null ? null : (Firebase.Messaging.FirebaseMessagingService)RunningService(type);
+        }
+
+        public static void StopService(Service service)
         {
             UiLooper.Instance.Post(() =>
             {
-                if (lastStart.TryGetValue(service, out int latest) && latest == startId)
+                if (services.TryGetValue(service.GetType(), out var running) && running == service)
                 {
                     services.Remove(service.GetType());
-                    lastStart.Remove(service);
                 }
             }, 0, null);
         }
@@ -658,6 +702,33 @@ namespace AndroidStandIn
             lock (Notifications)
             {
                 Notifications.Remove(id);
+            }
+        }
+
+        // A person taps posted notification id: its content intent is sent, and an auto-cancel
+        // notification goes.
+        public static void TapNotification(int id)
+        {
+            Notification notification;
+            lock (Notifications)
+            {
+                if (!Notifications.TryGetValue(id, out notification))
+                {
+                    throw new AppException("No notification " + id + " is posted");
+                }
+                if (notification.AutoCancel)
+                {
+                    Notifications.Remove(id);
+                }
+            }
+            notification.ContentIntent?.Send();
+        }
+
+        public static void Report(string what)
+        {
+            lock (Reports)
+            {
+                Reports.Add(what);
             }
         }
 

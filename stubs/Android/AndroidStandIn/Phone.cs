@@ -1,13 +1,16 @@
 // The stand-in phone as the host program and the tests drive it: start the app, let it settle,
 // read the front screen, and give it input (taps, typing, keys, list rows, menu items, dialog
-// buttons, back). Each input runs on the UI thread, as a person's touch would, and then the app is
+// buttons, back) and what its devices sense (a position, a barcode before the camera, a shake, a
+// push message, a tap on a notification). Each input runs on the UI thread, as a person's touch would, and then the app is
 // left to settle. Views are named by their id in the app's R (Resource.Id), or by their text in
 // double quotes ("\"Sign in\"") for views made without an id.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using Android.App;
+using Android.Gms.Maps;
 using Android.Views;
 using Android.Webkit;
 using Android.Widget;
@@ -99,12 +102,19 @@ namespace AndroidStandIn
             });
         }
 
-        // Types into a text field: what it held is replaced, as if selected and typed over.
+        // Types into a text field: what it held is replaced, as if selected and typed over. (A range
+        // slider takes "LEFT RIGHT": its thumbs are moved there.)
         public static void Type(string view, string text)
         {
             Input(() =>
             {
-                var field = Find(view) as TextView ?? throw new AppException(view + " is not a text view");
+                var target = Find(view);
+                if (target is RangeSlider.RangeSliderView slider)
+                {
+                    slider.Slide(text);
+                    return;
+                }
+                var field = target as TextView ?? throw new AppException(view + " is not a text view");
                 field.RequestFocus();
                 field.Type(text);
             });
@@ -121,7 +131,8 @@ namespace AndroidStandIn
         }
 
         // Taps row n of a list (RecyclerView, ListView, GridView, ExpandableListView: the row's
-        // position; Spinner: item n of its drop-down; TabLayout: tab n), or view inside that row.
+        // position; Spinner: item n of its drop-down; TabLayout: tab n; a map: the info window of
+        // marker n), or view inside that row.
         // The list scrolls to the row first if it is not shown. An empty list name means the only
         // list of the open dialog (or of the screen).
         public static void Row(string list, int n, string view = null)
@@ -170,6 +181,9 @@ namespace AndroidStandIn
                         break;
                     case TabLayout tabs:
                         (tabs.GetTabAt(n) ?? throw new AppException(list + " has no tab " + n)).Select();
+                        break;
+                    case MapView map:
+                        map.Map.ClickInfoWindow(n);
                         break;
                     default:
                         throw new AppException(list + " is not a list");
@@ -245,6 +259,97 @@ namespace AndroidStandIn
         public static void Back()
         {
             Input(Device.Back);
+        }
+
+        // The phone is at this position (degrees): the location clients report it from now on.
+        public static void Location(double latitude, double longitude)
+        {
+            if (latitude < -90 || latitude > 90 || longitude < -180 || longitude > 180)
+            {
+                throw new ArgumentException("No such position: " + latitude + ", " + longitude);
+            }
+            Looper.ThrowCrash();
+            PhoneLocation.Set(latitude, longitude);
+            Wait();
+        }
+
+        // A barcode of text is held before the camera: the running preview sees it for a few frames.
+        public static void Scan(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                throw new ArgumentException("No barcode text");
+            }
+            Input(() =>
+            {
+                if (!Android.Hardware.Camera.Show(text))
+                {
+                    throw new AppException("The camera is not previewing: nothing sees the barcode");
+                }
+            });
+        }
+
+        // The phone is shaken: the accelerometer reports it if the app monitors it.
+        public static void Shake()
+        {
+            Input(Xamarin.Essentials.Accelerometer.Shake);
+        }
+
+        // A push message with this data reaches the app's messaging service, which hears it off the
+        // UI thread (the call waits for it). A title and body make it a notification message (they
+        // go to its notification part); "from" names the sender ("/topics/NAME" for a topic, which
+        // the app hears only while subscribed; else the sender is "host"); the rest is its data.
+        public static void Push(IDictionary<string, string> data)
+        {
+            Looper.ThrowCrash();
+            Firebase.Messaging.FirebaseMessagingService service = null;
+            Looper.Send(() => service = Device.MessagingService());
+            if (service == null)
+            {
+                throw new AppException("The app has no messaging service");
+            }
+            var payload = new Dictionary<string, string>(data);
+            payload.Remove("from", out string from);
+            from = from ?? "host";
+            Firebase.Messaging.RemoteMessage.Notification notification = null;
+            if (payload.ContainsKey("title") && payload.ContainsKey("body"))
+            {
+                notification = new Firebase.Messaging.RemoteMessage.Notification(payload["title"], payload["body"]);
+                payload.Remove("title");
+                payload.Remove("body");
+            }
+            if (from.StartsWith("/topics/", StringComparison.Ordinal) && !Firebase.Messaging.FirebaseMessaging.Instance.IsSubscribed(from.Substring(8)))
+            {
+                return;
+            }
+            var message = new Firebase.Messaging.RemoteMessage(from, payload, notification);
+            try
+            {
+                System.Threading.Tasks.Task.Run(() => service.OnMessageReceived(message)).Wait();
+            }
+            catch (AggregateException e)
+            {
+                throw new AppException("The app crashed: " + e.InnerException.Message, e.InnerException);
+            }
+            Wait();
+        }
+
+        // A tap on posted notification n (as Screen lists them): its intent starts its screen.
+        public static void Notification(int n)
+        {
+            Input(() => Device.TapNotification(n));
+        }
+
+        // What the app reported to analytics and crash reporting, in order (nothing is sent).
+        public static IReadOnlyList<string> Reports
+        {
+            get
+            {
+                lock (Device.Reports)
+                {
+                    return Device.Reports.ToList();
+                }
+            }
         }
 
         static void Input(Action action)

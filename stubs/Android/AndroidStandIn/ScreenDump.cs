@@ -1,6 +1,7 @@
 // The text of the stand-in phone's front screen: the front activity and each view a person sees
 // (its id, class and state: text, hint, checked...), lists with their rows, the options menu, the
-// open dialog with its buttons, the last toast and snackbar, and what was asked of other apps.
+// open dialog with its buttons, the last toast and snackbar, what was asked of other apps, and the
+// posted notifications.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -53,6 +54,14 @@ namespace AndroidStandIn
                 if (Device.External.Count > 0)
                 {
                     text.AppendLine("opened outside: " + Device.External[Device.External.Count - 1]);
+                }
+            }
+            lock (Device.Notifications)
+            {
+                foreach (var pair in Device.Notifications)
+                {
+                    text.AppendLine("notification " + pair.Key + ": " + TextView.Quote(pair.Value.Title ?? "") + " " + TextView.Quote(pair.Value.Text ?? "")
+                        + string.Concat(pair.Value.Actions.Select(a => " [" + a.Title + "]")));
                 }
             }
             return text.ToString();

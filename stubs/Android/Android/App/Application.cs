@@ -47,10 +47,9 @@ namespace Android.App
             return StartCommandResult.NotSticky;
         }
 
-        // Stops the service if startId is its latest start.
-        public void StopSelf(int startId)
+        public void StopSelf()
         {
-            Device.StopService(this, startId);
+            Device.StopService(this);
         }
 
         public abstract IBinder OnBind(Intent intent);

@@ -34,10 +34,14 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
     public sealed class IntentFilterAttribute : Attribute
     {
-        // The actions go to the manifest; the stand-in delivers broadcasts to registered receivers.
+        // The actions go to the manifest; the stand-in delivers broadcasts to registered receivers,
+        // and finds the messaging service by its action.
         public IntentFilterAttribute(string[] actions)
         {
+            Actions = actions;
         }
+
+        internal string[] Actions { get; }
     }
 }
 

@@ -21,10 +21,14 @@ namespace Android.App
 
     public sealed class PendingIntent : Java.Lang.Object
     {
-        PendingIntent(Context context, Intent intent)
+        readonly PendingIntentFlags flags;
+        bool sent;
+
+        PendingIntent(Context context, Intent intent, PendingIntentFlags flags)
         {
             Context = context;
             Intent = intent;
+            this.flags = flags;
         }
 
         internal Context Context { get; }
@@ -33,7 +37,18 @@ namespace Android.App
 
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
-            return new PendingIntent(context, intent);
+            return new PendingIntent(context, intent, flags);
+        }
+
+        // The system starts the intent's activity for the app; a one-shot intent works once.
+        internal void Send()
+        {
+            if (sent && (flags & PendingIntentFlags.OneShot) != 0)
+            {
+                return;
+            }
+            sent = true;
+            Device.StartFromSystem(Intent);
         }
     }
 

@@ -47,6 +47,12 @@ namespace Android.Content
             Action = action;
         }
 
+        public Intent(string action, Android.Net.Uri uri)
+        {
+            Action = action;
+            Data = uri;
+        }
+
         public Intent(Context packageContext, Type type)
         {
             ComponentType = type;
@@ -60,6 +66,9 @@ namespace Android.Content
         internal ActivityFlags Flags { get; set; }
 
         internal string Type { get; set; }
+
+        // The address the intent acts on (a page to view, a file to open).
+        public Android.Net.Uri Data { get; private set; }
 
         internal Bundle Extras
         {
@@ -96,6 +105,20 @@ namespace Android.Content
 
         public Intent SetType(string type)
         {
+            Type = type;
+            return this;
+        }
+
+        public Intent SetData(Android.Net.Uri data)
+        {
+            Data = data;
+            Type = null;
+            return this;
+        }
+
+        public Intent SetDataAndType(Android.Net.Uri data, string type)
+        {
+            Data = data;
             Type = type;
             return this;
         }

@@ -155,6 +155,13 @@ namespace Android.Webkit
             OnReceivedError(view, error.ErrorCode, error.Description, view.Url);
         }
 
+        // A page whose certificate failed: cancelled unless the client says otherwise. (The
+        // stand-in fetches only pages of this machine: none fails so.)
+        public virtual void OnReceivedSslError(WebView view, SslErrorHandler handler, Android.Net.Http.SslError error)
+        {
+            handler.Cancel();
+        }
+
         public virtual void OnReceivedHttpError(WebView view, IWebResourceRequest request, WebResourceResponse errorResponse)
         {
         }
@@ -166,6 +173,17 @@ namespace Android.Webkit
         {
             internal FileChooserParams()
             {
+            }
+
+            // The files a file chooser activity returned: its intent's address; null when it was
+            // cancelled or returned none.
+            public static Android.Net.Uri[] ParseResult(int resultCode, Intent data)
+            {
+                if (resultCode != (int)Android.App.Result.Ok || data?.Data == null)
+                {
+                    return null;
+                }
+                return new[] { data.Data };
             }
         }
 

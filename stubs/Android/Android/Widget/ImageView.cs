@@ -28,16 +28,31 @@ namespace Android.Widget
 
         internal Bitmap Bitmap { get; private set; }
 
+        // The URL of the picture an image loader put here.
+        internal string Url { get; private set; }
+
+        // The image loader's load under way into this view (a newer one replaces it).
+        internal object LoadToken { get; set; }
+
         public void SetImageResource(int resId)
         {
             Drawable = resId == 0 ? null : new Drawable(resId);
             Bitmap = null;
+            Url = null;
         }
 
         public void SetImageBitmap(Bitmap bm)
         {
             Bitmap = bm;
             Drawable = bm == null ? null : new Drawable();
+            Url = null;
+        }
+
+        internal void SetImageUrl(string url)
+        {
+            Drawable = new Drawable();
+            Bitmap = null;
+            Url = url;
         }
 
         public void SetScaleType(ScaleType scaleType)
@@ -56,6 +71,10 @@ namespace Android.Widget
 
         internal override string DescribeState()
         {
+            if (Url != null)
+            {
+                return "picture " + Url;
+            }
             if (Bitmap != null)
             {
                 return "picture " + Bitmap.Width + "x" + Bitmap.Height;

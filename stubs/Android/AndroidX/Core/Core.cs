@@ -1,5 +1,5 @@
 // Stand-in for androidx.core: ContextCompat, ActivityCompat and HtmlCompat (the compat forms of
-// the platform calls), NotificationCompat (a notification's builder, recorded by the stand-in
+// the platform calls), FileProvider, NotificationCompat (a notification's builder, recorded by the stand-in
 // phone when posted) and NestedScrollView.
 using System.Collections.Generic;
 using Android.App;
@@ -23,6 +23,21 @@ namespace AndroidX.Core.Content
                 throw new Android.Content.Res.Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
             }
             return new Drawable(id);
+        }
+    }
+
+    // A content address for a file of the app, served by the FileProvider the manifest declares
+    // under that authority (as on Android, an authority the manifest lacks is refused).
+    public static class FileProvider
+    {
+        public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
+        {
+            if (!Device.Resources.ProviderAuthorities.Contains(authority))
+            {
+                throw new Java.Lang.IllegalArgumentException("Couldn't find meta-data for provider with authority " + authority);
+            }
+            string relative = System.IO.Path.GetRelativePath(Device.DataDir, file.AbsolutePath).Replace('\\', '/');
+            return Android.Net.Uri.Parse("content://" + authority + "/" + string.Join("/", System.Array.ConvertAll(relative.Split('/'), System.Uri.EscapeDataString)));
         }
     }
 }
@@ -83,6 +98,12 @@ namespace AndroidX.Core.App
             }
 
             public Builder SetPriority(int priority)
+            {
+                return this;
+            }
+
+            // The stand-in plays no sound.
+            public Builder SetSound(Android.Net.Uri sound)
             {
                 return this;
             }

@@ -44,5 +44,21 @@ namespace Java.Lang
         {
             return value == null ? null : new String(value);
         }
+
+        // An array handed to Java where an object is asked for (a file chooser's answer).
+        public static implicit operator Object(Object[] value)
+        {
+            return value == null ? null : new JavaArray(value);
+        }
+
+        sealed class JavaArray : Object
+        {
+            internal JavaArray(Object[] items)
+            {
+                Items = items;
+            }
+
+            internal Object[] Items { get; }
+        }
     }
 }

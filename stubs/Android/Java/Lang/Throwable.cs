@@ -67,4 +67,11 @@ namespace Java.Lang
         {
         }
     }
+
+    public class SecurityException : RuntimeException
+    {
+        public SecurityException(string message) : base(message)
+        {
+        }
+    }
 }

@@ -78,6 +78,10 @@ namespace Android.Content.Res
         {
             get { return 411; }
         }
+
+        // The locale the resources are for (the app's resources have one language, so it only
+        // changes what the app reads back).
+        public Java.Util.Locale Locale { get; set; } = Java.Util.Locale.Default;
     }
 
     // Theme attributes asked for by ObtainStyledAttributes; the stand-in's theme defines none, so
