@@ -9,7 +9,6 @@ using Android.Widget;
 using IxtaLia.Helpers;
 using IxtaLia.ProductListing;
 using IxtaLia.ViewHolders;
-using Com.Tomergoldst.Tooltips;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
-using Android.Net.Wifi;
 using Android.OS;
 using Android.Runtime;
 using Android.Text;

@@ -24,7 +24,6 @@ using RalriLin.EntitiesV1;
 using Newtonsoft.Json;
 using Google.Android.Material.Snackbar;
 using IxtaLia.Helpers;
-using AndroidX.SwipeRefreshLayout.Widget;
 using IxtaLia.Helpers.Commons;
 using IxtaLia.Helpers.AppAnalytics;
 using System.Net;

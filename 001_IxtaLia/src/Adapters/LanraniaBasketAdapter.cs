@@ -12,7 +12,6 @@ using IxtaLia.Helpers;
 using IxtaLia.Helpers.Commons;
 using IxtaLia.Helpers.Models;
 using GarvaNo.Data;
-using Com.Squareup.Picasso;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using System;

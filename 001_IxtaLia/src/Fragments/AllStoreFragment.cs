@@ -30,7 +30,6 @@ using System.Net;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
-using Google.Android.Material.AppBar;
 using Google.Android.Material.Snackbar;
 using Google.Android.Material.Tabs;
 using Android.Gms.Maps.Model;
@@ -38,7 +37,6 @@ using static System.Net.Mime.MediaTypeNames;
 using System.ComponentModel;
 using IxtaLia.Activities;
 using Xamarin.Essentials;
-using Google.Android.Material.Internal;
 using static Android.Widget.TextView;
 using IxtaLia.Helpers;
 

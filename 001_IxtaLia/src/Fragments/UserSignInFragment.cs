@@ -31,8 +31,6 @@ using Android.Text.Method;
 using Newtonsoft.Json;
 using Google.Android.Material.Snackbar;
 using RalriLin.Helpers.Models;
-using Android.Opengl;
-using Microsoft.AppCenter.Analytics;
 using System.Linq;
 using IxtaLia.Activities.Membership;
 using IxtaLia.Helpers.AppAnalytics;

@@ -32,7 +32,6 @@ using Square.Picasso;
 using RalriLin.EntitiesV1;
 using Android.Util;
 using System.Linq;
-using Java.Util.Prefs;
 using TomerGoldst.TooltipsLib;
 
 namespace IxtaLia.ProductListing

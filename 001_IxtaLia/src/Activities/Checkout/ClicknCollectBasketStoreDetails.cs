@@ -19,7 +19,6 @@ using RalriLin.EntitiesV1.Stores;
 using RalriLin.Helpers.Models;
 using RalriLin.Messages.Stores;
 using RalriLin.RepositoriesV1;
-using Google.Android.Material.BottomSheet;
 using Google.Android.Material.Snackbar;
 using Android.Widget;
 

@@ -9,7 +9,6 @@ using Android.Widget;
 using AndroidX.Fragment.App;
 using IxtaLia.Fragments;
 using IxtaLia.Helpers;
-using Google.Android.Material.Dialog;
 
 
 namespace IxtaLia.Activities.Checkout

@@ -16,7 +16,6 @@ using RalriLin.EntitiesV1.Stores;
 using RalriLin.Helpers;
 using RalriLin.Helpers.Models;
 using RalriLin.RepositoriesV1.Checkout;
-using Java.Net;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Square.Picasso;

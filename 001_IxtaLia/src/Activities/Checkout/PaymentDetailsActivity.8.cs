@@ -5,7 +5,6 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
-using Android.Net.Wifi;
 using Android.OS;
 using Android.Text;
 using Android.Views;

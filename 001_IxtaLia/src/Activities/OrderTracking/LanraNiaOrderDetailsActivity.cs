@@ -22,7 +22,6 @@ namespace IxtaLia.Activities.OrderTracking
     using RalriLin.EntitiesV1;
     using RalriLin.EntitiesV1.OrderTracking;
     using RalriLin.Messages.OrderTracking;
-    using Google.Android.Material.Dialog;
     using Google.Android.Material.Snackbar;
     using Newtonsoft.Json;
     using System;

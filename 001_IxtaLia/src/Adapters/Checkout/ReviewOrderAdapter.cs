@@ -15,7 +15,6 @@ using RalriLin.Entities;
 using RalriLin.EntitiesV1.Content;
 using RalriLin.EntitiesV1.Stores;
 using RalriLin.RepositoriesV1.Content;
-using Jsoup;
 
 
 using System;
