@@ -104,6 +104,11 @@ namespace Android.Widget
             SetText(Context.Resources.GetString(resid));
         }
 
+        public void SetText(int resid, BufferType type)
+        {
+            SetText(resid);
+        }
+
         // New text replaces the old: watchers hear before, on and after the change.
         public virtual void SetText(ICharSequence value)
         {
