@@ -280,13 +280,14 @@ namespace AndroidStandIn
             {
                 throw new ArgumentException("No barcode text");
             }
-            Input(() =>
+            Looper.ThrowCrash();
+            bool seen = false;
+            Looper.Send(() => seen = Android.Hardware.Camera.Show(text));
+            if (!seen)
             {
-                if (!Android.Hardware.Camera.Show(text))
-                {
-                    throw new AppException("The camera is not previewing: nothing sees the barcode");
-                }
-            });
+                throw new AppException("The camera is not previewing: nothing sees the barcode");
+            }
+            Wait();
         }
 
         // The phone is shaken: the accelerometer reports it if the app monitors it.

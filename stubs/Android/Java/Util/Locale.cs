@@ -1,5 +1,5 @@
-// Stand-in for java.util.Locale: a language and country. Setting Locale.Default sets the process's
-// culture too, as the default locale of a phone's Java side governs its formatting.
+// Stand-in for java.util.Locale: a language and country, and the Java side's default locale. As on
+// Xamarin.Android, setting the Java default leaves .NET's culture as it is.
 using System.Globalization;
 
 namespace Java.Util
@@ -25,36 +25,7 @@ namespace Java.Util
         public static Locale Default
         {
             get { return current; }
-            set
-            {
-                current = value ?? throw new System.NullReferenceException("Can't set default locale to NULL");
-                var culture = value.Culture;
-                if (culture != null)
-                {
-                    CultureInfo.DefaultThreadCurrentCulture = culture;
-                    CultureInfo.CurrentCulture = culture;
-                }
-            }
-        }
-
-        // The .NET culture of this locale (es-IC, which .NET has, included); null when it has none.
-        internal CultureInfo Culture
-        {
-            get
-            {
-                if (Language.Length == 0)
-                {
-                    return null;
-                }
-                try
-                {
-                    return CultureInfo.GetCultureInfo(Country.Length == 0 ? Language : Language + "-" + Country);
-                }
-                catch (CultureNotFoundException)
-                {
-                    return null;
-                }
-            }
+            set { current = value ?? throw new System.NullReferenceException("Can't set default locale to NULL"); }
         }
 
         static Locale FromCulture(CultureInfo culture)

@@ -46,23 +46,22 @@ namespace Android.Gms.Common.Apis
         public const int ResolutionRequired = 6;
     }
 
-    // A Play services call that failed, with its status code.
+    // A Play services call that failed, with its status code. (The stand-in's calls don't fail:
+    // the app only casts a failure to these.)
     public class ApiException : Java.Lang.Exception
     {
-        internal ApiException(int statusCode, string message) : base(statusCode + ": " + message)
+        internal ApiException()
         {
-            StatusCode = statusCode;
         }
 
         public int StatusCode { get; }
     }
 
-    // A failure the person could mend in a system dialog (turning location on). The stand-in's
-    // location never fails so: its dialog would be cancelled, as the phone's position is the
-    // host's to set.
+    // A failure the person could mend in a system dialog (turning location on); the dialog would
+    // be cancelled, as the phone's position is the host's to set.
     public class ResolvableApiException : ApiException
     {
-        internal ResolvableApiException(int statusCode, string message) : base(statusCode, message)
+        internal ResolvableApiException()
         {
         }
 

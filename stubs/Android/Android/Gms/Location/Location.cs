@@ -1,8 +1,8 @@
 // Stand-in for Play services' fused location (com.google.android.gms.location): the phone's
-// position as the host sets it (Phone.Location). Until it is set the phone has no position: the
-// settings check fails with SETTINGS_CHANGE_UNAVAILABLE and no update comes. Once it is set, the
-// settings check succeeds and each requested update hears it (at once, and again when the host
-// moves the phone), up to the request's number of updates.
+// position as the host sets it (Phone.Location). The phone's location setting is on, so the
+// settings check succeeds; until the host sets a position no fix comes (the app's own time-out
+// tells the person it can't locate them). Each update request hears the position: at once if it
+// is known, and whenever the host sets it, up to the request's number of updates.
 using Android.Content;
 using Android.Content.PM;
 using Android.Gms.Common.Apis;
@@ -108,10 +108,6 @@ namespace Android.Gms.Location
 
         public Task CheckLocationSettings(LocationSettingsRequest request)
         {
-            if (PhoneLocation.Current == null)
-            {
-                return Task.FromException(new ApiException(LocationSettingsStatusCodes.SettingsChangeUnavailable, "Location is unavailable on this phone"));
-            }
             return Task.FromResult(new LocationSettingsResponse());
         }
     }

@@ -1,7 +1,8 @@
 // Stand-in for Play services' com.google.android.gms.tasks: the Task a Play services call hands
-// back and its listeners. The stand-in's calls are answered at once, so a task is complete when
-// made; its listeners hear the outcome on the UI thread after the current work, unless the activity
-// they were added for has stopped by then (activity-scoped listeners go at onStop).
+// back and its listeners. The stand-in's calls are answered at once and don't fail, so a task has
+// succeeded when made: its success and completion listeners hear it on the UI thread after the
+// current work, unless the activity they were added for has stopped by then (activity-scoped
+// listeners go at onStop); failure listeners hear nothing.
 using System;
 using Android.App;
 using AndroidStandIn;
@@ -26,39 +27,25 @@ namespace Android.Gms.Tasks
     public class Task : Java.Lang.Object
     {
         readonly Java.Lang.Object result;
-        readonly Java.Lang.Exception exception;
 
-        Task(Java.Lang.Object result, Java.Lang.Exception exception)
+        Task(Java.Lang.Object result)
         {
             this.result = result;
-            this.exception = exception;
         }
 
         internal static Task FromResult(Java.Lang.Object result)
         {
-            return new Task(result, null);
-        }
-
-        internal static Task FromException(Java.Lang.Exception exception)
-        {
-            return new Task(null, exception);
+            return new Task(result);
         }
 
         public Task AddOnSuccessListener(Activity activity, IOnSuccessListener listener)
         {
-            if (exception == null)
-            {
-                Deliver(activity, () => listener.OnSuccess(result));
-            }
+            Deliver(activity, () => listener.OnSuccess(result));
             return this;
         }
 
         public Task AddOnFailureListener(Activity activity, IOnFailureListener listener)
         {
-            if (exception != null)
-            {
-                Deliver(activity, () => listener.OnFailure(exception));
-            }
             return this;
         }
 
