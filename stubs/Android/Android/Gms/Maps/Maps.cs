@@ -23,10 +23,6 @@ namespace Android.Gms.Maps
     {
         GoogleMap map;
 
-        public MapView(Context context) : base(context)
-        {
-        }
-
         public MapView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
@@ -125,7 +121,7 @@ namespace Android.Gms.Maps
                 Point = point;
             }
 
-            public LatLng Point { get; }
+            internal LatLng Point { get; }
         }
 
         public sealed class MarkerClickEventArgs : EventArgs

@@ -16,9 +16,9 @@ namespace Android.Gms.Maps.Model
             Longitude = -180 <= longitude && longitude < 180 ? longitude : ((longitude - 180) % 360 + 360) % 360 - 180;
         }
 
-        public double Latitude { get; }
+        internal double Latitude { get; }
 
-        public double Longitude { get; }
+        internal double Longitude { get; }
 
         public override string ToString()
         {
