@@ -1,8 +1,8 @@
 // The stand-in phone as the host program and the tests drive it: start the app, let it settle,
 // read the front screen, and give it input (taps, typing, keys, list rows, menu items, dialog
 // buttons, back) and what its devices sense (a position, a barcode before the camera, a shake, a
-// push message, a tap on a notification). Each input runs on the UI thread, as a person's touch would, and then the app is
-// left to settle. Views are named by their id in the app's R (Resource.Id), or by their text in
+// push message, a tap on a notification). Each input runs on the UI thread, as a person's touch
+// would, and then the app is left to settle. Views are named by their id in the app's R (Resource.Id), or by their text in
 // double quotes ("\"Sign in\"") for views made without an id.
 using System;
 using System.Collections.Generic;
