@@ -22,17 +22,11 @@ namespace IxtaLia.Tests
     public class DataLayerTests : IClassFixture<DataLayerTests.Server>
     {
         /// <summary>
-        /// One stand-in for the class, the data layer pointed at it through its one setting.
+        /// The shop's stand-in, the data layer pointed at it through its one setting.
         /// </summary>
         public class Server
         {
-            public readonly string Url;
-
-            public Server()
-            {
-                Url = ApiServer.Start(0).GetAwaiter().GetResult();
-                Environment.SetEnvironmentVariable(Constants.ServiceAddressVariable, Url);
-            }
+            public readonly string Url = TestShop.Url;
         }
 
         /// <summary>

@@ -1,37 +1,29 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GarvaNo;
-using GarvaNo.Data;
 using GarvaNo.Entities;
 using RalriLin.Entities;
-using SQLite;
-using Xamarin.Forms;
 using Xunit;
 
 namespace IxtaLia.Tests
 {
     /// <summary>
-    /// The app's local database (GarvaNo.App.Database): what is stored comes back.
+    /// The app's local database (GarvaNo.App.Database, on the seed copied at first run): what is
+    /// stored comes back.
     /// </summary>
     public class LocalDatabaseTests
     {
-        public LocalDatabaseTests()
-        {
-            TestDatabase.Use();
-        }
-
         [Fact]
         public void StoredValuesComeBack()
         {
+            TestShop.StartApp();
             var db = App.Database;
 
             // A metadata value is read back by its key, and saving the key again replaces it.
-            Assert.Null(db.GetJalteNorMetaData("CountryCode"));
-            db.SaveJalteNorMetaData(new JalteNorMetaData { Key = "CountryCode", Value = "UK" });
-            db.SaveJalteNorMetaData(new JalteNorMetaData { Key = "CountryCode", Value = "ES" });
-            Assert.Equal("ES", db.GetJalteNorMetaData("CountryCode").Value);
+            Assert.Null(db.GetJalteNorMetaData("LastSeen"));
+            db.SaveJalteNorMetaData(new JalteNorMetaData { Key = "LastSeen", Value = "1" });
+            db.SaveJalteNorMetaData(new JalteNorMetaData { Key = "LastSeen", Value = "2" });
+            Assert.Equal("2", db.GetJalteNorMetaData("LastSeen").Value);
 
             // Recent searches are replaced as a whole.
             db.InsertRecentBoxSearch(new List<RecentBox> { new RecentBox { BoxName = "phone" }, new RecentBox { BoxName = "game" } });
@@ -46,38 +38,6 @@ namespace IxtaLia.Tests
             Assert.NotNull(db.GetWishListItems("Sbox1"));
             db.DeleteSaveForLaterItem("SBOX1");
             Assert.Null(db.GetWishListItems("sbox1"));
-        }
-    }
-
-    /// <summary>
-    /// Points the database at a fresh file holding the seed tables, through the same
-    /// DependencyService lookup the app uses.
-    /// </summary>
-    class TestDatabase : ISQLite
-    {
-        static readonly string path = Path.Combine(Path.GetTempPath(), "garvano-test-" + Guid.NewGuid() + ".sqlite");
-
-        public string GetDatabasePath() => path;
-
-        static bool registered;
-
-        public static void Use()
-        {
-            lock (path)
-            {
-                if (!registered)
-                {
-                    Device.PlatformServices = new NoPlatform();
-                    DependencyService.Register<ISQLite, TestDatabase>();
-                    registered = true;
-                }
-                File.Delete(path);
-                using (var db = new SQLiteConnection(path))
-                {
-                    db.CreateTable<RecentBox>();
-                    db.CreateTable<SaveForLater>();
-                }
-            }
         }
     }
 }
