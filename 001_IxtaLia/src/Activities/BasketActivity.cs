@@ -1368,7 +1368,7 @@ namespace IxtaLia.Activities
 
             try
             {
-                long lastModifiedTicks = Common.getCommonLongPreference(this, "SAVE_MODIFIED_DATE" + mode.ToString());
+                long lastModifiedTicks = Common.getCommonLongPreference(this, "SAVE_MODIFIED_DATE" + ((int)mode).ToString());
                 DateTime lastModifiedDate = new DateTime(lastModifiedTicks);
                 TimeSpan elapsedTime = DateTime.Now.Subtract(lastModifiedDate);
                 if ((int)elapsedTime.TotalDays > IxtaLialication.Current.AppSettings.ClearBasketIterval)

@@ -1000,8 +1000,8 @@ namespace IxtaLia.Fragments
                             lanraNiaBasketData.BasketItems.Sum(objItem => objItem == null || objItem.CashPrice == 0 ? 0 : (objItem.ExchangePrice * objItem.Quantity)));
                         UpdateUI(true);
                     }
-                    // The shared change marker is updated after each local edit.
-                    Common.addCommonSharedPreference(Activity, "SAVE_MODIFIED_DATE" + 2.ToString());
+                    // The sell basket's modified-date key is updated after each local edit.
+                    Common.addCommonSharedPreference(Activity, "SAVE_MODIFIED_DATE" + ((int)Mode.LanraNia).ToString());
                 }
                 else
                 {
@@ -1188,7 +1188,7 @@ namespace IxtaLia.Fragments
                         var newBox = lanraNiaBasketData.BasketItems.FirstOrDefault(box => box.BoxId.Equals(boxId, StringComparison.InvariantCultureIgnoreCase));
                         App.Database.UpdateBasketItem(newBox.BoxId, 1, quantity);
                         Common.ManageQuantityChangeForBasketCount(Activity, prevQuantity, quantity);
-                        Common.addCommonSharedPreference(Activity, "SAVE_MODIFIED_DATE" + 2.ToString());
+                        Common.addCommonSharedPreference(Activity, "SAVE_MODIFIED_DATE" + ((int)Mode.LanraNia).ToString());
 
                         newBox.Quantity = quantity;
                         if (IsAdded)

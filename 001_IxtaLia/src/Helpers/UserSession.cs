@@ -229,6 +229,8 @@ namespace IxtaLia.Helpers
                 BoxSaleAllowed = product.BoxSaleAllowed,
                 BoxBuyAllowed = product.BoxBuyAllowed
             });
+            // The guest basket of this mode is kept ClearBasketIterval days from its last change.
+            Common.addCommonSharedPreference(context, "SAVE_MODIFIED_DATE" + ((int)transactionMode).ToString());
             Added(transactionMode, context, v, isSnackbarDisplay);
             return true;
         }
