@@ -65,6 +65,8 @@ namespace RalriLin.Entities
     /// Payment ids as the server numbers its payment methods (GetPaymentMethods). A trade-in is
     /// paid by voucher (1), cheque (3), PayPal (5) or bank transfer (6); a sale by PayPal (8),
     /// bitcoin (10), voucher (12), card through Barclays (18) or Worldpay (20), or split (0).
+    /// The checkout names the Worldpay page's payment ApplePay: it is the sale method, besides
+    /// PayPal, Barclays and voucher, that goes on to the order review (and from there to Worldpay).
     /// </summary>
     public enum EnumPaymentType
     {
@@ -76,7 +78,7 @@ namespace RalriLin.Entities
         PayPal = 8,
         Voucher = 12,
         Barclays_Card = 18,
-        ApplePay = 30
+        ApplePay = 20
     }
 
     /// <summary>
