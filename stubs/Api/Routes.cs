@@ -119,10 +119,13 @@ namespace IxtaLia.Api
             Post("member/{task}", c => shop.MemberTask(c.Route("task"), shop.MemberOfToken(c.AccessToken), c.Body, c.Country, c.BaseUrl));
 
             // The payment and reCAPTCHA pages, and what only a test may do.
-            app.MapGet("/{cc}/pay/card/{order}", (HttpContext c) => Page(c, shop, () => shop.PayPage(int.Parse((string)c.Request.RouteValues["order"]))));
-            app.MapGet("/{cc}/pay/paypal", (HttpContext c) => Page(c, shop, () => "<html><body><h1>PayPal</h1><p>Token " + c.Request.Query["token"] + ": unpaid</p></body></html>"));
+            app.MapGet("/{cc}/pay/hpp", (HttpContext c) => Page(c, shop, () => shop.PayPage(int.Parse(c.Request.Query["order"]), c.Request.QueryString.Value)));
+            app.MapGet("/{cc}/pay/hpp/result", (HttpContext c) => Redirect(c, shop, () => shop.CardResult(int.Parse(c.Request.Query["order"]), c.Request.Query["successURL"], c.Request.Query["failureURL"])));
+            app.MapGet("/{cc}/pay/paypal", (HttpContext c) => Page(c, shop, () => shop.PaypalPage(c.Request.Query["token"])));
+            app.MapGet("/{cc}/pay/paypal/approve", (HttpContext c) => Redirect(c, shop, () => shop.PaypalApprove(c.Request.Query["token"])));
             app.MapGet("/{cc}/recaptcha", (HttpContext c) => Page(c, shop, () => "<html><body><p id=\"token\">recaptcha-" + Guid.NewGuid().ToString("N") + "</p></body></html>"));
             Post("test/orders/{order}/paid", c => shop.MarkPaid(int.Parse(c.Route("order"))));
+            Post("test/paypal/{token}/paid", c => shop.MarkPaypalPaid(c.Route("token")));
             Post("test/tokens/expire", c =>
             {
                 shop.ExpireTokens();
@@ -144,6 +147,19 @@ namespace IxtaLia.Api
             catch (ApiError e)
             {
                 await Json.Write(context, e.Status, new { ErrorCode = e.Code, e.Message });
+            }
+        }
+
+        static async Task Redirect(HttpContext context, Shop shop, Func<string> location)
+        {
+            try
+            {
+                context.Response.Redirect(shop.Locked(location));
+            }
+            catch (ApiError e)
+            {
+                context.Response.StatusCode = e.Status;
+                await Json.Html(context, "<html><body><p>" + e.Message + "</p></body></html>");
             }
         }
 

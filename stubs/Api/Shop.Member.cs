@@ -48,7 +48,7 @@ namespace IxtaLia.Api
                     return new MembershipCardRootResponse { Response = new MembershipCardData { MembershipCardResponse = new MembershipCard { MembershipCardNumber = m.MembershipCardNumber } } };
                 case "ChangeMemberOrderAddress": return ChangeOrderAddress(m, q);
                 case "ValidateVouchers": return ValidateVouchers(q["Vouchers"]);
-                case "GeneratePaypalToken": return "EC-" + Guid.NewGuid().ToString("N").Substring(0, 17).ToUpperInvariant();
+                case "GeneratePaypalToken": return GeneratePaypalToken(m, q, country, baseUrl);
                 case "GenerateOrder": return GenerateOrder(m, q, country, baseUrl);
                 case "ProcessOrder": return ProcessOrder(m, q);
                 case "CheckoutLanraniaOrder": return TradeInOrder(m, q);

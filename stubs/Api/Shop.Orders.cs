@@ -26,6 +26,18 @@ namespace IxtaLia.Api
         const string Cancelled = "Cancelled";
         static readonly string[] Finished = { "Completed", "Collected", "Delivered", Cancelled };
 
+        // PayPal checkouts by token: where PayPal sends the buyer back, and whether a test has
+        // said the buyer paid.
+        readonly Dictionary<string, PaypalCheckout> paypalCheckouts = new Dictionary<string, PaypalCheckout>();
+
+        class PaypalCheckout
+        {
+            public int MemberId;
+            public string ReturnUrl;
+            public string CancelUrl;
+            public bool Paid;
+        }
+
         SeedOrder Order(SeedMember m, int number, EnumOrderType kind)
         {
             return orders.FirstOrDefault(o => o.WebOrderNumber == number && o.MemberId == m.MemberId && (o.Kind == kind || kind == EnumOrderType.LanraNia && o.Kind == EnumOrderType.Drop))
@@ -50,7 +62,8 @@ namespace IxtaLia.Api
 
         /// <summary>
         /// Makes a sale order of the sale basket; what the vouchers do not cover is paid on the
-        /// card page (checkoutUrl), which answers unpaid until a test marks the order paid.
+        /// card page (checkoutUrl, the query the app adds its addresses to), which answers unpaid
+        /// until a test marks the order paid.
         /// </summary>
         GenerateOrderData GenerateOrder(SeedMember m, JToken q, string country, string baseUrl)
         {
@@ -74,15 +87,28 @@ namespace IxtaLia.Api
                 Vouchers = vouchers,
                 Lines = basket.BasketItems.Select(i => new SeedOrderLine { BoxId = i.BoxId, Quantity = i.Quantity, Price = i.SellPrice, DeliveryMethodId = i.DeliveryMethodId }).ToList()
             };
-            order.Paid = vouchers.Sum(v => v.VoucherValue) >= basket.TotalSellCost;
+            string paypalToken = (string)q["PaypalData"]?["PaypalToken"];
+            order.Paid = vouchers.Sum(v => v.VoucherValue) >= basket.TotalSellCost
+                || paypalToken != null && paypalCheckouts.TryGetValue(paypalToken, out var paypal) && paypal.Paid;
             order.Status = order.Paid ? Ordered : AwaitingPayment;
             orders.Add(order);
             return new GenerateOrderData
             {
                 WebOrderNumber = order.WebOrderNumber,
                 WebOrderExpiry = order.Date.AddMinutes(30).ToString("o"),
-                worldpayInfo = new WorldpayInfo { checkoutUrl = baseUrl + country + "/pay/card/" + order.WebOrderNumber }
+                worldpayInfo = new WorldpayInfo { checkoutUrl = baseUrl + country + "/pay/hpp?order=" + order.WebOrderNumber }
             };
+        }
+
+        /// <summary>
+        /// A PayPal checkout for the member: its page's address, holding the token, as PayPal
+        /// answers.
+        /// </summary>
+        string GeneratePaypalToken(SeedMember m, JToken q, string country, string baseUrl)
+        {
+            string token = "EC-" + Guid.NewGuid().ToString("N").Substring(0, 17).ToUpperInvariant();
+            paypalCheckouts[token] = new PaypalCheckout { MemberId = m.MemberId, ReturnUrl = (string)q["PaypalData"]?["ReturnUrl"], CancelUrl = (string)q["PaypalData"]?["CancelUrl"] };
+            return baseUrl + country + "/pay/paypal?token=" + token;
         }
 
         /// <summary>
@@ -109,10 +135,47 @@ namespace IxtaLia.Api
             return true;
         }
 
-        public string PayPage(int number)
+        /// <summary>
+        /// The card page of an order (Worldpay's hosted payment page, "hpp"); its Pay link (the
+        /// query kept) gives the page's answer.
+        /// </summary>
+        public string PayPage(int number, string query)
         {
             var order = orders.FirstOrDefault(o => o.WebOrderNumber == number) ?? throw new ApiError(ErrorReasonCodes.NotFound, "There is no order " + number + ".", 404);
-            return "<html><body><h1>Order " + number + "</h1><p>" + (order.Paid ? "Paid" : "Unpaid") + "</p></body></html>";
+            return "<html><body><h1>Order " + number + "</h1><p>" + (order.Paid ? "Paid" : "Unpaid") + "</p><p><a href=\"hpp/result" + query + "\">Pay</a></p></body></html>";
+        }
+
+        /// <summary>
+        /// Where the card page sends the shopper: the success address with the payment
+        /// authorised if the order is paid, else the failure address.
+        /// </summary>
+        public string CardResult(int number, string successUrl, string failureUrl)
+        {
+            var order = orders.FirstOrDefault(o => o.WebOrderNumber == number) ?? throw new ApiError(ErrorReasonCodes.NotFound, "There is no order " + number + ".", 404);
+            return order.Paid ? successUrl + (successUrl.Contains('?') ? "&" : "?") + "orderKey=" + number + "&paymentStatus=AUTHORISED" : failureUrl;
+        }
+
+        public string PaypalPage(string token)
+        {
+            var checkout = paypalCheckouts.GetValueOrDefault(token ?? "") ?? throw new ApiError(ErrorReasonCodes.NotFound, "There is no PayPal checkout " + token + ".", 404);
+            return "<html><body><h1>PayPal</h1><p>Token " + token + ": " + (checkout.Paid ? "paid" : "unpaid") + "</p><p><a href=\"paypal/approve?token=" + token + "\">Pay</a> <a href=\"" + checkout.CancelUrl + "\">Cancel</a></p></body></html>";
+        }
+
+        /// <summary>
+        /// The buyer approves: PayPal sends them back with the token and their payer id. Whether
+        /// they paid shows when the order is processed.
+        /// </summary>
+        public string PaypalApprove(string token)
+        {
+            var checkout = paypalCheckouts.GetValueOrDefault(token ?? "") ?? throw new ApiError(ErrorReasonCodes.NotFound, "There is no PayPal checkout " + token + ".", 404);
+            return checkout.ReturnUrl + "?token=" + token + "&PayerID=PAYER" + checkout.MemberId;
+        }
+
+        public bool MarkPaypalPaid(string token)
+        {
+            var checkout = paypalCheckouts.GetValueOrDefault(token ?? "") ?? throw new ApiError(ErrorReasonCodes.NotFound, "There is no PayPal checkout " + token + ".", 404);
+            checkout.Paid = true;
+            return true;
         }
 
         public bool MarkPaid(int number)
