@@ -675,14 +675,15 @@ namespace IxtaLia.Fragments
         {
             for (var i = 0; i < this.availableStoresResult.Count; i++)
             {
-                // The coordinates are copied into a StoreDetail as text because AddMarker parses
-                // strings.
+                // The coordinates are copied into a StoreDetail as the text they are, because
+                // AddMarker parses strings (a region header's placeholder has none: AddMarker
+                // skips it).
                 StoreDetailsData storeDetails = new StoreDetailsData
                 {
                     Store = new StoreDetail
                     {
-                        Latitude = this.availableStoresResult[i].Latitude.ToString(),
-                        Longitude = this.availableStoresResult[i].Longitude.ToString(),
+                        Latitude = this.availableStoresResult[i].Latitude,
+                        Longitude = this.availableStoresResult[i].Longitude,
                         StoreName = this.availableStoresResult[i].StoreName,
                     }
                 };
