@@ -378,8 +378,9 @@ namespace IxtaLia.Activities.Checkout
                     {
                         if (IxtaLialication.Current.CheckoutData.OrderType != EnumOrderType.LanraNiaOnline)
                         {
-                            // selectedId is read here but not used in this method.
-                            var selectedId = radioGroup.CheckedRadioButtonId;
+                            // selectedId is read here but not used in this method (a drop-off has no
+                            // radio group).
+                            var selectedId = radioGroup?.CheckedRadioButtonId;
                         }
 
                         if (IxtaLialication.Current.AppSettings.IsProofOfIdRequired)

@@ -326,8 +326,9 @@ namespace IxtaLia.Activities.Checkout
             }
             // Radio option 0 always shows the address. When the payment method itself needs no
             // address, the address is still made required. For any other option, visibility
-            // follows the method's NeedAddress.
-            if (radioGroup.CheckedRadioButtonId == 0)
+            // follows the method's NeedAddress; so does a drop-off, which has no radio group (no
+            // recycle options are loaded for it).
+            if (radioGroup?.CheckedRadioButtonId == 0)
             {
                 actualAddressLinearLayout.Visibility = ViewStates.Visible;
                 addressShadowView.Visibility = ViewStates.Visible;
@@ -579,10 +580,10 @@ namespace IxtaLia.Activities.Checkout
                 // A club-cash withdrawal has no return-delivery choice, so it checks the address
                 // and contact number instead. Every other buy order needs a delivery option
                 // selected, plus an address when option 0 is chosen, or option 1 with an address
-                // required.
+                // required; a drop-off has no radio group, so none of these apply to it.
                 if(IxtaLialication.Current.CheckoutData.OrderType != EnumOrderType.ClubcashWithdraw)
                 {
-                    if (radioGroup.CheckedRadioButtonId == -1)
+                    if (radioGroup?.CheckedRadioButtonId == -1)
                     {
                         if (showMessage)
                         {
@@ -590,7 +591,7 @@ namespace IxtaLia.Activities.Checkout
                         }
                         return false;
                     }
-                    if (radioGroup.CheckedRadioButtonId == 1 && userData == null && isAddressRequired == true)
+                    if (radioGroup?.CheckedRadioButtonId == 1 && userData == null && isAddressRequired == true)
                     {
                         if (showMessage)
                         {
@@ -598,7 +599,7 @@ namespace IxtaLia.Activities.Checkout
                         }
                         return false;
                     }
-                    if (radioGroup.CheckedRadioButtonId == 0 && userData == null)
+                    if (radioGroup?.CheckedRadioButtonId == 0 && userData == null)
                     {
                         if (showMessage)
                         {
