@@ -95,6 +95,9 @@ namespace RalriLin.Entities
 
     /// <summary>
     /// Named payment ids of the checkout steps; constants, as the callers switch on the int id.
+    /// The order review sends a trade-in paid out by voucher (1), cheque (3), PayPal (5), bank
+    /// transfer (6) or bitcoin (10) on to the result screen, where the order is placed: the
+    /// payouts 3, 5 and 6 go under the names Collection, ReserveAndCollect and DropOff.
     /// </summary>
     public static class Enums
     {
@@ -105,9 +108,9 @@ namespace RalriLin.Entities
             public const int GiftCardInstanceCredit = 2;
             public const int Paypal = 8;
             public const int BitCoinPayment = 10;
-            public const int Collection = 13;
-            public const int ReserveAndCollect = 14;
-            public const int DropOff = 15;
+            public const int Collection = 3;
+            public const int ReserveAndCollect = 5;
+            public const int DropOff = 6;
             public const int Barclay = 18;
             public const int WorldPay = 20;
         }
