@@ -70,7 +70,8 @@ namespace IxtaLia.Api
             Get("stores/{id}", c => new StoreDetailsData { Store = shop.StoreOf(int.Parse(c.Route("id"))) });
             Post("stores/clickandcollect", c =>
             {
-                var wanted = c.Body["Boxes"].Select(b => (BoxId: (string)b["boxId"], Quantity: (int?)b["quantity"] ?? 1)).ToList();
+                // The basket's box ids (the app sends them as a list of ids), or boxes with their quantity.
+                var wanted = c.Body["Boxes"].Select(b => b.Type == Newtonsoft.Json.Linq.JTokenType.String ? (BoxId: (string)b, Quantity: 1) : (BoxId: (string)b["boxId"], Quantity: (int?)b["quantity"] ?? 1)).ToList();
                 return shop.Nearest(c.Country, (string)c.Body["Latitude"], (string)c.Body["Longitude"]).Select(x =>
                 {
                     var store = shop.NearestStore(x.Store, x.Distance);
