@@ -5,7 +5,8 @@ namespace RalriLin.Entities
     /// (trade-in) order and sells to the member in a WeSell order; several names stand for the
     /// same kind, so they share a value: 0 sale, 1 trade-in, 4 drop at a store. A sale's value is
     /// also the payment id of a split payment (vouchers and another method), as the checkout
-    /// compares them.
+    /// compares them. The payment details screen names the drop at a store INSTORE (it loads the
+    /// member's bank details, wallet and drop-off membership for it).
     /// </summary>
     public enum EnumOrderType
     {
@@ -33,7 +34,7 @@ namespace RalriLin.Entities
         PlaceOrder = 6,
         TestDrop = 7,
         Collect = 8,
-        INSTORE = 9,
+        INSTORE = 4,
         Bank = 10,
         ClubcashWithdraw = 11,
         Marketplace = 12,
