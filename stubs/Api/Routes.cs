@@ -122,6 +122,12 @@ namespace IxtaLia.Api
             // The payment and reCAPTCHA pages, and what only a test may do.
             app.MapGet("/{cc}/pay/hpp", (HttpContext c) => Page(c, shop, () => shop.PayPage(int.Parse(c.Request.Query["order"]), c.Request.QueryString.Value)));
             app.MapGet("/{cc}/pay/hpp/result", (HttpContext c) => Redirect(c, shop, () => shop.CardResult(int.Parse(c.Request.Query["order"]), c.Request.Query["successURL"], c.Request.Query["failureURL"])));
+            app.MapPost("/{cc}/pay/barclays", async (HttpContext c) =>
+            {
+                var form = await c.Request.ReadFormAsync();
+                await Page(c, shop, () => shop.BarclaysPage(form.ToDictionary(f => f.Key, f => f.Value.ToString())));
+            });
+            app.MapGet("/{cc}/pay/barclays/result", (HttpContext c) => Redirect(c, shop, () => shop.BarclaysResult(int.Parse(c.Request.Query["merchantReference"]), c.Request.Query["resURL"])));
             app.MapGet("/{cc}/pay/paypal", (HttpContext c) => Page(c, shop, () => shop.PaypalPage(c.Request.Query["token"])));
             app.MapGet("/{cc}/pay/paypal/approve", (HttpContext c) => Redirect(c, shop, () => shop.PaypalApprove(c.Request.Query["token"])));
             app.MapGet("/{cc}/recaptcha", (HttpContext c) => Page(c, shop, () => "<html><body><p id=\"token\">recaptcha-" + Guid.NewGuid().ToString("N") + "</p></body></html>"));

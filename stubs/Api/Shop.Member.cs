@@ -26,7 +26,7 @@ namespace IxtaLia.Api
         {
             switch (task)
             {
-                case "GetPostLoginSettings": return seed.PostLoginSettings;
+                case "GetPostLoginSettings": return PostLoginSettings(country, baseUrl);
                 case "GetBasketItems": return Basket(m, country, (int?)q["Mode"] ?? 0);
                 case "GetAllBasketItems": return Basket(m, country, 0);
                 case "AddBasketItems": return AddToBasket(m, q);

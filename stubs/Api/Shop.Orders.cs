@@ -155,6 +155,52 @@ namespace IxtaLia.Api
             return order.Paid ? successUrl + (successUrl.Contains('?') ? "&" : "?") + "orderKey=" + number + "&paymentStatus=AUTHORISED" : failureUrl;
         }
 
+        /// <summary>
+        /// The post-login settings; the Barclays payment form's address, relative in the seed, is
+        /// this server's Barclays page.
+        /// </summary>
+        RalriLin.EntitiesV1.Settings.PostLoginSettings PostLoginSettings(string country, string baseUrl)
+        {
+            var settings = Newtonsoft.Json.JsonConvert.DeserializeObject<RalriLin.EntitiesV1.Settings.PostLoginSettings>(Newtonsoft.Json.JsonConvert.SerializeObject(seed.PostLoginSettings));
+            if (!string.IsNullOrEmpty(settings.barclaysFormActionUrl) && !settings.barclaysFormActionUrl.Contains("://"))
+            {
+                settings.barclaysFormActionUrl = baseUrl + country + "/" + settings.barclaysFormActionUrl;
+            }
+            return settings;
+        }
+
+        /// <summary>
+        /// Barclays' payment page for the form the app posts: the fields must carry the signature
+        /// of the shared secret (HMAC-SHA256 over the sorted names, then their values, joined by
+        /// ':' with '\' and ':' escaped). Its Pay link gives the page's answer.
+        /// </summary>
+        public string BarclaysPage(IDictionary<string, string> form)
+        {
+            var fields = new SortedDictionary<string, string>(form.Where(f => f.Key != "merchantSig").ToDictionary(f => f.Key, f => f.Value), StringComparer.Ordinal);
+            string signData = string.Join(":", fields.Keys.Concat(fields.Values).Select(v => (v ?? "").Replace("\\", "\\\\").Replace(":", "\\:")));
+            using (var hmac = new System.Security.Cryptography.HMACSHA256(Convert.FromHexString(seed.PostLoginSettings.barclaysSharedSecret)))
+            {
+                if (Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(signData))) != (form.TryGetValue("merchantSig", out string sig) ? sig : null))
+                {
+                    throw new ApiError(ErrorReasonCodes.InvalidRequest, "The payment form's signature is wrong.");
+                }
+            }
+            int number = int.Parse(fields.GetValueOrDefault("merchantReference") ?? "0");
+            var order = orders.FirstOrDefault(o => o.WebOrderNumber == number) ?? throw new ApiError(ErrorReasonCodes.NotFound, "There is no order " + number + ".", 404);
+            string amount = (decimal.Parse(fields.GetValueOrDefault("paymentAmount") ?? "0") / 100).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+            return "<html><body><h1>Barclaycard</h1><p>Order " + number + ": " + amount + " " + fields.GetValueOrDefault("currencyCode") + "</p><p>" + (order.Paid ? "Paid" : "Unpaid") + "</p><p><a href=\"barclays/result?merchantReference=" + number + "&resURL=" + Uri.EscapeDataString(fields.GetValueOrDefault("resURL") ?? "") + "\">Pay</a></p></body></html>";
+        }
+
+        /// <summary>
+        /// Where Barclays' page sends the shopper: the result address with the payment authorised
+        /// (and its reference) if the order is paid, else refused.
+        /// </summary>
+        public string BarclaysResult(int number, string resultUrl)
+        {
+            var order = orders.FirstOrDefault(o => o.WebOrderNumber == number) ?? throw new ApiError(ErrorReasonCodes.NotFound, "There is no order " + number + ".", 404);
+            return resultUrl + "?merchantReference=" + number + (order.Paid ? "&authResult=AUTHORISED&pspReference=PSP" + number : "&authResult=REFUSED");
+        }
+
         public string PaypalPage(string token)
         {
             var checkout = paypalCheckouts.GetValueOrDefault(token ?? "") ?? throw new ApiError(ErrorReasonCodes.NotFound, "There is no PayPal checkout " + token + ".", 404);
