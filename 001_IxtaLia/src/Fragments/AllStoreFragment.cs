@@ -637,13 +637,13 @@ namespace IxtaLia.Fragments
 			{
 				StoreDetailsData tempStorePlotter = new StoreDetailsData();
 				StoreDetail tempStore = new StoreDetail();
-				tempStore.Latitude = availableStoresResult[i].Latitude.ToString();
-				tempStore.Longitude = availableStoresResult[i].Longitude.ToString();
+				tempStore.Latitude = availableStoresResult[i].Latitude;
+				tempStore.Longitude = availableStoresResult[i].Longitude;
 				tempStore.StoreName = availableStoresResult[i].StoreName;
 				tempStorePlotter.Store = tempStore;
 
-				// Coordinates that print as "0" are treated as missing, and no marker is added for
-				// them.
+				// Coordinates that are "0" are treated as missing, and no marker is added for
+				// them (nor for a header row's placeholder, which has none: AddMarker skips it).
 				if (tempStorePlotter.Store.Latitude != "0" && tempStorePlotter.Store.Longitude != "0")
 				{
 					this.AddMarker(tempStorePlotter);
