@@ -270,6 +270,10 @@ namespace IxtaLia.Fragments
 
                 footerItems.Add(Common.GetStringResource(Activity, Resource.String.stores));
 
+                // The doorstep service's screen, where the settings offer the service.
+                if (IxtaLialication.Current.AppSettings.IsDoorstepServiceEnabled)
+                    footerItems.Add(Common.GetStringResource(Activity, Resource.String.doorstep_header));
+
                 if (IxtaLialication.Current.AppSettings.IsMyAccountEnabled)
                     footerItems.Add(Common.GetStringResource(Activity, Resource.String.my_account));
                 else
@@ -679,6 +683,10 @@ namespace IxtaLia.Fragments
                     {
                         footer.Click += OnStoresClicked;
                     }
+                    else if (item == Common.GetStringResource(activity, Resource.String.doorstep_header))
+                    {
+                        footer.Click += OnDoorstepClicked;
+                    }
                     else if (item == Common.GetStringResource(activity, Resource.String.repair))
                     {
                         footer.Click += OnRepairsTextClicked;
@@ -880,6 +888,15 @@ namespace IxtaLia.Fragments
                 dlDrawerLayout.CloseDrawer(rlDrawerContent);
             }
             Intent intent = new Intent(Application.Context, typeof(IxtaLia.Activities.AvailableStoresActivity));
+            StartActivity(intent);
+        }
+        public void OnDoorstepClicked(object sender, EventArgs e)
+        {
+            if (dlDrawerLayout.IsDrawerOpen(rlDrawerContent))
+            {
+                dlDrawerLayout.CloseDrawer(rlDrawerContent);
+            }
+            Intent intent = new Intent(Application.Context, typeof(IxtaLia.Activities.DoorstepActivity));
             StartActivity(intent);
         }
         public void OnAboutUsClicked(object sender, EventArgs e)
