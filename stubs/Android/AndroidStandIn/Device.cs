@@ -26,6 +26,7 @@ namespace AndroidStandIn
         static readonly Dictionary<Type, Service> services = new Dictionary<Type, Service>();
         static readonly List<Dialog> dialogs = new List<Dialog>();
         static readonly HashSet<string> granted = new HashSet<string>();
+        static bool refuseLocation;
         static readonly Dictionary<string, PreferencesFile> preferences = new Dictionary<string, PreferencesFile>();
         static int startId;
 
@@ -469,8 +470,8 @@ namespace AndroidStandIn
 
         // ---- permissions ----
 
-        // The permission dialog covers the activity: it pauses, hears the answer (all granted),
-        // and resumes.
+        // The permission dialog covers the activity: it pauses, hears the answer (all granted, but
+        // location when the person refuses it: RefuseLocation), and resumes.
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode, AndroidX.Fragment.App.Fragment fragment = null)
         {
             UiLooper.Instance.Post(() =>
@@ -480,11 +481,14 @@ namespace AndroidStandIn
                 {
                     Pause(activity);
                 }
+                bool refused;
                 lock (granted)
                 {
-                    granted.UnionWith(permissions);
+                    refused = refuseLocation && permissions.Any(IsLocation);
+                    refuseLocation &= !refused;
+                    granted.UnionWith(permissions.Where(p => !refused || !IsLocation(p)));
                 }
-                var results = permissions.Select(p => Permission.Granted).ToArray();
+                var results = permissions.Select(p => refused && IsLocation(p) ? Permission.Denied : Permission.Granted).ToArray();
                 if (fragment != null)
                 {
                     fragment.OnRequestPermissionsResult(requestCode, permissions, results);
@@ -498,6 +502,22 @@ namespace AndroidStandIn
                     Resume(activity);
                 }
             }, 0, null);
+        }
+
+        // The person refuses the app the phone's location: a location permission it holds is taken
+        // back, and its next request for one hears "Don't allow".
+        public static void RefuseLocation()
+        {
+            lock (granted)
+            {
+                granted.RemoveWhere(IsLocation);
+                refuseLocation = true;
+            }
+        }
+
+        static bool IsLocation(string permission)
+        {
+            return permission == Android.Manifest.Permission.AccessFineLocation || permission == Android.Manifest.Permission.AccessCoarseLocation;
         }
 
         public static bool IsGranted(string permission)

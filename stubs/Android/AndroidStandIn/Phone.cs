@@ -273,6 +273,14 @@ namespace AndroidStandIn
             Wait();
         }
 
+        // The person refuses the app the phone's location: it loses the permission, and its next
+        // request for it is answered "Don't allow".
+        public static void RefuseLocation()
+        {
+            Looper.ThrowCrash();
+            Device.RefuseLocation();
+        }
+
         // A barcode of text is held before the camera: the running preview sees it for a few frames.
         public static void Scan(string text)
         {
