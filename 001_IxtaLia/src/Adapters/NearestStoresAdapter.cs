@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
@@ -6,11 +7,13 @@ using Android.Widget;
 using IxtaLia.Activities;
 using IxtaLia.Helpers;
 using IxtaLia.Models;
+using WeekDays = RalriLin.EntitiesV1.Stores.WeekDays;
 
 namespace IxtaLia.Adapters
 {
     /// <summary>
-    /// Stores near a place with their distance. When the list is the stock of one box (the stock
+    /// Stores near a place with their distance and, where the list has them, today's opening
+    /// hours. When the list is the stock of one box (the stock
     /// locator's search) each row also shows the quantity in that store and, where the store
     /// takes reservations, a button to reserve it for collection. It fills the caller's own list,
     /// which the callers' map code reads too.
@@ -68,6 +71,17 @@ namespace IxtaLia.Adapters
             bool isKm = countryCode == "IN" || countryCode == "ES" || countryCode == "AU" || countryCode == "IC" || countryCode == "MX" || countryCode == "PT" || countryCode == "NL" || countryCode == "PL" || countryCode == "IT";
             view.FindViewById<TextView>(Resource.Id.txtStoreDistance).Text = Common.GetStringResource(context, Resource.String.clicknCollectBasket_Distance) + " " + ((double)store.Distance).AsDistance() + " " + Common.GetStringResource(context, isKm ? Resource.String.Unit_Km : Resource.String.Unit_Miles);
 
+            // The stores near a place come with their opening hours (the stock list has none).
+            TextView timingsTextView = view.FindViewById<TextView>(Resource.Id.txtStoreTimings);
+            timingsTextView.Visibility = store.Timings != null ? ViewStates.Visible : ViewStates.Gone;
+            if (store.Timings != null)
+            {
+                string open = Today(store.Timings.Open), close = Today(store.Timings.Close);
+                bool closed = string.IsNullOrEmpty(open) || string.IsNullOrEmpty(close) || open.ToLower() == "closed" || close.ToLower() == "closed";
+                timingsTextView.Text = closed ? Common.GetStringResource(context, Resource.String.text_closed)
+                    : Common.GetStringResource(context, Resource.String.nearest_store_open_today) + " " + open + " - " + close;
+            }
+
             TextView stockTextView = view.FindViewById<TextView>(Resource.Id.txtStoreStock);
             Button reserveButton = view.FindViewById<Button>(Resource.Id.btnReserve);
             stockTextView.Visibility = showStock ? ViewStates.Visible : ViewStates.Gone;
@@ -82,6 +96,20 @@ namespace IxtaLia.Adapters
                 }
             }
             return view;
+        }
+
+        static string Today(WeekDays days)
+        {
+            switch (DateTime.Today.DayOfWeek)
+            {
+                case DayOfWeek.Monday: return days?.Monday;
+                case DayOfWeek.Tuesday: return days?.Tuesday;
+                case DayOfWeek.Wednesday: return days?.Wednesday;
+                case DayOfWeek.Thursday: return days?.Thursday;
+                case DayOfWeek.Friday: return days?.Friday;
+                case DayOfWeek.Saturday: return days?.Saturday;
+                default: return days?.Sunday;
+            }
         }
     }
 }
