@@ -194,13 +194,16 @@ namespace IxtaLia.Api
         }
 
         /// <summary>
-        /// The country's stores within 50 km of the point, nearest first; none is error 1005.
+        /// The country's stores within 50 km of the point, nearest first, with their distance in
+        /// the country's unit (miles in the UK and Ireland, km elsewhere); none is error 1005.
         /// </summary>
         public List<(SeedStore Store, double Distance)> Nearest(string country, string latitude, string longitude, Func<SeedStore, bool> keep = null)
         {
+            bool miles = string.Equals(country, "UK", StringComparison.OrdinalIgnoreCase) || string.Equals(country, "IE", StringComparison.OrdinalIgnoreCase);
             var found = Stores(country).Where(s => keep == null || keep(s))
                 .Select(s => (Store: s, Distance: Distance(latitude, longitude, s)))
-                .Where(x => x.Distance <= 50).OrderBy(x => x.Distance).ToList();
+                .Where(x => x.Distance <= 50).OrderBy(x => x.Distance)
+                .Select(x => (x.Store, Distance: miles ? Math.Round(x.Distance / 1.60934, 1) : x.Distance)).ToList();
             if (found.Count == 0)
             {
                 throw new ApiError(ErrorReasonCodes.NoStores, "No stores were found near this place.");
