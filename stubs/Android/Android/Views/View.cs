@@ -243,9 +243,7 @@ namespace Android.Views
         }
 
         // A finger on the view: its touch listener sees DOWN and UP; unless it consumes them, the
-        // view takes the tap (a click, or what the widget does with it). A view that takes no touch
-        // (neither clickable nor focusable) leaves it to the view it sits in, as Android's touch
-        // dispatch does: a tap on a row's text reaches the row's click listener.
+        // view takes the tap (a click, or what the widget does with it).
         internal bool DispatchTap()
         {
             if (touchListener != null && (touchListener.OnTouch(this, new MotionEvent(MotionEventActions.Down)) | touchListener.OnTouch(this, new MotionEvent(MotionEventActions.Up))))
@@ -256,12 +254,7 @@ namespace Android.Views
             {
                 RequestFocus();
             }
-            bool taken = OnTap();
-            if (!taken && !Clickable && !Focusable && ParentGroup != null && ParentGroup.Enabled)
-            {
-                return ParentGroup.DispatchTap();
-            }
-            return taken;
+            return OnTap();
         }
 
         internal virtual bool OnTap()

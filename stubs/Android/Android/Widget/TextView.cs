@@ -294,17 +294,14 @@ namespace Android.Widget
 
     public class Button : TextView
     {
-        // A button takes touches (its style makes it clickable), even with no listener.
         public Button(Context context) : base(context)
         {
             Background = new Drawable();
-            Clickable = true;
         }
 
         public Button(Context context, IAttributeSet attrs) : base(context, attrs)
         {
             Background = new Drawable();
-            Clickable = true;
         }
     }
 }
