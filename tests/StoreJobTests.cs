@@ -35,7 +35,7 @@ namespace IxtaLia.Tests
             Phone.Location(51.50, -0.15);
             Phone.Row("activity_stores_tablayout", 1);
             string nearby = Phone.Screen();
-            Assert.Contains("\"London - Tottenham Court Road\"\n        txtStoreDistance TextView \"Distance 1.4 miles\"\n        txtStoreTimings TextView \"Open today ", nearby);
+            Assert.Matches("\"London - Tottenham Court Road\"\\s+txtStoreDistance TextView \"Distance 1.4 miles\"\\s+txtStoreTimings TextView \"Open today ", nearby);
             Assert.Contains("\"Distance 3.2 miles\"", nearby);
             Assert.DoesNotContain("Manchester", nearby);
 
@@ -145,7 +145,7 @@ namespace IxtaLia.Tests
             string store = Phone.Screen();
             Assert.Contains("tv_subTitle TextView \"London - Tottenham Court Road\"", store);
             Assert.Contains("text_post_code TextView \"W1T 1BJ\"", store);
-            Assert.Contains("tvDayText TextView \"Sunday\"\n      tvDayTimeText TextView \"11:00    -    17:00\"", store);
+            Assert.Matches("tvDayText TextView \"Sunday\"\\s+tvDayTimeText TextView \"11:00    -    17:00\"", store);
             Assert.Contains("\"Distance to branch 0.2 Miles (0.32 Km)\"", store);
             Assert.Contains("markers: [0] \"Webu store: London - Tottenham Court Road\" (51.5166,-0.1309)", store);
             Assert.Contains("page=\"This store buys and sells phones.\"", store);
@@ -185,7 +185,8 @@ namespace IxtaLia.Tests
             Phone.Type("search_text", "Watford");
             Phone.Key("search_text", "enter");
             string none = Phone.Screen();
-            Assert.Contains("ll_data_NoStore", none);
+            Assert.Contains("\"No store near this place offers doorstep delivery.\"", none);
+            Assert.DoesNotContain("We deliver within", none);
             Assert.DoesNotContain("storeNameText", none);
 
             // The phone's own place: the location button asks once for the permission, then
