@@ -121,7 +121,9 @@ namespace IxtaLia.Tests
             Assert.DoesNotContain("Manchester", stock);
 
             Phone.Row("listViewNestestStores", 0, "btnReserve");
-            Assert.Contains("\"Pick up in store - London - Tottenham Court Road\"", Phone.Screen());
+            Phone.Tap("txt_subheader2", "London - Tottenham Court Road");
+            Assert.Contains("\"22 Tottenham Court Road\"", Phone.Screen());
+            Phone.Back();
             Phone.Type("contactET", "0207");
             Phone.Tap("btnClicknCollect");
             Assert.Contains("toast: \"A phone number has at least 10 digits.\"", Phone.Screen());
