@@ -13,10 +13,10 @@ namespace IxtaLia.Adapters
 {
     /// <summary>
     /// Stores near a place with their distance and, where the list has them, today's opening
-    /// hours. When the list is the stock of one box (the stock
-    /// locator's search) each row also shows the quantity in that store and, where the store
-    /// takes reservations, a button to reserve it for collection. It fills the caller's own list,
-    /// which the callers' map code reads too.
+    /// hours. When the list is the stock of one box (the stock locator's search) each row also
+    /// shows the quantity in that store and, where the store takes reservations, a button to
+    /// reserve it for collection. It fills the caller's own list, which the callers' map code
+    /// reads too.
     /// </summary>
     public class NearestStoresAdapter : BaseAdapter<NearestStore>
     {
