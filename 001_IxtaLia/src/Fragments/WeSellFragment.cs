@@ -886,11 +886,14 @@ namespace IxtaLia.Fragments
                 else if (IxtaLialication.Current.AppSettings.OrderDeliveryChargeIncurred > 0)
                 {
                     // An exemption of 0 means the order charge always applies. Otherwise it
-                    // applies only below the exemption amount. If neither branch runs,
-                    // DeliveryCharge keeps its previous value.
+                    // applies only below the exemption amount; from it on, delivery is free.
                     if (weSellBasketData.SellCost < IxtaLialication.Current.AppSettings.OrderDeliveryExemption || IxtaLialication.Current.AppSettings.OrderDeliveryExemption == 0)
                     {
                         weSellBasketData.DeliveryCharge = IxtaLialication.Current.AppSettings.OrderDeliveryChargeIncurred;
+                    }
+                    else
+                    {
+                        weSellBasketData.DeliveryCharge = 0;
                     }
                 }
                 // The box-flag checks only apply when click-and-collect is off. With
