@@ -1,0 +1,247 @@
+using System;
+using System.Linq;
+using AndroidStandIn;
+using GarvaNo;
+using IxtaLia.Activities;
+using IxtaLia.Activities.MyAccount;
+using IxtaLia.Helpers;
+using RalriLin.Entities;
+using RalriLin.EntitiesV1;
+using RalriLin.RepositoriesV1;
+using Xunit;
+
+namespace IxtaLia.Tests
+{
+    /// <summary>
+    /// The baskets: a box bought (delivered or collected, quantities within the settings'
+    /// limits, the delivery charge under the threshold), a box sold (cash or voucher values,
+    /// the minimum amount), and saved for later; as a guest on the phone and as a member on the
+    /// server.
+    /// </summary>
+    public class BasketJobTests
+    {
+        [Fact]
+        public void AGuestsBuyBasketListsItsBoxesWithTotalsAndAsksToSignInAtCheckout()
+        {
+            try
+            {
+                TestShop.StartAppToHome();
+                Shopper.Add("switch", "Super Mario Odyssey (Switch)", buy: true);
+                Shopper.Add("switch", "Nintendo Switch OLED Console, White", buy: true);
+                Shopper.OpenBasket(Shopper.BuyTab);
+                string basket = Phone.Screen();
+                Assert.Contains("Buy (2)", basket);
+                Assert.Contains("\"Super Mario Odyssey (Switch)\"", basket);
+                Assert.Contains("txtViewGrandTotal TextView \"£276.00\"", basket);
+
+                Phone.Tap("btnCheckoutNow");
+                Assert.IsType<UserSignInSignUpActivity>(Phone.Front);
+            }
+            finally
+            {
+                Shopper.Leave();
+            }
+        }
+
+        [Fact]
+        public void TheBuyBasketKeepsQuantitiesInTheLimitsAndChargesDeliveryUnderTheThreshold()
+        {
+            try
+            {
+                TestShop.StartAppToHome();
+                Shopper.Add("switch", "Super Mario Odyssey (Switch)", buy: true);
+                Shopper.OpenBasket(Shopper.BuyTab);
+                Assert.Contains("txtViewShipping TextView \"£3.99\"", Phone.Screen());
+
+                // Two copies pass the £50 threshold: delivery is free.
+                Phone.Row("weSellRecyclerView", 1, "tvAddQuantity");
+                Assert.Contains("BoxQuantity EditText \"2\"", Phone.Screen());
+                Assert.Contains("txtViewShipping TextView \"£0.00\"", Phone.Screen());
+                Assert.Contains("txtViewGrandTotal TextView \"£54.00\"", Phone.Screen());
+
+                // Nine is over the settings' five a box: refused, the quantity stays.
+                Phone.Type("BoxQuantity", "9");
+                Phone.Key("BoxQuantity", "enter");
+                Assert.Contains("BoxQuantity EditText \"2\"", Phone.Screen());
+                Assert.Equal(2, App.Database.GetBasketObjects((int)Mode.WeSell).Single().Quantity);
+
+                // Removed after the question.
+                Phone.Row("weSellRecyclerView", 1, "tvDeleteQuantity");
+                Phone.Row("weSellRecyclerView", 1, "BoxImgDelete");
+                Phone.Dialog("Yes");
+                Assert.Empty(App.Database.GetBasketObjects((int)Mode.WeSell));
+                Assert.Contains("Buy (0)", Phone.Screen());
+            }
+            finally
+            {
+                Shopper.Leave();
+            }
+        }
+
+        [Fact]
+        public void TheSellBasketShowsCashAndVoucherValuesAndKeepsItsRules()
+        {
+            try
+            {
+                TestShop.StartAppToHome();
+                Shopper.Add("phone", "Apple iPhone 13 128GB Black, Unlocked", buy: false);
+                Shopper.Add("phone", "Samsung Galaxy S21 128GB Grey, Unlocked", buy: false);
+                Shopper.OpenBasket(Shopper.SellTab);
+                Assert.Contains("row_sellcartfooter_txtCashTotal TextView \"£460.00\"", Phone.Screen());
+                Assert.Contains("row_sellcartfooter_txtVoucherTotal TextView \"£530.00\"", Phone.Screen());
+
+                Phone.Row("lanraNiaRecyclerView", 0, "addquantity");
+                Assert.Contains("row_sellcartfooter_txtCashTotal TextView \"£760.00\"", Phone.Screen());
+                Phone.Type("box_quantity_textview", "7");
+                Phone.Key("box_quantity_textview", "enter");
+                Assert.Equal(2, App.Database.GetBasketObjects((int)Mode.LanraNia).Single(b => b.BoxId == "SAPL13X128B").Quantity);
+
+                Phone.Row("lanraNiaRecyclerView", 1, "boximgdelete_view");
+                Phone.Dialog("OK");
+                Assert.Contains("Sell (2)", Phone.Screen());
+
+                // Below the shop's minimum cash amount, checkout is refused.
+                IxtaLialication.Current.AppSettings.LanraniaMinimumBasketCashAmount = 1000;
+                Phone.Tap("btnCheckoutNow");
+                Assert.Contains("£1000", Phone.Screen());
+                Phone.Dialog("OK");
+                IxtaLialication.Current.AppSettings.LanraniaMinimumBasketCashAmount = 0;
+                Phone.Tap("btnCheckoutNow");
+                Assert.IsType<UserSignInSignUpActivity>(Phone.Front);
+            }
+            finally
+            {
+                Shopper.Leave();
+            }
+        }
+
+        [Fact]
+        public void AMembersBoxesGoToSaveForLaterAndBackToEitherBasket()
+        {
+            try
+            {
+                TestShop.StartAppToHome();
+                string email = Shopper.NewMember();
+                Shopper.SignIn(email);
+                Shopper.Add("phone", "Apple iPhone 13 128GB Black, Unlocked", buy: true);
+                Shopper.Add("phone", "Samsung Galaxy S21 128GB Grey, Unlocked", buy: false);
+                Shopper.OpenBasket(Shopper.BuyTab);
+                Phone.Row("weSellRecyclerView", 1, "rlSaveforlaterLayout");
+                Phone.Row("tabLayoutNormal", Shopper.SellTab);
+                Phone.Row("lanraNiaRecyclerView", 0, "saveforlaterlayout");
+                Assert.Contains("[Sell (0)]", Phone.Screen());
+
+                Phone.Row("tabLayoutNormal", Shopper.SavedTab);
+                string saved = Phone.Screen();
+                Assert.Contains("\"Apple iPhone 13 128GB Black, Unlocked\"", saved);
+                Assert.Contains("\"Samsung Galaxy S21 128GB Grey, Unlocked\"", saved);
+
+                // The Samsung back to the sell basket, the iPhone taken off the list.
+                Phone.Row("itemRecycleView", Shopper.RowOf("itemRecycleView", "box_name", "Samsung Galaxy S21 128GB Grey, Unlocked"), "buy_sell_price_button");
+                Phone.Row("itemRecycleView", 0, "img_heart");
+                Assert.DoesNotContain("box_name", Phone.Screen());
+                Assert.Contains("[Sell (1)]", Phone.Screen());
+                var basket = (RalriLin.Messages.Checkout.Basket.BasketData)Shopper.Server("GetBasketItems", new { Mode = 0 });
+                Assert.Equal("SSAMS21X128G", basket.LanraNiaItems.BasketItems.Single().BoxId);
+                Assert.Empty(basket.WeSellItems.BasketItems);
+            }
+            finally
+            {
+                Shopper.Leave();
+            }
+        }
+    }
+
+    /// <summary>
+    /// A shopper's part in the basket and checkout tests: members of the test's own (their
+    /// baskets change on the server), with an address, registered through the data layer and
+    /// signed in through the screens; boxes added from the search results; the basket's tabs;
+    /// and, at the end, the phone's preferences, local basket and saved boxes cleared (the app
+    /// keeps them in singletons that outlive the test's phone).
+    /// </summary>
+    static class Shopper
+    {
+        public const string Password = "secret9";
+        public const int SellTab = 0, SavedTab = 1, BuyTab = 2;
+        static string signedIn;
+
+        public static string NewMember()
+        {
+            string email = "s" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@mail.example";
+            var address = new Address { Name = "Sam Shopper", AddressLine1 = "1 High Street", Town = "London", County = "London", Postcode = "W1T 1AA", Country = "UK" };
+            UserRepository.RegisterNewUser(new RalriLin.Member { FirstName = "Sam", Surname = "Shopper", Email = email, TitleId = 2, AcceptAgreement = 1, Address = address }, Password).GetAwaiter().GetResult();
+            return email;
+        }
+
+        public static void SignIn(string email)
+        {
+            Phone.Menu("action_user");
+            Phone.Type("text_email_id", email);
+            Phone.Type("text_password", Password);
+            Phone.Tap("sign_in_button");
+            signedIn = email;
+        }
+
+        // A task of the signed-in member on the server, to read what the screens left there.
+        public static object Server(string task, object param)
+        {
+            var tokens = new OAuthTokens(signedIn);
+            return RalriLin.Common.MemberTasks.Perform(task, Newtonsoft.Json.Linq.JObject.FromObject(param), tokens).GetAwaiter().GetResult();
+        }
+
+        // Searches and adds the box of that name to the buy basket (its row's sell button: the
+        // shop sells) or to the sell basket.
+        public static void Add(string query, string box, bool buy)
+        {
+            Phone.Menu("action_search");
+            Phone.Type("SearchText", query);
+            Phone.Key("SearchText", "enter");
+            if (Phone.Screen().Contains("rlOverlay"))
+            {
+                Phone.Tap("rlOverlay");
+            }
+            Phone.Row("SearchRecyclerView", RowOf("SearchRecyclerView", "txt_name", box), buy ? "btn_prices_sell_button" : "btn_prices_buy_button");
+        }
+
+        // The row of a list whose view shows that text.
+        public static int RowOf(string list, string view, string text)
+        {
+            string shown = Phone.Screen().Split(" " + list + " ")[1];
+            string before = shown.Substring(0, shown.IndexOf(view + " TextView \"" + text + "\"", StringComparison.Ordinal));
+            return int.Parse(before.Substring(before.LastIndexOf('[') + 1).Split(']')[0]);
+        }
+
+        public static void OpenBasket(int tab)
+        {
+            Phone.Menu("action_basket");
+            if (Phone.Front is Activities.OnBoarding.BasketSaveforlaterOnboardingActivity)
+            {
+                Phone.Tap("onBoardingNextBtn");
+            }
+            Assert.IsType<BasketActivity>(Phone.Front);
+            Phone.Row("tabLayoutNormal", tab);
+        }
+
+        public static void Leave()
+        {
+            signedIn = null;
+            PreferenceHelper.With(Phone.Front).Clear();
+            App.Database.ClearBasket();
+            App.Database.DeleteAllSaveForLaterItem();
+        }
+
+        sealed class OAuthTokens : RalriLin.Common.IAccessTokenSource
+        {
+            readonly string email;
+
+            public OAuthTokens(string email)
+            {
+                this.email = email;
+            }
+
+            public async System.Threading.Tasks.Task<string> GetAccessToken() => (await RalriLin.OAuth.OAuthRepository.GetNewAccessToken(email, Password, "id", "secret", "password")).AccessToken;
+
+            public System.Threading.Tasks.Task<string> RefreshAccessToken() => GetAccessToken();
+        }
+    }
+}
