@@ -75,7 +75,9 @@ namespace IxtaLia.Activities
             var cachedSettings = PreferenceHelper.With(this).GetString("appSettings", null);
             if (!string.IsNullOrEmpty(cachedSettings))
             {
-                var appSettings = AppSetting.DeserailizeAppSettings(cachedSettings);
+                // The copy was written with JsonConvert, under the properties' own names, which
+                // DeserailizeAppSettings (made for the server's keys) passes over in part.
+                var appSettings = Newtonsoft.Json.JsonConvert.DeserializeObject<AppSetting>(cachedSettings);
                 if (appSettings != null)
                 {
                     IxtaLialication.Current.AppSettings = appSettings;
