@@ -27,12 +27,12 @@ namespace IxtaLia.Tests
             {
                 TestShop.StartAppToHome();
                 Shopper.Add("switch", "Super Mario Odyssey (Switch)", buy: true);
-                Shopper.Add("switch", "Nintendo Switch OLED Console, White", buy: true);
+                Shopper.Add("galaxy", "Samsung Galaxy Tab A8 32GB Grey, WiFi", buy: true);
                 Shopper.OpenBasket(Shopper.BuyTab);
                 string basket = Phone.Screen();
                 Assert.Contains("Buy (2)", basket);
                 Assert.Contains("\"Super Mario Odyssey (Switch)\"", basket);
-                Assert.Contains("txtViewGrandTotal TextView \"£276.00\"", basket);
+                Assert.Contains("txtViewGrandTotal TextView \"£126.00\"", basket);
 
                 Phone.Tap("btnCheckoutNow");
                 Assert.IsType<UserSignInSignUpActivity>(Phone.Front);
@@ -226,7 +226,7 @@ namespace IxtaLia.Tests
         {
             signedIn = null;
             PreferenceHelper.With(Phone.Front).Clear();
-            App.Database.ClearBasket();
+            App.Database.ClearBasketItem();
             App.Database.DeleteAllSaveForLaterItem();
         }
 
