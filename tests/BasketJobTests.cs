@@ -125,6 +125,7 @@ namespace IxtaLia.Tests
                 Shopper.SignIn(email);
                 Shopper.Add("phone", "Apple iPhone 13 128GB Black, Unlocked", buy: true);
                 Shopper.Add("phone", "Samsung Galaxy S21 128GB Grey, Unlocked", buy: false);
+                Shopper.Server("AddToFavouriteBoxes", new { BoxId = "[\"SPS5DISC825\"]" });
                 Shopper.OpenBasket(Shopper.BuyTab);
                 Phone.Row("weSellRecyclerView", 1, "rlSaveforlaterLayout");
                 Phone.Row("tabLayoutNormal", Shopper.SellTab);
@@ -136,10 +137,14 @@ namespace IxtaLia.Tests
                 Assert.Contains("\"Apple iPhone 13 128GB Black, Unlocked\"", saved);
                 Assert.Contains("\"Samsung Galaxy S21 128GB Grey, Unlocked\"", saved);
 
+                // The console is out of stock: it cannot be bought, and that does not stop the next move.
+                Phone.Row("itemRecycleView", Shopper.RowOf("itemRecycleView", "box_name", "Sony PlayStation 5 Console, 825GB, Disc"), "sell_buy_price_button");
+                Assert.Contains("toast: \"" + Phone.Front.GetString(Resource.String.itemOutofStock) + "\"", Phone.Screen());
+
                 // The Samsung back to the sell basket, the iPhone taken off the list.
                 Phone.Row("itemRecycleView", Shopper.RowOf("itemRecycleView", "box_name", "Samsung Galaxy S21 128GB Grey, Unlocked"), "buy_sell_price_button");
-                Phone.Row("itemRecycleView", 0, "img_heart");
-                Assert.DoesNotContain("box_name", Phone.Screen());
+                Phone.Row("itemRecycleView", Shopper.RowOf("itemRecycleView", "box_name", "Apple iPhone 13 128GB Black, Unlocked"), "img_heart");
+                Assert.DoesNotContain("\"Apple iPhone 13 128GB Black, Unlocked\"", Phone.Screen());
                 Assert.Contains("[Sell (1)]", Phone.Screen());
                 var basket = (RalriLin.Messages.Checkout.Basket.BasketData)Shopper.Server("GetBasketItems", new { Mode = 0 });
                 Assert.Equal("SSAMS21X128G", basket.LanraNiaItems.BasketItems.Single().BoxId);
