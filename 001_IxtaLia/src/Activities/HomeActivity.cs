@@ -102,6 +102,11 @@ namespace IxtaLia.Activities
             FindControls();
             InitVariables(this);
             SetupActivity();
+            // The announcement needs the static context that FindControls set.
+            if (IxtaLialication.Current.AppSettings.IsAnnouncementToBeShown)
+            {
+                GetAnnouncementData();
+            }
             CheckOnBoardingRequired(this);
         }
 
