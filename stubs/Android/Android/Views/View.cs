@@ -416,6 +416,12 @@ namespace Android.Views
             Enabled = attrs.GetBool("enabled", true);
             Clickable |= attrs.GetBool("clickable", false);
             Focusable |= attrs.GetBool("focusable", false);
+            // A view given android:background has one (a colour or a drawable); others keep their
+            // own (a button's) or none.
+            if (attrs.Get("background") != null)
+            {
+                Background = new Drawable();
+            }
         }
 
         // The screen dump's words for this view's state (text, checked...); none by default.
