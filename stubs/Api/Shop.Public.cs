@@ -28,7 +28,10 @@ namespace IxtaLia.Api
             int superCatId = (int?)q["SuperCatId"] ?? 0;
             var storeIds = q["StoreIds"]?.ToObject<List<int>>()?.Where(id => id > 0).ToList() ?? new List<int>();
             int minPrice = (int?)q["MinPrice"] ?? 0, maxPrice = (int?)q["MaxPrice"] ?? 0;
-            var chosen = q["Attributes"]?.ToObject<Dictionary<string, List<string>>>() ?? new Dictionary<string, List<string>>();
+            // The app sends the chosen values under the attribute's id, as the facets gave it.
+            var attributeNames = AttributeNames();
+            var chosen = (q["Attributes"]?.ToObject<Dictionary<string, List<string>>>() ?? new Dictionary<string, List<string>>())
+                .ToDictionary(a => int.TryParse(a.Key, out int id) && id >= 1 && id <= attributeNames.Count ? attributeNames[id - 1] : a.Key, a => a.Value);
 
             var found = seed.Boxes.Where(b =>
                     (text.Length == 0 || b.BoxName.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0
@@ -71,9 +74,9 @@ namespace IxtaLia.Api
                 Facets = new SearchFacets
                 {
                     AttributeInfo = found.Where(b => b.Attributes != null).SelectMany(b => b.Attributes).GroupBy(a => a.Key)
-                        .Select((g, i) => new AttributeInfo
+                        .Select(g => new AttributeInfo
                         {
-                            AttributeId = i + 1,
+                            AttributeId = attributeNames.IndexOf(g.Key) + 1,
                             AttributeFriendlyName = g.Key,
                             AttributeValue = g.Select(a => a.Value).Distinct().ToList(),
                             AttributeValuesInfo = g.GroupBy(a => a.Value).Select(v => new AttributeValueInfo { AttributeValue = v.Key, Count = v.Count() }).ToList()
@@ -82,6 +85,13 @@ namespace IxtaLia.Api
                         .Select(g => new FacetCategory { CategoryId = g.Key, CategoryName = CategoryOf(g.First()).CategoryFriendlyName, Count = g.Count() }).ToList()
                 }
             };
+        }
+
+        // The attribute names of the whole catalogue, in a fixed order: an attribute's id is its
+        // place here (from 1), whatever the search found.
+        List<string> AttributeNames()
+        {
+            return seed.Boxes.Where(b => b.Attributes != null).SelectMany(b => b.Attributes.Keys).Distinct().ToList();
         }
 
         public List<PredictiveSearchItem> Suggest(string text)
