@@ -17,7 +17,8 @@ namespace IxtaLia.Api
     public partial class Shop
     {
         /// <summary>
-        /// The boxes matching the text, categories (1: all), super-category (0: all), stock,
+        /// The boxes matching the text (in the name or category, or the whole box id: a scanned
+        /// barcode), categories (1: all), super-category (0: all), stock,
         /// stores (-1: all), price bounds (0: none) and chosen attribute values; the facets and
         /// price range of the matches; one page in the asked order. No match is error 1043.
         /// </summary>
@@ -35,6 +36,7 @@ namespace IxtaLia.Api
 
             var found = seed.Boxes.Where(b =>
                     (text.Length == 0 || b.BoxName.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0
+                        || string.Equals(b.BoxId, text.Trim(), StringComparison.OrdinalIgnoreCase)
                         || CategoryOf(b).CategoryFriendlyName.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
                     && (categoryIds.Count == 0 || categoryIds.Contains(b.CategoryId))
                     && (superCatId == 0 || SuperCategoryOf(b).SuperCatId == superCatId)
