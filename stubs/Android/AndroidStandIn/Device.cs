@@ -61,7 +61,7 @@ namespace AndroidStandIn
         // The app's process starts: its resources, its Application (OnCreate), then its launcher.
         // Started again, the old process is gone first, as when Android kills it: its activities,
         // dialogs, receivers and services go without a word (granted permissions and the
-        // preference files stay).
+        // preference files stay). Another data folder is another phone: nothing is granted there.
         public static void Boot(Assembly app, string dataDir)
         {
             stack.Clear();
@@ -92,6 +92,13 @@ namespace AndroidStandIn
             PhoneLocation.Reset();
             Android.Hardware.Camera.Reset();
             Xamarin.Essentials.Accelerometer.Reset();
+            if (DataDir != dataDir)
+            {
+                lock (granted)
+                {
+                    granted.Clear();
+                }
+            }
             DataDir = dataDir;
             Resources = new AppResources(app);
             var types = app.GetTypes();
