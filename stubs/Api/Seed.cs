@@ -23,6 +23,10 @@ namespace IxtaLia.Api
         public PreLoginSettings PreLoginSettings { get; set; }
         public PostLoginSettings PostLoginSettings { get; set; }
         public Dictionary<string, string> CurrencySymbols { get; set; }
+        /// <summary>
+        /// The settings a country has otherwise than the shared PreLoginSettings, by country.
+        /// </summary>
+        public Dictionary<string, Newtonsoft.Json.Linq.JObject> CountrySettings { get; set; }
         public List<SuperCategory> SuperCategories { get; set; }
         public List<ProductLine> ProductLines { get; set; }
         public List<Category> Categories { get; set; }

@@ -249,11 +249,17 @@ namespace IxtaLia.Api
         public int StockOf(string boxId, int storeId) => Box(boxId).Stock != null && Box(boxId).Stock.TryGetValue(storeId, out int n) ? n : 0;
 
         /// <summary>
-        /// The settings of a country: the shared ones with the country's currency.
+        /// The settings of a country: the shared ones, with the country's own where it has them
+        /// (CountrySettings), and the country's currency.
         /// </summary>
         public RalriLin.EntitiesV1.Settings.PreLoginSettings PreLoginSettings(string country)
         {
-            var settings = Newtonsoft.Json.JsonConvert.DeserializeObject<RalriLin.EntitiesV1.Settings.PreLoginSettings>(Newtonsoft.Json.JsonConvert.SerializeObject(seed.PreLoginSettings));
+            var shared = Newtonsoft.Json.Linq.JObject.FromObject(seed.PreLoginSettings);
+            if (seed.CountrySettings != null && seed.CountrySettings.TryGetValue(country.ToLowerInvariant(), out var own))
+            {
+                shared.Merge(own);
+            }
+            var settings = shared.ToObject<RalriLin.EntitiesV1.Settings.PreLoginSettings>();
             settings.CurrencySymbol = seed.CurrencySymbols.TryGetValue(country, out string symbol) ? symbol : settings.CurrencySymbol;
             return settings;
         }
