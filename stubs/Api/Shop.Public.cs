@@ -142,7 +142,8 @@ namespace IxtaLia.Api
                     Latitude = s.Latitude,
                     Longitude = s.Longitude,
                     IsAvailableForCollection = box.Stock[s.StoreId] > 0,
-                    IsAvailableForCollectionBeta = (box.Stock[s.StoreId] > 0).ToString()
+                    // The app reads it as the number that may be reserved (0: none).
+                    IsAvailableForCollectionBeta = box.Stock[s.StoreId].ToString()
                 }).ToList();
         }
 
