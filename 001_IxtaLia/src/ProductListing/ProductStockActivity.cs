@@ -1437,8 +1437,10 @@ namespace IxtaLia.ProductListing
                             // these results have no coordinates.
                             store1.Name = Html.FromHtml(item.StoreName).ToString();
                             store1.StoreId = item.StoreId;
-                            store1.Quantity = item.QuantityOnHand;
-                            store1.IsAvailableForCollectionBeta = item.IsAvailableForCollectionBeta;
+                            // The entity's count and flag are a number and a yes/no, while the
+                            // row takes text: the count, and the count that may be reserved.
+                            store1.Quantity = item.QuantityOnHand.ToString();
+                            store1.IsAvailableForCollectionBeta = (item.IsAvailableForCollectionBeta ? item.QuantityOnHand : 0).ToString();
                             store1.IsAvailableForCollection = item.IsAvailableForCollection;
 
                             searchByLatLongstoreList.Add(store1);
