@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -9,6 +11,7 @@ using Android.Widget;
 using IxtaLia.Helpers;
 using IxtaLia.ProductListing;
 using Newtonsoft.Json;
+using RalriLin.RepositoriesV1;
 
 namespace IxtaLia.Activities
 {
@@ -52,6 +55,38 @@ namespace IxtaLia.Activities
 
             checkStockBtn = FindViewById<Button>(Resource.Id.checkStockBtn);
             DisplayProduct();
+            if (product.SellPrice == 0 && product.CashPrice == 0 && product.ExchangePrice == 0)
+            {
+                LoadDetails();
+            }
+        }
+
+        /// <summary>
+        /// A box that came with its id alone (a notification, a search suggestion) has no prices
+        /// yet: its short details are asked for and shown.
+        /// </summary>
+        async void LoadDetails()
+        {
+            try
+            {
+                var details = (await UserRepository.getBoxesShortDetails(new List<string> { product.BoxId }))?.FirstOrDefault();
+                if (details == null)
+                {
+                    return;
+                }
+                product.BoxName = details.BoxName;
+                product.CategoryName = details.CategoryName;
+                product.CategoryFriendlyName = details.CategoryFriendlyName;
+                product.SuperCatName = details.SuperCatName;
+                product.SellPrice = details.SellPrice;
+                product.CashPrice = details.CashPrice;
+                product.ExchangePrice = details.ExchangePrice;
+                DisplayProduct();
+            }
+            catch (Exception e)
+            {
+                Common.TrackError(e);
+            }
         }
 
         protected override void OnResume()
@@ -93,6 +128,7 @@ namespace IxtaLia.Activities
             string superCategory = product.SuperCatFriendlyName ?? product.SuperCatName;
             if (!string.IsNullOrEmpty(superCategory))
             {
+                categoryTextView.Visibility = ViewStates.Visible;
                 categoryTextView.SetText(Html.FromHtml("<b>" + superCategory + "</b> / " + product.CategoryFriendlyName), TextView.BufferType.Normal);
             }
             else
@@ -129,6 +165,7 @@ namespace IxtaLia.Activities
             TextView priceTextView = FindViewById<TextView>(viewId);
             if (price > 0)
             {
+                priceTextView.Visibility = ViewStates.Visible;
                 priceTextView.Text = GetResource(labelId) + " " + price.AsString();
             }
             else
