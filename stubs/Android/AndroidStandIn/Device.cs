@@ -538,7 +538,15 @@ namespace AndroidStandIn
             }
         }
 
+        // The app's preferences of this name, as a handle that always reaches the store of the
+        // phone now running: one the app keeps in a static field across a restart (its
+        // PreferenceHelper) reads and writes the current store, as a new process would.
         public static ISharedPreferences Preferences(string name)
+        {
+            return new PreferencesOf(name);
+        }
+
+        internal static PreferencesFile PreferencesFile(string name)
         {
             lock (preferences)
             {

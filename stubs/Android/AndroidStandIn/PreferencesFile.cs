@@ -1,6 +1,7 @@
 // The stand-in phone's SharedPreferences: one named store of typed values, kept in a JSON file
 // under the app's data folder (shared_prefs/<name>.json) so that it outlives a restart. Reading a
-// key as another type than it was written throws ClassCastException, as on Android.
+// key as another type than it was written throws ClassCastException, as on Android. The app holds a
+// handle (PreferencesOf) that reaches the store of the phone now running.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -191,6 +192,52 @@ namespace AndroidStandIn
             {
                 Commit();
             }
+        }
+    }
+
+    // The app's handle on a named store: each call goes to the store of the phone now running.
+    internal sealed class PreferencesOf : Java.Lang.Object, ISharedPreferences
+    {
+        readonly string name;
+
+        public PreferencesOf(string name)
+        {
+            this.name = name;
+        }
+
+        ISharedPreferences Store
+        {
+            get { return Device.PreferencesFile(name); }
+        }
+
+        public bool Contains(string key)
+        {
+            return Store.Contains(key);
+        }
+
+        public string GetString(string key, string defValue)
+        {
+            return Store.GetString(key, defValue);
+        }
+
+        public int GetInt(string key, int defValue)
+        {
+            return Store.GetInt(key, defValue);
+        }
+
+        public long GetLong(string key, long defValue)
+        {
+            return Store.GetLong(key, defValue);
+        }
+
+        public bool GetBoolean(string key, bool defValue)
+        {
+            return Store.GetBoolean(key, defValue);
+        }
+
+        public ISharedPreferencesEditor Edit()
+        {
+            return Store.Edit();
         }
     }
 }
