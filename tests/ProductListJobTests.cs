@@ -39,7 +39,7 @@ namespace IxtaLia.Tests
             Assert.IsType<ProductListActivity>(Phone.Front);
             string list = Phone.Screen();
             Assert.Contains("smartphones (5)", list);
-            Assert.Contains("£429.00", list);
+            Assert.True(list.Contains("£429.00"), list);
 
             // Price low to high: the Nokia (£35) comes first.
             Phone.Tap("sortLinearLayout");
@@ -70,9 +70,6 @@ namespace IxtaLia.Tests
         public void OutOfStockButtonsAndThePriceRequestFollowTheBox()
         {
             TestShop.StartAppToHome();
-            SearchFor("nokia");
-            // One result opens the product page; the list shows it once sorted by the filter.
-            Phone.Back();
             SearchFor("smartphones");
             string nokia = Phone.Screen().Split("[4]")[1];
             Assert.Contains("txt_status_container", nokia);
@@ -87,18 +84,18 @@ namespace IxtaLia.Tests
             Phone.Row("SearchRecyclerView", 4, "linear_prices_request_price");
             Phone.Type("etEmail", "bob-at-mail");
             Phone.Tap("btnSend");
-            Assert.Contains("toast: \"Emailformaterr\"", Phone.Screen());
+            Assert.Contains(Phone.Front.GetString(Resource.String.emailformaterr), Phone.Screen());
             Phone.Type("etEmail", "bob@mail.example");
             Phone.Tap("btnSend");
-            Assert.Contains("toast: \"Submit a request success\"", Phone.Screen());
+            Assert.Contains(Phone.Front.GetString(Resource.String.submitARequestSuccess), Phone.Screen());
         }
 
         [Fact]
         public void AMembersBoxGoesToTheServerBasket()
         {
             string email = "list-" + Guid.NewGuid().ToString("N") + "@mail.example";
-            UserRepository.RegisterNewUser(new Member { Email = email, FirstName = "Lis", AcceptAgreement = 1 }, "secret9").GetAwaiter().GetResult();
             TestShop.StartAppToHome();
+            UserRepository.RegisterNewUser(new Member { Email = email, FirstName = "Lis", AcceptAgreement = 1 }, "secret9").GetAwaiter().GetResult();
             Phone.Menu("action_user");
             Phone.Type("text_email_id", email);
             Phone.Type("text_password", "secret9");
