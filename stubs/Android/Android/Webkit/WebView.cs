@@ -3,7 +3,7 @@
 // WebViewClient (ShouldOverrideUrlLoading, OnPageStarted, OnPageFinished, errors); any other address
 // is only recorded as the page asked for. HTML given to LoadData/LoadDataWithBaseURL is kept. The
 // screen dump shows the page's text; the host can follow a link of it (Phone.Tap with the link's
-// text). No script runs.
+// text). No script runs, but that of a page using the reCAPTCHA stand-in (Recaptcha.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -281,8 +281,18 @@ namespace Android.Webkit
                 Url = url;
                 client.OnPageStarted(this, url, null);
                 Html = data;
+                if (Settings.JavaScriptEnabled)
+                {
+                    Recaptcha.Run(this, data);
+                }
                 client.OnPageFinished(this, url);
             }, 0, this);
+        }
+
+        // The page's script goes to url (window.location): the client hears it first.
+        internal void NavigateFromPage(string url)
+        {
+            Navigate(url, true, null);
         }
 
         public bool CanGoBack()
