@@ -266,9 +266,17 @@ namespace IxtaLia.Helpers
                         tmpClassElements = objWebDoc.GetElementsByClass("otherpageContent");
                     }
                 }
+                else if (resourceId != 0 && activityInstance.Resources.GetResourceTypeName(resourceId) == "raw")
+                {
+                    //a raw page (the ES and IC help pages) is read whole: GetString gives only a raw resource's file path
+                    using (var reader = new System.IO.StreamReader(activityInstance.Resources.OpenRawResource(resourceId)))
+                    {
+                        wbGenericQuestionsContent = reader.ReadToEnd();
+                    }
+                }
                 else
                 {
-                    wbGenericQuestionsContent = Common.GetStringResource(activityInstance, resourceId);  //resource id ..could be form xaml or string
+                    wbGenericQuestionsContent = Common.GetStringResource(activityInstance, resourceId);  //resource id ..a string
                 }
 
 

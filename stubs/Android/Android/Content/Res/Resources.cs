@@ -52,6 +52,12 @@ namespace Android.Content.Res
             return (int)(Device.Resources.GetDimension(id) + 0.5f);
         }
 
+        // The kind of a resource ("string", "raw"...).
+        public string GetResourceTypeName(int id)
+        {
+            return Device.Resources.KindOf(id) ?? throw new NotFoundException("Unable to find resource ID #0x" + id.ToString("x"));
+        }
+
         public Stream OpenRawResource(int id)
         {
             return Device.Resources.Open(id);
