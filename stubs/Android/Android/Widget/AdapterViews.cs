@@ -236,16 +236,24 @@ namespace Android.Widget
 
         public int DividerHeight { get; set; }
 
+        // As on Android, a header or footer added before the adapter is only kept (no view is
+        // touched, so any thread may add it); the adapter, once set, shows it.
         public void AddHeaderView(View v)
         {
             headers.Add(v);
-            RequestRows();
+            if (RawAdapter != null)
+            {
+                RequestRows();
+            }
         }
 
         public void AddFooterView(View v)
         {
             footers.Add(v);
-            RequestRows();
+            if (RawAdapter != null)
+            {
+                RequestRows();
+            }
         }
 
         public void SetFooterDividersEnabled(bool footerDividersEnabled)
