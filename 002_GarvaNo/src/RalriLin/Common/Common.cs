@@ -149,6 +149,10 @@ namespace RalriLin.Common
 
         static async Task<object> Send(Type resultType, HttpMethod method, string path, object body, string accessToken)
         {
+            // The answer always comes later, never before the call has returned to its caller (a
+            // local server may answer at once): callers such as FranchiseFormActivity go on setting
+            // up between the call and its answer, as they do on the phone.
+            await Task.Yield();
             if (string.IsNullOrEmpty(Constants.WSS2V3IPAddress))
             {
                 throw new WebException("No service address is set.", WebExceptionStatus.NameResolutionFailure);
