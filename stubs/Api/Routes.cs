@@ -101,7 +101,7 @@ namespace IxtaLia.Api
             Get("addresses/retrieve", c => new PCAAddressRootResponse { PCAAddressList = seed.Addresses.Where(a => a.Id == c.Query("id")).Select(a => new PCAAddress { Line1 = a.Line1, Line2 = a.Line2, City = a.City, County = a.County, PostalCode = a.PostalCode }).ToList() });
 
             // Settings and checkout lists.
-            Get("settings/prelogin", c => shop.PreLoginSettings(c.Country));
+            Get("settings/prelogin", c => shop.PreLoginSettings(c.Country, c.BaseUrl));
             Get("checkout/paymentmethods", c => seed.PaymentMethods[c.Int("orderType") == (int)EnumOrderType.WeSell ? "sale" : "tradein"]);
             Get("checkout/bitcoinrate", c => seed.BitcoinRate);
             Get("checkout/recycleoptions", c => seed.RecycleOptions);
@@ -118,9 +118,10 @@ namespace IxtaLia.Api
             Post("oauth/token", c => shop.TokenFor(c.Body));
             Post("member/{task}", c => shop.MemberTask(c.Route("task"), shop.MemberOfToken(c.AccessToken), c.Body, c.Country, c.BaseUrl));
 
-            // The payment and reCAPTCHA pages, and what only a test may do.
+            // The payment, help centre and reCAPTCHA pages, and what only a test may do.
             app.MapGet("/{cc}/pay/card/{order}", (HttpContext c) => Page(c, shop, () => shop.PayPage(int.Parse((string)c.Request.RouteValues["order"]))));
             app.MapGet("/{cc}/pay/paypal", (HttpContext c) => Page(c, shop, () => "<html><body><h1>PayPal</h1><p>Token " + c.Request.Query["token"] + ": unpaid</p></body></html>"));
+            app.MapGet("/{cc}/helpdesk/{*page}", (HttpContext c) => Page(c, shop, () => shop.HelpDeskPage((string)c.Request.RouteValues["page"])));
             app.MapGet("/{cc}/recaptcha", (HttpContext c) => Page(c, shop, () => "<html><body><p id=\"token\">recaptcha-" + Guid.NewGuid().ToString("N") + "</p></body></html>"));
             Post("test/orders/{order}/paid", c => shop.MarkPaid(int.Parse(c.Route("order"))));
             Post("test/tokens/expire", c =>

@@ -45,6 +45,10 @@ namespace IxtaLia.Api
         public List<SeedMember> Members { get; set; }
         public List<SeedOrder> Orders { get; set; }
         public List<Voucher> Vouchers { get; set; }
+        // What a country's settings have of their own, over PreLoginSettings (e.g. the help centre on).
+        public Dictionary<string, Newtonsoft.Json.Linq.JObject> CountrySettings { get; set; }
+        // The pages of the help centre (FreshDesk's portal), by path under /{country}/helpdesk/.
+        public Dictionary<string, string> HelpDesk { get; set; }
 
         public static Seed Load()
         {

@@ -251,11 +251,29 @@ namespace IxtaLia.Api
         /// <summary>
         /// The settings of a country: the shared ones with the country's currency.
         /// </summary>
-        public RalriLin.EntitiesV1.Settings.PreLoginSettings PreLoginSettings(string country)
+        /// <summary>
+        /// The settings of a country: the common ones with the country's own over them; a country
+        /// with the help centre on gets this stand-in's help centre (baseUrl: the server's address).
+        /// </summary>
+        public RalriLin.EntitiesV1.Settings.PreLoginSettings PreLoginSettings(string country, string baseUrl)
         {
             var settings = Newtonsoft.Json.JsonConvert.DeserializeObject<RalriLin.EntitiesV1.Settings.PreLoginSettings>(Newtonsoft.Json.JsonConvert.SerializeObject(seed.PreLoginSettings));
             settings.CurrencySymbol = seed.CurrencySymbols.TryGetValue(country, out string symbol) ? symbol : settings.CurrencySymbol;
+            if (seed.CountrySettings != null && seed.CountrySettings.TryGetValue(country, out var own))
+            {
+                Newtonsoft.Json.JsonConvert.PopulateObject(own.ToString(), settings);
+            }
+            if (settings.IsFreshDeskSupportEnabled)
+            {
+                settings.freshdeskSupportUrl = baseUrl + country + "/helpdesk/";
+            }
             return settings;
+        }
+
+        public string HelpDeskPage(string path)
+        {
+            return seed.HelpDesk != null && seed.HelpDesk.TryGetValue(path ?? "", out string page) ? page
+                : throw new ApiError(ErrorReasonCodes.NotFound, "There is no help page " + path + ".", 404);
         }
     }
 }
