@@ -263,9 +263,11 @@ namespace Android.Webkit
             Navigate(url, false, postData);
         }
 
+        // As on Android, the page's address is a data: URL of it (not about:blank, which is the
+        // address of LoadDataWithBaseURL without a base).
         public void LoadData(string data, string mimeType, string encoding)
         {
-            LoadDataWithBaseURL(null, data, mimeType, encoding, null);
+            LoadDataWithBaseURL("data:" + mimeType + "," + Uri.EscapeDataString(data ?? ""), data, mimeType, encoding, null);
         }
 
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
