@@ -1,0 +1,159 @@
+using AndroidStandIn;
+using IxtaLia.Activities;
+using IxtaLia.Activities.Content;
+using Xunit;
+
+namespace IxtaLia.Tests
+{
+    /// <summary>
+    /// The franchise enquiry, the contact form with the help topics, and the help centre, in the
+    /// regions where the app offers them.
+    /// </summary>
+    public class SupportJobTests
+    {
+        [Fact]
+        public void AFranchiseEnquiryIsCheckedAndSent()
+        {
+            TestShop.StartAppToHome();
+            // The UK's franchise page is on the web; the Netherlands has the app's own form.
+            Steps.Region(6);
+            Steps.MenuEntry("Franchise");
+            Assert.IsType<FranchiseFormActivity>(Phone.Front);
+            string form = Phone.Screen();
+            Assert.Contains("Open a store of your own with us.", form);
+            Assert.Contains("selected [0] of 4", form);
+
+            Phone.Type("txtFirstName", "Anna");
+            Phone.Type("txtSurname", "de Vries");
+            Phone.Row("spnAgeGroup", 2);
+            Phone.Type("txtEmail", "anna@mail.example");
+            Phone.Type("txtConfirmEmail", "anna@mail.exampel");
+            Phone.Type("txtPhoneMobile", "0612345678");
+            Phone.Type("txtCity", "Utrecht");
+            Phone.Row("spnHearFrom", 2);
+            Phone.Type("txtPriority1", "Amsterdam");
+            Phone.Type("txtAvailableBudget", "40000");
+            Phone.Type("txtCurrentEmployment", "Shop manager");
+            Phone.Type("txtSkills", "Retail");
+            Phone.Type("txtAttractions", "Second-hand trade");
+            Phone.Tap("cbTermsCondition");
+            Phone.Tap("btnSubmit");
+            Assert.Equal("\"Validation mismatch email\"", Steps.Toast());
+
+            Phone.Type("txtConfirmEmail", "Anna@mail.example");
+            Phone.Tap("btnSubmit");
+            Assert.Equal("\"Alert franchise submitted\"", Steps.Toast());
+            Assert.Contains("txtFirstName EditText \"\"", Phone.Screen());
+        }
+
+        [Fact]
+        public void TheFranchiseFormsChecks()
+        {
+            TestShop.StartAppToHome();
+            Steps.Region(6);
+            Steps.MenuEntry("Franchise");
+            Phone.Type("txtFirstName", "Anna");
+            Phone.Type("txtSurname", "de Vries");
+            Phone.Row("spnAgeGroup", 1);
+            Phone.Type("txtEmail", "anna@mail.example");
+            Phone.Type("txtConfirmEmail", "anna@mail.example");
+            Phone.Type("txtCity", "Utrecht");
+            Phone.Type("txtPriority1", "Amsterdam");
+            Phone.Type("txtCurrentEmployment", "Shop manager");
+            Phone.Type("txtSkills", "Retail");
+            Phone.Type("txtAttractions", "Second-hand trade");
+
+            string Submit()
+            {
+                Phone.Tap("btnSubmit");
+                return Steps.Toast();
+            }
+
+            // A phone number is digits only, 8 to 25 of them; one of the three is needed.
+            Assert.Equal("\"Validation telephone\"", Submit());
+            Phone.Type("txtPhoneWork", "0612 3456");
+            Assert.Equal("\"Validation invalid telephone\"", Submit());
+            Phone.Type("txtPhoneWork", "0612345");
+            Assert.Equal("\"Validation invalid telephone\"", Submit());
+            Phone.Type("txtPhoneWork", "06123456");
+            Assert.Equal("\"Validation hear from\"", Submit());
+            // The last way of hearing of us (the server's list) asks for its own words.
+            Phone.Row("spnHearFrom", 3);
+            Assert.Equal("\"Validation franchise otherhear from\"", Submit());
+            Phone.Type("txtHearFromOther", "A poster");
+            Assert.Equal("\"Validation available budget\"", Submit());
+            Phone.Type("txtAvailableBudget", "0");
+            Assert.Equal("\"Validation invalid number\"", Submit());
+            Phone.Type("txtAvailableBudget", "25000");
+            // Outside the UK, Ireland and Spain only the privacy terms are asked for.
+            Assert.Equal("\"Validation terms privacy only\"", Submit());
+        }
+
+        [Fact]
+        public void TheContactFormChecksAndSendsAMessageThenTheHelpTopicsShowTheirPages()
+        {
+            TestShop.StartAppToHome();
+            // Spain has the app's own contact form, reached from the rating's "not happy".
+            Steps.Region(9);
+            Steps.MenuEntry("Rate JalteNor");
+            Phone.Tap("link_happy_about_app");
+            Phone.Tap("ratingActionBtn");
+            Assert.IsType<SupportMainActivity>(Phone.Front);
+            Assert.Contains("tvSupportAddress TextView \"JalteNor spain\"", Phone.Screen());
+
+            Phone.Type("etxtCustyName", "Lucía García");
+            Phone.Type("etxtCustyEmailAddress", "lucia@mail.example");
+            Phone.Tap("btnSendMessage");
+            Assert.Equal("\"Places does not fit\"", Steps.Toast());
+            // An online order asks for its number (digits only) and whether it is a buy or a sale.
+            Phone.Row("spSupportScreen", 1);
+            Phone.Type("etxtOrderNumber", "10A02");
+            Phone.Tap("btnSendMessage");
+            Assert.Equal("\"Invalid order number\"", Steps.Toast());
+            Phone.Type("etxtOrderNumber", "100002");
+            Phone.Tap("radiobtnSellToJaltenor");
+            Phone.Type("edtSubject", "Mi pedido");
+            Phone.Tap("btnSendMessage");
+            Assert.Equal("\"Message required\"", Steps.Toast());
+            Phone.Type("edtMessage", "¿Cuándo llega mi pedido?");
+            Phone.Tap("btnSendMessage");
+            Assert.IsType<SupportHelpSellingQuestionsActivity>(Phone.Front);
+            Assert.Contains("page=\"Tips and guidance\"", Phone.Screen());
+            Assert.Equal("\"Support message thank you\"", Steps.Toast());
+
+            // Spain's help pages come with the app: the selling ones as raw pages, the buying ones
+            // as strings.
+            Phone.Back();
+            Phone.Tap("txtHelp");
+            Phone.Tap("txtSelling");
+            Phone.Tap("\"Preguntas Generales\"");
+            Assert.Contains("page=\"Preguntas generales\\nRespuestas a las preguntas", Phone.Screen());
+            Phone.Back();
+            Phone.Back();
+            Phone.Tap("txtBuying");
+            Phone.Tap("\"Productos\"");
+            Assert.Contains("page=\"Support buy products\"", Phone.Screen());
+        }
+
+        [Fact]
+        public void WhereTheSettingsHaveItOnTheHelpCentreOpensAndRoutesItsLinks()
+        {
+            TestShop.StartAppToHome();
+            // Ireland's settings have the help centre on.
+            Steps.Region(3);
+            Steps.MenuEntry("Contact us");
+            Assert.IsType<SupportFreshDeskActivity>(Phone.Front);
+            Assert.Contains("page=\"Help centre\\n", Phone.Screen());
+            Phone.Tap("wvFreshDeskView", "Returning an item");
+            Assert.Contains("page=\"Returning an item\\nBring it to any store within 21 days", Phone.Screen());
+            Phone.Back();
+            // Links to the terms and to a blog post open the app's own screens.
+            Phone.Tap("wvFreshDeskView", "Terms and conditions");
+            Assert.IsType<TermsAndConditionsActivity>(Phone.Front);
+            Phone.Back();
+            Phone.Tap("wvFreshDeskView", "Selling your old console");
+            Assert.IsType<BlogDetailActivity>(Phone.Front);
+            Assert.Contains("page=\"Selling your old console", Phone.Screen());
+        }
+    }
+}
