@@ -49,8 +49,10 @@ namespace IxtaLia.Tests
         [Fact]
         public void TheFranchiseFormsChecks()
         {
-            TestShop.StartAppToHome();
+            string phone = TestShop.StartAppToHome();
             Steps.Region(6);
+            // Opened again, the app has the Dutch settings it stored (which ask for the terms).
+            TestShop.StartApp(phone);
             Steps.MenuEntry("Franchise");
             Phone.Type("txtFirstName", "Anna");
             Phone.Type("txtSurname", "de Vries");
