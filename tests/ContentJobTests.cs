@@ -119,7 +119,7 @@ namespace IxtaLia.Tests
             return match.Success ? match.Groups[1].Value : null;
         }
 
-        // Chooses the region of row n of the settings' list (alphabetical: 3 Ireland, 6
+        // Chooses the region of row n of the settings' list (alphabetical: 4 Italy, 6
         // Netherlands, 9 Spain, 10 UK); the app starts again in it.
         public static void Region(int n)
         {

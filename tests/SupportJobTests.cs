@@ -141,8 +141,8 @@ namespace IxtaLia.Tests
         public void WhereTheSettingsHaveItOnTheHelpCentreOpensAndRoutesItsLinks()
         {
             TestShop.StartAppToHome();
-            // Ireland's settings have the help centre on.
-            Steps.Region(3);
+            // Italy's settings have the help centre on.
+            Steps.Region(4);
             Steps.MenuEntry("Contact us");
             Assert.IsType<SupportFreshDeskActivity>(Phone.Front);
             Assert.Contains("page=\"Help centre\\n", Phone.Screen());

@@ -101,7 +101,16 @@ namespace IxtaLia.Api
             Get("addresses/retrieve", c => new PCAAddressRootResponse { PCAAddressList = seed.Addresses.Where(a => a.Id == c.Query("id")).Select(a => new PCAAddress { Line1 = a.Line1, Line2 = a.Line2, City = a.City, County = a.County, PostalCode = a.PostalCode }).ToList() });
 
             // Settings and checkout lists.
-            Get("settings/prelogin", c => shop.PreLoginSettings(c.Country, c.BaseUrl));
+            Get("settings/prelogin", c =>
+            {
+                // A country with the help centre on has this stand-in's pages of it.
+                var settings = shop.PreLoginSettings(c.Country);
+                if (settings.IsFreshDeskSupportEnabled)
+                {
+                    settings.freshdeskSupportUrl = c.BaseUrl + c.Country + "/helpdesk/";
+                }
+                return settings;
+            });
             Get("checkout/paymentmethods", c => seed.PaymentMethods[c.Int("orderType") == (int)EnumOrderType.WeSell ? "sale" : "tradein"]);
             Get("checkout/bitcoinrate", c => seed.BitcoinRate);
             Get("checkout/recycleoptions", c => seed.RecycleOptions);

@@ -100,6 +100,15 @@ namespace IxtaLia.Api
         }
 
         /// <summary>
+        /// A page of the help centre (404 when it has none of that path).
+        /// </summary>
+        public string HelpDeskPage(string path)
+        {
+            return seed.HelpDesk != null && seed.HelpDesk.TryGetValue(path ?? "", out string page) ? page
+                : throw new ApiError(ErrorReasonCodes.NotFound, "There is no help page " + path + ".", 404);
+        }
+
+        /// <summary>
         /// The stores near a point that have the box in stock.
         /// </summary>
         public List<NearestStoresByBoxId> NearestWithBox(string country, string boxId, string latitude, string longitude)

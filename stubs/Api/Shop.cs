@@ -249,13 +249,10 @@ namespace IxtaLia.Api
         public int StockOf(string boxId, int storeId) => Box(boxId).Stock != null && Box(boxId).Stock.TryGetValue(storeId, out int n) ? n : 0;
 
         /// <summary>
-        /// The settings of a country: the shared ones with the country's currency.
+        /// The settings of a country: the shared ones with the country's currency and the
+        /// country's own settings over them.
         /// </summary>
-        /// <summary>
-        /// The settings of a country: the common ones with the country's own over them; a country
-        /// with the help centre on gets this stand-in's help centre (baseUrl: the server's address).
-        /// </summary>
-        public RalriLin.EntitiesV1.Settings.PreLoginSettings PreLoginSettings(string country, string baseUrl)
+        public RalriLin.EntitiesV1.Settings.PreLoginSettings PreLoginSettings(string country)
         {
             var settings = Newtonsoft.Json.JsonConvert.DeserializeObject<RalriLin.EntitiesV1.Settings.PreLoginSettings>(Newtonsoft.Json.JsonConvert.SerializeObject(seed.PreLoginSettings));
             settings.CurrencySymbol = seed.CurrencySymbols.TryGetValue(country, out string symbol) ? symbol : settings.CurrencySymbol;
@@ -263,17 +260,7 @@ namespace IxtaLia.Api
             {
                 Newtonsoft.Json.JsonConvert.PopulateObject(own.ToString(), settings);
             }
-            if (settings.IsFreshDeskSupportEnabled)
-            {
-                settings.freshdeskSupportUrl = baseUrl + country + "/helpdesk/";
-            }
             return settings;
-        }
-
-        public string HelpDeskPage(string path)
-        {
-            return seed.HelpDesk != null && seed.HelpDesk.TryGetValue(path ?? "", out string page) ? page
-                : throw new ApiError(ErrorReasonCodes.NotFound, "There is no help page " + path + ".", 404);
         }
     }
 }
