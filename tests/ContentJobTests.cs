@@ -94,6 +94,17 @@ namespace IxtaLia.Tests
             Phone.Tap("id_blog_details", "Read the reviews");
             Assert.IsType<BazaarVoiceData>(Phone.Front);
             Assert.Contains("tvSubtitle TextView \"Apple iPhone 13 128GB Black\"", Phone.Screen());
+
+            // Gift aid, as a trade-in's donation screen opens it.
+            var front = Phone.Front;
+            var giftAid = new Android.Content.Intent(front, typeof(GiftAidActivity));
+            giftAid.PutExtra("dataContent", ".m.store.example/Buy/giftaid");
+            giftAid.PutExtra("contentKey", "donation/giftaid/body");
+            giftAid.PutExtra("Title", "Gift Aid");
+            front.RunOnUiThread(() => front.StartActivity(giftAid));
+            Phone.Wait();
+            Assert.IsType<GiftAidActivity>(Phone.Front);
+            Assert.Contains("Gift Aid adds 25p to every pound you give", Phone.Screen());
         }
     }
 
