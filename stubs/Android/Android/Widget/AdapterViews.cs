@@ -236,8 +236,8 @@ namespace Android.Widget
 
         public int DividerHeight { get; set; }
 
-        // As on Android, a header or footer added before the adapter is only kept (no view is
-        // touched, so any thread may add it); the adapter, once set, shows it.
+        // As on Android, a header or footer added before the adapter is set only joins the list
+        // (the rows come when the adapter does), so this may happen off the UI thread.
         public void AddHeaderView(View v)
         {
             headers.Add(v);
