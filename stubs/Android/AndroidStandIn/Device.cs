@@ -81,7 +81,12 @@ namespace AndroidStandIn
             }
             lock (preferences)
             {
-                preferences.Clear();
+                // The old process's preference stores (which its static fields, still here, may
+                // hold) read this start's files, as the new process's would.
+                foreach (var pair in preferences)
+                {
+                    pair.Value.Load(Path.Combine(dataDir, "shared_prefs", pair.Key + ".json"));
+                }
             }
             Toast = null;
             Snackbar = null;

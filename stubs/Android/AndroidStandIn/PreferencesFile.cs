@@ -11,34 +11,45 @@ namespace AndroidStandIn
 {
     internal sealed class PreferencesFile : Java.Lang.Object, ISharedPreferences
     {
-        readonly string path;
+        string path;
         readonly object gate = new object();
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public PreferencesFile(string path)
         {
-            this.path = path;
-            if (File.Exists(path))
+            Load(path);
+        }
+
+        // Reads the store from the file at path (nothing when there is none), which it keeps from
+        // now on.
+        internal void Load(string path)
+        {
+            lock (gate)
             {
-                using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
+                this.path = path;
+                values.Clear();
+                if (File.Exists(path))
                 {
-                    foreach (var entry in doc.RootElement.EnumerateObject())
+                    using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
                     {
-                        var value = entry.Value.GetProperty("value");
-                        switch (entry.Value.GetProperty("type").GetString())
+                        foreach (var entry in doc.RootElement.EnumerateObject())
                         {
-                            case "string":
-                                values[entry.Name] = value.GetString();
-                                break;
-                            case "int":
-                                values[entry.Name] = value.GetInt32();
-                                break;
-                            case "long":
-                                values[entry.Name] = value.GetInt64();
-                                break;
-                            case "bool":
-                                values[entry.Name] = value.GetBoolean();
-                                break;
+                            var value = entry.Value.GetProperty("value");
+                            switch (entry.Value.GetProperty("type").GetString())
+                            {
+                                case "string":
+                                    values[entry.Name] = value.GetString();
+                                    break;
+                                case "int":
+                                    values[entry.Name] = value.GetInt32();
+                                    break;
+                                case "long":
+                                    values[entry.Name] = value.GetInt64();
+                                    break;
+                                case "bool":
+                                    values[entry.Name] = value.GetBoolean();
+                                    break;
+                            }
                         }
                     }
                 }
