@@ -16,17 +16,15 @@ namespace IxtaLia.Api
 {
     /// <summary>
     /// The stand-in's own data, read from seed.json: the catalogue, the stores, the content, the
-    /// lists the app offers, the settings, and the members with their orders.
+    /// lists the app offers, the settings (and a country's own), and the members with their
+    /// orders.
     /// </summary>
     public class Seed
     {
         public PreLoginSettings PreLoginSettings { get; set; }
         public PostLoginSettings PostLoginSettings { get; set; }
-        public Dictionary<string, string> CurrencySymbols { get; set; }
-        /// <summary>
-        /// The settings a country has otherwise than the shared PreLoginSettings, by country.
-        /// </summary>
         public Dictionary<string, Newtonsoft.Json.Linq.JObject> CountrySettings { get; set; }
+        public Dictionary<string, string> CurrencySymbols { get; set; }
         public List<SuperCategory> SuperCategories { get; set; }
         public List<ProductLine> ProductLines { get; set; }
         public List<Category> Categories { get; set; }
@@ -49,6 +47,8 @@ namespace IxtaLia.Api
         public List<SeedMember> Members { get; set; }
         public List<SeedOrder> Orders { get; set; }
         public List<Voucher> Vouchers { get; set; }
+        // The pages of the help centre (FreshDesk's portal), by their path under /{country}/helpdesk/.
+        public Dictionary<string, string> HelpDesk { get; set; }
 
         public static Seed Load()
         {

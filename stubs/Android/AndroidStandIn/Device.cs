@@ -45,6 +45,13 @@ namespace AndroidStandIn
 
         public static Snackbar Snackbar { get; private set; }
 
+        // The snackbar of the front screen: a snackbar shows on the screen of its view's activity
+        // only, and goes with it when another screen comes in front.
+        public static Snackbar FrontSnackbar
+        {
+            get { return Snackbar != null && Snackbar.Owner == Front?.Window ? Snackbar : null; }
+        }
+
         // What the app asked of other apps of the phone (a browser, the dialer...): recorded only.
         public static List<string> External { get; } = new List<string>();
 
@@ -74,7 +81,12 @@ namespace AndroidStandIn
             }
             lock (preferences)
             {
-                preferences.Clear();
+                // The old process's preference stores (which its static fields, still here, may
+                // hold) read this start's files, as the new process's would.
+                foreach (var pair in preferences)
+                {
+                    pair.Value.Load(Path.Combine(dataDir, "shared_prefs", pair.Key + ".json"));
+                }
             }
             Toast = null;
             Snackbar = null;
@@ -558,15 +570,7 @@ namespace AndroidStandIn
             }
         }
 
-        // The app's preferences of this name, as a handle that always reaches the store of the
-        // phone now running: one the app keeps in a static field across a restart (its
-        // PreferenceHelper) reads and writes the current store, as a new process would.
         public static ISharedPreferences Preferences(string name)
-        {
-            return new PreferencesOf(name);
-        }
-
-        internal static PreferencesFile PreferencesFile(string name)
         {
             lock (preferences)
             {

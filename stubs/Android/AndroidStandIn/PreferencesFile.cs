@@ -1,7 +1,6 @@
 // The stand-in phone's SharedPreferences: one named store of typed values, kept in a JSON file
 // under the app's data folder (shared_prefs/<name>.json) so that it outlives a restart. Reading a
-// key as another type than it was written throws ClassCastException, as on Android. The app holds a
-// handle (PreferencesOf) that reaches the store of the phone now running.
+// key as another type than it was written throws ClassCastException, as on Android.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,34 +11,45 @@ namespace AndroidStandIn
 {
     internal sealed class PreferencesFile : Java.Lang.Object, ISharedPreferences
     {
-        readonly string path;
+        string path;
         readonly object gate = new object();
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
         public PreferencesFile(string path)
         {
-            this.path = path;
-            if (File.Exists(path))
+            Load(path);
+        }
+
+        // Reads the store from the file at path (nothing when there is none), which it keeps from
+        // now on.
+        internal void Load(string path)
+        {
+            lock (gate)
             {
-                using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
+                this.path = path;
+                values.Clear();
+                if (File.Exists(path))
                 {
-                    foreach (var entry in doc.RootElement.EnumerateObject())
+                    using (var doc = JsonDocument.Parse(File.ReadAllText(path)))
                     {
-                        var value = entry.Value.GetProperty("value");
-                        switch (entry.Value.GetProperty("type").GetString())
+                        foreach (var entry in doc.RootElement.EnumerateObject())
                         {
-                            case "string":
-                                values[entry.Name] = value.GetString();
-                                break;
-                            case "int":
-                                values[entry.Name] = value.GetInt32();
-                                break;
-                            case "long":
-                                values[entry.Name] = value.GetInt64();
-                                break;
-                            case "bool":
-                                values[entry.Name] = value.GetBoolean();
-                                break;
+                            var value = entry.Value.GetProperty("value");
+                            switch (entry.Value.GetProperty("type").GetString())
+                            {
+                                case "string":
+                                    values[entry.Name] = value.GetString();
+                                    break;
+                                case "int":
+                                    values[entry.Name] = value.GetInt32();
+                                    break;
+                                case "long":
+                                    values[entry.Name] = value.GetInt64();
+                                    break;
+                                case "bool":
+                                    values[entry.Name] = value.GetBoolean();
+                                    break;
+                            }
                         }
                     }
                 }
@@ -192,52 +202,6 @@ namespace AndroidStandIn
             {
                 Commit();
             }
-        }
-    }
-
-    // The app's handle on a named store: each call goes to the store of the phone now running.
-    internal sealed class PreferencesOf : Java.Lang.Object, ISharedPreferences
-    {
-        readonly string name;
-
-        public PreferencesOf(string name)
-        {
-            this.name = name;
-        }
-
-        ISharedPreferences Store
-        {
-            get { return Device.PreferencesFile(name); }
-        }
-
-        public bool Contains(string key)
-        {
-            return Store.Contains(key);
-        }
-
-        public string GetString(string key, string defValue)
-        {
-            return Store.GetString(key, defValue);
-        }
-
-        public int GetInt(string key, int defValue)
-        {
-            return Store.GetInt(key, defValue);
-        }
-
-        public long GetLong(string key, long defValue)
-        {
-            return Store.GetLong(key, defValue);
-        }
-
-        public bool GetBoolean(string key, bool defValue)
-        {
-            return Store.GetBoolean(key, defValue);
-        }
-
-        public ISharedPreferencesEditor Edit()
-        {
-            return Store.Edit();
         }
     }
 }
