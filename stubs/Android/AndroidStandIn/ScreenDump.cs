@@ -1,7 +1,7 @@
 // The text of the stand-in phone's front screen: the front activity and each view a person sees
-// (its id, class and state: text, hint, checked...), lists with their rows, the options menu, the
-// open dialog with its buttons, the last toast and snackbar, what was asked of other apps, and the
-// posted notifications.
+// (its id, class and state: text, hint, checked...), lists with their rows, the options menu (an
+// item with its icon), the open dialog with its buttons, the last toast and snackbar, what was
+// asked of other apps, and the posted notifications.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -32,7 +32,7 @@ namespace AndroidStandIn
                 var items = menu?.Items.Where(i => i.IsVisible).ToList();
                 if (items != null && items.Count > 0)
                 {
-                    text.AppendLine("menu: " + string.Join(", ", items.Select(i => Name(i.ItemId) + (i.Title != null ? " " + TextView.Quote(i.Title) : ""))));
+                    text.AppendLine("menu: " + string.Join(", ", items.Select(i => Name(i.ItemId) + (i.Title != null ? " " + TextView.Quote(i.Title) : "") + (i.Icon != 0 ? " @drawable/" + Device.Resources.NameOf(i.Icon) : ""))));
                 }
                 foreach (var dialog in Device.ShownDialogs(front))
                 {
