@@ -145,8 +145,9 @@ namespace IxtaLia.Helpers
         }
 
         /// <summary>
-        /// Moves the device's basket into the member's baskets on the server and tells the screens
-        /// the basket is loaded; the number of items the member's baskets hold.
+        /// Moves the device's basket into the member's baskets on the server, keeps the number of
+        /// items they hold as the basket count and tells the screens the basket is loaded, so they
+        /// show its badge (sign-in leaves the count to this); that number.
         /// </summary>
         public async Task<int> SyncBasketData()
         {
@@ -154,6 +155,7 @@ namespace IxtaLia.Helpers
                 .Select(item => new { item.BoxId, Mode = item.mode, item.Quantity, item.DeliveryMethodId }).ToList();
             int count = await PerformTask("AddBasketItems", lines, activity);
             GarvaNo.App.Database.ClearBasket();
+            Common.SetBasketCount(activity, count);
             activity.SendBroadcast(new Intent("IxtaLia.Receiver.BasketLoadCompleteReceiver"));
             return count;
         }
