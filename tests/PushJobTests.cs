@@ -28,7 +28,10 @@ namespace IxtaLia.Tests
         public void ANotificationTappedOpensTheListTheArticleOrTheApp()
         {
             TestShop.StartAppToHome();
-            Push("notification_group=product_listing", "title=PS5 games", "message=New this week", "search=ps5");
+            // The shop sends to a country's topic; the app hears its own country's.
+            Push("from=/topics/ES", "notification_group=product_listing", "title=Ofertas", "message=Solo en España", "search=ps5");
+            Assert.DoesNotContain("notification 3000", Phone.Screen());
+            Push("from=/topics/UK", "notification_group=product_listing", "title=PS5 games", "message=New this week", "search=ps5");
             Push("notification_group=blog_detail", "title=On the blog", "message=Games for winter", "blog_id=b2");
             string tray = Phone.Screen();
             Assert.Contains("notification 3000: \"PS5 games\" \"New this week\"", tray);
