@@ -243,7 +243,8 @@ namespace Android.Views
         }
 
         // A finger on the view: its touch listener sees DOWN and UP; unless it consumes them, the
-        // view takes the tap (a click, or what the widget does with it).
+        // view takes the tap (a click, or what the widget does with it). A tap the view does not
+        // take goes to the view that holds it, as on Android (a list takes its rows' taps as rows).
         internal bool DispatchTap()
         {
             if (touchListener != null && (touchListener.OnTouch(this, new MotionEvent(MotionEventActions.Down)) | touchListener.OnTouch(this, new MotionEvent(MotionEventActions.Up))))
@@ -254,7 +255,7 @@ namespace Android.Views
             {
                 RequestFocus();
             }
-            return OnTap();
+            return OnTap() || (ParentGroup != null && !(ParentGroup is Android.Widget.AdapterView) && ParentGroup.DispatchTap());
         }
 
         internal virtual bool OnTap()
