@@ -236,16 +236,24 @@ namespace Android.Widget
 
         public int DividerHeight { get; set; }
 
+        // As on Android, a header or footer added before the adapter is set only joins the list
+        // (the rows come when the adapter does), so this may happen off the UI thread.
         public void AddHeaderView(View v)
         {
             headers.Add(v);
-            RequestRows();
+            if (RawAdapter != null)
+            {
+                RequestRows();
+            }
         }
 
         public void AddFooterView(View v)
         {
             footers.Add(v);
-            RequestRows();
+            if (RawAdapter != null)
+            {
+                RequestRows();
+            }
         }
 
         public void SetFooterDividersEnabled(bool footerDividersEnabled)
