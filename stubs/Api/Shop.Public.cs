@@ -164,7 +164,8 @@ namespace IxtaLia.Api
 
         /// <summary>
         /// A new member: the e-mail must be new (1202) and of a real domain (1240), the agreement
-        /// accepted (1214). With sign-up verification on, the member verifies the e-mail first.
+        /// accepted (1214); the title is the one of their TitleId. With sign-up verification on,
+        /// the member verifies the e-mail first.
         /// </summary>
         public int Register(JToken q)
         {
@@ -189,6 +190,7 @@ namespace IxtaLia.Api
             {
                 SetTimezone(member, member.Timezone);
             }
+            member.Title = seed.Titles.FirstOrDefault(t => t.TitleId == member.TitleId)?.TitleName;
             member.MemberId = seed.Members.Max(m => m.MemberId) + 1;
             member.Verified = !seed.PreLoginSettings.IsSignUpEmailVerificationEnabled;
             seed.Members.Add(member);
