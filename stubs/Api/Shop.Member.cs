@@ -64,7 +64,7 @@ namespace IxtaLia.Api
                     return true;
                 case "UpdatePassword": return UpdatePassword(m, q);
                 case "RevokeToken":
-                    Revoke(m);
+                    RevokeRefresh(m);
                     return true;
                 case "CancelAccount":
                     m.Cancelled = true;

@@ -234,7 +234,7 @@ namespace IxtaLia.Api
         {
             if ((string)q["grant_type"] == "refresh_token")
             {
-                var old = tokens.FirstOrDefault(t => t.Value.Refresh == (string)q["refresh_token"]);
+                var old = tokens.FirstOrDefault(t => t.Value.Refresh != null && t.Value.Refresh == (string)q["refresh_token"]);
                 if (old.Value == null)
                 {
                     throw new ApiError(ErrorReasonCodes.Unauthorised, "The refresh token is not known.", 401);
@@ -266,6 +266,18 @@ namespace IxtaLia.Api
             foreach (var token in tokens.Values)
             {
                 token.Expired = true;
+            }
+        }
+
+        /// <summary>
+        /// Ends the renewal of the member's tokens: their refresh tokens go, the access tokens
+        /// serve until they expire (the app revokes, then goes on with the token it has).
+        /// </summary>
+        void RevokeRefresh(SeedMember member)
+        {
+            foreach (var token in tokens.Values.Where(t => t.Member == member))
+            {
+                token.Refresh = null;
             }
         }
 
