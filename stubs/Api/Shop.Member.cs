@@ -293,8 +293,9 @@ namespace IxtaLia.Api
         // ---- member details ----
 
         /// <summary>
-        /// Sets the fields the update carries. A new e-mail needs the password (1240) and must be
-        /// free (1202); it waits for verification when the setting asks for it.
+        /// Sets the fields the update carries (the news subscriptions come with the contact
+        /// number, as the contact screens send them). A new e-mail needs the password (1240) and
+        /// must be free (1202); it waits for verification when the setting asks for it.
         /// </summary>
         bool UpdateMember(SeedMember m, JToken q)
         {
@@ -319,8 +320,15 @@ namespace IxtaLia.Api
                     m.Email = changes.Email;
                 }
             }
+            if (q["FirstName"] != null) m.FirstName = changes.FirstName;
+            if (q["Surname"] != null) m.Surname = changes.Surname;
             if (q["MemberTaxId"] != null) m.MemberTaxId = changes.MemberTaxId;
-            if (q["ContactNumber"] != null) m.ContactNumber = changes.ContactNumber;
+            if (q["ContactNumber"] != null)
+            {
+                m.ContactNumber = changes.ContactNumber;
+                m.SubscribeEmail = changes.SubscribeEmail;
+                m.SubscribeMobile = changes.SubscribeMobile;
+            }
             if (q["IdentityData"] != null) m.IdentityData = changes.IdentityData;
             if (q["Timezone"] != null)
             {
