@@ -37,6 +37,7 @@ namespace IxtaLia.Activities
         TextView manageContactTextView; 
         TextView cancelAccTextView;
         TextView managePaypalAddTextView;
+        TextView manageBitcoinAddTextView;
         TextView manageNameTextView;
         TextView manageTimezonesTextView;
         TextView tvPersonalInformation;
@@ -109,6 +110,10 @@ namespace IxtaLia.Activities
             if (managePaypalAddTextView != null)
             {
                 managePaypalAddTextView.Click += OnManagePaypalAddressClick;
+            }
+            if (manageBitcoinAddTextView != null)
+            {
+                manageBitcoinAddTextView.Click += OnManageBitcoinAddressClick;
             }
             if (manageBankDetailsTextView != null)
             {
@@ -325,6 +330,10 @@ namespace IxtaLia.Activities
             {
                 managePaypalAddTextView.Click -= OnManagePaypalAddressClick;
             }
+            if (manageBitcoinAddTextView != null)
+            {
+                manageBitcoinAddTextView.Click -= OnManageBitcoinAddressClick;
+            }
             if (manageBankDetailsTextView != null)
             {
                 manageBankDetailsTextView.Click -= OnManageBankDetailsClick;
@@ -405,6 +414,7 @@ namespace IxtaLia.Activities
             MyAccountManageIdText = FindViewById<TextView>(Resource.Id.MyAccountManageIdText);
             managePasswordTextView = FindViewById<TextView>(Resource.Id.managePasswordTextView);
             managePaypalAddTextView = FindViewById<TextView>(Resource.Id.managePaypalAddTextView);
+            manageBitcoinAddTextView = FindViewById<TextView>(Resource.Id.manageBitcoinAddTextView);
             ManageNIFTextview = FindViewById<TextView>(Resource.Id.ManageNifTextview);
             manageAddTextView = FindViewById<TextView>(Resource.Id.manageAddTextview);
             manageBankDetailsTextView = FindViewById<TextView>(Resource.Id.manageBankDetailsTextView);
