@@ -108,7 +108,7 @@ namespace IxtaLia.Api
             Get("checkout/charities", c => seed.Charities);
 
             // Members and their sign-in.
-            Post("members", c => new RegisterUserRootResponse { Response = new RegisterUserResponse { MemberId = shop.Register(c.Body) } });
+            Post("members", c => new RegisterUserRootResponse { Response = new RegisterUserResponse { MemberId = shop.Register(c.Body, c.Country) } });
             Post("members/login", c => shop.Login(c.Body));
             Get("members/titles", c => seed.Titles);
             Get("members/timezones", c => seed.Timezones);

@@ -16,12 +16,14 @@ namespace IxtaLia.Api
 {
     /// <summary>
     /// The stand-in's own data, read from seed.json: the catalogue, the stores, the content, the
-    /// lists the app offers, the settings, and the members with their orders.
+    /// lists the app offers, the settings (and a country's own), and the members with their
+    /// orders.
     /// </summary>
     public class Seed
     {
         public PreLoginSettings PreLoginSettings { get; set; }
         public PostLoginSettings PostLoginSettings { get; set; }
+        public Dictionary<string, Newtonsoft.Json.Linq.JObject> CountrySettings { get; set; }
         public Dictionary<string, string> CurrencySymbols { get; set; }
         public List<SuperCategory> SuperCategories { get; set; }
         public List<ProductLine> ProductLines { get; set; }

@@ -164,10 +164,10 @@ namespace IxtaLia.Api
 
         /// <summary>
         /// A new member: the e-mail must be new (1202) and of a real domain (1240), the agreement
-        /// accepted (1214); the title is the one of their TitleId. With sign-up verification on,
-        /// the member verifies the e-mail first.
+        /// accepted (1214); the title is the one of their TitleId. With sign-up verification on in
+        /// the country, the member verifies the e-mail first.
         /// </summary>
-        public int Register(JToken q)
+        public int Register(JToken q, string country)
         {
             var member = q.ToObject<SeedMember>();
             if (string.IsNullOrEmpty(member.Email) || !member.Email.Contains("@") || member.Email.EndsWith(".invalid", StringComparison.OrdinalIgnoreCase))
@@ -192,7 +192,7 @@ namespace IxtaLia.Api
             }
             member.Title = seed.Titles.FirstOrDefault(t => t.TitleId == member.TitleId)?.TitleName;
             member.MemberId = seed.Members.Max(m => m.MemberId) + 1;
-            member.Verified = !seed.PreLoginSettings.IsSignUpEmailVerificationEnabled;
+            member.Verified = !PreLoginSettings(country).IsSignUpEmailVerificationEnabled;
             seed.Members.Add(member);
             alerts[member.MemberId] = new List<Alert>();
             return member.MemberId;

@@ -249,12 +249,17 @@ namespace IxtaLia.Api
         public int StockOf(string boxId, int storeId) => Box(boxId).Stock != null && Box(boxId).Stock.TryGetValue(storeId, out int n) ? n : 0;
 
         /// <summary>
-        /// The settings of a country: the shared ones with the country's currency.
+        /// The settings of a country: the shared ones with the country's currency and the
+        /// country's own settings over them.
         /// </summary>
         public RalriLin.EntitiesV1.Settings.PreLoginSettings PreLoginSettings(string country)
         {
             var settings = Newtonsoft.Json.JsonConvert.DeserializeObject<RalriLin.EntitiesV1.Settings.PreLoginSettings>(Newtonsoft.Json.JsonConvert.SerializeObject(seed.PreLoginSettings));
             settings.CurrencySymbol = seed.CurrencySymbols.TryGetValue(country, out string symbol) ? symbol : settings.CurrencySymbol;
+            if (seed.CountrySettings != null && seed.CountrySettings.TryGetValue(country, out var own))
+            {
+                Newtonsoft.Json.JsonConvert.PopulateObject(own.ToString(), settings);
+            }
             return settings;
         }
     }
