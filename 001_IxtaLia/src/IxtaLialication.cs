@@ -80,6 +80,19 @@ namespace IxtaLia
             if (!Forms.IsInitialized)
                 Forms.Init(this, null);
             DependencyService.Register<ISQLite, SQLiteNative>();
+
+            // The screens listen for a shake (to show the membership card) only on a device with
+            // an accelerometer; Xamarin.Essentials refuses to start one that is missing.
+            try
+            {
+                Xamarin.Essentials.Accelerometer.Start(Xamarin.Essentials.SensorSpeed.UI);
+                Xamarin.Essentials.Accelerometer.Stop();
+                Helpers.Common.hasAccelerometer = true;
+            }
+            catch (Xamarin.Essentials.FeatureNotSupportedException)
+            {
+                Helpers.Common.hasAccelerometer = false;
+            }
         }
     }
 }
