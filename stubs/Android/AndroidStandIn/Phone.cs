@@ -261,6 +261,17 @@ namespace AndroidStandIn
             Input(Device.Back);
         }
 
+        // A date is picked on the open dialog's date picker (then its OK button sets it).
+        public static void Date(DateTime date)
+        {
+            Input(() =>
+            {
+                var root = TouchableRoot(out string where);
+                var picker = Views.Shown(root).OfType<DatePicker>().FirstOrDefault() ?? throw new AppException(where + " shows no date picker");
+                picker.UpdateDate(date.Year, date.Month - 1, date.Day);
+            });
+        }
+
         // The phone is at this position (degrees): the location clients report it from now on.
         public static void Location(double latitude, double longitude)
         {

@@ -81,5 +81,10 @@ namespace Android.Widget
             Month = month;
             DayOfMonth = dayOfMonth;
         }
+
+        internal override string DescribeState()
+        {
+            return Year.ToString("D4") + "-" + (Month + 1).ToString("D2") + "-" + DayOfMonth.ToString("D2");
+        }
     }
 }
