@@ -34,6 +34,7 @@ namespace RalriLin.Entities
         public bool BoxWebSaleAllowed { get; set; }
         public BoxImageUrls ImageURLs { get; set; }
         public List<string> ImageNames { get; set; }
+        public string mediumImageNames { get; set; }
         public bool IsImageTypeInternal { get; set; }
     }
 
