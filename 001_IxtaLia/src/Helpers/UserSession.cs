@@ -159,12 +159,12 @@ namespace IxtaLia.Helpers
         }
 
         /// <summary>
-        /// Saves on the server the boxes saved on the device while signed out, then keeps the
-        /// member's saved boxes on the device.
+        /// Saves on the server the boxes saved on the device (a guest's are kept with ToBeSynced
+        /// 0, as FavouritesHelper stores them), then keeps the member's saved boxes on the device.
         /// </summary>
         public async Task SyncFavouriteData()
         {
-            foreach (var saved in GarvaNo.App.Database.GetAllWishListItems().Where(item => item.ToBeSynced == 1))
+            foreach (var saved in GarvaNo.App.Database.GetAllWishListItems())
             {
                 try
                 {
