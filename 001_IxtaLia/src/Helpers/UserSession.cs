@@ -153,7 +153,7 @@ namespace IxtaLia.Helpers
             var lines = GarvaNo.App.Database.GetBasketObjects((int)Mode.LanraNia).Concat(GarvaNo.App.Database.GetBasketObjects((int)Mode.WeSell))
                 .Select(item => new { item.BoxId, Mode = item.mode, item.Quantity, item.DeliveryMethodId }).ToList();
             int count = await PerformTask("AddBasketItems", lines, activity);
-            GarvaNo.App.Database.ClearBasket();
+            GarvaNo.App.Database.ClearBasketItem();
             activity.SendBroadcast(new Intent("IxtaLia.Receiver.BasketLoadCompleteReceiver"));
             return count;
         }
