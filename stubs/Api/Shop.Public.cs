@@ -165,7 +165,7 @@ namespace IxtaLia.Api
         /// <summary>
         /// A new member: the e-mail must be new (1202) and of a real domain (1240), the agreement
         /// accepted (1214); the title is the one of their TitleId. With sign-up verification on in
-        /// the country, the member verifies the e-mail first.
+        /// the country, the member is sent a link and verifies the e-mail first.
         /// </summary>
         public int Register(JToken q, string country)
         {
@@ -194,6 +194,10 @@ namespace IxtaLia.Api
             member.MemberId = seed.Members.Max(m => m.MemberId) + 1;
             member.Verified = !PreLoginSettings(country).IsSignUpEmailVerificationEnabled;
             seed.Members.Add(member);
+            if (!member.Verified)
+            {
+                emailTokens[Guid.NewGuid().ToString("N")] = member;
+            }
             alerts[member.MemberId] = new List<Alert>();
             return member.MemberId;
         }
