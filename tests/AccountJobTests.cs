@@ -533,7 +533,7 @@ namespace IxtaLia.Tests
                 Assert.Contains("\"100200300\"", Phone.Screen());
 
                 Phone.Tap("tv_remove_card");
-                Phone.Dialog("Primary button yes");
+                Phone.Dialog("Yes");
                 Assert.Contains("toast: \"Your card is removed\"", Phone.Screen());
                 Assert.DoesNotContain("100200300", Phone.Screen());
             }
