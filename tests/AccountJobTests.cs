@@ -208,6 +208,9 @@ namespace IxtaLia.Tests
                 string account = Phone.Screen();
                 Assert.Contains("\"Mrs Test Member\"", account);
                 Assert.Contains("\"Account number " + memberId + "\"", account);
+                Phone.Back();
+                Phone.Menu("action_user");
+                Assert.IsType<MyAccountActivity>(Phone.Front);
 
                 Phone.Tap("myAccount_logoutButton");
                 Assert.IsType<HomeActivity>(Phone.Front);
