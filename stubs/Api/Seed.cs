@@ -47,6 +47,8 @@ namespace IxtaLia.Api
         public List<SeedMember> Members { get; set; }
         public List<SeedOrder> Orders { get; set; }
         public List<Voucher> Vouchers { get; set; }
+        // The pages of the help centre (FreshDesk's portal), by their path under /{country}/helpdesk/.
+        public Dictionary<string, string> HelpDesk { get; set; }
 
         public static Seed Load()
         {

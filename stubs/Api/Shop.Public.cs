@@ -17,7 +17,8 @@ namespace IxtaLia.Api
     public partial class Shop
     {
         /// <summary>
-        /// The boxes matching the text, categories (1: all), super-category (0: all), stock,
+        /// The boxes matching the text (in the name or category, or the whole box id: a scanned
+        /// barcode), categories (1: all), super-category (0: all), stock,
         /// stores (-1: all), price bounds (0: none) and chosen attribute values; the facets and
         /// price range of the matches; one page in the asked order. No match is error 1043.
         /// </summary>
@@ -28,15 +29,19 @@ namespace IxtaLia.Api
             int superCatId = (int?)q["SuperCatId"] ?? 0;
             var storeIds = q["StoreIds"]?.ToObject<List<int>>()?.Where(id => id > 0).ToList() ?? new List<int>();
             int minPrice = (int?)q["MinPrice"] ?? 0, maxPrice = (int?)q["MaxPrice"] ?? 0;
-            var chosen = q["Attributes"]?.ToObject<Dictionary<string, List<string>>>() ?? new Dictionary<string, List<string>>();
+            // The app sends the chosen values under the attribute's id, as the facets gave it.
+            var attributeNames = AttributeNames();
+            var chosen = (q["Attributes"]?.ToObject<Dictionary<string, List<string>>>() ?? new Dictionary<string, List<string>>())
+                .ToDictionary(a => int.TryParse(a.Key, out int id) && id >= 1 && id <= attributeNames.Count ? attributeNames[id - 1] : a.Key, a => a.Value);
 
             var found = seed.Boxes.Where(b =>
                     (text.Length == 0 || b.BoxName.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0
+                        || string.Equals(b.BoxId, text.Trim(), StringComparison.OrdinalIgnoreCase)
                         || CategoryOf(b).CategoryFriendlyName.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
                     && (categoryIds.Count == 0 || categoryIds.Contains(b.CategoryId))
                     && (superCatId == 0 || SuperCategoryOf(b).SuperCatId == superCatId)
-                    && (!(bool?)q["InStock"] ?? true || b.EcomStock + StoreStock(b, country) > 0)
-                    && (!(bool?)q["AvailableOnline"] ?? true || b.EcomStock > 0)
+                    && (!((bool?)q["InStock"] ?? false) || b.EcomStock + StoreStock(b, country) > 0)
+                    && (!((bool?)q["AvailableOnline"] ?? false) || b.EcomStock > 0)
                     && (storeIds.Count == 0 || storeIds.Any(id => b.Stock != null && b.Stock.TryGetValue(id, out int n) && n > 0))
                     && (minPrice == 0 || b.SellPrice >= minPrice)
                     && (maxPrice == 0 || b.SellPrice <= maxPrice)
@@ -71,9 +76,9 @@ namespace IxtaLia.Api
                 Facets = new SearchFacets
                 {
                     AttributeInfo = found.Where(b => b.Attributes != null).SelectMany(b => b.Attributes).GroupBy(a => a.Key)
-                        .Select((g, i) => new AttributeInfo
+                        .Select(g => new AttributeInfo
                         {
-                            AttributeId = i + 1,
+                            AttributeId = attributeNames.IndexOf(g.Key) + 1,
                             AttributeFriendlyName = g.Key,
                             AttributeValue = g.Select(a => a.Value).Distinct().ToList(),
                             AttributeValuesInfo = g.GroupBy(a => a.Value).Select(v => new AttributeValueInfo { AttributeValue = v.Key, Count = v.Count() }).ToList()
@@ -82,6 +87,13 @@ namespace IxtaLia.Api
                         .Select(g => new FacetCategory { CategoryId = g.Key, CategoryName = CategoryOf(g.First()).CategoryFriendlyName, Count = g.Count() }).ToList()
                 }
             };
+        }
+
+        // The attribute names of the whole catalogue, in a fixed order: an attribute's id is its
+        // place here (from 1), whatever the search found.
+        List<string> AttributeNames()
+        {
+            return seed.Boxes.Where(b => b.Attributes != null).SelectMany(b => b.Attributes.Keys).Distinct().ToList();
         }
 
         public List<PredictiveSearchItem> Suggest(string text)
@@ -97,6 +109,15 @@ namespace IxtaLia.Api
                     CashPrice = (double)b.CashPrice,
                     ExchangePrice = (double)b.ExchangePrice
                 }).ToList();
+        }
+
+        /// <summary>
+        /// A page of the help centre (404 when it has none of that path).
+        /// </summary>
+        public string HelpDeskPage(string path)
+        {
+            return seed.HelpDesk != null && seed.HelpDesk.TryGetValue(path ?? "", out string page) ? page
+                : throw new ApiError(ErrorReasonCodes.NotFound, "There is no help page " + path + ".", 404);
         }
 
         /// <summary>
@@ -130,7 +151,8 @@ namespace IxtaLia.Api
                     Latitude = s.Latitude,
                     Longitude = s.Longitude,
                     IsAvailableForCollection = box.Stock[s.StoreId] > 0,
-                    IsAvailableForCollectionBeta = (box.Stock[s.StoreId] > 0).ToString()
+                    // The app reads it as the number that may be reserved (0: none).
+                    IsAvailableForCollectionBeta = box.Stock[s.StoreId].ToString()
                 }).ToList();
         }
 
