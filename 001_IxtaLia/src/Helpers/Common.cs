@@ -1183,11 +1183,10 @@ namespace IxtaLia.Helpers
                     using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                     {
                         // The buffer is sized to the ciphertext, which is never shorter than the
-                        // plaintext after padding is removed. Only one Read is made, so the
-                        // returned length can fall short of the full plaintext if the stream hands
-                        // back fewer bytes than are available.
+                        // plaintext after padding is removed. The stream is read to its end, as
+                        // one Read may hand back fewer bytes than are available.
                         plainTextBytes = new byte[cipherText.Length];
-                        length = csDecrypt.Read(plainTextBytes, 0, plainTextBytes.Length);
+                        length = csDecrypt.ReadAtLeast(plainTextBytes, plainTextBytes.Length, false);
                     }
                 }
                 // Only the first 'length' bytes are decoded, so the spare tail of the buffer left
