@@ -75,7 +75,8 @@ namespace IxtaLia.Activities
             var cachedSettings = PreferenceHelper.With(this).GetString("appSettings", null);
             if (!string.IsNullOrEmpty(cachedSettings))
             {
-                var appSettings = AppSetting.DeserailizeAppSettings(cachedSettings);
+                // Read back as it was written (JsonConvert, the properties' own names).
+                var appSettings = Newtonsoft.Json.JsonConvert.DeserializeObject<AppSetting>(cachedSettings);
                 if (appSettings != null)
                 {
                     IxtaLialication.Current.AppSettings = appSettings;
