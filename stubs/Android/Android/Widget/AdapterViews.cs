@@ -117,7 +117,13 @@ namespace Android.Widget
                 view.PerformClick();
                 return;
             }
-            ItemClick?.Invoke(this, new ItemClickEventArgs(row));
+            ItemClick?.Invoke(this, new ItemClickEventArgs(row + HeadersBefore));
+        }
+
+        // The header views before the rows: an item's click position counts them, as on Android.
+        internal virtual int HeadersBefore
+        {
+            get { return 0; }
         }
 
         internal void FireItemSelected(int position)
@@ -278,6 +284,11 @@ namespace Android.Widget
         {
             (view.ParentGroup)?.RemoveView(view);
             AddView(view, index);
+        }
+
+        internal override int HeadersBefore
+        {
+            get { return headers.Count; }
         }
 
         internal override IList<View> Rows
