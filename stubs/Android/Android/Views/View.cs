@@ -98,11 +98,17 @@ namespace Android.Views
 
         ViewStates visibility;
 
+        // As on Android, setting the visibility a view already has changes nothing, so it is no
+        // touch of the view from another thread.
         public virtual ViewStates Visibility
         {
             get { return visibility; }
             set
             {
+                if (value == visibility)
+                {
+                    return;
+                }
                 CheckThread();
                 visibility = value;
             }
