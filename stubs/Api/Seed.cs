@@ -118,7 +118,8 @@ namespace IxtaLia.Api
     }
 
     /// <summary>
-    /// An order: its kind (0 sale, 1 trade-in, 4 drop), member, lines, payment and state.
+    /// An order: its kind (0 sale, 1 trade-in, 4 drop), member, lines, payment and state; a
+    /// dispatched sale has its parcels' tracking.
     /// </summary>
     public class SeedOrder
     {
@@ -135,6 +136,7 @@ namespace IxtaLia.Api
         public Address Address { get; set; }
         public List<SeedOrderLine> Lines { get; set; }
         public List<Voucher> Vouchers { get; set; }
+        public List<RalriLin.EntitiesV1.OrderTracking.TrackingDetail> Tracking { get; set; }
     }
 
     public class SeedOrderLine

@@ -249,7 +249,10 @@ namespace IxtaLia.Api
             {
                 DeliveryCharge = o.DeliveryCharge,
                 PaymentDetails = payments,
-                TrackingDetails = new List<TrackingDetail>(),
+                // One entry for each delivery method of its lines: the parcel's number and link once
+                // dispatched, no number before.
+                TrackingDetails = o.Lines.Select(l => l.DeliveryMethodId).Distinct()
+                    .Select(d => o.Tracking?.FirstOrDefault(t => t.DeliveryMethod == d) ?? new TrackingDetail { DeliveryMethod = d }).ToList(),
                 WeSellOrderDetails = new WeSellOrderDetails
                 {
                     OrderDate = o.Date,
