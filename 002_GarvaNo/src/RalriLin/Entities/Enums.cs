@@ -146,13 +146,15 @@ namespace RalriLin.Entities
     }
 
     /// <summary>
-    /// An order's status as the order lists give it.
+    /// A sell order's status as its details screen is told it: the order list sends the index of
+    /// the group it was in (0 active, 1 completed, 2 drop-offs), the thank-you page the order's
+    /// type (1 for a new sell order).
     /// </summary>
     public enum EnumOrderStatus
     {
+        Requested = 0,
         NewOrder = 1,
-        Requested = 2,
-        Voided = 3
+        Voided = 2
     }
 
     /// <summary>
