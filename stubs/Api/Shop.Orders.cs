@@ -258,7 +258,8 @@ namespace IxtaLia.Api
                     OrderDate = o.Date,
                     OrderStatus = o.Status,
                     PaymentTypeName = payments.Count > 1 ? "Split" : payments.FirstOrDefault()?.PaymentTypeName,
-                    Amount = Total(o),
+                    // The items' cost: the screen adds the delivery charge to it.
+                    Amount = Total(o) - o.DeliveryCharge,
                     CollectionStoreInfo = store == null ? null : new CollectionStoreInfo { StoreId = store.StoreId, StoreName = store.StoreName, AddressLine1 = store.AddressLine1, AddressLine2 = store.AddressLine2, City = store.City, Postcode = store.Postcode, StoreTiming = store.Timings },
                     WesellAddressInfo = o.Address == null ? null : new WeSellAddressInfo { CustomerName = o.Address.Name, AddressLine1 = o.Address.AddressLine1, AddressLine2 = o.Address.AddressLine2, Town = o.Address.Town, County = o.Address.County, Postcode = o.Address.Postcode, Country = o.Address.Country },
                     WeSellOrderBoxes = o.Lines.Select(l =>
