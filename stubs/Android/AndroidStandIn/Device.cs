@@ -45,6 +45,13 @@ namespace AndroidStandIn
 
         public static Snackbar Snackbar { get; private set; }
 
+        // The snackbar of the front screen: a snackbar shows on the screen of its view's activity
+        // only, and goes with it when another screen comes in front.
+        public static Snackbar FrontSnackbar
+        {
+            get { return Snackbar != null && Snackbar.Owner == Front?.Window ? Snackbar : null; }
+        }
+
         // What the app asked of other apps of the phone (a browser, the dialer...): recorded only.
         public static List<string> External { get; } = new List<string>();
 

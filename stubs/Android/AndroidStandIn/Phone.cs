@@ -246,7 +246,7 @@ namespace AndroidStandIn
                     button.DispatchTap();
                     return;
                 }
-                var action = Device.Snackbar?.IsShown == true ? Device.Snackbar.ActionView : null;
+                var action = Device.FrontSnackbar?.IsShown == true ? Device.FrontSnackbar.ActionView : null;
                 if (action != null && action.Text == buttonText)
                 {
                     action.DispatchTap();
@@ -386,9 +386,9 @@ namespace AndroidStandIn
         {
             var root = TouchableRoot(out string where);
             var found = Match(Views.Shown(root), name);
-            if (found == null && Device.Snackbar?.IsShown == true)
+            if (found == null && Device.FrontSnackbar?.IsShown == true)
             {
-                found = Match(Views.Shown(Device.Snackbar.View), name);
+                found = Match(Views.Shown(Device.FrontSnackbar.View), name);
             }
             return found ?? throw new AppException("No view " + name + " is shown in " + where);
         }

@@ -44,7 +44,7 @@ namespace AndroidStandIn
             {
                 text.AppendLine((toast.View.IsShown ? "toast: " : "last toast: ") + string.Join(" ", Views.Shown(toast.View).Select(v => v.DescribeState()).Where(s => !string.IsNullOrEmpty(s))));
             }
-            var snackbar = Device.Snackbar;
+            var snackbar = Device.FrontSnackbar;
             if (snackbar != null)
             {
                 text.AppendLine((snackbar.IsShown ? "snackbar: " : "last snackbar: ") + TextView.Quote(snackbar.Text) + (snackbar.ActionView != null ? " [" + snackbar.ActionView.Text + "]" : ""));
