@@ -60,7 +60,8 @@ namespace IxtaLia.Activities.OrderTracking
                 }
             }
 
-            previousGroup = 0;
+            // The fragment opens the group of OrderTrackingActivity.previousGroup: the first.
+            OrderTrackingActivity.previousGroup = 0;
             LanraNiaOrderTrackingFragment.lanraNiaActivePageNumber = 1;
             LanraNiaOrderTrackingFragment.lanraNiaCompletedPageNumber = 1;
             LanraNiaOrderTrackingFragment.lanraNiaDropAndGoActivePageNumber = 1;
