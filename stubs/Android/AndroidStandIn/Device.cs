@@ -69,7 +69,7 @@ namespace AndroidStandIn
         // The app's process starts: its resources, its Application (OnCreate), then its launcher.
         // Started again, the old process is gone first, as when Android kills it: its activities,
         // dialogs, receivers and services go without a word (granted permissions and the
-        // preference files stay).
+        // preference files stay). Another data folder is another phone: nothing is granted there.
         public static void Boot(Assembly app, string dataDir)
         {
             stack.Clear();
@@ -81,7 +81,12 @@ namespace AndroidStandIn
             }
             lock (preferences)
             {
-                preferences.Clear();
+                // The old process's preference stores (which its static fields, still here, may
+                // hold) read this start's files, as the new process's would.
+                foreach (var pair in preferences)
+                {
+                    pair.Value.Load(Path.Combine(dataDir, "shared_prefs", pair.Key + ".json"));
+                }
             }
             Toast = null;
             Snackbar = null;
@@ -100,6 +105,13 @@ namespace AndroidStandIn
             PhoneLocation.Reset();
             Android.Hardware.Camera.Reset();
             Xamarin.Essentials.Accelerometer.Reset();
+            if (DataDir != dataDir)
+            {
+                lock (granted)
+                {
+                    granted.Clear();
+                }
+            }
             DataDir = dataDir;
             Resources = new AppResources(app);
             var types = app.GetTypes();
