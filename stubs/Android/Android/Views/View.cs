@@ -4,6 +4,8 @@
 // sizes are the nominal ones of the layout params on a 1080x1920 screen.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -429,6 +431,20 @@ namespace Android.Views
             {
                 Background = new Drawable();
             }
+            string onClick = attrs.Get("onClick");
+            if (onClick != null)
+            {
+                Click += (sender, e) => CallOnClick(onClick);
+            }
+        }
+
+        // android:onClick: a tap calls the method of that Java name ([Export]) of the view's
+        // activity with the view, as Android's inflater arranges.
+        void CallOnClick(string name)
+        {
+            var method = Context.GetType().GetMethods().FirstOrDefault(m => m.GetCustomAttribute<Java.Interop.ExportAttribute>()?.Name == name)
+                ?? throw new InvalidOperationException("Could not find method " + name + "(View) in " + Context.GetType().Name + " for android:onClick");
+            method.Invoke(Context, new object[] { this });
         }
 
         // The screen dump's words for this view's state (text, checked...); none by default.
