@@ -173,6 +173,8 @@ namespace IxtaLia.Tests
             Assert.Contains("textSelectedStore TextView \"London - Tottenham Court Road\"", drop);
             Assert.DoesNotContain("textCancelOrder", drop);
             Assert.DoesNotContain("ll_change_button", drop);
+            Phone.Tap("textSelectedStore");
+            Assert.IsType<StoreDetailsActivity>(Phone.Front);
         }
     }
 }
