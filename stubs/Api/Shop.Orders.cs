@@ -249,13 +249,17 @@ namespace IxtaLia.Api
             {
                 DeliveryCharge = o.DeliveryCharge,
                 PaymentDetails = payments,
-                TrackingDetails = new List<TrackingDetail>(),
+                // One entry for each delivery method of its lines: the parcel's number and link once
+                // dispatched, no number before.
+                TrackingDetails = o.Lines.Select(l => l.DeliveryMethodId).Distinct()
+                    .Select(d => o.Tracking?.FirstOrDefault(t => t.DeliveryMethod == d) ?? new TrackingDetail { DeliveryMethod = d }).ToList(),
                 WeSellOrderDetails = new WeSellOrderDetails
                 {
                     OrderDate = o.Date,
                     OrderStatus = o.Status,
                     PaymentTypeName = payments.Count > 1 ? "Split" : payments.FirstOrDefault()?.PaymentTypeName,
-                    Amount = Total(o),
+                    // The items' cost: the screen adds the delivery charge to it.
+                    Amount = Total(o) - o.DeliveryCharge,
                     CollectionStoreInfo = store == null ? null : new CollectionStoreInfo { StoreId = store.StoreId, StoreName = store.StoreName, AddressLine1 = store.AddressLine1, AddressLine2 = store.AddressLine2, City = store.City, Postcode = store.Postcode, StoreTiming = store.Timings },
                     WesellAddressInfo = o.Address == null ? null : new WeSellAddressInfo { CustomerName = o.Address.Name, AddressLine1 = o.Address.AddressLine1, AddressLine2 = o.Address.AddressLine2, Town = o.Address.Town, County = o.Address.County, Postcode = o.Address.Postcode, Country = o.Address.Country },
                     WeSellOrderBoxes = o.Lines.Select(l =>

@@ -186,9 +186,10 @@ namespace IxtaLia.Api
 
         /// <summary>
         /// A new member: the e-mail must be new (1202) and of a real domain (1240), the agreement
-        /// accepted (1214). With sign-up verification on, the member verifies the e-mail first.
+        /// accepted (1214); the title is the one of their TitleId. With sign-up verification on in
+        /// the country, the member is sent a link and verifies the e-mail first.
         /// </summary>
-        public int Register(JToken q)
+        public int Register(JToken q, string country)
         {
             var member = q.ToObject<SeedMember>();
             if (string.IsNullOrEmpty(member.Email) || !member.Email.Contains("@") || member.Email.EndsWith(".invalid", StringComparison.OrdinalIgnoreCase))
@@ -211,9 +212,14 @@ namespace IxtaLia.Api
             {
                 SetTimezone(member, member.Timezone);
             }
+            member.Title = seed.Titles.FirstOrDefault(t => t.TitleId == member.TitleId)?.TitleName;
             member.MemberId = seed.Members.Max(m => m.MemberId) + 1;
-            member.Verified = !seed.PreLoginSettings.IsSignUpEmailVerificationEnabled;
+            member.Verified = !PreLoginSettings(country).IsSignUpEmailVerificationEnabled;
             seed.Members.Add(member);
+            if (!member.Verified)
+            {
+                emailTokens[Guid.NewGuid().ToString("N")] = member;
+            }
             alerts[member.MemberId] = new List<Alert>();
             return member.MemberId;
         }
@@ -254,7 +260,7 @@ namespace IxtaLia.Api
         {
             if ((string)q["grant_type"] == "refresh_token")
             {
-                var old = tokens.FirstOrDefault(t => t.Value.Refresh == (string)q["refresh_token"]);
+                var old = tokens.FirstOrDefault(t => t.Value.Refresh != null && t.Value.Refresh == (string)q["refresh_token"]);
                 if (old.Value == null)
                 {
                     throw new ApiError(ErrorReasonCodes.Unauthorised, "The refresh token is not known.", 401);
@@ -286,6 +292,18 @@ namespace IxtaLia.Api
             foreach (var token in tokens.Values)
             {
                 token.Expired = true;
+            }
+        }
+
+        /// <summary>
+        /// Ends the renewal of the member's tokens: their refresh tokens go, the access tokens
+        /// serve until they expire (the app revokes, then goes on with the token it has).
+        /// </summary>
+        void RevokeRefresh(SeedMember member)
+        {
+            foreach (var token in tokens.Values.Where(t => t.Member == member))
+            {
+                token.Refresh = null;
             }
         }
 

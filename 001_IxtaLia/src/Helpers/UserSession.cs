@@ -154,19 +154,19 @@ namespace IxtaLia.Helpers
             var lines = GarvaNo.App.Database.GetBasketObjects((int)Mode.LanraNia).Concat(GarvaNo.App.Database.GetBasketObjects((int)Mode.WeSell))
                 .Select(item => new { item.BoxId, Mode = item.mode, item.Quantity, item.DeliveryMethodId }).ToList();
             int count = await PerformTask("AddBasketItems", lines, activity);
-            GarvaNo.App.Database.ClearBasket();
+            GarvaNo.App.Database.ClearBasketItem();
             Common.SetBasketCount(activity, count);
             activity.SendBroadcast(new Intent("IxtaLia.Receiver.BasketLoadCompleteReceiver"));
             return count;
         }
 
         /// <summary>
-        /// Saves on the server the boxes saved on the device while signed out, then keeps the
-        /// member's saved boxes on the device.
+        /// Saves on the server the boxes saved on the device (a guest's are kept with ToBeSynced
+        /// 0, as FavouritesHelper stores them), then keeps the member's saved boxes on the device.
         /// </summary>
         public async Task SyncFavouriteData()
         {
-            foreach (var saved in GarvaNo.App.Database.GetAllWishListItems().Where(item => item.ToBeSynced == 1))
+            foreach (var saved in GarvaNo.App.Database.GetAllWishListItems())
             {
                 try
                 {
