@@ -68,10 +68,23 @@ namespace Firebase.Messaging
 
     public sealed class FirebaseMessaging : Java.Lang.Object
     {
+        // The topics of the app's install: Firebase keeps them for it, so they outlive a restart
+        // of the app on one phone (its data folder); the app on a fresh phone has none.
         readonly HashSet<string> topics = new HashSet<string>();
+        string install;
 
         FirebaseMessaging()
         {
+        }
+
+        HashSet<string> Topics()
+        {
+            if (install != AndroidStandIn.Device.DataDir)
+            {
+                topics.Clear();
+                install = AndroidStandIn.Device.DataDir;
+            }
+            return topics;
         }
 
         public static FirebaseMessaging Instance { get; } = new FirebaseMessaging();
@@ -80,7 +93,7 @@ namespace Firebase.Messaging
         {
             lock (topics)
             {
-                topics.Add(CheckTopic(topic));
+                Topics().Add(CheckTopic(topic));
             }
             return Android.Gms.Tasks.Task.FromResult(null);
         }
@@ -89,7 +102,7 @@ namespace Firebase.Messaging
         {
             lock (topics)
             {
-                topics.Remove(CheckTopic(topic));
+                Topics().Remove(CheckTopic(topic));
             }
             return Android.Gms.Tasks.Task.FromResult(null);
         }
@@ -98,7 +111,7 @@ namespace Firebase.Messaging
         {
             lock (topics)
             {
-                return topics.Contains(topic);
+                return Topics().Contains(topic);
             }
         }
 
