@@ -102,14 +102,23 @@ namespace IxtaLia.Api
             Get("addresses/retrieve", c => new PCAAddressRootResponse { PCAAddressList = seed.Addresses.Where(a => a.Id == c.Query("id")).Select(a => new PCAAddress { Line1 = a.Line1, Line2 = a.Line2, City = a.City, County = a.County, PostalCode = a.PostalCode }).ToList() });
 
             // Settings and checkout lists.
-            Get("settings/prelogin", c => shop.PreLoginSettings(c.Country));
+            Get("settings/prelogin", c =>
+            {
+                // A country with the help centre on has this stand-in's pages of it.
+                var settings = shop.PreLoginSettings(c.Country);
+                if (settings.IsFreshDeskSupportEnabled)
+                {
+                    settings.freshdeskSupportUrl = c.BaseUrl + c.Country + "/helpdesk/";
+                }
+                return settings;
+            });
             Get("checkout/paymentmethods", c => seed.PaymentMethods[c.Int("orderType") == (int)EnumOrderType.WeSell ? "sale" : "tradein"]);
             Get("checkout/bitcoinrate", c => seed.BitcoinRate);
             Get("checkout/recycleoptions", c => seed.RecycleOptions);
             Get("checkout/charities", c => seed.Charities);
 
             // Members and their sign-in.
-            Post("members", c => new RegisterUserRootResponse { Response = new RegisterUserResponse { MemberId = shop.Register(c.Body) } });
+            Post("members", c => new RegisterUserRootResponse { Response = new RegisterUserResponse { MemberId = shop.Register(c.Body, c.Country) } });
             Post("members/login", c => shop.Login(c.Body));
             Get("members/titles", c => seed.Titles);
             Get("members/timezones", c => seed.Timezones);
@@ -119,7 +128,7 @@ namespace IxtaLia.Api
             Post("oauth/token", c => shop.TokenFor(c.Body));
             Post("member/{task}", c => shop.MemberTask(c.Route("task"), shop.MemberOfToken(c.AccessToken), c.Body, c.Country, c.BaseUrl));
 
-            // The payment and reCAPTCHA pages, and what only a test may do.
+            // The payment, help centre and reCAPTCHA pages, and what only a test may do.
             app.MapGet("/{cc}/pay/hpp", (HttpContext c) => Page(c, shop, () => shop.PayPage(int.Parse(c.Request.Query["order"]), c.Request.QueryString.Value)));
             app.MapGet("/{cc}/pay/hpp/result", (HttpContext c) => Redirect(c, shop, () => shop.CardResult(int.Parse(c.Request.Query["order"]), c.Request.Query["successURL"], c.Request.Query["failureURL"])));
             app.MapPost("/{cc}/pay/barclays", async (HttpContext c) =>
@@ -130,6 +139,7 @@ namespace IxtaLia.Api
             app.MapGet("/{cc}/pay/barclays/result", (HttpContext c) => Redirect(c, shop, () => shop.BarclaysResult(int.Parse(c.Request.Query["merchantReference"]), c.Request.Query["resURL"])));
             app.MapGet("/{cc}/pay/paypal", (HttpContext c) => Page(c, shop, () => shop.PaypalPage(c.Request.Query["token"])));
             app.MapGet("/{cc}/pay/paypal/approve", (HttpContext c) => Redirect(c, shop, () => shop.PaypalApprove(c.Request.Query["token"])));
+            app.MapGet("/{cc}/helpdesk/{*page}", (HttpContext c) => Page(c, shop, () => shop.HelpDeskPage((string)c.Request.RouteValues["page"])));
             app.MapGet("/{cc}/recaptcha", (HttpContext c) => Page(c, shop, () => "<html><body><p id=\"token\">recaptcha-" + Guid.NewGuid().ToString("N") + "</p></body></html>"));
             Post("test/orders/{order}/paid", c => shop.MarkPaid(int.Parse(c.Route("order"))));
             Post("test/paypal/{token}/paid", c => shop.MarkPaypalPaid(c.Route("token")));

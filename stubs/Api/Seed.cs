@@ -16,12 +16,14 @@ namespace IxtaLia.Api
 {
     /// <summary>
     /// The stand-in's own data, read from seed.json: the catalogue, the stores, the content, the
-    /// lists the app offers, the settings, and the members with their orders.
+    /// lists the app offers, the settings (and a country's own), and the members with their
+    /// orders.
     /// </summary>
     public class Seed
     {
         public PreLoginSettings PreLoginSettings { get; set; }
         public PostLoginSettings PostLoginSettings { get; set; }
+        public Dictionary<string, Newtonsoft.Json.Linq.JObject> CountrySettings { get; set; }
         public Dictionary<string, string> CurrencySymbols { get; set; }
         public List<SuperCategory> SuperCategories { get; set; }
         public List<ProductLine> ProductLines { get; set; }
@@ -45,6 +47,8 @@ namespace IxtaLia.Api
         public List<SeedMember> Members { get; set; }
         public List<SeedOrder> Orders { get; set; }
         public List<Voucher> Vouchers { get; set; }
+        // The pages of the help centre (FreshDesk's portal), by their path under /{country}/helpdesk/.
+        public Dictionary<string, string> HelpDesk { get; set; }
 
         public static Seed Load()
         {
@@ -118,7 +122,8 @@ namespace IxtaLia.Api
     }
 
     /// <summary>
-    /// An order: its kind (0 sale, 1 trade-in, 4 drop), member, lines, payment and state.
+    /// An order: its kind (0 sale, 1 trade-in, 4 drop), member, lines, payment and state; a
+    /// dispatched sale has its parcels' tracking.
     /// </summary>
     public class SeedOrder
     {
@@ -135,6 +140,7 @@ namespace IxtaLia.Api
         public Address Address { get; set; }
         public List<SeedOrderLine> Lines { get; set; }
         public List<Voucher> Vouchers { get; set; }
+        public List<RalriLin.EntitiesV1.OrderTracking.TrackingDetail> Tracking { get; set; }
     }
 
     public class SeedOrderLine

@@ -17,7 +17,8 @@ namespace IxtaLia.Api
     public partial class Shop
     {
         /// <summary>
-        /// The boxes matching the text, categories (1: all), super-category (0: all), stock,
+        /// The boxes matching the text (in the name or category, or the whole box id: a scanned
+        /// barcode), categories (1: all), super-category (0: all), stock,
         /// stores (-1: all), price bounds (0: none) and chosen attribute values; the facets and
         /// price range of the matches; one page in the asked order. No match is error 1043.
         /// </summary>
@@ -28,15 +29,19 @@ namespace IxtaLia.Api
             int superCatId = (int?)q["SuperCatId"] ?? 0;
             var storeIds = q["StoreIds"]?.ToObject<List<int>>()?.Where(id => id > 0).ToList() ?? new List<int>();
             int minPrice = (int?)q["MinPrice"] ?? 0, maxPrice = (int?)q["MaxPrice"] ?? 0;
-            var chosen = q["Attributes"]?.ToObject<Dictionary<string, List<string>>>() ?? new Dictionary<string, List<string>>();
+            // The app sends the chosen values under the attribute's id, as the facets gave it.
+            var attributeNames = AttributeNames();
+            var chosen = (q["Attributes"]?.ToObject<Dictionary<string, List<string>>>() ?? new Dictionary<string, List<string>>())
+                .ToDictionary(a => int.TryParse(a.Key, out int id) && id >= 1 && id <= attributeNames.Count ? attributeNames[id - 1] : a.Key, a => a.Value);
 
             var found = seed.Boxes.Where(b =>
                     (text.Length == 0 || b.BoxName.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0
+                        || string.Equals(b.BoxId, text.Trim(), StringComparison.OrdinalIgnoreCase)
                         || CategoryOf(b).CategoryFriendlyName.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
                     && (categoryIds.Count == 0 || categoryIds.Contains(b.CategoryId))
                     && (superCatId == 0 || SuperCategoryOf(b).SuperCatId == superCatId)
-                    && (!(bool?)q["InStock"] ?? true || b.EcomStock + StoreStock(b, country) > 0)
-                    && (!(bool?)q["AvailableOnline"] ?? true || b.EcomStock > 0)
+                    && (!((bool?)q["InStock"] ?? false) || b.EcomStock + StoreStock(b, country) > 0)
+                    && (!((bool?)q["AvailableOnline"] ?? false) || b.EcomStock > 0)
                     && (storeIds.Count == 0 || storeIds.Any(id => b.Stock != null && b.Stock.TryGetValue(id, out int n) && n > 0))
                     && (minPrice == 0 || b.SellPrice >= minPrice)
                     && (maxPrice == 0 || b.SellPrice <= maxPrice)
@@ -71,9 +76,9 @@ namespace IxtaLia.Api
                 Facets = new SearchFacets
                 {
                     AttributeInfo = found.Where(b => b.Attributes != null).SelectMany(b => b.Attributes).GroupBy(a => a.Key)
-                        .Select((g, i) => new AttributeInfo
+                        .Select(g => new AttributeInfo
                         {
-                            AttributeId = i + 1,
+                            AttributeId = attributeNames.IndexOf(g.Key) + 1,
                             AttributeFriendlyName = g.Key,
                             AttributeValue = g.Select(a => a.Value).Distinct().ToList(),
                             AttributeValuesInfo = g.GroupBy(a => a.Value).Select(v => new AttributeValueInfo { AttributeValue = v.Key, Count = v.Count() }).ToList()
@@ -82,6 +87,13 @@ namespace IxtaLia.Api
                         .Select(g => new FacetCategory { CategoryId = g.Key, CategoryName = CategoryOf(g.First()).CategoryFriendlyName, Count = g.Count() }).ToList()
                 }
             };
+        }
+
+        // The attribute names of the whole catalogue, in a fixed order: an attribute's id is its
+        // place here (from 1), whatever the search found.
+        List<string> AttributeNames()
+        {
+            return seed.Boxes.Where(b => b.Attributes != null).SelectMany(b => b.Attributes.Keys).Distinct().ToList();
         }
 
         public List<PredictiveSearchItem> Suggest(string text)
@@ -97,6 +109,15 @@ namespace IxtaLia.Api
                     CashPrice = (double)b.CashPrice,
                     ExchangePrice = (double)b.ExchangePrice
                 }).ToList();
+        }
+
+        /// <summary>
+        /// A page of the help centre (404 when it has none of that path).
+        /// </summary>
+        public string HelpDeskPage(string path)
+        {
+            return seed.HelpDesk != null && seed.HelpDesk.TryGetValue(path ?? "", out string page) ? page
+                : throw new ApiError(ErrorReasonCodes.NotFound, "There is no help page " + path + ".", 404);
         }
 
         /// <summary>
@@ -130,7 +151,8 @@ namespace IxtaLia.Api
                     Latitude = s.Latitude,
                     Longitude = s.Longitude,
                     IsAvailableForCollection = box.Stock[s.StoreId] > 0,
-                    IsAvailableForCollectionBeta = (box.Stock[s.StoreId] > 0).ToString()
+                    // The app reads it as the number that may be reserved (0: none).
+                    IsAvailableForCollectionBeta = box.Stock[s.StoreId].ToString()
                 }).ToList();
         }
 
@@ -164,9 +186,10 @@ namespace IxtaLia.Api
 
         /// <summary>
         /// A new member: the e-mail must be new (1202) and of a real domain (1240), the agreement
-        /// accepted (1214). With sign-up verification on, the member verifies the e-mail first.
+        /// accepted (1214); the title is the one of their TitleId. With sign-up verification on in
+        /// the country, the member is sent a link and verifies the e-mail first.
         /// </summary>
-        public int Register(JToken q)
+        public int Register(JToken q, string country)
         {
             var member = q.ToObject<SeedMember>();
             if (string.IsNullOrEmpty(member.Email) || !member.Email.Contains("@") || member.Email.EndsWith(".invalid", StringComparison.OrdinalIgnoreCase))
@@ -189,9 +212,14 @@ namespace IxtaLia.Api
             {
                 SetTimezone(member, member.Timezone);
             }
+            member.Title = seed.Titles.FirstOrDefault(t => t.TitleId == member.TitleId)?.TitleName;
             member.MemberId = seed.Members.Max(m => m.MemberId) + 1;
-            member.Verified = !seed.PreLoginSettings.IsSignUpEmailVerificationEnabled;
+            member.Verified = !PreLoginSettings(country).IsSignUpEmailVerificationEnabled;
             seed.Members.Add(member);
+            if (!member.Verified)
+            {
+                emailTokens[Guid.NewGuid().ToString("N")] = member;
+            }
             alerts[member.MemberId] = new List<Alert>();
             return member.MemberId;
         }
@@ -232,7 +260,7 @@ namespace IxtaLia.Api
         {
             if ((string)q["grant_type"] == "refresh_token")
             {
-                var old = tokens.FirstOrDefault(t => t.Value.Refresh == (string)q["refresh_token"]);
+                var old = tokens.FirstOrDefault(t => t.Value.Refresh != null && t.Value.Refresh == (string)q["refresh_token"]);
                 if (old.Value == null)
                 {
                     throw new ApiError(ErrorReasonCodes.Unauthorised, "The refresh token is not known.", 401);
@@ -264,6 +292,18 @@ namespace IxtaLia.Api
             foreach (var token in tokens.Values)
             {
                 token.Expired = true;
+            }
+        }
+
+        /// <summary>
+        /// Ends the renewal of the member's tokens: their refresh tokens go, the access tokens
+        /// serve until they expire (the app revokes, then goes on with the token it has).
+        /// </summary>
+        void RevokeRefresh(SeedMember member)
+        {
+            foreach (var token in tokens.Values.Where(t => t.Member == member))
+            {
+                token.Refresh = null;
             }
         }
 

@@ -75,8 +75,7 @@ namespace IxtaLia.Activities
             var cachedSettings = PreferenceHelper.With(this).GetString("appSettings", null);
             if (!string.IsNullOrEmpty(cachedSettings))
             {
-                // The copy was written with JsonConvert, under the properties' own names, which
-                // DeserailizeAppSettings (made for the server's keys) passes over in part.
+                // Read back as it was written (JsonConvert, the properties' own names).
                 var appSettings = Newtonsoft.Json.JsonConvert.DeserializeObject<AppSetting>(cachedSettings);
                 if (appSettings != null)
                 {

@@ -45,6 +45,13 @@ namespace AndroidStandIn
 
         public static Snackbar Snackbar { get; private set; }
 
+        // The snackbar of the front screen: a snackbar shows on the screen of its view's activity
+        // only, and goes with it when another screen comes in front.
+        public static Snackbar FrontSnackbar
+        {
+            get { return Snackbar != null && Snackbar.Owner == Front?.Window ? Snackbar : null; }
+        }
+
         // What the app asked of other apps of the phone (a browser, the dialer...): recorded only.
         public static List<string> External { get; } = new List<string>();
 
@@ -62,7 +69,7 @@ namespace AndroidStandIn
         // The app's process starts: its resources, its Application (OnCreate), then its launcher.
         // Started again, the old process is gone first, as when Android kills it: its activities,
         // dialogs, receivers and services go without a word (granted permissions and the
-        // preference files stay).
+        // preference files stay). Another data folder is another phone: nothing is granted there.
         public static void Boot(Assembly app, string dataDir)
         {
             stack.Clear();
@@ -74,7 +81,12 @@ namespace AndroidStandIn
             }
             lock (preferences)
             {
-                preferences.Clear();
+                // The old process's preference stores (which its static fields, still here, may
+                // hold) read this start's files, as the new process's would.
+                foreach (var pair in preferences)
+                {
+                    pair.Value.Load(Path.Combine(dataDir, "shared_prefs", pair.Key + ".json"));
+                }
             }
             Toast = null;
             Snackbar = null;
@@ -93,6 +105,13 @@ namespace AndroidStandIn
             PhoneLocation.Reset();
             Android.Hardware.Camera.Reset();
             Xamarin.Essentials.Accelerometer.Reset();
+            if (DataDir != dataDir)
+            {
+                lock (granted)
+                {
+                    granted.Clear();
+                }
+            }
             DataDir = dataDir;
             Resources = new AppResources(app);
             var types = app.GetTypes();

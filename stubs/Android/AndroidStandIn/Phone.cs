@@ -246,7 +246,7 @@ namespace AndroidStandIn
                     button.DispatchTap();
                     return;
                 }
-                var action = Device.Snackbar?.IsShown == true ? Device.Snackbar.ActionView : null;
+                var action = Device.FrontSnackbar?.IsShown == true ? Device.FrontSnackbar.ActionView : null;
                 if (action != null && action.Text == buttonText)
                 {
                     action.DispatchTap();
@@ -259,6 +259,17 @@ namespace AndroidStandIn
         public static void Back()
         {
             Input(Device.Back);
+        }
+
+        // A date is picked on the open dialog's date picker (then its OK button sets it).
+        public static void Date(DateTime date)
+        {
+            Input(() =>
+            {
+                var root = TouchableRoot(out string where);
+                var picker = Views.Shown(root).OfType<DatePicker>().FirstOrDefault() ?? throw new AppException(where + " shows no date picker");
+                picker.UpdateDate(date.Year, date.Month - 1, date.Day);
+            });
         }
 
         // The phone is at this position (degrees): the location clients report it from now on.
@@ -386,9 +397,9 @@ namespace AndroidStandIn
         {
             var root = TouchableRoot(out string where);
             var found = Match(Views.Shown(root), name);
-            if (found == null && Device.Snackbar?.IsShown == true)
+            if (found == null && Device.FrontSnackbar?.IsShown == true)
             {
-                found = Match(Views.Shown(Device.Snackbar.View), name);
+                found = Match(Views.Shown(Device.FrontSnackbar.View), name);
             }
             return found ?? throw new AppException("No view " + name + " is shown in " + where);
         }
