@@ -352,7 +352,8 @@ namespace IxtaLia.Api
             }
             if (Total(o) > vouchers)
             {
-                payments.Add(new PaymentDetail { PaymentId = o.PaymentId, PaymentTypeName = o.Paid ? "Card" : "Card (unpaid)", AmountPaid = o.Paid ? Total(o) - vouchers : 0, AmountActual = Total(o) - vouchers, PaymentReference = o.Paid ? "PAY" + o.WebOrderNumber : null });
+                string method = seed.PaymentMethods["sale"].FirstOrDefault(p => p.PaymentId == o.PaymentId)?.PaymentTypeName ?? "Card";
+                payments.Add(new PaymentDetail { PaymentId = o.PaymentId, PaymentTypeName = o.Paid ? method : method + " (unpaid)", AmountPaid = o.Paid ? Total(o) - vouchers : 0, AmountActual = Total(o) - vouchers, PaymentReference = o.Paid ? "PAY" + o.WebOrderNumber : null });
             }
             return new WeSellOrderDetailsData
             {
