@@ -319,12 +319,16 @@ namespace IxtaLia.Tests
         [Fact]
         public void ANewEmailWaitsForVerificationAndANewPasswordAsksForSignInAgain()
         {
-            TestShop.StartAppToHome();
+            string phone = TestShop.StartAppToHome();
             try
             {
                 string email = Account.NewMember();
                 string newEmail = Account.NewEmail();
                 Account.SignIn(email);
+                // Started again, the member's app keeps the post-login settings: the new e-mail
+                // needs the password.
+                TestShop.StartApp(phone);
+                Phone.Menu("action_user");
                 Phone.Tap("manageEmailTextView");
                 Phone.Type("newEmailIdEditText", newEmail);
                 Phone.Type("confirmEmailIdEditText", newEmail);

@@ -68,11 +68,13 @@ namespace IxtaLia.Activities
         /// <summary>
         /// Settings.LoadPreloginSettings fetches only when nothing is cached, so a cached copy is
         /// put in memory here first. A failed fetch leaves the defaults; RepositoryHelper tries
-        /// again when the home screen loads.
+        /// again when the home screen loads. A signed-in member's copy also holds the post-login
+        /// settings, which the sign-in and sign-up screens store as "appSettingPostLogin".
         /// </summary>
         private async Task LoadSettings()
         {
-            var cachedSettings = PreferenceHelper.With(this).GetString("appSettings", null);
+            var preferences = PreferenceHelper.With(this);
+            var cachedSettings = (preferences.GetDecryptedBoolean("isLoggedIn") ? preferences.GetString("appSettingPostLogin", null) : null) ?? preferences.GetString("appSettings", null);
             if (!string.IsNullOrEmpty(cachedSettings))
             {
                 // Read back as it was written (JsonConvert, the properties' own names).
