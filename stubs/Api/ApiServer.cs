@@ -12,6 +12,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -24,6 +25,9 @@ namespace IxtaLia.Api
     /// </summary>
     public static class ApiServer
     {
+        // The server the last Start began; Main runs until it is stopped (Ctrl+C or SIGTERM).
+        static WebApplication started;
+
         /// <summary>
         /// Listens on 127.0.0.1 at the port (0: any free one) and returns the base URL once it
         /// listens; the data layer takes it as its service address.
@@ -37,6 +41,7 @@ namespace IxtaLia.Api
             var shop = new Shop(Seed.Load());
             Routes.Map(app, shop);
             await app.StartAsync();
+            started = app;
             string address = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
             return address.TrimEnd('/') + "/";
         }
@@ -45,7 +50,7 @@ namespace IxtaLia.Api
         {
             string url = await Start(args.Length > 0 ? int.Parse(args[0]) : 0);
             Console.WriteLine(url);
-            await Task.Delay(System.Threading.Timeout.Infinite);
+            await started.WaitForShutdownAsync();
         }
     }
 
