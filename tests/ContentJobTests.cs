@@ -83,7 +83,7 @@ namespace IxtaLia.Tests
             Phone.Back();
 
             // Repairs puts two CMS texts together: its title, then its body.
-            Steps.MenuEntry("Repair");
+            Steps.MenuEntry("Repairs");
             Assert.Contains("page=\"Repairs\\nAsk in store about repairs.\"", Phone.Screen());
             Phone.Back();
             Phone.Back();
