@@ -69,7 +69,7 @@ namespace IxtaLia.Tests
             Phone.Tap("ratingLaterBtn");
             Assert.IsType<HomeActivity>(Phone.Front);
 
-            Steps.MenuEntry("Share app");
+            Steps.MenuEntry("Share the app");
             string shared = Phone.Screen();
             Assert.Contains("opened outside: android.intent.action.SEND type=text/plain", shared);
             Assert.Contains("https://play.google.com/store/apps/details?id=com.ixtalia.app", shared);

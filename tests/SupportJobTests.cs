@@ -134,7 +134,7 @@ namespace IxtaLia.Tests
             Phone.Back();
             Phone.Tap("txtBuying");
             Phone.Tap("\"Productos\"");
-            Assert.Contains("page=\"Support buy products\"", Phone.Screen());
+            Assert.Contains("page=\"For questions about an item, please send us a message from the Support page.\"", Phone.Screen());
         }
 
         [Fact]
