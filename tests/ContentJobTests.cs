@@ -68,7 +68,7 @@ namespace IxtaLia.Tests
         public void ContentPagesShowTheirCmsTextAndFollowTheirLinks()
         {
             TestShop.StartAppToHome();
-            Steps.MenuEntry("Terms conditions");
+            Steps.MenuEntry("Terms and conditions");
             Assert.IsType<TermsAndConditionsActivity>(Phone.Front);
             Assert.Contains("These terms cover buying from us and selling to us.", Phone.Screen());
             // A link of a CMS page to /support/productgrading opens the grading page.

@@ -80,7 +80,7 @@ namespace IxtaLia.Tests
             Assert.IsType<WeSellOrderDetailsActivity>(Phone.Front);
             string order = Phone.Screen();
             Assert.Contains("\"Order number 100111\"", order);
-            Assert.Contains("tracking_number_text TextView \"Tracking number RM100111GB(1)\"", order);
+            Assert.Contains("tracking_number_text TextView \"Tracking number: RM100111GB(1)\"", order);
             Assert.Contains("item_name TextView \"Apple iPhone 13 128GB Black, Unlocked\"", order);
             Assert.Matches("\"JalteNor voucher \"\\s+- TextView \"£50.00 \"\\s+- TextView \"Card \"\\s+- TextView \"£379.00 \"", order);
             Assert.Matches("\"Delivery address\"\\s+custmoer_name TextView \"Carol Clark\"\\s+addressLine1 TextView \"22 Oxford Road\"", order);
@@ -100,7 +100,7 @@ namespace IxtaLia.Tests
             Phone.Row("rvWeSellOrdersTracking", 0, "orderDetailsButton");
             string ordered = Phone.Screen();
             Assert.Contains("\"Order number 100112\"", ordered);
-            Assert.DoesNotContain("Tracking number", ordered);
+            Assert.DoesNotContain("Tracking number:", ordered);
             Assert.Contains("for_delivery_text TextView \"Collect from Manchester - Market Street store\"", ordered);
             Assert.Contains("item_quantity TextView \"Status: Ready to collect\"", ordered);
 

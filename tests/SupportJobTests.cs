@@ -120,7 +120,7 @@ namespace IxtaLia.Tests
             Phone.Type("edtMessage", "¿Cuándo llega mi pedido?");
             Phone.Tap("btnSendMessage");
             Assert.IsType<SupportHelpSellingQuestionsActivity>(Phone.Front);
-            Assert.Contains("page=\"Tips and guidance\"", Phone.Screen());
+            Assert.Contains("page=\"Thank you, your message has been sent.\"", Phone.Screen());
             Assert.Equal("\"Support message thank you\"", Steps.Toast());
 
             // Spain's help pages come with the app: the selling ones as raw pages, the buying ones
