@@ -113,10 +113,10 @@ namespace IxtaLia.Tests
             Push("notification_group=app_update", "title=Update", "message=Please update", "minVersion=2");
             Assert.IsType<HomeActivity>(Phone.Front);
             string locked = Phone.Screen();
-            Assert.Contains("dialog: AlertDialog title=\"Update available\" buttons: [Update]", locked);
+            Assert.Contains("dialog: AlertDialog title=\"Update needed\" buttons: [Update]", locked);
             Assert.DoesNotContain("notification 1000", locked);
             Phone.Back();
-            Assert.Contains("title=\"Update available\"", Phone.Screen());
+            Assert.Contains("title=\"Update needed\"", Phone.Screen());
             Phone.Dialog("Update");
             Assert.Contains("opened outside: android.intent.action.VIEW market://details?id=com.ixtalia.app", Phone.Screen());
         }
@@ -128,7 +128,7 @@ namespace IxtaLia.Tests
             // Mexico's settings ask for version 2.
             Steps.Region(5);
             Assert.IsType<HomeActivity>(Phone.Front);
-            Assert.Contains("dialog: AlertDialog title=\"Update available\" buttons: [Update]", Phone.Screen());
+            Assert.Contains("dialog: AlertDialog title=\"Update needed\" buttons: [Update]", Phone.Screen());
         }
     }
 }
