@@ -38,7 +38,7 @@ namespace IxtaLia.Tests
             Phone.Type("txtAttractions", "Second-hand trade");
             Phone.Tap("cbTermsCondition");
             Phone.Tap("btnSubmit");
-            Assert.Equal("\"Validation mismatch email\"", Steps.Toast());
+            Assert.Equal("\"The e-mail addresses do not match\"", Steps.Toast());
 
             Phone.Type("txtConfirmEmail", "Anna@mail.example");
             Phone.Tap("btnSubmit");
@@ -72,23 +72,23 @@ namespace IxtaLia.Tests
             }
 
             // A phone number is digits only, 8 to 25 of them; one of the three is needed.
-            Assert.Equal("\"Validation telephone\"", Submit());
+            Assert.Equal("\"Please enter at least one phone number\"", Submit());
             Phone.Type("txtPhoneWork", "0612 3456");
-            Assert.Equal("\"Validation invalid telephone\"", Submit());
+            Assert.Equal("\"Please enter a valid phone number\"", Submit());
             Phone.Type("txtPhoneWork", "0612345");
-            Assert.Equal("\"Validation invalid telephone\"", Submit());
+            Assert.Equal("\"Please enter a valid phone number\"", Submit());
             Phone.Type("txtPhoneWork", "06123456");
-            Assert.Equal("\"Validation hear from\"", Submit());
+            Assert.Equal("\"Please select where you heard about us\"", Submit());
             // The last way of hearing of us (the server's list) asks for its own words.
             Phone.Row("spnHearFrom", 3);
-            Assert.Equal("\"Validation franchise otherhear from\"", Submit());
+            Assert.Equal("\"Please tell us where you heard about us\"", Submit());
             Phone.Type("txtHearFromOther", "A poster");
-            Assert.Equal("\"Validation available budget\"", Submit());
+            Assert.Equal("\"Please enter your available budget\"", Submit());
             Phone.Type("txtAvailableBudget", "0");
-            Assert.Equal("\"Validation invalid number\"", Submit());
+            Assert.Equal("\"Please enter a valid amount\"", Submit());
             Phone.Type("txtAvailableBudget", "25000");
             // Outside the UK, Ireland and Spain only the privacy terms are asked for.
-            Assert.Equal("\"Validation terms privacy only\"", Submit());
+            Assert.Equal("\"Please accept the privacy policy\"", Submit());
         }
 
         [Fact]
