@@ -24,7 +24,7 @@ namespace IxtaLia.Tests
             ProductListJobTests.SearchFor("smartphones");
             Phone.Row("SearchRecyclerView", 3);
             Assert.IsType<ProductInfoActivity>(Phone.Front);
-            Assert.Contains("We sell for £239.00", Phone.Screen());
+            Assert.Contains("Buy for £239.00", Phone.Screen());
 
             Phone.Tap("checkStockBtn");
             Assert.IsType<ProductStockActivity>(Phone.Front);
@@ -51,7 +51,7 @@ namespace IxtaLia.Tests
             Assert.IsType<ProductInfoActivity>(Phone.Front);
             string page = Phone.Screen();
             Assert.Contains("Canon EOS 2000D + 18-55mm Lens", page);
-            Assert.Contains("We sell for £189.00", page);
+            Assert.Contains("Buy for £189.00", page);
 
             // Back from a notification's page goes to a fresh home screen.
             Phone.Back();
