@@ -43,7 +43,7 @@ namespace IxtaLia.Tests
             string about = Phone.Screen();
             Assert.Contains("We buy and sell second-hand technology.", about);
             // The counterfeit policy is linked in the UK.
-            Assert.Contains("txtCounterfeit TextView \"Counterfeit product policy link\"", about);
+            Assert.Contains("txtCounterfeit TextView \"Counterfeit product policy\"", about);
 
             Phone.Tap("txtJaltenorHistory");
             Assert.IsType<AboutUsCommonActivity>(Phone.Front);

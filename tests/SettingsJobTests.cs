@@ -73,9 +73,9 @@ namespace IxtaLia.Tests
             string shared = Phone.Screen();
             Assert.Contains("opened outside: android.intent.action.SEND type=text/plain", shared);
             Assert.Contains("https://play.google.com/store/apps/details?id=com.ixtalia.app", shared);
-            Steps.MenuEntry("Careers on menu");
+            Steps.MenuEntry("Careers");
             Assert.Contains("opened outside: android.intent.action.VIEW https://UK.shop.example/career", Phone.Screen());
-            Steps.MenuEntry("Cookies policy");
+            Steps.MenuEntry("Cookie policy");
             Assert.Contains("opened outside: android.intent.action.VIEW https://UK.shop.example/policy/cookies", Phone.Screen());
         }
     }

@@ -42,7 +42,7 @@ namespace IxtaLia.Tests
 
             Phone.Type("txtConfirmEmail", "Anna@mail.example");
             Phone.Tap("btnSubmit");
-            Assert.Equal("\"Alert franchise submitted\"", Steps.Toast());
+            Assert.Equal("\"Thank you. Your franchise enquiry has been sent.\"", Steps.Toast());
             Assert.Contains("txtFirstName EditText \"\"", Phone.Screen());
         }
 
