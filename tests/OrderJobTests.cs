@@ -58,7 +58,7 @@ namespace IxtaLia.Tests
             Phone.Row("menu_list", 11, "loadMore");
             string more = Phone.Screen();
             Assert.Contains("webOrderNumber TextView \"100203\"", more);
-            Assert.Contains("loadMore TextView \"Finished loading orders\"", more);
+            Assert.Contains("loadMore TextView \"All your orders are shown\"", more);
 
             Phone.Back();
             Phone.Tap("rlManageWesellOrderLayout");

@@ -23,7 +23,7 @@ namespace IxtaLia.Tests
             Assert.IsType<SettingsActivity>(Phone.Front);
             Assert.Contains("txtvwVersion TextView \"1.0\"", Phone.Screen());
             Phone.Tap("txtvwNotification");
-            Assert.Equal("\"Feature not available\"", Steps.Toast());
+            Assert.Equal("\"This feature is not available yet\"", Steps.Toast());
             // The region already chosen only closes the list.
             Phone.Tap("txtvwSelectCountry");
             Phone.Row("countryListView", 10);
