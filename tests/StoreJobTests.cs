@@ -148,7 +148,7 @@ namespace IxtaLia.Tests
             Assert.Contains("tv_subTitle TextView \"London - Tottenham Court Road\"", store);
             Assert.Contains("text_post_code TextView \"W1T 1BJ\"", store);
             Assert.Matches("tvDayText TextView \"Sunday\"\\s+tvDayTimeText TextView \"11:00    -    17:00\"", store);
-            Assert.Contains("\"Distance: 0.2 Miles (0.32 Km)\"", store);
+            Assert.Contains("\"Distance: 0.2 Miles (0.32 km)\"", store);
             Assert.Contains("markers: [0] \"JalteNor store: London - Tottenham Court Road\" (51.5166,-0.1309)", store);
             Assert.Contains("page=\"This store buys and sells phones.\"", store);
             Phone.Tap("btn_BookAppointment");

@@ -101,7 +101,7 @@ namespace IxtaLia.Tests
             Phone.Tap("link_happy_about_app");
             Phone.Tap("ratingActionBtn");
             Assert.IsType<SupportMainActivity>(Phone.Front);
-            Assert.Contains("tvSupportAddress TextView \"JalteNor spain\"", Phone.Screen());
+            Assert.Contains("tvSupportAddress TextView \"JalteNor Spain\"", Phone.Screen());
 
             Phone.Type("etxtCustyName", "Lucía García");
             Phone.Type("etxtCustyEmailAddress", "lucia@mail.example");
