@@ -23,7 +23,7 @@ namespace IxtaLia.Tests
             Assert.IsType<SettingsActivity>(Phone.Front);
             Assert.Contains("txtvwVersion TextView \"1.0\"", Phone.Screen());
             Phone.Tap("txtvwNotification");
-            Assert.Equal("\"Feature not available\"", Steps.Toast());
+            Assert.Equal("\"This feature is not available yet\"", Steps.Toast());
             // The region already chosen only closes the list.
             Phone.Tap("txtvwSelectCountry");
             Phone.Row("countryListView", 10);
@@ -73,9 +73,9 @@ namespace IxtaLia.Tests
             string shared = Phone.Screen();
             Assert.Contains("opened outside: android.intent.action.SEND type=text/plain", shared);
             Assert.Contains("https://play.google.com/store/apps/details?id=com.ixtalia.app", shared);
-            Steps.MenuEntry("Careers on menu");
+            Steps.MenuEntry("Careers");
             Assert.Contains("opened outside: android.intent.action.VIEW https://UK.shop.example/career", Phone.Screen());
-            Steps.MenuEntry("Cookies policy");
+            Steps.MenuEntry("Cookie policy");
             Assert.Contains("opened outside: android.intent.action.VIEW https://UK.shop.example/policy/cookies", Phone.Screen());
         }
     }

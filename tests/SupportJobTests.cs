@@ -42,7 +42,7 @@ namespace IxtaLia.Tests
 
             Phone.Type("txtConfirmEmail", "Anna@mail.example");
             Phone.Tap("btnSubmit");
-            Assert.Equal("\"Alert franchise submitted\"", Steps.Toast());
+            Assert.Equal("\"Thank you. Your franchise enquiry has been sent.\"", Steps.Toast());
             Assert.Contains("txtFirstName EditText \"\"", Phone.Screen());
         }
 
@@ -101,7 +101,7 @@ namespace IxtaLia.Tests
             Phone.Tap("link_happy_about_app");
             Phone.Tap("ratingActionBtn");
             Assert.IsType<SupportMainActivity>(Phone.Front);
-            Assert.Contains("tvSupportAddress TextView \"JalteNor spain\"", Phone.Screen());
+            Assert.Contains("tvSupportAddress TextView \"JalteNor Spain\"", Phone.Screen());
 
             Phone.Type("etxtCustyName", "Lucía García");
             Phone.Type("etxtCustyEmailAddress", "lucia@mail.example");
