@@ -106,7 +106,7 @@ namespace IxtaLia.Tests
             Phone.Type("etxtCustyName", "Lucía García");
             Phone.Type("etxtCustyEmailAddress", "lucia@mail.example");
             Phone.Tap("btnSendMessage");
-            Assert.Equal("\"Places does not fit\"", Steps.Toast());
+            Assert.Equal("\"Please choose what your message is about\"", Steps.Toast());
             // An online order asks for its number (digits only) and whether it is a buy or a sale.
             Phone.Row("spSupportScreen", 1);
             Phone.Type("etxtOrderNumber", "10A02");
@@ -121,7 +121,7 @@ namespace IxtaLia.Tests
             Phone.Tap("btnSendMessage");
             Assert.IsType<SupportHelpSellingQuestionsActivity>(Phone.Front);
             Assert.Contains("page=\"Thank you, your message has been sent.\"", Phone.Screen());
-            Assert.Equal("\"Support message thank you\"", Steps.Toast());
+            Assert.Equal("\"Thank you. Your message has been sent.\"", Steps.Toast());
 
             // Spain's help pages come with the app: the selling ones as raw pages, the buying ones
             // as strings.
