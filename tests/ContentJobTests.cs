@@ -37,8 +37,8 @@ namespace IxtaLia.Tests
         public void AboutUsOpensItsPagesThePressAndTheLogos()
         {
             TestShop.StartAppToHome();
-            // The side menu's entry labelled "blog" opens About us (as its handler is named).
-            Steps.MenuEntry("Blog");
+            // The side menu's entry of the string "blog" opens About us, as the menu wires it.
+            Steps.MenuEntry("Who we are");
             Assert.IsType<AboutUsActivity>(Phone.Front);
             string about = Phone.Screen();
             Assert.Contains("We buy and sell second-hand technology.", about);
