@@ -166,7 +166,6 @@ namespace IxtaLia.Tests
     /// </summary>
     static class Shopper
     {
-        public const string Password = "secret9";
         public const int SellTab = 0, SavedTab = 1, BuyTab = 2;
         static string signedIn;
 
@@ -174,24 +173,20 @@ namespace IxtaLia.Tests
         {
             string email = "s" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@mail.example";
             var address = new Address { Name = "Sam Shopper", AddressLine1 = "1 High Street", Town = "London", County = "London", Postcode = "W1T 1AA", Country = "UK" };
-            UserRepository.RegisterNewUser(new RalriLin.Member { FirstName = "Sam", Surname = "Shopper", Email = email, TitleId = 2, AcceptAgreement = 1, Address = address }, Password).GetAwaiter().GetResult();
+            UserRepository.RegisterNewUser(new RalriLin.Member { FirstName = "Sam", Surname = "Shopper", Email = email, TitleId = 2, AcceptAgreement = 1, Address = address }, Account.Password).GetAwaiter().GetResult();
             return email;
         }
 
         public static void SignIn(string email)
         {
-            Phone.Menu("action_user");
-            Phone.Type("text_email_id", email);
-            Phone.Type("text_password", Password);
-            Phone.Tap("sign_in_button");
+            Account.SignIn(email);
             signedIn = email;
         }
 
         // A task of the signed-in member on the server, to read what the screens left there.
         public static object Server(string task, object param)
         {
-            var tokens = new OAuthTokens(signedIn);
-            return RalriLin.Common.MemberTasks.Perform(task, Newtonsoft.Json.Linq.JObject.FromObject(param), tokens).GetAwaiter().GetResult();
+            return Account.Server(signedIn, task, Newtonsoft.Json.Linq.JObject.FromObject(param));
         }
 
         // Searches and adds the box of that name to the buy basket (its row's sell button: the
@@ -233,20 +228,6 @@ namespace IxtaLia.Tests
             PreferenceHelper.With(Phone.Front).Clear();
             App.Database.ClearBasketItem();
             App.Database.DeleteAllSaveForLaterItem();
-        }
-
-        sealed class OAuthTokens : RalriLin.Common.IAccessTokenSource
-        {
-            readonly string email;
-
-            public OAuthTokens(string email)
-            {
-                this.email = email;
-            }
-
-            public async System.Threading.Tasks.Task<string> GetAccessToken() => (await RalriLin.OAuth.OAuthRepository.GetNewAccessToken(email, Password, "id", "secret", "password")).AccessToken;
-
-            public System.Threading.Tasks.Task<string> RefreshAccessToken() => GetAccessToken();
         }
     }
 }

@@ -24,10 +24,7 @@ namespace IxtaLia.Tests
         {
             LeaveAccount();
             TestShop.StartAppToHome();
-            Phone.Menu("action_user");
-            Phone.Type("text_email_id", email);
-            Phone.Type("text_password", password);
-            Phone.Tap("sign_in_button");
+            Account.SignIn(email, password);
             Assert.IsType<MyAccountActivity>(Phone.Front);
         }
 

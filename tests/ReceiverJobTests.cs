@@ -82,7 +82,7 @@ namespace IxtaLia.Tests
             string email = "badge-" + Guid.NewGuid().ToString("N") + "@mail.example";
             TestShop.StartAppToHome();
             UserRepository.RegisterNewUser(new Member { Email = email, FirstName = "Bea", AcceptAgreement = 1 }, "secret9").GetAwaiter().GetResult();
-            SignIn(email);
+            Account.SignIn(email);
             ProductListJobTests.SearchFor("smartphones");
             Phone.Row("SearchRecyclerView", 0, "btn_prices_buy_button");
             Phone.Menu("action_user");
@@ -90,17 +90,9 @@ namespace IxtaLia.Tests
             Assert.Contains("action_basket \"Basket\"\n", Phone.Screen().Replace("\r", ""));
 
             // Signed in again on the phone, the member's basket on the server is loaded.
-            SignIn(email);
+            Account.SignIn(email);
             Assert.IsType<MyAccountActivity>(Phone.Front);
             Assert.Contains("action_basket \"Basket\" @drawable/ic_basket_orange", Phone.Screen());
-        }
-
-        static void SignIn(string email)
-        {
-            Phone.Menu("action_user");
-            Phone.Type("text_email_id", email);
-            Phone.Type("text_password", "secret9");
-            Phone.Tap("sign_in_button");
         }
     }
 }
