@@ -138,6 +138,19 @@ namespace IxtaLia.Tests
         }
 
         [Fact]
+        public void AUKHelpTopicShowsItsPageFromTheShopsMobileSite()
+        {
+            TestShop.StartAppToHome();
+            // The UK's help topics are pages of the shop's mobile web site.
+            Steps.MenuEntry("Contact us");
+            Phone.Tap("txtHelp");
+            Phone.Tap("txtSelling");
+            Phone.Tap("\"Donations\"");
+            Assert.IsType<SupportHelpSellingQuestionsActivity>(Phone.Front);
+            Assert.Contains("page=\"You can give the money for the items you sell to one of our charities", Phone.Screen());
+        }
+
+        [Fact]
         public void WhereTheSettingsHaveItOnTheHelpCentreOpensAndRoutesItsLinks()
         {
             TestShop.StartAppToHome();

@@ -13,7 +13,8 @@ namespace IxtaLia.Tests
 {
     /// <summary>
     /// The shop's web API stand-in, started once for all tests, with the data layer pointed at it
-    /// through its one setting, as the host program does.
+    /// through its one setting, and the phone's fetches of the shop's mobile web site through
+    /// Phone.MobileSite, as the host program does.
     /// </summary>
     static class TestShop
     {
@@ -21,6 +22,7 @@ namespace IxtaLia.Tests
         {
             string address = ApiServer.Start(0).GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable(Constants.ServiceAddressVariable, address);
+            Phone.MobileSite = address + "m/";
             return address;
         });
 

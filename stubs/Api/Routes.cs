@@ -128,7 +128,7 @@ namespace IxtaLia.Api
             Post("oauth/token", c => shop.TokenFor(c.Body));
             Post("member/{task}", c => shop.MemberTask(c.Route("task"), shop.MemberOfToken(c.AccessToken), c.Body, c.Country, c.BaseUrl));
 
-            // The payment, help centre and reCAPTCHA pages, and what only a test may do.
+            // The payment, help centre, mobile web site and reCAPTCHA pages, and what only a test may do.
             app.MapGet("/{cc}/pay/hpp", (HttpContext c) => Page(c, shop, () => shop.PayPage(int.Parse(c.Request.Query["order"]), c.Request.QueryString.Value)));
             app.MapGet("/{cc}/pay/hpp/result", (HttpContext c) => Redirect(c, shop, () => shop.CardResult(int.Parse(c.Request.Query["order"]), c.Request.Query["successURL"], c.Request.Query["failureURL"])));
             app.MapPost("/{cc}/pay/barclays", async (HttpContext c) =>
@@ -140,6 +140,7 @@ namespace IxtaLia.Api
             app.MapGet("/{cc}/pay/paypal", (HttpContext c) => Page(c, shop, () => shop.PaypalPage(c.Request.Query["token"])));
             app.MapGet("/{cc}/pay/paypal/approve", (HttpContext c) => Redirect(c, shop, () => shop.PaypalApprove(c.Request.Query["token"])));
             app.MapGet("/{cc}/helpdesk/{*page}", (HttpContext c) => Page(c, shop, () => shop.HelpDeskPage((string)c.Request.RouteValues["page"])));
+            app.MapGet("/m/{cc}/{*page}", (HttpContext c) => Page(c, shop, () => shop.MobilePage(((string)c.Request.RouteValues["cc"]).ToLowerInvariant(), (string)c.Request.RouteValues["page"] ?? "")));
             app.MapGet("/{cc}/recaptcha", (HttpContext c) => Page(c, shop, () => "<html><body><p id=\"token\">recaptcha-" + Guid.NewGuid().ToString("N") + "</p></body></html>"));
             Post("test/orders/{order}/paid", c => shop.MarkPaid(int.Parse(c.Route("order"))));
             Post("test/paypal/{token}/paid", c => shop.MarkPaypalPaid(c.Route("token")));

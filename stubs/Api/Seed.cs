@@ -49,6 +49,9 @@ namespace IxtaLia.Api
         public List<Voucher> Vouchers { get; set; }
         // The pages of the help centre (FreshDesk's portal), by their path under /{country}/helpdesk/.
         public Dictionary<string, string> HelpDesk { get; set; }
+        // The pages of the shop's mobile web site ({cc}.m.lanrania.com, {cc}.m.shop.example), served
+        // under /m/{country}/: by country, then path, their text.
+        public Dictionary<string, Dictionary<string, string>> MobileSite { get; set; }
 
         public static Seed Load()
         {

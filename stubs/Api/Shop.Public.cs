@@ -121,6 +121,17 @@ namespace IxtaLia.Api
         }
 
         /// <summary>
+        /// A page of the mobile web site: its text in the element the app keeps of the page (a blog
+        /// post's, or any other page's). Paths are matched whatever their case.
+        /// </summary>
+        public string MobilePage(string country, string path)
+        {
+            string text = seed.MobileSite.TryGetValue(country, out var pages) ? pages.FirstOrDefault(p => string.Equals(p.Key, path, StringComparison.OrdinalIgnoreCase)).Value : null;
+            return text != null ? "<html><body><div class=\"" + (path.Contains("blogDetails") ? "blogpageCexblogdetails" : "otherpageContent") + "\"><p>" + System.Net.WebUtility.HtmlEncode(text) + "</p></div></body></html>"
+                : throw new ApiError(ErrorReasonCodes.NotFound, "There is no page " + path + ".", 404);
+        }
+
+        /// <summary>
         /// The stores near a point that have the box in stock.
         /// </summary>
         public List<NearestStoresByBoxId> NearestWithBox(string country, string boxId, string latitude, string longitude)

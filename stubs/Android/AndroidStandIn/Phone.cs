@@ -40,6 +40,11 @@ namespace AndroidStandIn
             Wait();
         }
 
+        // Where the shop's mobile web site is stood in for (the host sets it with the API's address):
+        // jsoup's fetches for {cc}.m.lanrania.com and {cc}.m.shop.example go to MobileSite + cc + the
+        // path. Unset, they go to the address as it is.
+        public static string MobileSite { get; set; }
+
         // The activity in front (null when none is).
         public static Activity Front
         {

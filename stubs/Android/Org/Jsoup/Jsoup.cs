@@ -1,7 +1,8 @@
-// Stand-in for jsoup (Org.Jsoup): fetching a page (Connect ... Execute().Body(), through HttpClient)
-// and parsing HTML into a document to select from (through HtmlAgilityPack). A parsed fragment
-// is normalised into html/head/body as jsoup does: leading link, meta, style, title, base and
-// script elements go into the head, the rest into the body.
+// Stand-in for jsoup (Org.Jsoup): fetching a page (Connect ... Execute().Body(), through HttpClient;
+// the shop's mobile web site from its stand-in, Phone.MobileSite) and parsing HTML into a document
+// to select from (through HtmlAgilityPack). A parsed fragment is normalised into html/head/body as
+// jsoup does: leading link, meta, style, title, base and script elements go into the head, the
+// rest into the body.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +25,11 @@ namespace Org.Jsoup
             if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || (uri.Scheme != "http" && uri.Scheme != "https"))
             {
                 throw new Java.Lang.IllegalArgumentException("Malformed URL: " + url);
+            }
+            // The shop's mobile web site is reached at its stand-in, keeping the country (the host's first label).
+            if (AndroidStandIn.Phone.MobileSite != null && (uri.Host.EndsWith(".m.lanrania.com") || uri.Host.EndsWith(".m.shop.example")))
+            {
+                uri = new Uri(AndroidStandIn.Phone.MobileSite + uri.Host.Split('.')[0] + uri.PathAndQuery);
             }
             return new Connection(uri);
         }
