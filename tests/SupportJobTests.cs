@@ -111,12 +111,12 @@ namespace IxtaLia.Tests
             Phone.Row("spSupportScreen", 1);
             Phone.Type("etxtOrderNumber", "10A02");
             Phone.Tap("btnSendMessage");
-            Assert.Equal("\"Invalid order number\"", Steps.Toast());
+            Assert.Equal("\"Please enter a valid order number\"", Steps.Toast());
             Phone.Type("etxtOrderNumber", "100002");
             Phone.Tap("radiobtnSellToJaltenor");
             Phone.Type("edtSubject", "Mi pedido");
             Phone.Tap("btnSendMessage");
-            Assert.Equal("\"Message required\"", Steps.Toast());
+            Assert.Equal("\"Please enter your message\"", Steps.Toast());
             Phone.Type("edtMessage", "¿Cuándo llega mi pedido?");
             Phone.Tap("btnSendMessage");
             Assert.IsType<SupportHelpSellingQuestionsActivity>(Phone.Front);
