@@ -358,6 +358,27 @@ namespace IxtaLia.Tests
         }
 
         [Fact]
+        public void AnEmailAlreadyRegisteredOpensTheVerificationPendingDialog()
+        {
+            TestShop.StartAppToHome();
+            try
+            {
+                Account.SignIn(Account.NewMember());
+                Phone.Tap("manageEmailTextView");
+                Phone.Type("newEmailIdEditText", "ben@mail.example");
+                Phone.Type("confirmEmailIdEditText", "ben@mail.example");
+                Phone.Tap("UpdateBtn");
+                Phone.Type("edittxtPassword", Account.Password);
+                Phone.Tap("btnUpdatePassword");
+                Assert.Contains("tvHeader TextView \"" + Phone.Front.GetString(Resource.String.signUpPendingDialogTitle) + "\"", Phone.Screen());
+            }
+            finally
+            {
+                Account.Leave();
+            }
+        }
+
+        [Fact]
         public void TheCountrysProfileScreensSaveTheTaxNumberTheTimeZoneAndTheProofOfIdentity()
         {
             TestShop.StartAppToHome();

@@ -832,7 +832,7 @@ namespace IxtaLia.Activities
                 {
                     reSendConfirmationLink = true;
                     isDuplicateSignUpAttempted = true;
-                    ShowDialog(true, false);
+                    RunOnUiThread(() => ShowDialog(true, false));
                 }
                 else
                 {
