@@ -116,6 +116,36 @@ namespace IxtaLia.Tests
         }
 
         [Fact]
+        public void AGuestsSavedBoxesMoveOnceToEitherBasket()
+        {
+            try
+            {
+                TestShop.StartAppToHome();
+                ProductListJobTests.SearchFor("co");
+                Phone.Row("SearchRecyclerView", Shopper.RowOf("SearchRecyclerView", "txt_name", "Nintendo Switch OLED Console, White"), "img_heart");
+                Phone.Row("SearchRecyclerView", Shopper.RowOf("SearchRecyclerView", "txt_name", "Google Pixel 7a 128GB Charcoal, Unlocked"), "img_heart");
+                Shopper.OpenBasket(Shopper.SavedTab);
+                Phone.Row("itemRecycleView", Shopper.RowOf("itemRecycleView", "box_name", "Nintendo Switch OLED Console, White"), "sell_buy_price_button");
+                Assert.Contains("toast: \"" + Phone.Front.GetString(Resource.String.addToWeSell_success) + "\"", Phone.Screen());
+                Phone.Row("itemRecycleView", Shopper.RowOf("itemRecycleView", "box_name", "Google Pixel 7a 128GB Charcoal, Unlocked"), "buy_sell_price_button");
+                Phone.Row("tabLayoutNormal", Shopper.BuyTab);
+                Assert.Contains("BoxQuantity EditText \"1\"", Phone.Screen());
+
+                // Opened again, the basket reads the boxes from the phone.
+                Phone.Back();
+                Shopper.OpenBasket(Shopper.SellTab);
+                string sell = Phone.Screen();
+                Assert.Contains("[Sell (1)]* [] [Buy (1)]", sell);
+                Assert.Contains("box_quantity_textview EditText \"1\"", sell);
+                Assert.DoesNotContain(Phone.Front.GetString(Resource.String.lanrania_btn_res), sell);
+            }
+            finally
+            {
+                Shopper.Leave();
+            }
+        }
+
+        [Fact]
         public void AMembersBoxesGoToSaveForLaterAndBackToEitherBasket()
         {
             try

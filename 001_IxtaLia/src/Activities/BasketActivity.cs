@@ -52,8 +52,8 @@ namespace IxtaLia.Activities
         TabLayout tabLayout;
         public ViewPager viewPager;
         Toolbar toolbar;
-        WeSellFragment weSellFragment;
-        LanraniaFragment lanraNiaFragment;
+        public WeSellFragment weSellFragment;
+        public LanraniaFragment lanraNiaFragment;
         SaveForLaterFragment saveForLaterFragment;
         BasketData[] basketResponseArray;
 

@@ -657,6 +657,7 @@ namespace IxtaLia.Fragments
                                 BoxWebSaleAllowed = boxData.BoxWebSaleAllowed,
                                 BoxWebBuyAllowed = boxData.BoxWebBuyAllowed,
                                 BoxSaleAllowed = boxData.BoxSaleAllowed,
+                                BoxBuyAllowed = boxData.BoxBuyAllowed,
                                 CollectionQuantity = boxData.CollectionQuantity,
                                 DeliveryMethodId = boxData.DeliveryMethodId,
                                 IsImageTypeInternal = boxData.IsImageTypeInternal,
@@ -777,16 +778,18 @@ namespace IxtaLia.Fragments
             try
             {
                 bool isUpdateReq = false;
+                // The basket is read before AddToLocalBasket stores the box, so the line found is
+                // the one the box already had, if any.
+                List<RalriLin.EntitiesV1.Checkout.Basket.BasketItem> tempTotalBasketItems = GarvaNo.App.Database.GetBasketItem((int)basketMode);
+                if (tempTotalBasketItems == null)
+                {
+                    tempTotalBasketItems = new List<RalriLin.EntitiesV1.Checkout.Basket.BasketItem>();
+                }
+
+                RalriLin.EntitiesV1.Checkout.Basket.BasketItem item = tempTotalBasketItems.FirstOrDefault(k => k.BoxId.Equals(product.BoxId, StringComparison.OrdinalIgnoreCase));
+                isUpdateReq = item != null ? true : false;
                 if (UserSession.AddToLocalBasket(product, basketMode, Activity, fragmentView, true))
                 {
-                    List<RalriLin.EntitiesV1.Checkout.Basket.BasketItem> tempTotalBasketItems = GarvaNo.App.Database.GetBasketItem((int)basketMode);
-                    if (tempTotalBasketItems == null)
-                    {
-                        tempTotalBasketItems = new List<RalriLin.EntitiesV1.Checkout.Basket.BasketItem>();
-                    }
-
-                    RalriLin.EntitiesV1.Checkout.Basket.BasketItem item = tempTotalBasketItems.FirstOrDefault(k => k.BoxId.Equals(product.BoxId, StringComparison.OrdinalIgnoreCase));
-                    isUpdateReq = item != null ? true : false;
                     if (basketMode == RalriLin.Entities.Mode.Buy)
                     {
                         if (LanraniaFragment.lanraNiaBasketData != null)
@@ -899,18 +902,15 @@ namespace IxtaLia.Fragments
 
                 if (newItemForBasket != null)
                 {
-                    // The database copy is always stored with Quantity 1, whatever
-                    // setLocalQuantity is.
-                    AddObjectToBasketDbList(newItemForBasket, (int)basketMode);
-
+                    // UserSession.AddToLocalBasket has already stored the box in the database.
                     if (basketMode == RalriLin.Entities.Mode.Buy)
                     {
-                        var fragment = new LanraniaFragment();
+                        var fragment = objActvity.lanraNiaFragment;
                         fragment.sendBasketItem(newItemForBasket, isUpdateReq);
                     }
                     else
                     {
-                        var fragment = new WeSellFragment();
+                        var fragment = objActvity.weSellFragment;
                         fragment.sendBasketItem(newItemForBasket, isUpdateReq);
                     }
                 }
@@ -933,10 +933,10 @@ namespace IxtaLia.Fragments
                 CashPrice = itemObj.CashPrice,
                 ExchangePrice = itemObj.ExchangePrice,
                 EcomQuantityOnHand = itemObj.EcomQuantityOnHand,
-                BoxWebSaleAllowed = itemObj.BoxBuyAllowed,
-                BoxWebBuyAllowed = itemObj.BoxSaleAllowed,
-                BoxSaleAllowed = itemObj.BoxWebBuyAllowed,
-                BoxBuyAllowed = itemObj.BoxWebSaleAllowed,
+                BoxWebSaleAllowed = itemObj.BoxWebSaleAllowed,
+                BoxWebBuyAllowed = itemObj.BoxWebBuyAllowed,
+                BoxSaleAllowed = itemObj.BoxSaleAllowed,
+                BoxBuyAllowed = itemObj.BoxBuyAllowed,
                 Quantity = 1,
                 ImageUrls = new RalriLin.EntitiesV1.Boxes.ImageUrls
                 {
