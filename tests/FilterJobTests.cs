@@ -58,6 +58,22 @@ namespace IxtaLia.Tests
         }
 
         [Fact]
+        public void ThePriceClearLinkGivesBackTheWholeRange()
+        {
+            TestShop.StartAppToHome();
+            ProductListJobTests.SearchFor("a");
+            Phone.Tap("btnFilter");
+            Phone.Type("priceRangeSlider", "150 250");
+            Phone.Tap("btnApply");
+            Assert.Contains("a (3)", Phone.Screen());
+
+            Phone.Tap("btnFilter");
+            Phone.Tap("priceRangeClearTextView");
+            Phone.Tap("btnApply");
+            Assert.Contains("a (12)", Phone.Screen());
+        }
+
+        [Fact]
         public void StoresNarrowTheListByTheirStock()
         {
             TestShop.StartAppToHome();

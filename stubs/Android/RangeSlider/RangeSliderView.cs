@@ -1,6 +1,7 @@
 // Stand-in for the XamarinRangeSlider widget (RangeSlider.RangeSliderView): a slider with two
 // thumbs between a minimum and a maximum. It keeps its values (the screen shows them); its
-// LeftValueChanged / RightValueChanged handlers hear a thumb a person moves.
+// LeftValueChanged / RightValueChanged handlers hear each change of a thumb's value, whether a
+// person moves the thumb or the app sets the value.
 using System;
 using System.Globalization;
 using Android.Content;
@@ -19,16 +20,25 @@ namespace RangeSlider
 
         public float MaxValue { get; set; }
 
-        public float LeftValue { get; set; }
+        float leftValue, rightValue;
 
-        public float RightValue { get; set; }
+        public float LeftValue
+        {
+            get => leftValue;
+            set { if (value != leftValue) { leftValue = value; LeftValueChanged?.Invoke(value); } }
+        }
+
+        public float RightValue
+        {
+            get => rightValue;
+            set { if (value != rightValue) { rightValue = value; RightValueChanged?.Invoke(value); } }
+        }
 
         public event Action<float> LeftValueChanged;
 
         public event Action<float> RightValueChanged;
 
-        // A person drags the thumbs to "LEFT RIGHT" (kept within the range, left not past right);
-        // the handlers hear each thumb that moved.
+        // A person drags the thumbs to "LEFT RIGHT" (kept within the range, left not past right).
         internal void Slide(string values)
         {
             var parts = values.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -39,16 +49,8 @@ namespace RangeSlider
             }
             left = Math.Max(MinValue, Math.Min(left, MaxValue));
             right = Math.Max(left, Math.Min(right, MaxValue));
-            if (left != LeftValue)
-            {
-                LeftValue = left;
-                LeftValueChanged?.Invoke(left);
-            }
-            if (right != RightValue)
-            {
-                RightValue = right;
-                RightValueChanged?.Invoke(right);
-            }
+            LeftValue = left;
+            RightValue = right;
         }
 
         internal override string DescribeState()
