@@ -52,5 +52,18 @@ namespace IxtaLia.Tests
             Assert.DoesNotContain("Phones (kept)", menu);
             Assert.Contains("\"Phones & Tablets\"", menu);
         }
+
+        [Fact]
+        public void TheRateEntryOfTheMenuOpensADialogWhoseChoicesShowTheirWords()
+        {
+            TestShop.StartAppToHome();
+            Phone.Menu("home");
+            Phone.Tap("\"Rate JalteNor\"");
+
+            string dialog = Phone.Screen();
+            Assert.Contains("link_not_rate TextView \"Not now\"", dialog);
+            Assert.Contains("link_happy_about_app TextView \"I am not happy with the app\"", dialog);
+            Assert.Contains("link_be_rated TextView \"I love the app\"", dialog);
+        }
     }
 }
