@@ -22,7 +22,7 @@ namespace IxtaLia.Tests
         {
             string address = ApiServer.Start(0).GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable(Constants.ServiceAddressVariable, address);
-            Phone.MobileSite = address + "m/";
+            Phone.MobileSite = address.TrimEnd('/') + "/m/";
             return address;
         });
 

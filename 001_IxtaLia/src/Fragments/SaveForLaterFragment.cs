@@ -918,40 +918,6 @@ namespace IxtaLia.Fragments
 
         }
 
-        public void AddObjectToBasketDbList(BasketItem itemObj, int mode)
-        {
-            var item = new RalriLin.EntitiesV1.Checkout.Basket.BasketItem
-            {
-                BoxId = itemObj.BoxId,
-                BoxName = itemObj.BoxName,
-                CategoryName = itemObj.CategoryName,
-                CategoryFriendlyName = itemObj.CategoryFriendlyName,
-                SuperCatName = itemObj.SuperCatName,
-                SuperCatFriendlyName = itemObj.SuperCatFriendlyName,
-                mediumImageUrl = itemObj.ImageUrls.MediumImageURL,
-                SellPrice = itemObj.SellPrice,
-                CashPrice = itemObj.CashPrice,
-                ExchangePrice = itemObj.ExchangePrice,
-                EcomQuantityOnHand = itemObj.EcomQuantityOnHand,
-                BoxWebSaleAllowed = itemObj.BoxWebSaleAllowed,
-                BoxWebBuyAllowed = itemObj.BoxWebBuyAllowed,
-                BoxSaleAllowed = itemObj.BoxSaleAllowed,
-                BoxBuyAllowed = itemObj.BoxBuyAllowed,
-                Quantity = 1,
-                ImageUrls = new RalriLin.EntitiesV1.Boxes.ImageUrls
-                {
-                    Small = itemObj.ImageUrls.SmallImageURL,
-
-                },
-                mode = mode,
-                DeliveryMethodId = itemObj.DeliveryMethodId,
-                CollectionQuantity = itemObj.CollectionQuantity,
-                IsImageTypeInternal = itemObj.IsImageTypeInternal,
-                mediumImageNames = itemObj.mediumImageNames
-            };
-            GarvaNo.App.Database.InsertBasketObject(item);
-        }
-
         private bool CanItemBeAddedToBasket(RalriLin.Entities.Mode bsketMode)
         {
             // For Sell mode, an out-of-stock item is rejected unless click-and-collect is enabled
