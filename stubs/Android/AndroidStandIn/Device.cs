@@ -809,10 +809,18 @@ namespace AndroidStandIn
             }
         }
 
-        // The views a person sees under root: visible, and shown by their parents.
+        // A view a person can see: visible, and not sized to nothing (a list row the app collapses
+        // to zero width and height stays in the list but takes no room).
+        public static bool Seen(View view)
+        {
+            return view != null && view.Visibility == ViewStates.Visible
+                && !(view.LayoutParameters is ViewGroup.LayoutParams size && size.Width == 0 && size.Height == 0);
+        }
+
+        // The views a person sees under root: seen, and shown by their parents.
         public static IEnumerable<View> Shown(View root)
         {
-            if (root == null || root.Visibility != ViewStates.Visible)
+            if (!Seen(root))
             {
                 yield break;
             }

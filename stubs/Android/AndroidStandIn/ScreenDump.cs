@@ -98,7 +98,7 @@ namespace AndroidStandIn
         // are written at its level.
         static void WriteView(StringBuilder text, View view, int depth, HashSet<View> skip = null)
         {
-            if (view == null || view.Visibility != ViewStates.Visible || (skip != null && skip.Contains(view)))
+            if (!Views.Seen(view) || (skip != null && skip.Contains(view)))
             {
                 return;
             }
