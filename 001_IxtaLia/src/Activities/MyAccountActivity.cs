@@ -162,6 +162,7 @@ namespace IxtaLia.Activities
             if (rlManageSaveForLaterLayout != null)
             {
                 rlManageSaveForLaterLayout.Click += OnSaveForLaterClick;
+                UpdateSaveForLaterCount();
             }
 
             if (ManageNIFTextview != null)
