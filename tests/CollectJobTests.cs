@@ -94,7 +94,9 @@ namespace IxtaLia.Tests
                 Phone.Tap("btnDropToStore");
                 string stores = Phone.Screen();
                 Assert.Contains("txtRegionName TextView \"North West\"", stores);
-                Assert.Contains("\"Store: Manchester - Market Street\" (53.4831,-2.2386)", stores);
+                Phone.Tap("llMapView");
+                Assert.Contains("\"Store: Manchester - Market Street\" (53.4831,-2.2386)", Phone.Screen());
+                Phone.Tap("llMapView");
                 Phone.Row("availableStoresListView", 3);
                 Assert.Contains("address_line1 TextView \"40 Market Street\"", Phone.Screen());
                 Phone.Tap("continueStoreBtn");
