@@ -1439,6 +1439,9 @@ namespace IxtaLia.Activities
         async Task<BasketData> GetItemsFromServerBasket()
         {
             BasketData basketData = new BasketData() { BasketItems = new List<BasketItem>() };
+            // The save-for-later load shares errorSubtitle and clears it when it ends, so this
+            // load keeps its own copy of its error.
+            string basketError = "";
 
             try
             {
@@ -1472,6 +1475,7 @@ namespace IxtaLia.Activities
             {
                 Common.TrackError(e);
                 errorSubtitle = Common.GetStringResource(this, Resource.String.app_error_subtitle_timeout_error);
+                basketError = errorSubtitle;
                 await Task.Delay(500);
             }
             catch (WebException e)
@@ -1479,30 +1483,38 @@ namespace IxtaLia.Activities
                 if (await CheckNetworkConnection())
                 {
                     errorSubtitle = Common.GetStringResource(this, Resource.String.app_error_subtitle_network_availble);
+                    basketError = errorSubtitle;
                     await Task.Delay(500);
+                }
+                else
+                {
+                    basketError = errorSubtitle;
                 }
             }
             catch (ApplicationException e) // Specific Exception mainly from Server
             {
                 Common.TrackError(e);
                 errorSubtitle = e.Message;
+                basketError = errorSubtitle;
                 await Task.Delay(500);
             }
             catch (Exception e)
             {
                 Common.TrackError(e);
                 errorSubtitle = Common.GetStringResource(this, Resource.String.app_error_subtitle_generic_error);
+                basketError = errorSubtitle;
                 await Task.Delay(500);
             }
 
             finally
             {
-                if (!string.IsNullOrEmpty(errorSubtitle))
+                if (!string.IsNullOrEmpty(basketError))
                 {
                     lanraNiaFragment.isInErrorState = true;
-                    lanraNiaFragment.errorSubtitle = errorSubtitle;
+                    lanraNiaFragment.errorSubtitle = basketError;
                     weSellFragment.isInErrorState = true;
-                    weSellFragment.errorSubtitle = errorSubtitle;
+                    weSellFragment.errorSubtitle = basketError;
+                    await PerformOperationsPostGettingBasketData(weSellGlobalBasketData, lanraNiaGlobalBasketData);
                 }
                 else
                 {
