@@ -508,9 +508,10 @@ namespace IxtaLia.Activities.Checkout
 
 
             // Case with no issue fields at all: only the expiry date is checked, and issueDate
-            // keeps whatever value it already had.
+            // is cleared.
             if (string.IsNullOrEmpty(etIssueDateDD.Text) && string.IsNullOrEmpty(etIssueDateMM.Text) && string.IsNullOrEmpty(etIssueDateYYYY.Text) && string.IsNullOrEmpty(etIssueTimeHH.Text) && string.IsNullOrEmpty(etIssueTimeMM.Text) && string.IsNullOrEmpty(etIssueTimeSS.Text))
             {
+                issueDate = null;
                 if (IsValidExpiryDate())
                 {
                     expiryDate = etExpiryDateYYYY.Text + "/" + etExpiryDateMM.Text + "/" + etExpiryDateDD.Text;
