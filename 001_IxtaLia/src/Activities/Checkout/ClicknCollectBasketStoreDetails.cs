@@ -376,7 +376,7 @@ namespace IxtaLia.Activities.Checkout
                         || weSellList[index].DeliveryMethodId == 0)
                     {
                         //check if adequate stock is available
-                        CollectionStock boxFromStock = collectionBoxList.Find(x => x.BoxId == weSellList[index].BoxId);
+                        CollectionStock boxFromStock = collectionBoxList?.Find(x => x.BoxId == weSellList[index].BoxId);
                         BasketItem tempItem = tempWeSellBasketItems.Find(x => x.BoxId == weSellList[index].BoxId && x.DeliveryMethodId == 2);
                         int currentHasAddedItems = (tempItem != null) ? tempItem.Quantity : 0;
                         if (boxFromStock != null && boxFromStock.CollectionQuantity >= ((weSellList[index].Quantity) + currentHasAddedItems))
