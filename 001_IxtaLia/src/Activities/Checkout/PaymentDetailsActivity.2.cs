@@ -452,8 +452,8 @@ namespace IxtaLia.Activities.Checkout
                                 break;
                         }
                     }
-                    // This branch starts an activity even when ret is false. That can happen when
-                    // a non-WeSell order falls into the switch default, leaving intent null.
+                    // In this branch an expired ID opens the ID screen even when ret is false.
+                    // Otherwise the intent from the switch is started only when ret is true.
                     if (IxtaLialication.Current.CountryCode == "NL" && memberDetails.IdentityData != null && memberDetails.IdentityData.IdExpiryDate != null && IxtaLialication.Current.AppSettings.IsProofOfIdRequired && IxtaLialication.Current.CheckoutData.OrderType != EnumOrderType.WeSell)
                     {
                         // DateTime.Parse throws on a string it cannot read, and nothing in this
@@ -471,7 +471,7 @@ namespace IxtaLia.Activities.Checkout
                             intent.PutExtra("userID", IxtaLialication.Current.CheckoutData.UserId);
                             this.StartActivity(intent);
                         }
-                        else
+                        else if (ret)
                         {
                             this.StartActivity(intent);
                         }
