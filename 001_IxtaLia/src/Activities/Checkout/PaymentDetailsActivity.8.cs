@@ -591,8 +591,8 @@ namespace IxtaLia.Activities.Checkout
         {
             try
             {
-                // Calls arriving while an update is running are dropped. The flag is cleared only
-                // when the try body finishes.
+                // Calls arriving while an update is running are dropped. The flag is cleared when
+                // the try body finishes or an error is caught.
                 if (!clicked)
                 {
                     clicked = true;
@@ -738,6 +738,7 @@ namespace IxtaLia.Activities.Checkout
                 // Errors are logged and not rethrown, so a failed update leaves the screen as it
                 // was.
                 Helpers.Common.TrackError(ex);
+                clicked = false;
             }
         }
     }
