@@ -218,6 +218,16 @@ namespace IxtaLia.Activities.Checkout
                     {
                         createPdfFile(generateFile.Data.PdfBytes);
                     }
+                    else
+                    {
+                        Android.Widget.Toast.MakeText(this, GetString(Resource.String.errorCouldNotGenerate), ToastLength.Short).Show();
+                        updateErrorLayout();
+                    }
+                }
+                else
+                {
+                    Android.Widget.Toast.MakeText(this, GetString(Resource.String.errorCouldNotGenerate), ToastLength.Short).Show();
+                    updateErrorLayout();
                 }
 
             }
@@ -803,8 +813,14 @@ namespace IxtaLia.Activities.Checkout
                             PaymentSuccess = true,
                             WebOrderNumber = IxtaLialication.Current.CheckoutData.WeSellData.WebOrderNumber
                         };
+                        ShowResults();
                     }
-                    ShowResults();
+                    else
+                    {
+                        await Task.Delay(500);
+                        errorMessage = GetString(Resource.String.errorCouldNotGenerate);
+                        ShowError(errorMessage, ex.Message);
+                    }
                 }
                 else
                 {
