@@ -901,16 +901,17 @@ namespace IxtaLia.Activities
             string errorSubtitle;
             try
             {
-                // The response is stored in a field before the cancellation check. A cancelled
-                // search can therefore still replace the list that OnAutoCompleteItemSelected
+                // The response is stored in a field only after the cancellation check. A cancelled
+                // search therefore cannot replace the list that OnAutoCompleteItemSelected
                 // indexes into.
-                pcaAddressChoiceRootResponse = await PCARepository.PCAFindAddress(strKey, strLanguagePref, searchboxText, strLastId, strCountry);
+                var response = await PCARepository.PCAFindAddress(strKey, strLanguagePref, searchboxText, strLastId, strCountry);
                 // The request itself is not given the token, so it always runs to completion. Only
                 // the use of its result is skipped once a newer search has replaced the token.
                 if (token.IsCancellationRequested)
                 {
                     return;
                 }
+                pcaAddressChoiceRootResponse = response;
                 strLastId = "";
                 if (pcaAddressChoiceRootResponse != null && pcaAddressChoiceRootResponse.PCAAddressChoiceList != null
                     && pcaAddressChoiceRootResponse.PCAAddressChoiceList.Count > 0)
