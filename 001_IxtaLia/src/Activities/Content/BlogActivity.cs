@@ -171,9 +171,9 @@ namespace IxtaLia.Activities.Content
                     errorSubtitle = Common.GetStringResource(this, Resource.String.str_network_error);
                 }
 
-                // Only the network error path re-opens paging; other failures leave loadMoreItems
-                // false, so the next page loads only through Retry.
-                loadMoreItems = true;
+                // As on other failures, loadMoreItems stays false, so the failed page loads again
+                // only through Retry.
+                loadMoreItems = false;
                 Snackbar.Make(subTitleTextView, errorSubtitle, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.str_retry), (action) => RetryAction()).Show();
             }
             catch (TimeoutException)
@@ -215,9 +215,9 @@ namespace IxtaLia.Activities.Content
                 // one request per scroll to the end.
                 if ((lvBlogFeeds.Count > 0) && (lastItem == lvBlogFeeds.Count - 1) && loadMoreItems == true)
                 {
-                    // With 10 per page, the pages requested go 1, 11, 21; this offset step matches
-                    // pageCount.
-                    startPageNumber = startPageNumber + 10;
+                    // With 10 per page, the pages requested go 1, 11, 21; the offset follows the rows
+                    // already loaded, so a page that failed is requested again.
+                    startPageNumber = tempBlogFeeds.Count + 1;
                     loadMoreItems = false;
                     await GetBlogFeed(startPageNumber);
                 }
