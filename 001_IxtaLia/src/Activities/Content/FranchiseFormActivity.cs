@@ -633,6 +633,7 @@ namespace IxtaLia.Activities.Content
             try
             {
                 var hearFromResults = await ContentRepository.GetHearFrom();
+                hearFromList.Clear();
 
                 // The prompt row goes in at index 0 with Id -1. Validation rejects position 0, so
                 // the prompt can never be submitted as an answer.
@@ -779,8 +780,8 @@ namespace IxtaLia.Activities.Content
         private async void RetryHearForm(object sender, EventArgs e)
         {
             loadWebContent();
-            // Retry repeats both loads. The new load calls Add on the existing lists, so each
-            // retry appends another prompt row and another copy of the results to hearFromList.
+            // Retry repeats both loads. The new load clears hearFromList before adding the prompt
+            // row and the results, so a retry does not add a second copy of them.
             LoadHearFormData();
         }
 
