@@ -123,9 +123,9 @@ namespace IxtaLia.Activities.Content
 				{
 					errorSubtitle = Common.GetStringResource(this, Resource.String.NoInternetConnection);
 				}
-				// The flag is set again after a network failure so the next scroll to the bottom
-				// can try loading more.
-				loadMoreItems = true;
+				// The flag stays cleared after a network failure so the failed page is loaded
+				// again only through the retry action.
+				loadMoreItems = false;
 				Snackbar.Make(lvPressClippings,
 					errorSubtitle,
 					Snackbar.LengthIndefinite)
