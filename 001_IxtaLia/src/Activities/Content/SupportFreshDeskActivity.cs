@@ -89,7 +89,7 @@ namespace IxtaLia.Activities.Content
 			{
 				// With no configured support URL, the address is built from the country code, and
 				// isapp=true asks the site for its in-app layout.
-				wvFreshDeskView.LoadUrl("http://" + IxtaLialication.Current.CountryCode.ToLower() + ".support.lanrania.com/support/home?isapp=true");
+				wvFreshDeskView.LoadUrl("https://" + IxtaLialication.Current.CountryCode.ToLower() + ".support.lanrania.com/support/home?isapp=true");
 			}
 		}
 
