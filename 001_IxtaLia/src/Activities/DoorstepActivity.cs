@@ -718,7 +718,7 @@ namespace IxtaLia.Activities
                         // The country name is appended to the typed text so the geocoder resolves
                         // the postcode or place within the app's country. Only the first match is
                         // used.
-                        IList<Address> addresses = geocoder.GetFromLocationName(query + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
+                        IList<Address> addresses = await geocoder.GetFromLocationNameAsync(query + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
                         storeLatLong = new StoreDetail
                         {
                             Latitude = addresses.Count > 0 ? addresses[0].Latitude.ToString() : "",
@@ -789,10 +789,10 @@ namespace IxtaLia.Activities
                     {
                         Location fromLocation = new Location("");
                         Location toLocation = new Location("");
-                        fromLocation.Latitude = Convert.ToDouble(storeLatLong.Latitude);
-                        fromLocation.Longitude = Convert.ToDouble(storeLatLong.Longitude);
-                        toLocation.Latitude = Convert.ToDouble(store.Latitude);
-                        toLocation.Longitude = Convert.ToDouble(store.Longitude);
+                        fromLocation.Latitude = Convert.ToDouble(storeLatLong.Latitude, CultureInfo.InvariantCulture);
+                        fromLocation.Longitude = Convert.ToDouble(storeLatLong.Longitude, CultureInfo.InvariantCulture);
+                        toLocation.Latitude = Convert.ToDouble(store.Latitude, CultureInfo.InvariantCulture);
+                        toLocation.Longitude = Convert.ToDouble(store.Longitude, CultureInfo.InvariantCulture);
 
                         // Location.DistanceTo returns metres, so dividing by 1000 gives
                         // kilometres, the unit DoorstepDistance is compared in. For example, 4250
