@@ -682,10 +682,10 @@ namespace IxtaLia.Activities
                 // This flag is cleared at the start of the chain so that a run cut short leaves it
                 // false.
                 PreferenceHelper.With(this).PutBoolean("isHomeScreenLoadedCompletely", false);
-                // A missing cache, an expired stamp or a disabled cache triggers a fresh CMS
-                // fetch. In that case the list passed in by the caller is still the one displayed
-                // below.
-                if (PreferenceHelper.With(this).GetString("homeScreenBannerCache", null) == null || checkExpiration("homeScreenBannerCacheExpirationTime") || IxtaLialication.Current.AppSettings.isCacheDisabled)
+                // Only when no list is passed in does a missing cache, an expired stamp or a
+                // disabled cache trigger a fresh CMS fetch. The callers pass the list they have just
+                // fetched and cached, so it is read back from the cache and no fetch starts again.
+                if (homeScreenBannerList == null && (PreferenceHelper.With(this).GetString("homeScreenBannerCache", null) == null || checkExpiration("homeScreenBannerCacheExpirationTime") || IxtaLialication.Current.AppSettings.isCacheDisabled))
                 {
                     GetBannerDataFromCms();
                 }
@@ -697,9 +697,9 @@ namespace IxtaLia.Activities
                 if(homeScreenBannerList != null && homeScreenBannerList.Count > 0)
                 {
                     // These two entries are dropped by exact BannerData match, ignoring case,
-                    // whatever source the list came from. A banner whose BannerData is null throws
-                    // here.
-                    homeScreenBannerList.RemoveAll(x => x.BannerData.Equals("tag:blogger.com,1999:blog-1918688228918285001.post-6031929745670318148", StringComparison.OrdinalIgnoreCase) || x.BannerData.Equals("tag:blogger.com,1999:blog-1918688228918285001.post-612660473180577884", StringComparison.OrdinalIgnoreCase));
+                    // whatever source the list came from. A banner whose BannerData is null is
+                    // kept.
+                    homeScreenBannerList.RemoveAll(x => string.Equals(x.BannerData, "tag:blogger.com,1999:blog-1918688228918285001.post-6031929745670318148", StringComparison.OrdinalIgnoreCase) || string.Equals(x.BannerData, "tag:blogger.com,1999:blog-1918688228918285001.post-612660473180577884", StringComparison.OrdinalIgnoreCase));
                 }
                 // The pager and its listeners are wired on the UI thread, because this method can
                 // be reached from the background worker's thread.
@@ -895,7 +895,7 @@ namespace IxtaLia.Activities
                 {
                     context.RunOnUiThread(() =>
                     {
-                        if (!string.IsNullOrEmpty(contentData.First().content.ToString()))
+                        if (contentData.Any() && !string.IsNullOrEmpty(contentData.First().content?.ToString()))
                         {
                             announcementRelativeLayout.Visibility = ViewStates.Visible;
 
