@@ -550,7 +550,7 @@ namespace IxtaLia.Activities.MyAccount
                             UpdateUIElements(dataList, firstRecord, count);
                         });
                     }
-                    else
+                    else if (BackInStockdataList.Count <= 0)
                     {
                         noItemsText.Visibility = ViewStates.Visible;
                         startShopping.Visibility = ViewStates.Visible;
@@ -647,9 +647,10 @@ namespace IxtaLia.Activities.MyAccount
                 !loadingMoreBoxes)
             {
                 loadingMoreBoxes = true;
-                // The load runs on a worker task, so UpdateUIElements is marshalled back with
-                // RunOnUiThread.
-                await Task.Run(() => getBackInStockDetails(this, pageNumber, pageSize));
+                // The load is awaited on the UI thread, so the views it changes stay on that
+                // thread.
+                await getBackInStockDetails(this, pageNumber, pageSize);
+                loadingMoreBoxes = false;
             }
         }
 
