@@ -1142,9 +1142,9 @@ namespace IxtaLia.Activities.MyAccount
                 }
                 else
                 {
-                    // Builds "month/year/day" from dd/MM/yyyy text and parses it with the current
-                    // culture. For example, "17/04/1990" gives "04/1990/17".
-                    DateTime dob = DateTime.Parse(string.Format("{0}/{1}/{2}", dobEditText.Text.Substring(3, 2), dobEditText.Text.Substring(6, 4), dobEditText.Text.Substring(0, 2)));
+                    // Builds the date from the day, month and year parts of dd/MM/yyyy text, read
+                    // by position. For example, "17/04/1990" gives 17 April 1990.
+                    DateTime dob = new DateTime(int.Parse(dobEditText.Text.Substring(6, 4)), int.Parse(dobEditText.Text.Substring(3, 2)), int.Parse(dobEditText.Text.Substring(0, 2)));
                     int age;
                     Log.Error("idprrrofpostlogin", "**" + IxtaLialication.Current.AppSettings.IdProofAgeLimit.ToString());
                     // An age limit of 0 means no limit is configured, and 18 is used instead.
