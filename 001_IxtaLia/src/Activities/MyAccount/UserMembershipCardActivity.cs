@@ -361,7 +361,7 @@ namespace IxtaLia.Activities.MyAccount
         Bitmap getBarcodeImageBitmap(string barcodeString)
         {
             QrCodeEncodingOptions options = new QrCodeEncodingOptions();
-            options.Width = 1;
+            options.Width = 200;
             options.Height = 200;
             options.CharacterSet = "UTF-8";
             BarcodeWriter writer = new BarcodeWriter();
