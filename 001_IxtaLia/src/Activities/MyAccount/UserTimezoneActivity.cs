@@ -191,6 +191,11 @@ namespace IxtaLia.Activities.MyAccount
                         OnBackPressed();
                     });
                 }
+                else
+                {
+                    errorTitle = Common.GetStringResource(this, Resource.String.error_update_message_attribute);
+                    errorSubtitle = Common.GetStringResource(this, Resource.String.error_message_updateattribute);
+                }
             }
             catch (TimeoutException)
             {
@@ -351,6 +356,7 @@ namespace IxtaLia.Activities.MyAccount
             catch (Exception ex)
             {
                 IxtaLialication.Current.timeZones = null;
+                throw;
             }
         }
 
