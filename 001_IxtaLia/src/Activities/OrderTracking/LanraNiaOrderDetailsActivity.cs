@@ -685,7 +685,7 @@ namespace IxtaLia.Activities.OrderTracking
         public static string FormatNumberNoRounding(double d, int decimalPlaces)
         {
             var power = Math.Pow(10, decimalPlaces);
-            return (Math.Floor(d * power) / power).ToString();
+            return (Math.Floor((decimal)d * (decimal)power) / (decimal)power).ToString();
         }
 
         public void DisplayOrderInfo(OrderDetailWrapper orderDetailWrapper, EnumOrderType orderTyp)
@@ -743,9 +743,8 @@ namespace IxtaLia.Activities.OrderTracking
                 string methodAndNumber = "";
                 for (int trackingNumberIteration = 0; trackingNumberIteration < orderDetailWrapper.TrackingDetails.Count(); trackingNumberIteration++)
                 {
-                    // Entries without a tracking number leave a null slot in trackingString and
-                    // hide the tracking row. Because the loop keeps going, the visibility that
-                    // stays is the one set by the last entry.
+                    // Entries without a tracking number leave a null slot in trackingString. The
+                    // tracking row stays visible when any earlier entry had a number.
                     if (!string.IsNullOrEmpty(orderDetailWrapper.TrackingDetails[trackingNumberIteration].TrackingNumber))
                     {
                         methodAndNumber = orderDetailWrapper.TrackingDetails[trackingNumberIteration].TrackingNumber + "(" + orderDetailWrapper.TrackingDetails[trackingNumberIteration].DeliveryMethod + ")";
@@ -758,7 +757,7 @@ namespace IxtaLia.Activities.OrderTracking
                     }
                     else
                     {
-                        trackingLinearLayout.Visibility = ViewStates.Gone;
+                        trackingLinearLayout.Visibility = paymentMethod.Length > 0 ? ViewStates.Visible : ViewStates.Gone;
                     }
                 }
 
@@ -769,11 +768,16 @@ namespace IxtaLia.Activities.OrderTracking
                 {
                     for (int i = 0; i < trackingString.Count(); i++)
                     {
-                        // The span for entry i assumes trackingString[i] is non-null and that
-                        // TrackingDetails and trackingString have the same length and order; both
-                        // are built from the same list above, so they stay aligned.
+                        if (trackingString[i] == null)
+                        {
+                            continue;
+                        }
+
+                        // Null slots are skipped. TrackingDetails and trackingString have the same
+                        // length and order; both are built from the same list above, so they stay
+                        // aligned.
                         MyClickableSpan myClickableSpan = new MyClickableSpan(this, orderDetailWrapper.TrackingDetails[i].TrackingLink, orderDetailWrapper.TrackingDetails[i].TrackingNumber);
-                        if (i != 0)
+                        if (end != 0)
                         {
                             // Entries after the first start 3 characters past the previous end,
                             // which is the length of the " , " separator added between entries.
@@ -796,10 +800,10 @@ namespace IxtaLia.Activities.OrderTracking
                             end = trackingString[i].Length;
                             if (!string.IsNullOrEmpty(orderDetailWrapper.TrackingDetails[i].TrackingNumber))
                             {
-                                // The first entry is spanned from i, which is 0 here, to its own
-                                // length, so it covers "number(method)" exactly.
-                                spannableString.SetSpan(myClickableSpan, i, trackingString[i].Length, SpanTypes.ExclusiveExclusive);
-                                spannableString.SetSpan(new ForegroundColorSpan(Color.Rgb(99, 160, 252)), i, trackingString[i].Length, 0);
+                                // The first shown entry is spanned from start, which is 0 here, to
+                                // its own length, so it covers "number(method)" exactly.
+                                spannableString.SetSpan(myClickableSpan, start, trackingString[i].Length, SpanTypes.ExclusiveExclusive);
+                                spannableString.SetSpan(new ForegroundColorSpan(Color.Rgb(99, 160, 252)), start, trackingString[i].Length, 0);
                             }
                         }
                     }
