@@ -480,7 +480,7 @@ namespace IxtaLia.Activities.OrderTracking
         public static string FormatNumberNoRounding(double d, int decimalPlaces)
         {
             double factor = Math.Pow(10, decimalPlaces);
-            return (Math.Floor(d * factor) / factor).ToString();
+            return (Math.Floor((decimal)d * (decimal)factor) / (decimal)factor).ToString();
         }
 
         #endregion
