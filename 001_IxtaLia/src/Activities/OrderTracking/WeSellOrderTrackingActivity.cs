@@ -123,7 +123,7 @@ namespace IxtaLia.Activities.OrderTracking
                 // asks for records starting at 11. loadingMoreBoxes stays true until
                 // UpdateUIElements resets it, which keeps repeated scroll events from starting
                 // overlapping loads.
-                await Task.Run(() => GetMemberOrders(pNum: pageNumber + 10, pageSize));
+                await GetMemberOrders(pNum: pageNumber + 10, pageSize);
             }
         }
 
@@ -183,8 +183,7 @@ namespace IxtaLia.Activities.OrderTracking
             {
                 RunOnUiThread(() =>
                 {
-                    // The dialog is shown on the UI thread because scroll loads reach this method
-                    // from a thread-pool task.
+                    // The dialog is shown on the UI thread.
                     if (progressDialog != null)
                     {
                         progressDialog.Show();
@@ -294,6 +293,7 @@ namespace IxtaLia.Activities.OrderTracking
         /// </summary>
         private async void RetryGettingOrders()
         {
+            loadingMoreBoxes = false;
             await GetMemberOrders(pNum: 1);
         }
 
@@ -316,7 +316,7 @@ namespace IxtaLia.Activities.OrderTracking
                 {
                     loadMoreBoxes = false;
                 }
-                else if ((pageNumber + pageSize) < totalRecords)
+                else if ((pageNumber + pageSize) <= totalRecords)
                 {
                     loadMoreBoxes = true;
                 }
