@@ -1556,6 +1556,8 @@ namespace IxtaLia.Activities
 
                     progressDialog.SetMessage(Common.GetStringResource(this, Resource.String.message_transaction_addingtoBasket));
                     progressDialog.Show();
+                    try
+                    {
 
                     // Do not remove awaiter, it will cause communication issues with JalteNor Service
                     if (isUserSessionValid)
@@ -1574,9 +1576,12 @@ namespace IxtaLia.Activities
                             ShowShoppingAlert(basketMode);
                         }
                     }
-                    // If the basket call throws, this line is skipped and the dialog stays on
-                    // screen.
+                    }
+                    finally
+                    {
+                    // The dialog is hidden even if the basket call throws.
                     progressDialog.Hide();
+                    }
                 }
             }
             else
