@@ -1675,6 +1675,7 @@ namespace IxtaLia.Activities.ProductListing
 					  // setup failed before that point.
 					  if (mLocationSettingsRequest != null)
 					  {
+							timer.Start();
 							var task = mSettingsClient.CheckLocationSettings(mLocationSettingsRequest);
 							task.AddOnSuccessListener(this, new StartLocationUpdatesOnSuccessListener()
 							{
@@ -2038,12 +2039,20 @@ namespace IxtaLia.Activities.ProductListing
 						  }
 						  break;
 						  
-						// Unlike HandleResult, this path does not hide the spinner or the overlays
-						// and does not clear the nearby flag.
+						// Like HandleResult, this path hides the spinner and the overlays and
+						// clears the nearby flag.
 						case LocationSettingsStatusCodes.SettingsChangeUnavailable:
 						  string errorMessage = "Location settings are inadequate, and cannot be fixed here. Fix in Settings.";
 						  Toast.MakeText(Activity, errorMessage, ToastLength.Long).Show();
 						  Activity.identifyLocationCalled = false;
+						  Activity.timer.Stop();
+						  ProductListFilterActivity.intermediateFilterData.IsNearByStoresSelected = false;
+						  if (Activity.progressDialog != null && Activity.progressDialog.IsShowing)
+						  {
+							  Activity.progressDialog.Dismiss();
+						  }
+						  Activity.storesTileOverLayLayout.Visibility = ViewStates.Gone;
+						  Activity.availableToBuyOnlineOverLayLayout.Visibility = ViewStates.Gone;
 						  break;
 				  }
 			  }
