@@ -64,6 +64,10 @@ namespace IxtaLia.Activities.ProductListing
 
             FindControls();
             GetIntentData();
+            if (IsFinishing)
+            {
+                return;
+            }
             InitVariables();
             SetupActivity();
             await GetAndUpdateData(enumFilterValuesActivity, intermediateFilterData);
@@ -270,7 +274,7 @@ namespace IxtaLia.Activities.ProductListing
                         // The default row (id -1 for stores, 1 for categories) stays pinned at the
                         // top of search results. When the query does not match it, it is
                         // re-inserted from genericList[0], so that row must be first in the list.
-                        if (filteredList != null && filteredList.FirstOrDefault(item => item.AttributeID == defaultID) == null)
+                        if (filteredList != null && genericList.Count > 0 && filteredList.FirstOrDefault(item => item.AttributeID == defaultID) == null)
                         {
                             filteredList.Insert(0, genericList[0]);
                         }
@@ -343,7 +347,7 @@ namespace IxtaLia.Activities.ProductListing
                 attribute.IsAttributeChecked = false;
             }
 
-            if (enumFilterValuesActivity != EnumFilterValuesActivityTypes.AttributeValueActivity)
+            if (enumFilterValuesActivity != EnumFilterValuesActivityTypes.AttributeValueActivity && genericList.Count > 0)
             {
                 // After Clear, store and category screens fall back to ticking their first row,
                 // the "all" option. Attribute screens have no such row, so everything ends up
