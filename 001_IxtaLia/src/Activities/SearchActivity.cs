@@ -307,7 +307,7 @@ namespace IxtaLia.Activities
         {
             // Suggestions are requested only once the trimmed text has at least 3 characters; "ab"
             // clears the suggestions, "abc" fetches them.
-            if (searchTextView.Text.Trim().Length > 2)
+            if (searchTextView.Text.Trim().Length > 2 || string.IsNullOrEmpty(searchTextView.Text))
             {
                 if (string.IsNullOrEmpty(searchTextView.Text))
                 {
