@@ -251,13 +251,14 @@ namespace IxtaLia.Activities
                         {
                             // Nothing has been changed yet when offline; the user stays on this
                             // screen to try again.
+                            this.RunOnUiThread(new Action(() =>
                             Snackbar
                                    .Make(countryListView, Common.GetStringResource(this, Resource.String.app_home_connection_lost), Snackbar.LengthIndefinite)
                                    .SetAction(Common.GetStringResource(this, Resource.String.app_home_connection_retry), (v) =>
                                    {
                                        Common.HideSnackBar();
                                    })
-                                   .Show();
+                                   .Show()));
                         }
                     }
                     else {
