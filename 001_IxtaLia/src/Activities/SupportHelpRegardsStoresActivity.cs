@@ -114,8 +114,8 @@ namespace IxtaLia.Activities
             {
                 "Preguntas Generales",
                 "Preguntas sobre productos",
-                "Requisitos de ser socio",
-                "Preguntas Varias"
+                "Requisitos para hacerse Socio",
+                "Preguntas varias"
             };
             AUSupportStoreQuestions = new string[5]
             {
