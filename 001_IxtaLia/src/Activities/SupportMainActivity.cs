@@ -248,7 +248,7 @@ namespace IxtaLia.Activities
                     addressData = Common.GetStringResource(this, Resource.String.jaltenor_mexico);
                     showThirdPartySupportForm = false;
                     break;
-                case "IC":
+                case "IT":
                     addressData = Common.GetStringResource(this, Resource.String.jaltenor_italy);
                     showThirdPartySupportForm = false;
                     break;
@@ -313,6 +313,7 @@ namespace IxtaLia.Activities
         {
             progressBar.Visibility = ViewStates.Visible;
             txtErrorMessage.Visibility = ViewStates.Gone;
+            wvSupportThirdPartyForm.Visibility = ViewStates.Visible;
             wvSupportThirdPartyForm.LoadUrl("about:blank");
             LoadSupportForm();
         }
@@ -354,8 +355,8 @@ namespace IxtaLia.Activities
                               "</html>";
                 
                 wvSupportThirdPartyForm.Settings.SetLayoutAlgorithm(WebSettings.LayoutAlgorithm.SingleColumn);
-                // The encoding is null, and the charset is given in the MIME type instead.
-                wvSupportThirdPartyForm.LoadData(htmlContent, "text/html; charset=UTF-8", null);
+                // The page is passed base64-encoded, and the charset is given in the MIME type.
+                wvSupportThirdPartyForm.LoadData(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(htmlContent)), "text/html; charset=UTF-8", "base64");
             }
             else
             {

@@ -264,9 +264,14 @@ namespace Android.Webkit
         }
 
         // As on Android, the page's address is a data: URL of it (not about:blank, which is the
-        // address of LoadDataWithBaseURL without a base).
+        // address of LoadDataWithBaseURL without a base). Data in "base64" encoding is decoded.
         public void LoadData(string data, string mimeType, string encoding)
         {
+            if (encoding == "base64")
+            {
+                LoadDataWithBaseURL("data:" + mimeType + ";base64," + data, System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(data)), mimeType, null, null);
+                return;
+            }
             LoadDataWithBaseURL("data:" + mimeType + "," + Uri.EscapeDataString(data ?? ""), data, mimeType, encoding, null);
         }
 
