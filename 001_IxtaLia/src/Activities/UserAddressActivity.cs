@@ -702,7 +702,7 @@ namespace IxtaLia.Activities
             string errorMessage;
             try
             {
-                pcaAddressChoiceRootResponse = await PCARepository.PCAFindAddress(strKey, strLanguagePref, searchboxText, strLastId, strCountry);
+                PCAAddressChoiceRootResponse response = await PCARepository.PCAFindAddress(strKey, strLanguagePref, searchboxText, strLastId, strCountry);
                 // The request itself is not given the token. Cancellation only stops a stale
                 // response from being used once it arrives, and it also leaves strLastId untouched
                 // for the newer request.
@@ -713,6 +713,7 @@ namespace IxtaLia.Activities
                 // strLastId is reset so that later typing searches from the top level again and
                 // not inside the last chosen container.
                 strLastId = "";
+                pcaAddressChoiceRootResponse = response;
 
                 if (pcaAddressChoiceRootResponse != null && pcaAddressChoiceRootResponse.PCAAddressChoiceList != null && pcaAddressChoiceRootResponse.PCAAddressChoiceList.Count > 0)
                 {
