@@ -80,6 +80,8 @@ namespace IxtaLia.Adapters.Checkout
                 vh.position = position;
                 vh.Category.SetText(Android.Text.Html.FromHtml("<b>" + backInStockItems[position].SuperCatName + "</b> / " + backInStockItems[position].CategoryFriendlyName), TextView.BufferType.Normal);
 
+                vh.rlImg.Visibility = ViewStates.Visible;
+                vh.BoxImage.Visibility = ViewStates.Visible;
                 try
                 {
                     // The static image host is used only when it is enabled, the item has image
@@ -189,8 +191,8 @@ namespace IxtaLia.Adapters.Checkout
             foreach (var data in backInStockItem)
             {
                 backInStockItems.Add(data);
-                // This notifies with the new count, one past the index just inserted.
-                NotifyItemInserted(backInStockItems.Count);
+                // This notifies with the index just inserted.
+                NotifyItemInserted(backInStockItems.Count - 1);
 
             }
         }
