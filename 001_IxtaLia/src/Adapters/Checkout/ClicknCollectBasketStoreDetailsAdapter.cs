@@ -51,6 +51,8 @@ namespace IxtaLia.Adapters.Checkout
         /// row.
         /// </summary>
         public List<BasketItem> ListItemsDeliveryChangeMethodId;
+        private readonly HashSet<int> entryMadePositions = new HashSet<int>();
+        private readonly Dictionary<StoreDetailsViewHolder, EventHandler> selectClickHandlers = new Dictionary<StoreDetailsViewHolder, EventHandler>();
 
 
         /// <summary>
@@ -133,6 +135,9 @@ namespace IxtaLia.Adapters.Checkout
                     storeViewHolder.tvHeader.Visibility = ViewStates.Gone;
                     storeViewHolder.viewShadowLayout.Visibility = ViewStates.Gone;
                     storeViewHolder.llMainLayout.Visibility = ViewStates.Visible;
+                    storeViewHolder.entryMade = entryMadePositions.Contains(position);
+                    storeViewHolder.balanceQuantity = 0;
+                    storeViewHolder.collectionQuantity = 0;
 
                     // Reads like "2 x BoxName".
                     storeViewHolder.tvBoxName.Text = storeItems[position].Quantity + " x " + storeItems[position].BoxName;
@@ -146,7 +151,7 @@ namespace IxtaLia.Adapters.Checkout
                     
                     // Store stock is matched by BoxId. A box with no entry here counts as having
                     // no store stock and falls to the online branch.
-                    CollectionStock pos = collectionBoxList.Find(x => x.BoxId == storeItems[position].BoxId);
+                    CollectionStock pos = collectionBoxList?.Find(x => x.BoxId == storeItems[position].BoxId);
                     // The store can supply the whole basket quantity, so the row shows green and
                     // no change entry is made.
                     if (pos != null && pos.CollectionQuantity >=  storeItems[position].Quantity)
@@ -188,7 +193,7 @@ namespace IxtaLia.Adapters.Checkout
                             storeViewHolder.collectionQuantity = (int)pos.CollectionQuantity;
 
                             // This applies only to lines currently on click-and-collect. entryMade
-                            // stops the same holder from adding its entries again on a later bind.
+                            // stops the same row from adding its entries again on a later bind.
                             if (getItem.DeliveryMethodId == (int)JalteNor_EcomDeliveryMethod.ClicknCollect && !storeViewHolder.entryMade)
                             {
                                 // The leftover cannot be delivered, so only the store quantity
@@ -263,12 +268,17 @@ namespace IxtaLia.Adapters.Checkout
                                     // Online stock is short, so only the amount held online goes
                                     // to delivery. For example, with 5 wanted and 2 online, the
                                     // entry is for 2.
-                                    ListItemsCollectionChangeMethodId.Add(new BasketItem()
+                                    if (!storeViewHolder.entryMade)
                                     {
-                                        BoxId = getItem.BoxId,
-                                        Quantity = (int)getItem.EcomQuantityOnHand,
-                                        DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.Delivery
-                                    });
+                                        ListItemsCollectionChangeMethodId.Add(new BasketItem()
+                                        {
+                                            BoxId = getItem.BoxId,
+                                            Quantity = (int)getItem.EcomQuantityOnHand,
+                                            DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.Delivery
+                                        });
+
+                                        storeViewHolder.entryMade = true;
+                                    }
                                 }
                             }
                             else
@@ -300,7 +310,8 @@ namespace IxtaLia.Adapters.Checkout
                     if (storeItems[position].DeliveryMethodId == (int)JalteNor_EcomDeliveryMethod.Delivery || storeItems[position].DeliveryMethodId == (int)JalteNor_EcomDeliveryMethod.Void)
                     {
                         storeViewHolder.chkItemSelect.Visibility = ViewStates.Visible;
-                        boxIds.Add(storeItems[position].BoxId);
+                        if (!boxIds.Contains(storeItems[position].BoxId))
+                            boxIds.Add(storeItems[position].BoxId);
 
                         if (!storeViewHolder.entryMade)
                         {
@@ -337,7 +348,12 @@ namespace IxtaLia.Adapters.Checkout
 
                         // Ticking the box adds the same entries as the initial bind. Unticking
                         // removes every entry for the box, both halves of a split included.
-                        storeViewHolder.chkItemSelect.Click += delegate
+                        EventHandler previousClickHandler;
+                        if (selectClickHandlers.TryGetValue(storeViewHolder, out previousClickHandler))
+                        {
+                            storeViewHolder.chkItemSelect.Click -= previousClickHandler;
+                        }
+                        EventHandler selectClickHandler = delegate
                         {
                             if (storeViewHolder.chkItemSelect.Checked)
                             {
@@ -376,10 +392,17 @@ namespace IxtaLia.Adapters.Checkout
                                 boxIds.Remove(storeItems[position].BoxId);
                             }
                         };
+                        selectClickHandlers[storeViewHolder] = selectClickHandler;
+                        storeViewHolder.chkItemSelect.Click += selectClickHandler;
                     }
                     else
                     {
                         storeViewHolder.chkItemSelect.Visibility = ViewStates.Gone;
+                    }
+
+                    if (storeViewHolder.entryMade)
+                    {
+                        entryMadePositions.Add(position);
                     }
 
                 }
@@ -396,31 +419,31 @@ namespace IxtaLia.Adapters.Checkout
                 {
                     // Trim is called on each address part, so these fields must be non-null. Empty
                     // or blank parts stay hidden.
-                    if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine1.Trim()))
+                    if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine1?.Trim()))
                     {
                         storeViewHolder.textAddress1.Visibility = ViewStates.Visible;
                         storeViewHolder.textAddress1.SetText(storeDetails.Store.AddressLine1, TextView.BufferType.Normal);
                     }
 
-                    if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine2.Trim()))
+                    if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine2?.Trim()))
                     {
                         storeViewHolder.textAddress2.Visibility = ViewStates.Visible;
                         storeViewHolder.textAddress2.SetText(storeDetails.Store.AddressLine2, TextView.BufferType.Normal);
                     }
 
-                    if (!string.IsNullOrEmpty(storeDetails.Store.City.Trim()))
+                    if (!string.IsNullOrEmpty(storeDetails.Store.City?.Trim()))
                     {
                         storeViewHolder.textCity.Visibility = ViewStates.Visible;
                         storeViewHolder.textCity.SetText(storeDetails.Store.City, TextView.BufferType.Normal);
                     }
 
-                    if (!string.IsNullOrEmpty(storeDetails.Store.Country.Trim()))
+                    if (!string.IsNullOrEmpty(storeDetails.Store.Country?.Trim()))
                     {
                         storeViewHolder.textCounty.Visibility = ViewStates.Visible;
                         storeViewHolder.textCounty.SetText(storeDetails.Store.Country, TextView.BufferType.Normal);
                     }
 
-                    if (!string.IsNullOrEmpty(storeDetails.Store.Postcode.Trim()))
+                    if (!string.IsNullOrEmpty(storeDetails.Store.Postcode?.Trim()))
                     {
                         storeViewHolder.textPostCode.Visibility = ViewStates.Visible;
                         storeViewHolder.textPostCode.SetText(storeDetails.Store.Postcode, TextView.BufferType.Normal);
@@ -456,6 +479,9 @@ namespace IxtaLia.Adapters.Checkout
                         // by the localised closed text. A null time becomes a single space, so the
                         // row reads " - " around it.
                         string closestring = "closed";
+
+                        storeViewHolder.DayTextLinearLayout.RemoveAllViews();
+                        storeViewHolder.DayTimeLinearLayout.RemoveAllViews();
 
                         // Seven rows in a fixed order starting from Saturday: 0 is Saturday, 1
                         // Sunday, 2 Monday, and so on through 6 Friday. The default case repeats
