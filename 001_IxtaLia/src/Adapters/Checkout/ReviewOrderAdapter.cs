@@ -934,28 +934,28 @@ namespace IxtaLia.Adapters.Checkout
 
                     // Each store field is shown only when it is not blank after trimming. A field
                     // left unset keeps its layout visibility.
-                    if (!string.IsNullOrEmpty(storesData.AddressLine1.Trim()))
+                    if (!string.IsNullOrWhiteSpace(storesData.AddressLine1))
                     {
                         clicknholder.txtAddress1.Visibility = ViewStates.Visible;
                         clicknholder.txtAddress1.SetText((storesData.AddressLine1 ?? ""), TextView.BufferType.Normal);
                     }
-                    if (!string.IsNullOrEmpty(storesData.AddressLine2.Trim()))
+                    if (!string.IsNullOrWhiteSpace(storesData.AddressLine2))
                     {
                         clicknholder.txtAddress2.Visibility = ViewStates.Visible;
                         clicknholder.txtAddress2.SetText((storesData.AddressLine2 ?? ""), TextView.BufferType.Normal);
                     }
-                    if (!string.IsNullOrEmpty(storesData.City.Trim()))
+                    if (!string.IsNullOrWhiteSpace(storesData.City))
                     {
                         clicknholder.txtCity.Visibility = ViewStates.Visible;
                         clicknholder.txtCity.SetText((storesData.City ?? ""), TextView.BufferType.Normal);
                     }
-                    if (!string.IsNullOrEmpty(storesData.Country.Trim()))
+                    if (!string.IsNullOrWhiteSpace(storesData.Country))
                     {
                         clicknholder.txtCountry.Visibility = ViewStates.Visible;
                         clicknholder.txtCountry.SetText((storesData.Country ?? ""), TextView.BufferType.Normal);
                     }
 
-                    if (!string.IsNullOrEmpty(storesData.Postcode.Trim()))
+                    if (!string.IsNullOrWhiteSpace(storesData.Postcode))
                     {
                         clicknholder.txtPostCode.Visibility = ViewStates.Visible;
                         clicknholder.txtPostCode.SetText((storesData.Postcode ?? ""), TextView.BufferType.Normal);
