@@ -203,10 +203,9 @@ namespace IxtaLia.Adapters
                                 LanraNiaOrderTrackingActivity.previousGroup = groupPosition;
                                 if (orderType == EnumOrderType.WebBuy)
                                 {
-                                    // Unlike the load-more handler, retry only routes to the drop
-                                    // request when IsTestDropEnabled is set; otherwise drop groups
-                                    // retry through GetLanraNiaMemberOrders.
-                                    if (IxtaLialication.Current.AppSettings.IsTestDropEnabled && memberOrderList[groupPosition].TrackingStatus == "dropOrders")
+                                    // Like the load-more handler, retry routes drop groups to the
+                                    // drop request.
+                                    if (memberOrderList[groupPosition].TrackingStatus == "dropOrders")
                                     {
                                         // lanraNia and Drop active orders fetched in two different requests
                                         await this.lanraNiaOrderTrackingFragmentRef.GetDropMemberOrders(memberOrderList[groupPosition].TrackingStatus);
