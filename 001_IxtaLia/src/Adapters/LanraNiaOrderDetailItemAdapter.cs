@@ -109,7 +109,10 @@ namespace IxtaLia.Adapters
                 holder.TxtStatus.Visibility = ViewStates.Visible;
             }
             else
+            {
+                holder.TxtStatus.Text = string.Empty;
                 holder.TxtStatus.Visibility = ViewStates.Gone;
+            }
 
             holder.BoxAndCategoryName.SetText(Html.FromHtml("<b> <font color='#333333'>" + item.BoxName + "</font> </b>"), TextView.BufferType.Normal);
             holder.SuperAndSubCatName.SetText(item.SuperCatFriendlyName, TextView.BufferType.Normal);
