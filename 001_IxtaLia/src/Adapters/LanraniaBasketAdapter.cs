@@ -288,8 +288,11 @@ namespace IxtaLia.Adapters
                     };
                 }
 
-                // This handler is added on every bind with no guard, so a recycled row can carry
-                // several and one Done or Enter press may send several updates.
+                // This handler is added only once per holder, so a recycled row carries one and a
+                // Done or Enter press sends one update.
+                if (!vh.QuantityEditorActionAttached)
+                {
+                vh.QuantityEditorActionAttached = true;
                 vh.BoxQuantity.EditorAction += async (sender, e) =>
                 {
                     e.Handled = false;
@@ -304,9 +307,18 @@ namespace IxtaLia.Adapters
                         // previous value. Convert.ToInt16 throws on text above 32767 or that is
                         // not a number.
                         if (!string.IsNullOrEmpty(vh.BoxQuantity.Text))
-                            await lanraNiaFragment.UpdateData(strItemBoxId, Convert.ToInt16(vh.BoxQuantity.Text), vh.BoxQuantity, vh.BQuantity, vh, 2);
+                        {
+                            try
+                            {
+                                await lanraNiaFragment.UpdateData(strItemBoxId, Convert.ToInt16(vh.BoxQuantity.Text), vh.BoxQuantity, vh.BQuantity, vh, 2);
+                            }
+                            catch (OverflowException)
+                            {
+                                vh.BoxQuantity.Text = vh.BQuantity.ToString();
+                            }
+                        }
                         else
-                            await lanraNiaFragment.UpdateData(strItemBoxId, 0, vh.BoxQuantity, item.Quantity, vh, 2);
+                            await lanraNiaFragment.UpdateData(strItemBoxId, 0, vh.BoxQuantity, vh.BQuantity, vh, 2);
 
                         HideKeyboard(vh.BoxQuantity);
                         vh.BoxQuantity.ClearFocus();
@@ -319,6 +331,7 @@ namespace IxtaLia.Adapters
                         }
                     }
                 };
+                }
                 // The progress dialog is hidden right after the confirmation dialog opens; the
                 // removal itself runs later from the dialog's OK button.
                 if (!vh.BoxImgDelete.HasOnClickListeners)
@@ -420,13 +433,16 @@ namespace IxtaLia.Adapters
                                 }
                                 catch (Exception ex)
                                 {
-
+                                    Crashes.TrackError(ex);
+                                    vh.progressBar.Visibility = ViewStates.Gone;
+                                    vh.ImgHeart.Visibility = ViewStates.Visible;
+                                    vh.saveforlaterLayout.Enabled = true;
                                 }
                             }
                             else
                             {
                                 Helpers.Common.ShowToastNew(activity, Helpers.Common.GetStringResource(activity, Resource.String.save_for_later_out_of_stock_toast_message), ToastLength.Short);
-
+                                vh.saveforlaterLayout.Enabled = true;
                             }
                         };
                     }
@@ -569,6 +585,7 @@ namespace IxtaLia.Adapters
         /// quantity.
         /// </summary>
         public int BQuantity { get; set; }
+        public bool QuantityEditorActionAttached { get; set; }
         public TextView BoxName { get; set; }
 
         public TextView BoxCatSuperCat { get; set; }
