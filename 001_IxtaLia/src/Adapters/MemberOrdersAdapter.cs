@@ -169,7 +169,7 @@ footerLoaderLinearLayout.Visibility = ViewStates.Visible;
 OrderTrackingActivity.previousGroup = groupPosition;
 
 if (orderType == EnumOrderType.LanraNia)
-if (IxtaLialication.Current.AppSettings.IsTestDropEnabled && memberOrderList[groupPosition].TrackingStatus == "dropOrders")
+if (memberOrderList[groupPosition].TrackingStatus == "dropOrders")
 await lanraNiaOrderTrackingFragmentRef.GetDropMemberOrders(memberOrderList[groupPosition].TrackingStatus);
 else
 await lanraNiaOrderTrackingFragmentRef.GetLanraNiaMemberOrders(item.TrackingStatus);
