@@ -41,9 +41,8 @@ namespace IxtaLia.Adapters.ProductListing
             var image_url = items[position].image_url;
             ImageLoadHelper.GetInstance().ImageLoad(image_url, Resource.Drawable.default_cover_portrait_dark, Resource.Id.jaltenor_banner, itemHolder.ImgBox, 1);
 
-            // The handler is added only on the first bind of a holder, so position is the one from
-            // that bind; after recycling a tap can open the product first bound there, not the one
-            // shown.
+            // The handler is added only on the first bind of a holder, so it reads the holder's
+            // current adapter position when tapped rather than the position from that bind.
             if (!itemHolder.MainLinearLayout.HasOnClickListeners)
             {
                 itemHolder.MainLinearLayout.Click +=
@@ -53,7 +52,7 @@ namespace IxtaLia.Adapters.ProductListing
                         // click.
                         try
                         {
-                            SendDetails(items[position]);
+                            SendDetails(items[itemHolder.AdapterPosition]);
                         }
                         catch (Exception err)
                         {

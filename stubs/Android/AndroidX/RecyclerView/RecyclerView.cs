@@ -46,6 +46,11 @@ namespace AndroidX.RecyclerView.Widget
             {
                 get { return LayoutPosition; }
             }
+
+            public int AdapterPosition
+            {
+                get { return LayoutPosition; }
+            }
         }
 
         public abstract class Adapter : Java.Lang.Object
