@@ -59,12 +59,15 @@ vh.storeNameText.SetCompoundDrawablesWithIntrinsicBounds(startDrawableCompat, nu
 
 // The holder is stored in the tag so the click handler reads the position current at click time
 // rather than at bind time.
+bool firstBind = !(vh.whatsAppImage.Tag is StoreContactViewHolder);
 vh.whatsAppImage.Tag = vh;
 vh.phoneImage.Tag = vh;
 
 
-// Click handlers are added on every bind and never removed, so a recycled row runs one handler per
-// earlier bind.
+// Click handlers are added only on the first bind of a holder, so a recycled row runs each handler
+// once.
+if (firstBind)
+{
 vh.whatsAppImage.Click += (object sender, EventArgs e) =>
 {
 vh = (StoreContactViewHolder)vh.whatsAppImage.Tag;
@@ -95,6 +98,7 @@ activity.StartActivity(callIntent);
 };
 
 vh.onlineLinkImage.Click += OnlineLinkImage_Click;
+}
 
 }
 
@@ -163,10 +167,13 @@ Drawable startDrawableCompat = img.Drawable;
 vh.storeNameText.SetCompoundDrawablesWithIntrinsicBounds(startDrawableCompat, null, null, null);
 }
 
+bool firstBind = !(vh.whatsAppImage.Tag is StoreContactViewHolder);
 vh.whatsAppImage.Tag = vh;
 vh.phoneImage.Tag = vh;
 
 
+if (firstBind)
+{
 vh.whatsAppImage.Click += (object sender, EventArgs e) =>
 {
 vh = (StoreContactViewHolder)vh.whatsAppImage.Tag;
@@ -195,6 +202,7 @@ activity.StartActivity(callIntent);
 };
 
 vh.onlineLinkImage.Click += OnlineLinkImage_Click;
+}
 
 }
 
