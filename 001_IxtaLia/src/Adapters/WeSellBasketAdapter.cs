@@ -221,11 +221,21 @@ namespace IxtaLia.Adapters
             SellCost = weSellBasketData.SellCost;
             ShippingCharge = weSellBasketData.DeliveryCharge;
             TotalSellCost = weSellBasketData.TotalSellCost;
-            // The box lists are rebuilt from scratch because OnBindViewHolder only fills them for
-            // items not yet marked addedIncollectionQuantity.
+            // The box lists are rebuilt from scratch from every item, and each item is marked
+            // addedIncollectionQuantity so OnBindViewHolder does not add it again.
             localTotalItemDeliveryCharge = 0;
             collectionboxList = new JSONArray();
             allBoxlist = new JSONArray();
+            foreach (var boxItem in weSellBasketItems.Where(p => p.BoxId != "HEADER" && p.BoxId != "-1" && p.BoxId != "-2"))
+            {
+                if (boxItem.BoxId != "-3")
+                    allBoxlist.Put(boxItem.BoxId);
+
+                if (boxItem.DeliveryMethodId == 2 && boxItem.BoxId != "-3")
+                    collectionboxList.Put(boxItem.BoxId);
+
+                boxItem.addedIncollectionQuantity = true;
+            }
             NotifyDataSetChanged();
         }
 
@@ -608,9 +618,12 @@ namespace IxtaLia.Adapters
 
                         //Focus Change on Quantity Box
                         vh.BoxQuantity.ClearFocus();
-                        // This subscribes on every bind without a guard. The handler only acts
-                        // when e.Handled is already true on arrival and the action is Done or
-                        // Enter; an empty field is sent as quantity 0.
+                        // This subscribes once per holder. The handler only acts when e.Handled is
+                        // already true on arrival and the action is Done or Enter; an empty field
+                        // is sent as quantity 0.
+                        if (!vh.QuantityEditorActionAttached)
+                        {
+                        vh.QuantityEditorActionAttached = true;
                         vh.BoxQuantity.EditorAction += async delegate (object sender, TextView.EditorActionEventArgs e)
                         {
                             if (e.Handled)
@@ -623,11 +636,18 @@ namespace IxtaLia.Adapters
                                     string boxId = vh.BoxId;
                                     if (!string.IsNullOrEmpty(vh.BoxQuantity.Text))
                                     {
-                                        await weSellFragment.UpdateData(boxId, Convert.ToInt16(vh.BoxQuantity.Text), vh.BoxQuantity, vh.BQuantity, vh, 2);
+                                        try
+                                        {
+                                            await weSellFragment.UpdateData(boxId, Convert.ToInt16(vh.BoxQuantity.Text), vh.BoxQuantity, vh.BQuantity, vh, 2);
+                                        }
+                                        catch (OverflowException)
+                                        {
+                                            vh.BoxQuantity.Text = vh.BQuantity.ToString();
+                                        }
                                     }
                                     else
                                     {
-                                        await weSellFragment.UpdateData(boxId, 0, vh.BoxQuantity, item.Quantity, vh, 2);
+                                        await weSellFragment.UpdateData(boxId, 0, vh.BoxQuantity, vh.BQuantity, vh, 2);
                                     }
                                     HideKeyboard(vh.BoxQuantity);
                                     vh.BoxQuantity.ClearFocus();
@@ -637,6 +657,7 @@ namespace IxtaLia.Adapters
                                 }
                             }
                         };
+                        }
 
                         //Remove Item from Basket
                         if (!vh.BoxImgDelete.HasOnClickListeners)
@@ -737,11 +758,15 @@ namespace IxtaLia.Adapters
                                         }
                                         catch (Exception)
                                         {
+                                            vh.progressBar.Visibility = ViewStates.Gone;
+                                            vh.ImgHeart.Visibility = ViewStates.Visible;
+                                            vh.rlSaveforlaterLayout.Enabled = true;
                                         }
                                     }
                                     else
                                     {
                                         Common.ShowToastNew(activity, Common.GetStringResource(activity, Resource.String.pull_to_refresh), ToastLength.Short);
+                                        vh.rlSaveforlaterLayout.Enabled = true;
                                     }
                                 };
                             }
@@ -865,8 +890,8 @@ namespace IxtaLia.Adapters
         private void showClickableText(WeSellBasketAdapter wesellbasketAdapter, TextView txtDeliveryNotAvailble, string boxId, int deliverymethod)
         {
             // The prompt text depends on whether a store is already chosen.
-            // ClicknCollectStoreDetails itself must be non-null here.
-            string text = IxtaLialication.Current.CheckoutData.ClicknCollectStoreDetails.Store != null ? Common.GetStringResource(activity, Resource.String.cnc_removestore_clickindication_text) : Common.GetStringResource(activity, Resource.String.cnc_noselectedstore_text);
+            // Missing ClicknCollectStoreDetails counts as no store chosen.
+            string text = IxtaLialication.Current.CheckoutData.ClicknCollectStoreDetails?.Store != null ? Common.GetStringResource(activity, Resource.String.cnc_removestore_clickindication_text) : Common.GetStringResource(activity, Resource.String.cnc_noselectedstore_text);
             string clickableText = Common.GetStringResource(activity, Resource.String.basket_item_notavailableinbasket_deliveryandcollection);
             var completeText = text + clickableText;
             ClickableDeleteText clickableDeleteText = new ClickableDeleteText(wesellbasketAdapter, activity, boxId, deliverymethod);

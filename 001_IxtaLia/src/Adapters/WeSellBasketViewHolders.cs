@@ -13,6 +13,7 @@ namespace IxtaLia.Adapters
     {
         public string BoxId { get; set; }
         public int BQuantity { get; set; }
+        public bool QuantityEditorActionAttached { get; set; }
         public int deliveryMethod { get; set; }
         public BasketItem basketVhItem { get; set; }
 
