@@ -220,16 +220,15 @@ namespace IxtaLia.Adapters
                         {
                             var Text = Common.GetStringResource(context, Resource.String.WeSellCollectInStore) + " " + OrderDetailsData.CollectionStoreInfo.StoreName + " " + Common.GetStringResource(context, Resource.String.WesellCollectStoreOrderDetailsItemsExpire);
 
-                            // The expiry comes from the third entry of BoxDetails, so BoxDetails
-                            // must hold at least three entries whenever a "-2" row is bound, or
-                            // indexing throws.
-                            var ExpiryTiming = OrderDetailsData.BoxDetails[2].CollectionExpiryTime;
+                            // The expiry comes from the third entry of BoxDetails; with fewer
+                            // entries no expiry is set.
+                            var ExpiryTiming = OrderDetailsData.BoxDetails.Count > 2 ? OrderDetailsData.BoxDetails[2].CollectionExpiryTime : default(DateTime);
                             // DateTime's default value stands for no expiry being set, and in that
                             // case the expiry line is hidden.
-                            if (OrderDetailsData.BoxDetails[2].CollectionExpiryTime != default(DateTime))
+                            if (ExpiryTiming != default(DateTime))
                             {
                                 storeNameholder.ExpiresOnText.Visibility = ViewStates.Visible;
-                                storeNameholder.ExpiresOnText.Text = Common.GetStringResource(context, Resource.String.StoreCollectionExpires) + " " + OrderDetailsData.BoxDetails[2].CollectionExpiryTime.ToString("dd/MM/yyyy");
+                                storeNameholder.ExpiresOnText.Text = Common.GetStringResource(context, Resource.String.StoreCollectionExpires) + " " + ExpiryTiming.ToString("dd/MM/yyyy");
                             }
                             else
                             {
@@ -527,8 +526,9 @@ namespace IxtaLia.Adapters
                         // screen.
                         basketSummaryHolder.TxtGrandTotalValue.SetText("  "+Html.FromHtml("<b> <font color='#666666'>  " + (data.TotalCost + data.ShippingCost).AsString() + "</font> </b>").ToString(), TextView.BufferType.Normal);
 
-                        // Payment rows are appended to paymentLL each time the footer is bound,
-                        // with no clearing first, so rebinding the footer adds the rows again.
+                        // Payment rows are rebuilt in paymentLL each time the footer is bound,
+                        // clearing the previous rows first.
+                        basketSummaryHolder.paymentLL.RemoveAllViews();
                         for (int i = 0; i < data.PaymentDetails.Count; i++)
                         {
                             LinearLayout.LayoutParams textLeft_lp = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent, 0.5f);
@@ -686,7 +686,7 @@ namespace IxtaLia.Adapters
 
                 else if (resultOpen == 1 && resultClose == 1)
                 {
-                    var todayCloseTimeEcom = DateTime.ParseExact(getTodaysCloseTime, "HH:mm", null).ToString("hh:mm tt", CultureInfo.GetCultureInfo("en-US"));
+                    var todayCloseTimeEcom = DateTime.ParseExact(getTodaysOpenTime, "HH:mm", null).ToString("hh:mm tt", CultureInfo.GetCultureInfo("en-US"));
                     var closed = Common.GetStringResource(context, Resource.String.WesellClosed);
                     var opensAt = Common.GetStringResource(context, Resource.String.WeSellomorrowStart);
                     ShowTimeFormatString = closed + " " + todayCloseTimeEcom + " " + opensAt;
