@@ -218,9 +218,9 @@ namespace IxtaLia.Adapters
 
                             if (item.OrderInfo[0].DeliveryMethodId == 1)
                                 vh.BoxStatus1.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
-                            else
+                            else if (item.OrderInfo[0].CollectionStoreName != null)
                             {
-                                // This branch has no null check on the store name. The IndexOf and
+                                // A null store name is skipped here as in the one-item branch. The IndexOf and
                                 // Length calls below need a non-null name for collection items.
                                 var collectionSource = Common.GetStringResource(activityInstance, Resource.String.Collection_subOrderStatus) + "\n" + item.OrderInfo[0].CollectionStoreName + " " + Common.GetStringResource(activityInstance, Resource.String.in_store);
                                 ClickableSpanText spanText1 = new ClickableSpanText(activityInstance, item.OrderInfo[0].CollectionStoreId, item.OrderInfo[0].CollectionStoreName);
@@ -248,7 +248,7 @@ namespace IxtaLia.Adapters
 
                             if (item.OrderInfo[1].DeliveryMethodId == 1)
                                 vh.BoxStatus2.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
-                            else
+                            else if (item.OrderInfo[1].CollectionStoreName != null)
                             {
                                 var collectionSource = Common.GetStringResource(activityInstance, Resource.String.Collection_subOrderStatus) + "\n" + item.OrderInfo[1].CollectionStoreName + " " + Common.GetStringResource(activityInstance, Resource.String.in_store);
                                 ClickableSpanText spanText2 = new ClickableSpanText(activityInstance, item.OrderInfo[1].CollectionStoreId, item.OrderInfo[1].CollectionStoreName);
@@ -285,7 +285,7 @@ namespace IxtaLia.Adapters
                                 }
                                 if (item.OrderInfo[0].DeliveryMethodId == 1)
                                     vh.BoxStatus1.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
-                                else
+                                else if (item.OrderInfo[0].CollectionStoreName != null)
                                 {
                                     var collectionSource = Common.GetStringResource(activityInstance, Resource.String.Collection_subOrderStatus) + "\n" + item.OrderInfo[0].CollectionStoreName + " " + Common.GetStringResource(activityInstance, Resource.String.in_store);
                                     ClickableSpanText spanText1 = new ClickableSpanText(activityInstance, item.OrderInfo[0].CollectionStoreId, item.OrderInfo[0].CollectionStoreName);
@@ -312,7 +312,7 @@ namespace IxtaLia.Adapters
                                 }
                                 if (item.OrderInfo[1].DeliveryMethodId == 1)
                                     vh.BoxStatus2.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
-                                else
+                                else if (item.OrderInfo[1].CollectionStoreName != null)
                                 {
                                     var collectionSource = Common.GetStringResource(activityInstance, Resource.String.Collection_subOrderStatus) + "\n" + item.OrderInfo[1].CollectionStoreName + " " + Common.GetStringResource(activityInstance, Resource.String.in_store);
                                     ClickableSpanText spanText2 = new ClickableSpanText(activityInstance, item.OrderInfo[1].CollectionStoreId, item.OrderInfo[1].CollectionStoreName);
@@ -339,7 +339,7 @@ namespace IxtaLia.Adapters
                                 }
                                 if (item.OrderInfo[2].DeliveryMethodId == 1)
                                     vh.BoxStatus3.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
-                                else
+                                else if (item.OrderInfo[2].CollectionStoreName != null)
                                 {
                                     var collectionSource = Common.GetStringResource(activityInstance, Resource.String.Collection_subOrderStatus) + "\n" + item.OrderInfo[2].CollectionStoreName + " " + Common.GetStringResource(activityInstance, Resource.String.in_store);
                                     ClickableSpanText spanText3 = new ClickableSpanText(activityInstance, item.OrderInfo[2].CollectionStoreId, item.OrderInfo[2].CollectionStoreName);
