@@ -78,10 +78,11 @@ namespace IxtaLia.Checkout.Adapters
             holder.VoucherNo.SetText(item.VoucherNumber, TextView.BufferType.Normal);
             holder.VoucherValue.SetText(item.VoucherValue.AsString(), TextView.BufferType.Normal);
 
-            // The delete handler is attached once and captures the position first bound, so a
-            // recycled view still removes that original index.
+            // The delete handler is attached once and reads the position stored on the icon at
+            // each bind, so a recycled view removes the index it currently shows.
+            holder.DeleteVoucherImageView.Tag = new Java.Lang.Integer(position);
             if (!holder.DeleteVoucherImageView.HasOnClickListeners)
-                holder.DeleteVoucherImageView.Click += delegate { context.RemoveVoucher(position); };
+                holder.DeleteVoucherImageView.Click += (s, e) => context.RemoveVoucher(((Java.Lang.Integer)((View)s).Tag).IntValue());
 
             return itemView;
         }

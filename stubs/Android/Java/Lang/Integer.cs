@@ -5,9 +5,14 @@ namespace Java.Lang
     {
         readonly int value;
 
-        internal Integer(int value)
+        public Integer(int value)
         {
             this.value = value;
+        }
+
+        public int IntValue()
+        {
+            return value;
         }
 
         public override string ToString()
