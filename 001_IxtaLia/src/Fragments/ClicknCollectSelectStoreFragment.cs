@@ -440,9 +440,9 @@ namespace IxtaLia.Fragments
         public void StartLocationUpdates()
         {
             Task task = mSettingsClient.CheckLocationSettings(mLocationSettingsRequest);
-            // The listener gets the flag's value at this moment. If it is true, the success path
-            // will not request updates.
-            task.AddOnSuccessListener(Activity, new StartLocationUpdatesOnSuccessListener { clicknCollectFragment = this, identifyLocationCalled = identifyLocationCalled });
+            // The listener is told no request is pending, so the success path requests updates
+            // once permission allows it.
+            task.AddOnSuccessListener(Activity, new StartLocationUpdatesOnSuccessListener { clicknCollectFragment = this, identifyLocationCalled = false });
             task.AddOnFailureListener(Activity, new StartLocationUpdatesOnFailureListener { clicknCollectFragment = this });
         }
 
@@ -608,8 +608,8 @@ namespace IxtaLia.Fragments
                             }
                             Geocoder geocoder = new Geocoder(objActvity);
                             // The country name is appended to narrow the geocoder's results, and
-                            // only the best single match is used. This is a blocking network call.
-                            IList<Address> addressList = geocoder.GetFromLocationName(edSearchView.Text.Trim() + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
+                            // only the best single match is used. The network call is awaited.
+                            IList<Address> addressList = await geocoder.GetFromLocationNameAsync(edSearchView.Text.Trim() + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
                             StoreDetail storeLocation = new StoreDetail()
                             {
                                 Latitude = addressList.Count > 0 ? addressList[0].Latitude.ToString() : "",
@@ -655,7 +655,7 @@ namespace IxtaLia.Fragments
         /// Opens the store list for a tapped recent search. The text is also written into the
         /// search box.
         /// </summary>
-        public void OpenStoreListFromSuggestionList(string getText)
+        public async void OpenStoreListFromSuggestionList(string getText)
         {
             try
             {
@@ -667,7 +667,7 @@ namespace IxtaLia.Fragments
                 Geocoder geocoder = new Geocoder(objActvity);
                 if (Common.IsConnectedToInternetConnectiveManager())
                 {
-                    IList<Address> addressList = geocoder.GetFromLocationName(getText + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
+                    IList<Address> addressList = await geocoder.GetFromLocationNameAsync(getText + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
                     StoreDetail storeLocation = new StoreDetail()
                     {
                         Latitude = addressList.Count > 0 ? addressList[0].Latitude.ToString() : "",

@@ -52,6 +52,11 @@ namespace Android.Locations
             return found;
         }
 
+        public System.Threading.Tasks.Task<IList<Address>> GetFromLocationNameAsync(string locationName, int maxResults)
+        {
+            return System.Threading.Tasks.Task.Run(() => GetFromLocationName(locationName, maxResults));
+        }
+
         // Lower case, no accents, single spaces.
         static string Fold(string text)
         {
