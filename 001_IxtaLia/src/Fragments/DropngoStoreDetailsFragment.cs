@@ -604,8 +604,8 @@ namespace IxtaLia.Fragments
             // text is itself lower case.
             string strClose = Common.GetStringResource(Activity, Resource.String.open_hours_closed);
 
-            // Only the first URL is used. An empty, non-null list would throw on index 0.
-            if (storeDetails.Store.StoreImageUrls != null && !string.IsNullOrEmpty(storeDetails.Store.StoreImageUrls[0]))
+            // Only the first URL is used. An empty list keeps the fallback photo.
+            if (storeDetails.Store.StoreImageUrls != null && storeDetails.Store.StoreImageUrls.Any() && !string.IsNullOrEmpty(storeDetails.Store.StoreImageUrls[0]))
             {
                 imageUrl = storeDetails.Store.StoreImageUrls[0];
             }
@@ -620,30 +620,29 @@ namespace IxtaLia.Fragments
                 // Html.FromHtml rather than set as plain text.
                 subTitileTextView.SetText(Html.FromHtml(storeInfo.StoreInfo.StoreName), TextView.BufferType.Normal);
             }
-            // Trim is called directly, so every address field must be non-null. A null
-            // AddressLine1, AddressLine2, City, County or Postcode throws, and the catch-all in
-            // GetStoreDetails reports that as a fetch failure.
-            if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine1.Trim()))
+            // A null or blank AddressLine1, AddressLine2, City, County or Postcode is skipped,
+            // and its view keeps the layout default.
+            if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine1?.Trim()))
             {
                 textAddress1.Visibility = ViewStates.Visible;
                 textAddress1.SetText(Html.FromHtml(storeDetails.Store.AddressLine1), TextView.BufferType.Normal);
             }
-            if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine2.Trim()))
+            if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine2?.Trim()))
             {
                 textAddress2.Visibility = ViewStates.Visible;
                 textAddress2.SetText(Html.FromHtml(storeDetails.Store.AddressLine2), TextView.BufferType.Normal);
             }
-            if (!string.IsNullOrEmpty(storeDetails.Store.City.Trim()))
+            if (!string.IsNullOrEmpty(storeDetails.Store.City?.Trim()))
             {
                 textCity.Visibility = ViewStates.Visible;
                 textCity.SetText(Html.FromHtml(storeDetails.Store.City), TextView.BufferType.Normal);
             }
-            if (!string.IsNullOrEmpty(storeDetails.Store.County.Trim()))
+            if (!string.IsNullOrEmpty(storeDetails.Store.County?.Trim()))
             {
                 textCounty.Visibility = ViewStates.Visible;
                 textCounty.SetText(Html.FromHtml(storeDetails.Store.County), TextView.BufferType.Normal);
             }
-            if (!string.IsNullOrEmpty(storeDetails.Store.Postcode.Trim()))
+            if (!string.IsNullOrEmpty(storeDetails.Store.Postcode?.Trim()))
             {
                 textPostCode.Visibility = ViewStates.Visible;
                 textPostCode.SetText(Html.FromHtml(storeDetails.Store.Postcode), TextView.BufferType.Normal);
@@ -693,15 +692,15 @@ namespace IxtaLia.Fragments
 
             // When every weekday is marked closed, a "coming soon" notice is shown instead of the
             // hours, and the break and holiday sections are not filled.
-            if (!isStoreOpen(storeDetails))
+            if (storeDetails.Store.Timings != null && !isStoreOpen(storeDetails))
             {
                 tvOpeningHoursCommingSoon.Visibility = ViewStates.Visible;
                 openingHoursLinearLayout.Visibility = ViewStates.Gone;
             }
             else
             {
-                // isStoreOpen above has already read Timings, so a null Timings throws there
-                // before this check is reached.
+                // isStoreOpen above is only called when Timings is set, so a null Timings
+                // reaches this check and skips the weekly hours.
                 if (storeDetails.Store.Timings != null)
                 {
                     openingHoursLinearLayout.Visibility = ViewStates.Visible;
