@@ -53,6 +53,11 @@ namespace IxtaLia.Fragments
             this.pageSize = pageSize;
         }
 
+        public LanraNiaOrderTrackingFragment()
+        {
+            this.orderList = new List<MemberOrderWrapper>();
+        }
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -135,12 +140,12 @@ namespace IxtaLia.Fragments
             try
             {
                 // FirstRecord is 1-based, so page counter 1 with pageSize 10 asks from record 11,
-                // just after the first page. OrderCount stays fixed at 10 whatever pageSize is.
+                // just after the first page. OrderCount follows pageSize.
                 var p = new MemberOrderParams
                 {
                     MemberId = userID,
                     FirstRecord = trackingStatus == "active" ? lanraNiaActivePageNumber * pageSize + 1 : lanraNiaCompletedPageNumber * pageSize + 1,
-                    OrderCount = 10,
+                    OrderCount = pageSize,
                     Mode = 1,
                     TrackingStatus = trackingStatus,
                     SortBy = "",
@@ -204,7 +209,7 @@ namespace IxtaLia.Fragments
                 }
 
                 // A short page means the server has no more orders, so paging stops for this
-                // group. With 10 per request, a full last page leaves paging on until an empty
+                // group. With pageSize per request, a full last page leaves paging on until an empty
                 // page comes back.
                 if (memberOrders.LanraniaOrders == null || memberOrders.LanraniaOrders.Count == 0 || memberOrders.LanraniaOrders.Count < pageSize)
                 {
@@ -326,7 +331,7 @@ namespace IxtaLia.Fragments
                 {
                     MemberId = userID,
                     FirstRecord = lanraNiaDropAndGoActivePageNumber * pageSize + 1,
-                    OrderCount = 10,
+                    OrderCount = pageSize,
                     Mode = 4,
                     TrackingStatus = trackingStatus,
                     SortBy = "",
@@ -404,10 +409,11 @@ namespace IxtaLia.Fragments
         /// </summary>
         public void UpdateAdapterData(string errorMessage = "")
         {
-            if (adapter != null)
+            var activity = Activity;
+            if (adapter != null && activity != null)
             {
                 adapter.ClearData();
-                Activity.RunOnUiThread(() =>
+                activity.RunOnUiThread(() =>
                 {
                     adapter.FeedData(orderList, errorMessage);
                     adapter.NotifyDataSetChanged();
