@@ -944,13 +944,11 @@ namespace IxtaLia.Fragments
                     int result = await FavouritesHelper.AddOrDeleteFavouritesAsync(Activity, item.BoxId, item);
                     Activity?.RunOnUiThread(async () =>
                     {
-                        // Result 1 means the box was added. The wishlist is refreshed first, and
-                        // refreshSaveForLaterData itself calls RemoveData, so RemoveData runs a
-                        // second time for the same box.
+                        // Result 1 means the box was added. refreshSaveForLaterData refreshes the
+                        // wishlist and itself calls RemoveData for the box.
                         if (result == 1)
                         {
                             await refreshSaveForLaterData(item.BoxId, result);
-                            await RemoveData(item.BoxId);
                             combineList = combineList.Where(u => u.BoxId != item.BoxId).ToList();
                             if (combineList.Count() == 0)
                             {
