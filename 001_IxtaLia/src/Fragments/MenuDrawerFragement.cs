@@ -179,9 +179,9 @@ namespace IxtaLia.Fragments
                     App.Database.UpdateSuperCategories(supercategories);
                     App.Database.SaveJalteNorMetaData(objMetaData);
 
-                    // ShowMenu runs off the UI thread here. AddFooterView inside it touches the
-                    // ListView directly, and only the adapter swap is marshalled.
-                    ShowMenu();
+                    // ShowMenu is marshalled to the UI thread here because AddFooterView inside it
+                    // touches the ListView directly.
+                    objActivity.RunOnUiThread(() => ShowMenu());
                 }
                 else
                 {
