@@ -289,10 +289,14 @@ namespace IxtaLia.Fragments
                     {
                         if (nearestStoresResult.Count <= 0)
                         {
-                            // Replaces any earlier dialog instance without dismissing it, so a
-                            // dialog that is already showing stays on screen.
+                            // Dismisses any earlier dialog instance that is still showing before
+                            // replacing it.
                             Activity.RunOnUiThread(() =>
                             {
+                                if (progressNearestDialog != null && progressNearestDialog.IsShowing)
+                                {
+                                    progressNearestDialog.Dismiss();
+                                }
                                 progressNearestDialog = new ProgressDialog(Activity);
                                 progressNearestDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
                                 progressNearestDialog.SetMessage(IxtaLia.Helpers.Common.GetStringResource(Activity, Resource.String.tryingToIdentifyYourLocation));
@@ -448,7 +452,7 @@ namespace IxtaLia.Fragments
         /// </summary>
         private void OnTimedEvent(object sender, ElapsedEventArgs e)
         {
-            DisplayLocationSnackbar();
+            Activity.RunOnUiThread(() => DisplayLocationSnackbar());
         }
 
         private void DisplayLocationSnackbar()
@@ -1054,9 +1058,8 @@ namespace IxtaLia.Fragments
         public void OnInfoWindowClick(Marker marker)
         {
             var storeDetails = nearestStoresResult.FirstOrDefault(i => (Common.GetStringResource(Activity, Resource.String.storeNumberTitle) +": "+ i.StoreName).Equals(marker.Title));
-            // FirstOrDefault returns null when no title matches, and reading StoreId then throws
-            // NullReferenceException.
-            if (storeDetails.StoreId > 0)
+            // FirstOrDefault returns null when no title matches, and then nothing is opened.
+            if (storeDetails != null && storeDetails.StoreId > 0)
             {
                 storeDetails.StoreName = storeDetails.StoreName;
                 //Pass Selected Store Id with Intent
