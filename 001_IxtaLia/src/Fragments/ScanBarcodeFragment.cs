@@ -65,8 +65,7 @@ namespace IxtaLia.Fragments
             string imgUrl1 = "";
             string imgUrl2 = "";
             string imgUrl3 = "";
-            // An empty density string skips all three image loads, so densities not listed in
-            // getDeviceDensityString (for example Xxxhigh) show no pictures.
+            // An empty density string skips all three image loads.
             if (!string.IsNullOrEmpty(getDeviceDensityString().ToString()))
             {
                 if (getDeviceDensityString().Equals("mdpi") || getDeviceDensityString().Equals("hdpi"))
@@ -107,7 +106,7 @@ namespace IxtaLia.Fragments
         }
         /// <summary>
         /// Maps the screen density to a bucket name: "ldpi", "mdpi", "hdpi", "xhdpi" or "xxhdpi".
-        /// Any unlisted density returns an empty string. This reads Activity, so it needs the
+        /// Any unlisted density above Xhigh returns "xxhdpi", any other returns "xhdpi". This reads Activity, so it needs the
         /// fragment to be attached.
         /// </summary>
         public string getDeviceDensityString()
@@ -137,6 +136,9 @@ namespace IxtaLia.Fragments
                 case Android.Util.DisplayMetricsDensity.D440:
                 case Android.Util.DisplayMetricsDensity.Xxhigh:
                     density = "xxhdpi";
+                    break;
+                default:
+                    density = Activity.Resources.DisplayMetrics.DensityDpi > Android.Util.DisplayMetricsDensity.Xhigh ? "xxhdpi" : "xhdpi";
                     break;
             }
             return density;
