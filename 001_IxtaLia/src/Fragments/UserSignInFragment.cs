@@ -45,7 +45,7 @@ namespace IxtaLia.Fragments
         private CheckBox showPasswordChkBox;
         private CheckBox termsAndConditionCheckBox;
         private TextView textForgotPassword;
-        private TextView tvSignUpMessage, tvHeader, tvMessage;
+        private TextView tvSignUpMessage, tvHeader, tvMessage, tvGdprHeader;
         private Button signINBtn,btnSignIn, btnContinue, btnCancel;
         private ProgressDialog progressDialog;
         private AlertDialog signInAlert, gdprAlert;
@@ -323,9 +323,8 @@ namespace IxtaLia.Fragments
             // The placeholder "@X" is swapped for the configured minimum age.
             tvMessage.SetText(alertMessagePart1.Replace("@X", IxtaLialication.Current.AppSettings.gdprMinimumAgeLimit.ToString() ?? ""), TextView.BufferType.Normal);
             btnCancel = gdprPopUpView.FindViewById<Button>(Resource.Id.btn_Cancel);
-            // This overwrites the header found in SetupActivity, so tvHeader points to the consent
-            // dialog header and ShowDialog also writes to it.
-            tvHeader = gdprPopUpView.FindViewById<TextView>(Resource.Id.signin_alert_header);
+            // The consent dialog keeps its own header, separate from the sign-in alert header.
+            tvGdprHeader = gdprPopUpView.FindViewById<TextView>(Resource.Id.signin_alert_header);
             btnContinue = gdprPopUpView.FindViewById<Button>(Resource.Id.gdpr_button);
             btnCancelAlertGDPR = gdprPopUpView.FindViewById<ImageView>(Resource.Id.btnAlertClose);
             termsAndConditionCheckBox = gdprPopUpView.FindViewById<CheckBox>(Resource.Id.gdpr_terms_and_condition_checkbox);
@@ -340,7 +339,7 @@ namespace IxtaLia.Fragments
             // when a message holds more than one code.
             if (errorCode.Contains("1402"))
             {
-                tvHeader.Text = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_title_3);
+                tvGdprHeader.Text = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_title_3);
                 alertMessagePart2 = Helpers.Common.GetStringResource(context, Resource.String.gdpr_sign_in_dialog_desc_updated);
                 checkboxText = Helpers.Common.GetStringResource(context, Resource.String.gdpr_sign_in_checkbox_text_1);
                 continueToastText = Helpers.Common.GetStringResource(context, Resource.String.signInTermsNConditions);
@@ -348,14 +347,14 @@ namespace IxtaLia.Fragments
             }
             else if (errorCode.Contains("1403"))
             {
-                tvHeader.Text = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_title_1);
+                tvGdprHeader.Text = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_title_1);
                 alertMessagePart2 = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_desc_1);
                 checkboxText = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_desc_2);
                 continueToastText = Helpers.Common.GetStringResource(context, Resource.String.txt_privacy_message_part_3);
             }
             else if (errorCode.Contains("1400"))
             {
-                tvHeader.Text = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_title_5);
+                tvGdprHeader.Text = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_title_5);
                 alertMessagePart2 = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_desc_0);
                 alertMessagePart2 = alertMessagePart2.Replace("@X", IxtaLialication.Current.AppSettings.gdprMinimumAgeLimit.ToString() ?? "");
                 checkboxText = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_desc_5_part_2);
@@ -364,7 +363,7 @@ namespace IxtaLia.Fragments
             }
             else
             {
-                tvHeader.Text = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_title_5);
+                tvGdprHeader.Text = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_title_5);
                 alertMessagePart2 = Helpers.Common.GetStringResource(context, Resource.String.gdpr_dialog_desc_2);
                 checkboxText = Helpers.Common.GetStringResource(context, Resource.String.txt_privacy_message_part_1);
                 checkboxText = checkboxText.Replace("@X", IxtaLialication.Current.AppSettings.gdprMinimumAgeLimit.ToString() ?? "");
