@@ -85,6 +85,10 @@ namespace IxtaLia.Fragments
             this.reqFromProductInfoActivity = reqFromProdInfoActivity;
             this.reqFromMemberShipActivity = reqFromMemberShipActivity;
         }
+
+        public UserSignUpFragment()
+        {
+        }
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -1061,6 +1065,11 @@ namespace IxtaLia.Fragments
             // The placeholder is detected by comparing its display name with the Select_Title
             // resource, so the name given to the placeholder row must stay the same resource. When
             // titles are disabled the empty string never matches.
+            if (IxtaLialication.Current.AppSettings.IsMemberTitleEnabled && (titleList == null || spnTitle.SelectedItemPosition < 0 || spnTitle.SelectedItemPosition >= titleList.Count))
+            {
+                Common.ShowToast(context, Common.GetStringResource(Activity, Resource.String.TitleValidationMessage), ToastLength.Long);
+                return false;
+            }
             if ((IxtaLialication.Current.AppSettings.IsMemberTitleEnabled ? titleList[spnTitle.SelectedItemPosition].TitleName : "").Equals(Common.GetStringResource(Activity, Resource.String.Select_Title)) && IxtaLialication.Current.AppSettings.IsMemberTitleEnabled)
             {
                 Common.ShowToast(context, Common.GetStringResource(Activity, Resource.String.TitleValidationMessage), ToastLength.Long);
