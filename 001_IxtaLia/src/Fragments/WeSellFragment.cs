@@ -668,7 +668,7 @@ namespace IxtaLia.Fragments
             {
                 // The adapter is re-attached in case the view was recreated since the adapter was
                 // created.
-                if (weSellAdapter != null)
+                if (weSellAdapter != null && weSellRecyclerView != null)
                 {
                     weSellRecyclerView.SetAdapter(weSellAdapter);
                 }
@@ -1578,6 +1578,7 @@ namespace IxtaLia.Fragments
 
         public async Task UpdateDeliveryData(int action, BasketItem item, RadioButton rbDelivery, RadioButton rbCollection)
         {
+            errorSubtitle = "";
             try
             {
                 if (userId == 0)
