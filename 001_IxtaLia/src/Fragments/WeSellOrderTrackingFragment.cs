@@ -43,6 +43,11 @@ namespace IxtaLia.Fragments
             this.pageSize = pageSize;
         }
 
+        public WeSellOrderTrackingFragment()
+        {
+            this.orderList = new List<MemberOrderWrapper>();
+        }
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -112,7 +117,7 @@ namespace IxtaLia.Fragments
                 {
                     MemberId = userID,
                     FirstRecord = trackingStatus == "active" ? (weSellActivePageNumber * pageSize) + 1 : (weSellCompletedPageNumber * pageSize) + 1,
-                    OrderCount = 10,
+                    OrderCount = pageSize,
                     Mode = 2,
                     TrackingStatus = trackingStatus,
                     SortBy = "",
@@ -227,7 +232,7 @@ namespace IxtaLia.Fragments
                 // Clearing happens on the calling thread, while the refill is posted to the UI
                 // thread.
                 adapter.ClearData();
-                Activity.RunOnUiThread(() =>
+                Activity?.RunOnUiThread(() =>
                 {
                     adapter.FeedData(orderList,errorMessage);
                     adapter.NotifyDataSetChanged();
