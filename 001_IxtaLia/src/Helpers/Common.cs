@@ -408,7 +408,7 @@ namespace IxtaLia.Helpers
             // Gives each row the list's width with no height limit, so the measured heights are
             // the rows' natural sizes.
             var desiredWidth = View.MeasureSpec.MakeMeasureSpec(listView.Width,
-               MeasureSpecMode.Unspecified);
+               MeasureSpecMode.AtMost);
             int totalHeight = 0;
             Android.Views.View view = null;
             for (int i = 0; i < adapter.Count; i++)
@@ -418,7 +418,7 @@ namespace IxtaLia.Helpers
                 view = adapter.GetView(i, view, listView);
                 if (i == 0)
                 {
-                    view.LayoutParameters = new ViewGroup.LayoutParams(desiredWidth, ViewGroup.LayoutParams.WrapContent);
+                    view.LayoutParameters = new ViewGroup.LayoutParams(listView.Width, ViewGroup.LayoutParams.WrapContent);
                 }
                 view.Measure(desiredWidth, 0);
                 totalHeight += view.MeasuredHeight;
