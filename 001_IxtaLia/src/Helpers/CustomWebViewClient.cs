@@ -225,14 +225,14 @@ namespace IxtaLia.Helpers
                 Uri uri = new Uri(url);
                 NameValueCollection queryParams = HttpUtility.ParseQueryString(uri.Query);
                 string searchString = queryParams.Get("stext");
-                string categoryID = queryParams.Get("categoryIds");
+                string categoryID = queryParams.Get("categoryIds") ?? queryParams.Get("categoryId");
                 string isInStk = queryParams.Get("inStockOnline");
                 string superCatId = queryParams.Get("superCatId");
-                // Convert.ToInt32 throws on a value that is not numeric. A missing categoryIds
-                // becomes 0, because Convert.ToInt32 turns null into 0.
-                int isInStock = isInStk == null ? 0 : Convert.ToInt32(isInStk);
+                // Convert.ToInt32 throws on a value that is not numeric. A missing or non-numeric
+                // category id or stock flag becomes 0.
+                int isInStock = ParseIntOrZero(isInStk);
                 intent.PutExtra("SearchQuery", searchString);
-                intent.PutExtra("CategoryID", Convert.ToInt32(categoryID));
+                intent.PutExtra("CategoryID", ParseIntOrZero(categoryID));
                 if (!string.IsNullOrEmpty(superCatId))
                 {
                     intent.PutExtra("superCatId", Convert.ToInt32(superCatId));
@@ -304,6 +304,7 @@ namespace IxtaLia.Helpers
                 BVReviewPopup.SetView(bv_view);
 
                 BVReviewPopup.SetCanceledOnTouchOutside(true);
+                BVReviewPopup.DismissEvent += (sender, e) => { IxtaLialication.Current.reviewpopupopen = false; };
 
                 BVReviewPopup.SetCancelable(true);
 
@@ -357,6 +358,12 @@ namespace IxtaLia.Helpers
             }
 
 
+        }
+
+        private static int ParseIntOrZero(string value)
+        {
+            int result;
+            return int.TryParse(value, out result) ? result : 0;
         }
 
         /// <summary>

@@ -88,9 +88,14 @@ namespace Android.App
                 UiLooper.Instance.Post(Dismiss, 0, null);
                 return;
             }
-            Device.RemoveDialog(this);
+            if (Device.RemoveDialog(this))
+            {
+                DismissEvent?.Invoke(this, EventArgs.Empty);
+            }
             IsShowing = false;
         }
+
+        public event EventHandler DismissEvent;
 
         // Builds the dialog's own views (AlertDialog's title, message and buttons).
         internal virtual void OnCreate(Bundle savedInstanceState)
