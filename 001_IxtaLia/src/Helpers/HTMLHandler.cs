@@ -136,7 +136,7 @@ namespace IxtaLia.Helpers
 
                             Document objDoc = Jsoup.Parse(objHtmlData);
 
-                            if (objHtmlData.Contains("youtube"))
+                            if (objHtmlData.Contains("youtube") && !objDoc.Select("embed").IsEmpty)
                             {
                                 Element objEmbedNode = objDoc.Select("embed").First();
                                 string strUrl = "https:" + objEmbedNode.Attr("src");
