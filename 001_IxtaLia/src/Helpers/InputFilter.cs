@@ -35,7 +35,7 @@ namespace IxtaLia.Helpers
             if (dot >= 0)
             {
                 // if we enter a '.' or ',' than return an empty string as we can't have more than 1 '.' or ','
-                if (source.Equals(".") || source.Equals(","))
+                if (source.ToString() == "." || source.ToString() == ",")
                     return new String(string.Empty);
 
                 // if ('dot' is '.' or ',') and ('position') is > index of '.' or ','
