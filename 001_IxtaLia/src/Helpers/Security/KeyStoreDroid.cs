@@ -162,7 +162,7 @@ namespace IxtaLia.Helpers.Security
         /// </summary>
         public string GetUserName()
         {
-            return AccountStore.Create().FindAccountsForService("user").ToList().Last().Username;
+            return AccountStore.Create().FindAccountsForService("user").ToList().Last().Properties["UserId"];
         }
 
         public bool TestHello()
