@@ -108,6 +108,7 @@ namespace IxtaLia
                     }
                 };
                 WriteToken(details.TokenDetails);
+                token = details.TokenDetails;
                 return details;
             }
             return null;
