@@ -244,6 +244,13 @@ namespace IxtaLia.ProductListing
         {
             base.OnStop();
         }
+
+        // A lookup still running when the screen closes stops its location updates here.
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            mFusedLocationClient.RemoveLocationUpdates(mLocationCallback);
+        }
         /// <summary>
         /// Cancels any running location attempt when the screen goes away, so a resume starts clean
         /// and the button can be used again.
@@ -555,31 +562,31 @@ namespace IxtaLia.ProductListing
             {
                 Common.TrackError(ex);
                 errorSubtitle = Common.GetStringResource(this, Resource.String.loadingError);
-                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { await RetrySearch(); }).Show();
+                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); }).Show();
             }
             catch (System.Net.WebException wex)
             {
                 // When the network is down, CheckNetworkConnection shows its own snackbar, so only
                 // a WebException with a live connection is reported here.
-                bool connection = await CheckNetworkConnection();
+                bool connection = await CheckNetworkConnection(async () => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); });
                 if (connection)
                 {
                     Common.TrackError(wex);
                     errorSubtitle = Common.GetStringResource(this, Resource.String.WebExceptionMessage);;
-                    Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { await RetrySearch(); }).Show();
+                    Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); }).Show();
                 }
             }
             catch (ApplicationException ex)
             {
                 Common.TrackError(ex);
                 errorSubtitle = ex.Message;
-                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { await RetrySearch(); }).Show();
+                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); }).Show();
             }
             catch (Exception ex)
             {
                 Common.TrackError(ex);
                 errorSubtitle = Common.GetStringResource(this, Resource.String.commonErrorMessage);
-                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { await RetrySearch(); }).Show();
+                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); }).Show();
             }
             // isDataDisplayed being set tells the location paths that they may hide the progress
             // bar; before the first load finishes, those paths leave it visible.
@@ -593,12 +600,12 @@ namespace IxtaLia.ProductListing
             storeResultList = null;
         }
 
-        async System.Threading.Tasks.Task<bool> CheckNetworkConnection()
+        async System.Threading.Tasks.Task<bool> CheckNetworkConnection(Action retry)
         {
             bool networkConnection = await Common.IsConnectedToInternet();
             if (!networkConnection)
             {
-                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, Common.GetStringResource(this, Resource.String.NetworkConnectionProblemMessage), Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), action => { RetrySearch(); }).Show();
+                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, Common.GetStringResource(this, Resource.String.NetworkConnectionProblemMessage), Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), action => { retry(); }).Show();
                 progressBar.Visibility = ViewStates.Invisible;
                 return false;
             }
@@ -1378,7 +1385,7 @@ namespace IxtaLia.ProductListing
                     {
                         // The country's full name is added to the query so that a bare postcode
                         // resolves inside the shop's country.
-                        IList<Address> addresses = geocoder.GetFromLocationName(query + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
+                        IList<Address> addresses = await geocoder.GetFromLocationNameAsync(query + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
                         // Only the first geocoder match is used. With no match, both values are
                         // empty and the later check shows "no results".
                         storeDetailNew = new RalriLin.EntitiesV1.Stores.StoreDetail { Latitude = addresses.Count > 0 ? addresses[0].Latitude.ToString() : "", Longitude = addresses.Count > 0 ? addresses[0].Longitude.ToString() : "" };
@@ -1480,7 +1487,7 @@ namespace IxtaLia.ProductListing
             {
                 Common.TrackError(wex);
                 stockLocatorAdapter.ClearData();
-                bool connection = await CheckNetworkConnection();
+                bool connection = await CheckNetworkConnection(() => RetrySearch());
                 if (connection)
                 {
                     var errorSubtitle = Common.GetStringResource(this, Resource.String.WebExceptionMessage);
@@ -1527,24 +1534,27 @@ namespace IxtaLia.ProductListing
         private async System.Threading.Tasks.Task RetrySearch()
         {
             progressBar.Visibility = ViewStates.Visible;
-            GetNearestStoresByNameOrPostcode(searchEditView.Text.Trim(), boxID);
+            string query = searchEditView.Text.Trim();
+            if (searchedByLatLong)
+            {
+                query = mCurrentLocation.Latitude.ToString(new CultureInfo("en-US")) + "," + mCurrentLocation.Longitude.ToString(new CultureInfo("en-US"));
+            }
+            GetNearestStoresByNameOrPostcode(query, boxID);
         }
 
         /// <summary>
         /// System.Timers.Timer raises Elapsed on a thread-pool thread, so DisplayLocationSnackbar
-        /// runs off the UI thread.
+        /// is posted to the UI thread.
         /// </summary>
         private void OnTimedEvent(Object sender, ElapsedEventArgs e)
         {
-            DisplayLocationSnackbar();
+            RunOnUiThread(() => DisplayLocationSnackbar());
         }
 
         public void OnStockLocatorStoreListItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            // This indexes storeList even after a location or postcode search has filled the
-            // adapter from searchByLatLongstoreList, so the tapped position can point at another
-            // store or fall outside the list.
-            Store Store = storeList[e.Position];
+            // Reads the tapped row from the adapter, so it is the store shown whichever list fed it.
+            Store Store = stockLocatorAdapter[e.Position];
             // A StoreId of 0 or less means the row has no store page to open.
             if (Store.StoreId > 0)
             {
