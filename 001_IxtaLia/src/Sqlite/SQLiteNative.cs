@@ -45,7 +45,15 @@ namespace IxtaLia.Sqlite
             {
                 Stream readStream = Forms.Context.Resources.OpenRawResource(Resource.Raw.JaltenorEcomAppDb);
                 FileStream writeStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
-                ReadWriteStream(readStream, writeStream);
+                try
+                {
+                    ReadWriteStream(readStream, writeStream);
+                }
+                catch (Exception)
+                {
+                    File.Delete(path);
+                    throw;
+                }
 
             }
         }
@@ -58,7 +66,7 @@ namespace IxtaLia.Sqlite
 
         /// <summary>
         /// Copies in 256-byte chunks until Read returns 0. Both streams are closed even on error,
-        /// and an error can leave a partial file that later runs accept.
+        /// and an error is passed on to the caller.
         /// </summary>
         private void ReadWriteStream(Stream readStream, Stream writeStream)
         {
@@ -76,6 +84,7 @@ namespace IxtaLia.Sqlite
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
