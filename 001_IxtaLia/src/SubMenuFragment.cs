@@ -543,6 +543,8 @@ namespace IxtaLia
                         SuperCatId = productLine.SuperCatId
                     });
                 }
+
+                subCategories = subCategories.OrderBy(subCat => subCat.ProductLineName).ToList();
             }
         }
 
