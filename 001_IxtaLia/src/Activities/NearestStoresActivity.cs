@@ -718,7 +718,7 @@ namespace IxtaLia.Activities
                         // The country's full name is appended to the query so that geocoding stays
                         // inside the current country. Only the best match is used, and no match
                         // leaves both coordinates empty, which shows the not-found message.
-                        var addressList = geocoder.GetFromLocationName(query + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
+                        var addressList = await geocoder.GetFromLocationNameAsync(query + "," + Common.GetFullCountryName(IxtaLialication.Current.CountryCode), 1);
                         storeData = new StoreDetail()
                         {
                             Latitude = addressList.Count > 0 ? addressList[0].Latitude.ToString() : "",

@@ -476,7 +476,7 @@ namespace IxtaLia.Activities
             //default image
             string imageUrl = "https://images.example/images/DefaultPress.jpg";
             //image from api
-            if (storeDetails.Store.StoreImageUrls != null && !(string.IsNullOrEmpty(storeDetails.Store.StoreImageUrls[0])))
+            if (storeDetails.Store.StoreImageUrls != null && storeDetails.Store.StoreImageUrls.Any() && !(string.IsNullOrEmpty(storeDetails.Store.StoreImageUrls[0])))
             {
                 imageUrl = storeDetails.Store.StoreImageUrls[0];
             }
@@ -486,29 +486,29 @@ namespace IxtaLia.Activities
                 subTitileTextView.SetText(Html.FromHtml(storeDetails.Store.StoreName), TextView.BufferType.Normal);
             }
             // Trim is called on each address field before the empty check, so a field made only of
-            // whitespace stays hidden. Every one of these fields is expected to be non-null.
-            if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine1.Trim()))
+            // whitespace stays hidden, as does a null one.
+            if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine1?.Trim()))
             {
                 textAddress1.Visibility = ViewStates.Visible;
                 textAddress1.SetText(Html.FromHtml(storeDetails.Store.AddressLine1), TextView.BufferType.Normal);
             }
-            if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine2.Trim()))
+            if (!string.IsNullOrEmpty(storeDetails.Store.AddressLine2?.Trim()))
             {
                 textAddress2.Visibility = ViewStates.Visible;
                 textAddress2.SetText(Html.FromHtml(storeDetails.Store.AddressLine2), TextView.BufferType.Normal);
             }
-            if (!string.IsNullOrEmpty(storeDetails.Store.City.Trim()))
+            if (!string.IsNullOrEmpty(storeDetails.Store.City?.Trim()))
             {
                 textCity.Visibility = ViewStates.Visible;
                 textCity.SetText(Html.FromHtml(storeDetails.Store.City), TextView.BufferType.Normal);
             }
 
-            if (!string.IsNullOrEmpty(storeDetails.Store.County.Trim()))
+            if (!string.IsNullOrEmpty(storeDetails.Store.County?.Trim()))
             {
                 textCounty.Visibility = ViewStates.Visible;
                 textCounty.SetText(Html.FromHtml(storeDetails.Store.County), TextView.BufferType.Normal);
             }
-            if (!string.IsNullOrEmpty(storeDetails.Store.Postcode.Trim()))
+            if (!string.IsNullOrEmpty(storeDetails.Store.Postcode?.Trim()))
             {
                 textPostCode.Visibility = ViewStates.Visible;
                 textPostCode.SetText(Html.FromHtml(storeDetails.Store.Postcode), TextView.BufferType.Normal);
