@@ -122,7 +122,10 @@ namespace IxtaLia.Tests
                 Phone.Type("text_email_id", irish);
                 Phone.Type("text_password", Account.Password);
                 Phone.Tap("sign_in_button");
-                Assert.Contains("\"Send the link again\"", Phone.Screen());
+                // The sign-in alert says why under its own header.
+                string alert = Phone.Screen();
+                Assert.Contains("signin_alert_header TextView \"E-mail address not verified\"", alert);
+                Assert.Contains("\"Send the link again\"", alert);
                 Phone.Tap("sign_in_button");
                 Assert.Contains("snackbar: \"We have sent you a new verification link.\"", Phone.Screen());
                 Assert.IsType<UserSignInSignUpActivity>(Phone.Front);

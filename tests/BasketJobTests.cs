@@ -65,6 +65,11 @@ namespace IxtaLia.Tests
                 Assert.Contains("BoxQuantity EditText \"2\"", Phone.Screen());
                 Assert.Equal(2, App.Database.GetBasketObjects((int)Mode.WeSell).Single().Quantity);
 
+                // A number too big for a quantity is refused the same way.
+                Phone.Type("BoxQuantity", "40000");
+                Phone.Key("BoxQuantity", "enter");
+                Assert.Contains("BoxQuantity EditText \"2\"", Phone.Screen());
+
                 // Removed after the question.
                 Phone.Row("weSellRecyclerView", 1, "tvDeleteQuantity");
                 Phone.Row("weSellRecyclerView", 1, "BoxImgDelete");
@@ -96,6 +101,11 @@ namespace IxtaLia.Tests
                 Phone.Key("box_quantity_textview", "enter");
                 Assert.Equal(2, App.Database.GetBasketObjects((int)Mode.LanraNia).Single(b => b.BoxId == "SAPL13X128B").Quantity);
 
+                // A number too big for a quantity goes back to the box's quantity.
+                Phone.Type("box_quantity_textview", "40000");
+                Phone.Key("box_quantity_textview", "enter");
+                Assert.Contains("box_quantity_textview EditText \"2\"", Phone.Screen());
+
                 Phone.Row("lanraNiaRecyclerView", 1, "boximgdelete_view");
                 Phone.Dialog("OK");
                 Assert.Contains("Sell (2)", Phone.Screen());
@@ -108,6 +118,29 @@ namespace IxtaLia.Tests
                 IxtaLialication.Current.AppSettings.LanraniaMinimumBasketCashAmount = 0;
                 Phone.Tap("btnCheckoutNow");
                 Assert.IsType<UserSignInSignUpActivity>(Phone.Front);
+            }
+            finally
+            {
+                Shopper.Leave();
+            }
+        }
+
+        [Fact]
+        public void AMembersBasketThatCannotBeLoadedShowsTheErrorWithRetry()
+        {
+            try
+            {
+                TestShop.StartAppToHome();
+                string email = Shopper.NewMember();
+                Shopper.SignIn(email);
+
+                // The account closed elsewhere, the server refuses the member's basket: the error shows with Retry.
+                Shopper.Server("CancelAccount", new { });
+                Shopper.OpenBasket(Shopper.SellTab);
+                string basket = Phone.Screen();
+                Assert.Contains("txtErrorTitle TextView \"" + Phone.Front.GetString(Resource.String.BoxesNotAvailableErrorHeading) + "\"", basket);
+                Assert.Contains("btnRetry Button \"Retry\"", basket);
+                Assert.DoesNotContain("dialog: ProgressDialog", basket);
             }
             finally
             {

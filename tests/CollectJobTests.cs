@@ -71,6 +71,12 @@ namespace IxtaLia.Tests
                 Phone.Row("weSellRecyclerView", 2, "btnSelectStore");
                 Phone.Row("lvSuggestList", 0);
                 Assert.Contains("txtSearchText TextView \"Salford\"", Phone.Screen());
+
+                // The location icon, once the permission is granted, lists the stores near the phone.
+                Phone.Back();
+                Phone.Location(53.48, -2.24);
+                Phone.Tap("imgLocationIcon");
+                Assert.Contains("tvStoreName TextView \"Manchester - Market Street\"", Phone.Screen());
             }
             finally
             {

@@ -76,6 +76,21 @@ namespace IxtaLia.Tests
         }
 
         [Fact]
+        public void AStoreListedNearATypedPlaceOpensFromItsRow()
+        {
+            TestShop.StartAppToHome();
+            OpenStockOf("Galaxy S21");
+            Assert.IsType<ProductStockActivity>(Phone.Front);
+
+            // The tapped row of the place's results opens that store, not a store of the first list.
+            Phone.Type("searchEditView", "Salford");
+            Phone.Key("searchEditView", "enter");
+            Phone.Row("storesDataListView", 0);
+            Assert.IsType<StoreDetailsActivity>(Phone.Front);
+            Assert.Contains("tv_subTitle TextView \"Manchester - Market Street\"", Phone.Screen());
+        }
+
+        [Fact]
         public void AGuestReservesABoxForCollection()
         {
             TestShop.StartAppToHome();

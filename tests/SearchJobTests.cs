@@ -24,6 +24,12 @@ namespace IxtaLia.Tests
             Assert.Contains("Apple iPhone 13 128GB Black, Unlocked", suggestions);
             Assert.Contains("Apple iPhone 13 128GB White, Unlocked", suggestions);
 
+            // Deleting the text brings back the voice and scan buttons and the recent searches.
+            Phone.Type("SearchText", "");
+            string cleared = Phone.Screen();
+            Assert.Contains("VoiceSearch ImageView", cleared);
+            Assert.Contains("RecentSearchListView ListView", cleared);
+
             Phone.Type("SearchText", "apple");
             Phone.Key("SearchText", "enter");
             Assert.IsType<ProductListActivity>(Phone.Front);

@@ -138,6 +138,22 @@ namespace IxtaLia.Tests
         }
 
         [Fact]
+        public void ItalyHasTheAppsOwnContactFormWithItsAddress()
+        {
+            TestShop.StartAppToHome();
+            // Italy's contact form, reached from the rating's "not happy", is the app's own (not the
+            // UK's embedded one) with Italy's address.
+            Steps.Region(4);
+            Steps.MenuEntry("Rate JalteNor");
+            Phone.Tap("link_happy_about_app");
+            Phone.Tap("ratingActionBtn");
+            Assert.IsType<SupportMainActivity>(Phone.Front);
+            string support = Phone.Screen();
+            Assert.Contains("tvSupportAddress TextView \"JalteNor Italy\"", support);
+            Assert.Contains("etxtCustyName EditText", support);
+        }
+
+        [Fact]
         public void AUKHelpTopicShowsItsPageFromTheShopsMobileSite()
         {
             TestShop.StartAppToHome();
