@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Runtime.JNIEnv and JValue: the JNI calls that a Java binding
-// (003_ZBar) makes. The Java side is managed code of this assembly: a Java class is the C# class named
+// (ZBar) makes. The Java side is managed code of this assembly: a Java class is the C# class named
 // after it (net/sourceforge/zbar/ImageScanner is Net.Sourceforge.Zbar.ImageScanner), its methods and
 // constructors are the members marked [Register (name, signature, connector)], and handles are those of
 // Java.Lang.Object's handle table. Java strings are .NET strings; Java arrays are copies of .NET arrays.

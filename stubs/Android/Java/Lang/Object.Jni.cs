@@ -1,5 +1,5 @@
 // Stand-in for the JNI part of Mono.Android's java.lang.Object peer: SetHandle, GetObject<T> and the
-// Threshold members that bindings (003_ZBar) call, and the handle table behind the stand-in's JNIEnv.
+// Threshold members that bindings (ZBar) call, and the handle table behind the stand-in's JNIEnv.
 // A handle names one Java-side object: an object of a Java library's stand-in (net.sourceforge.zbar),
 // a Java string or array, a class, or a managed Java.Lang.Object.
 using System;

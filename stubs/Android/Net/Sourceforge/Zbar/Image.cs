@@ -1,5 +1,5 @@
 // Stand-in for the Java class net.sourceforge.zbar.Image of the ZBar library: a picture's size, pixel
-// format name and bytes, as the binding (003_ZBar) hands them over through the stand-in's JNI.
+// format name and bytes, as the binding (ZBar) hands them over through the stand-in's JNI.
 using Android.Runtime;
 
 namespace Net.Sourceforge.Zbar

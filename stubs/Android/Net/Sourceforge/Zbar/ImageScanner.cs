@@ -1,5 +1,5 @@
 // Stand-in for the Java classes net.sourceforge.zbar.ImageScanner and Config of the ZBar library, as
-// the binding (003_ZBar) calls them through the stand-in's JNI. ZXing.Net reads the barcodes in the
+// the binding (ZBar) calls them through the stand-in's JNI. ZXing.Net reads the barcodes in the
 // image's grey pixels (the Y800 plane, which is also the first plane of a camera's NV21 frame), for the
 // symbologies that are enabled only.
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the Java classes net.sourceforge.zbar.Symbol, SymbolSet and SymbolIterator of the ZBar
-// library: what a scan found, read by the binding (003_ZBar) through the stand-in's JNI.
+// library: what a scan found, read by the binding (ZBar) through the stand-in's JNI.
 using System.Collections.Generic;
 using Android.Runtime;
 
