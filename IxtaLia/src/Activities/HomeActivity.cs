@@ -1474,7 +1474,6 @@ namespace IxtaLia.Activities
             RunOnUiThread(() =>
             {
                 var homeBlogRow = new TableRow(Application.Context);
-                var hotProductsLinearLayout = blogTableRow;
                 View blogLayout = LayoutInflater.Inflate(Resource.Layout.home_blog_cell, null, false);
                 LinearLayout llBlog = blogLayout.FindViewById<LinearLayout>(Resource.Id.ll_home_blog);
                 ImageView blogImage = blogLayout.FindViewById<ImageView>(Resource.Id.blogImageView);
@@ -1515,9 +1514,9 @@ namespace IxtaLia.Activities
                 dividerRight.LayoutParameters = new TableRow.LayoutParams(Common.GetPixelValueForDp(this, 6f), ViewGroup.LayoutParams.MatchParent);
                 dividerRight.SetBackgroundColor(Color.ParseColor("#ededed"));
 
-                hotProductsLinearLayout.AddView(dividerLeft);
-                hotProductsLinearLayout.AddView(blogLayout);
-                hotProductsLinearLayout.AddView(dividerRight);
+                blogTableRow.AddView(dividerLeft);
+                blogTableRow.AddView(blogLayout);
+                blogTableRow.AddView(dividerRight);
             });
         }
 

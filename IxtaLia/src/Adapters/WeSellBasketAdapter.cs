@@ -904,7 +904,7 @@ namespace IxtaLia.Adapters
             txtDeliveryNotAvailble.MovementMethod = LinkMovementMethod.Instance;
         }
 
-        public async Task updateItemDeliveryStatusAsync(BasketItem item, int getAction, RadioButton rbDelivery, RadioButton rbCollection)
+        public async Task updateItemDeliveryStatusAsync(BasketItem item, int deliveryMethodId, RadioButton rbDelivery, RadioButton rbCollection)
         {
             try
             {
@@ -914,7 +914,7 @@ namespace IxtaLia.Adapters
                 rbCollection.Enabled = false;
                 InitializeProgressDialog();
                 activity.RunOnUiThread(() => progressDialog.Show());
-                await weSellFragment.UpdateDeliveryData(getAction, item, rbDelivery, rbCollection);
+                await weSellFragment.UpdateDeliveryData(deliveryMethodId, item, rbDelivery, rbCollection);
                 if (progressDialog != null && progressDialog.IsShowing)
                 {
                     activity.RunOnUiThread(() => progressDialog.Dismiss());

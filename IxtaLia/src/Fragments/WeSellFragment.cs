@@ -1576,7 +1576,7 @@ namespace IxtaLia.Fragments
             objActvity.updateBasketType(2);
         }
 
-        public async Task UpdateDeliveryData(int action, BasketItem item, RadioButton rbDelivery, RadioButton rbCollection)
+        public async Task UpdateDeliveryData(int deliveryMethodId, BasketItem item, RadioButton rbDelivery, RadioButton rbCollection)
         {
             errorSubtitle = "";
             try
@@ -1596,13 +1596,13 @@ namespace IxtaLia.Fragments
                         item.Quantity = item.Quantity + 1;
                         weSellBasketData.BasketItems.Remove(item);
                     }
-                    if (GarvaNo.App.Database.UpdateBasketItemDelivery(item.BoxId, (int)Mode.WeSell, action, item.Quantity))
+                    if (GarvaNo.App.Database.UpdateBasketItemDelivery(item.BoxId, (int)Mode.WeSell, deliveryMethodId, item.Quantity))
                     {
                         // Only the first remaining row for the box takes the new method and
                         // quantity.
                         foreach (var itemss in weSellBasketData.BasketItems.Where(r => r.BoxId == item.BoxId))
                         {
-                            itemss.DeliveryMethodId = action;
+                            itemss.DeliveryMethodId = deliveryMethodId;
                             itemss.Quantity = item.Quantity;
                             break;
                         }
@@ -1626,7 +1626,7 @@ namespace IxtaLia.Fragments
                         ["mode"] = (int)Mode.WeSell,
                         ["quantity"] = item.Quantity,
                         ["boxId"] = item.BoxId,
-                        ["deliveryMethodId"] = action
+                        ["deliveryMethodId"] = deliveryMethodId
                     };
                     itemData.Add(itemT);
 
@@ -1637,7 +1637,7 @@ namespace IxtaLia.Fragments
 
                     if (status)
                     {
-                        var combinedItem = weSellBasketData.BasketItems.Find(x => x.BoxId == item.BoxId && action == x.DeliveryMethodId);
+                        var combinedItem = weSellBasketData.BasketItems.Find(x => x.BoxId == item.BoxId && deliveryMethodId == x.DeliveryMethodId);
 
                         // If a row already uses the target method, it absorbs this one and its
                         // charge is scaled by the new quantity. For example, a charge of 2 × a
@@ -1651,7 +1651,7 @@ namespace IxtaLia.Fragments
                         else
                         {
                             weSellBasketData.BasketItems.Find(x => x.BoxId == item.BoxId)
-                                    .DeliveryMethodId = action;
+                                    .DeliveryMethodId = deliveryMethodId;
                         }
                     }
                 }
@@ -1683,12 +1683,12 @@ namespace IxtaLia.Fragments
             }
             finally
             {
-                // Any error puts the radio buttons back to the other choice: action 1 checks
+                // Any error puts the radio buttons back to the other choice: delivery method 1 checks
                 // Collection, and any other value checks Delivery.
                 if (!(string.IsNullOrEmpty(errorSubtitle)))
                 {
                     Common.ShowToastNew(Activity, errorSubtitle, ToastLength.Long);
-                    if (action == 1)
+                    if (deliveryMethodId == 1)
                         rbCollection.Checked = true;
                     else rbDelivery.Checked = true;
                 }

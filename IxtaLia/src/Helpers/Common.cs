@@ -988,10 +988,10 @@ namespace IxtaLia.Helpers
             DateTime objDate = Convert.ToDateTime(inputValue);
             CultureInfo cultureInfo = new CultureInfo(Constants.Culture);
 
-            SimpleDateFormat sdfAmerica = new SimpleDateFormat("yyyy-MM-dd'T'HH:mm:ss.SSS'Z'");
+            SimpleDateFormat isoUtcFormat = new SimpleDateFormat("yyyy-MM-dd'T'HH:mm:ss.SSS'Z'");
             try
             {
-                var dateVal = sdfAmerica.Parse(inputValue);
+                var dateVal = isoUtcFormat.Parse(inputValue);
                 // A date still in the future returns an empty string. Past dates are formatted as
                 // a long date in Constants.Culture. If the exact UTC pattern fails to parse, the
                 // date is formatted without the future check.

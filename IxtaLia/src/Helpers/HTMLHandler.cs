@@ -425,7 +425,7 @@ namespace IxtaLia.Helpers
 
 
 
-        private void ShowWebViewError(string resourceId)
+        private void ShowWebViewError(string message)
         {
              
             activityInstance.RunOnUiThread(() =>
@@ -435,7 +435,7 @@ namespace IxtaLia.Helpers
 
               
             string errorMessage = Common.GetStringResource(activityInstance, Resource.String.error_occured);
-            Snackbar.Make(snackbarView, resourceId, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(activityInstance, Resource.String.retry), v => { LoadHTMLData(); }).Show();
+            Snackbar.Make(snackbarView, message, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(activityInstance, Resource.String.retry), v => { LoadHTMLData(); }).Show();
         }
 
 

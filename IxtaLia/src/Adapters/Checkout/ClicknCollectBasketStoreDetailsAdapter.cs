@@ -151,10 +151,10 @@ namespace IxtaLia.Adapters.Checkout
                     
                     // Store stock is matched by BoxId. A box with no entry here counts as having
                     // no store stock and falls to the online branch.
-                    CollectionStock pos = collectionBoxList?.Find(x => x.BoxId == storeItems[position].BoxId);
+                    CollectionStock storeStock = collectionBoxList?.Find(x => x.BoxId == storeItems[position].BoxId);
                     // The store can supply the whole basket quantity, so the row shows green and
                     // no change entry is made.
-                    if (pos != null && pos.CollectionQuantity >=  storeItems[position].Quantity)
+                    if (storeStock != null && storeStock.CollectionQuantity >=  storeItems[position].Quantity)
                     {
                         storeViewHolder.tvBoxAvailability.SetText(Helpers.Common.GetStringResource(activity, Resource.String.m68873_c52245), TextView.BufferType.Normal);
                         storeViewHolder.tvBoxAvailability.SetTextColor(Color.ParseColor("#3bb300"));
@@ -168,12 +168,12 @@ namespace IxtaLia.Adapters.Checkout
 
                         // Partial store stock. A store quantity of zero is left to the online-only
                         // branch below.
-                        if (pos != null && pos.CollectionQuantity < storeItems[position].Quantity && pos.CollectionQuantity!= 0)
+                        if (storeStock != null && storeStock.CollectionQuantity < storeItems[position].Quantity && storeStock.CollectionQuantity!= 0)
                         {
                             // For example, with 5 in the basket and 3 in store, 2 are left over.
-                            int balanceQty = (int)(storeItems[position].Quantity - pos.CollectionQuantity);
+                            int balanceQty = (int)(storeItems[position].Quantity - storeStock.CollectionQuantity);
 
-                            string tempString = Helpers.Common.GetStringResource(activity, Resource.String.m78291_c52245).Replace("X", pos.CollectionQuantity + "");
+                            string tempString = Helpers.Common.GetStringResource(activity, Resource.String.m78291_c52245).Replace("X", storeStock.CollectionQuantity + "");
                             // An asterisk marks a leftover that cannot go by delivery, either
                             // because web sale is off or because online stock is below the
                             // leftover.
@@ -190,7 +190,7 @@ namespace IxtaLia.Adapters.Checkout
                             // Kept on the holder so the delivery-row logic and the tick handler
                             // further down can split by the same amounts.
                             storeViewHolder.balanceQuantity = balanceQty;
-                            storeViewHolder.collectionQuantity = (int)pos.CollectionQuantity;
+                            storeViewHolder.collectionQuantity = (int)storeStock.CollectionQuantity;
 
                             // This applies only to lines currently on click-and-collect. entryMade
                             // stops the same row from adding its entries again on a later bind.
@@ -203,7 +203,7 @@ namespace IxtaLia.Adapters.Checkout
                                     ListItemsCollectionChangeMethodId.Add(new BasketItem()
                                     {
                                         BoxId = getItem.BoxId,
-                                        Quantity = (int)pos.CollectionQuantity,
+                                        Quantity = (int)storeStock.CollectionQuantity,
                                         DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.ClicknCollect
                                     });
                                 }
@@ -221,7 +221,7 @@ namespace IxtaLia.Adapters.Checkout
                                     ListItemsCollectionChangeMethodId.Add(new BasketItem()
                                     {
                                         BoxId = getItem.BoxId,
-                                        Quantity = (int)pos.CollectionQuantity,
+                                        Quantity = (int)storeStock.CollectionQuantity,
                                         DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.ClicknCollect
                                     });
                                 }
@@ -329,7 +329,7 @@ namespace IxtaLia.Adapters.Checkout
                                 ListItemsDeliveryChangeMethodId.Add(new BasketItem()
                                 {
                                     BoxId = storeItems[position].BoxId,
-                                    Quantity = (int)pos.CollectionQuantity,
+                                    Quantity = (int)storeStock.CollectionQuantity,
                                     DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.ClicknCollect
                                 });
                             }
@@ -368,7 +368,7 @@ namespace IxtaLia.Adapters.Checkout
                                     ListItemsDeliveryChangeMethodId.Add(new BasketItem()
                                     {
                                         BoxId = storeItems[position].BoxId,
-                                        Quantity = (int)pos.CollectionQuantity,
+                                        Quantity = (int)storeStock.CollectionQuantity,
                                         DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.ClicknCollect
                                     });
                                 }
