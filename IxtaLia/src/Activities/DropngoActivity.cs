@@ -43,7 +43,7 @@ namespace IxtaLia.Activities
         {
             if (IxtaLialication.Current.CheckoutData.OrderType == EnumOrderType.Collect)
             {
-                SetTheme(2131820751);
+                SetTheme(Resource.Style.Theme_Dropngo_Collect);
             }
         }
 

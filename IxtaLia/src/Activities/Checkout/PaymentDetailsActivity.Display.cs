@@ -515,7 +515,7 @@ namespace IxtaLia.Activities.Checkout
                             NeedAddress = Convert.ToBoolean(payment.IsAddressRequired),
                             PaymentTypeName = payment.PaymentTypeName,
                             DisplayInfo = payment.PaymentId != 1,
-                            ImageResourceId = payment.PaymentId == 3 ? 2131230871 : payment.PaymentId == 5 ? Resource.Drawable.paypal_icon_v : payment.PaymentId == 6 ? Resource.Drawable.bank_transfer_img : 0
+                            ImageResourceId = payment.PaymentId == 3 ? Resource.Drawable.card_payment_img : payment.PaymentId == 5 ? Resource.Drawable.paypal_icon_v : payment.PaymentId == 6 ? Resource.Drawable.bank_transfer_img : 0
                         };
                         requiredPaymentMethodList.Add(paymentType);
                     }

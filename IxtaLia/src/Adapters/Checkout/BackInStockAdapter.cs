@@ -93,12 +93,12 @@ namespace IxtaLia.Adapters.Checkout
                         // fragment. A malformed URL throws here and the catch below hides the
                         // image area.
                         string imageURL = new Uri(ImageLoadHelper.GetInstance().GetWest10ImageURL(backInStockItems[position], 2)).GetComponents(UriComponents.HttpRequestUrl, UriFormat.UriEscaped);
-                        ImageLoadHelper.GetInstance().ImageLoad(imageURL, Resource.Drawable.defaultProduct, 2131230919, vh.BoxImage, 2);
+                        ImageLoadHelper.GetInstance().ImageLoad(imageURL, Resource.Drawable.defaultProduct, Resource.Drawable.image_load_faild_placeholder, vh.BoxImage, 2);
                     }
                     else if (backInStockItems[position].ImageUrls.SmallImageURL != null)
                     {
                         string imageURL = new Uri(backInStockItems[position].ImageUrls.SmallImageURL).GetComponents(UriComponents.HttpRequestUrl, UriFormat.UriEscaped);
-                        ImageLoadHelper.GetInstance().ImageLoad(imageURL, Resource.Drawable.defaultProduct, 2131230919, vh.BoxImage, 2);
+                        ImageLoadHelper.GetInstance().ImageLoad(imageURL, Resource.Drawable.defaultProduct, Resource.Drawable.image_load_faild_placeholder, vh.BoxImage, 2);
                     }
                     else
                     {

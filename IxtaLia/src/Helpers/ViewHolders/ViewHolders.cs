@@ -29,12 +29,12 @@ namespace IxtaLia.Helpers.ViewHolders
         {
             // FindViewById returns null when the inflated layout lacks an id, so each property
             // below may be null for a different layout.
-            Name = itemView.FindViewById<TextView>(2131296493);
-            Category = itemView.FindViewById<TextView>(2131296485);
-            BoxImage = itemView.FindViewById<ImageView>(2131296487);
-            ImgHeart = itemView.FindViewById<ImageView>(2131296838);
-            progressBar = itemView.FindViewById<ProgressBar>(2131297191);
-            rlImg = itemView.FindViewById<RelativeLayout>(2131297246);
+            Name = itemView.FindViewById<TextView>(Resource.Id.box_name);
+            Category = itemView.FindViewById<TextView>(Resource.Id.box_category);
+            BoxImage = itemView.FindViewById<ImageView>(Resource.Id.box_image);
+            ImgHeart = itemView.FindViewById<ImageView>(Resource.Id.img_heart);
+            progressBar = itemView.FindViewById<ProgressBar>(Resource.Id.progress_box);
+            rlImg = itemView.FindViewById<RelativeLayout>(Resource.Id.rl_img);
 
             // A layout without the heart image gets no click handler rather than throwing.
             if (ImgHeart != null)
@@ -90,28 +90,28 @@ namespace IxtaLia.Helpers.ViewHolders
         /// </summary>
         public FavListViewHolder(View itemView) : base(itemView)
         {
-            BuyPriceLayout = itemView.FindViewById<LinearLayout>(2131296902);
-            ExchangePriceLayout = itemView.FindViewById<LinearLayout>(2131296910);
-            RequestPriceLayout = itemView.FindViewById<LinearLayout>(2131296933);
-            Name = itemView.FindViewById<TextView>(2131296493);
-            SellPrice = itemView.FindViewById<TextView>(2131297324);
-            SellPriceValue = itemView.FindViewById<TextView>(2131297326);
-            Category = itemView.FindViewById<TextView>(2131296485);
-            BuyPrice = itemView.FindViewById<TextView>(2131296572);
-            BuyPriceValue = itemView.FindViewById<TextView>(2131296574);
-            ExchangePrice = itemView.FindViewById<TextView>(2131296732);
-            ExchangePriceValue = itemView.FindViewById<TextView>(2131296734);
-            BoxImage = itemView.FindViewById<ImageView>(2131296487);
-            TxtOutOfStock = itemView.FindViewById<TextView>(2131297816);
-            RlOutOfStock = itemView.FindViewById<RelativeLayout>(2131297254);
-            ImgHeart = itemView.FindViewById<ImageView>(2131296838);
-            buyPriceBtn = itemView.FindViewById<Button>(2131297323);
-            sellPriceBtn = itemView.FindViewById<Button>(2131296570);
-            progressBar = itemView.FindViewById<ProgressBar>(2131297191);
-            BoxFlagSellButton = itemView.FindViewById<Button>(2131296509);
-            BoxFlagBuyButton = itemView.FindViewById<Button>(2131296508);
-            rlSellBtns = itemView.FindViewById<RelativeLayout>(2131297260);
-            rlBuyBtns = itemView.FindViewById<RelativeLayout>(2131297243);
+            BuyPriceLayout = itemView.FindViewById<LinearLayout>(Resource.Id.linear_prices_buy_price);
+            ExchangePriceLayout = itemView.FindViewById<LinearLayout>(Resource.Id.linear_prices_exchange_price);
+            RequestPriceLayout = itemView.FindViewById<LinearLayout>(Resource.Id.linear_prices_request_price);
+            Name = itemView.FindViewById<TextView>(Resource.Id.box_name);
+            SellPrice = itemView.FindViewById<TextView>(Resource.Id.sell_price);
+            SellPriceValue = itemView.FindViewById<TextView>(Resource.Id.sell_price_value);
+            Category = itemView.FindViewById<TextView>(Resource.Id.box_category);
+            BuyPrice = itemView.FindViewById<TextView>(Resource.Id.buy_price);
+            BuyPriceValue = itemView.FindViewById<TextView>(Resource.Id.buy_price_value);
+            ExchangePrice = itemView.FindViewById<TextView>(Resource.Id.exchange_price);
+            ExchangePriceValue = itemView.FindViewById<TextView>(Resource.Id.exchange_price_value);
+            BoxImage = itemView.FindViewById<ImageView>(Resource.Id.box_image);
+            TxtOutOfStock = itemView.FindViewById<TextView>(Resource.Id.txt_out_of_stock);
+            RlOutOfStock = itemView.FindViewById<RelativeLayout>(Resource.Id.rl_out_of_stock);
+            ImgHeart = itemView.FindViewById<ImageView>(Resource.Id.img_heart);
+            buyPriceBtn = itemView.FindViewById<Button>(Resource.Id.sell_buy_price_button);
+            sellPriceBtn = itemView.FindViewById<Button>(Resource.Id.buy_sell_price_button);
+            progressBar = itemView.FindViewById<ProgressBar>(Resource.Id.progress_box);
+            BoxFlagSellButton = itemView.FindViewById<Button>(Resource.Id.box_flag_sell_button);
+            BoxFlagBuyButton = itemView.FindViewById<Button>(Resource.Id.box_flag_buy_button);
+            rlSellBtns = itemView.FindViewById<RelativeLayout>(Resource.Id.rl_sellbtns);
+            rlBuyBtns = itemView.FindViewById<RelativeLayout>(Resource.Id.rl_buybtns);
         }
     }
 }
