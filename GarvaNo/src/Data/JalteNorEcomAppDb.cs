@@ -557,7 +557,7 @@ namespace GarvaNo.Data
                         DeliveryMethodId = favObj.DeliveryMethodId,
                         CollectionQuantity = favObj.CollectionQuantity,
                         IsImageTypeInternal = favObj.IsImageTypeInternal,
-                        mediumImageNames = favObj.ImageNames != null ? favObj.ImageNames.FirstOrDefault((Func<string, Boolean>)(s => s.IndexOf("_m", 0, StringComparison.OrdinalIgnoreCase) >= 0)) : favObj.mediumImageNames
+                        mediumImageNames = favObj.ImageNames != null ? favObj.ImageNames.FirstOrDefault(s => s.IndexOf("_m", 0, StringComparison.OrdinalIgnoreCase) >= 0) : favObj.mediumImageNames
                     };
 
                     using (var database = new SQLiteConnection(DependencyService.Get<ISQLite>().GetDatabasePath()))

@@ -536,13 +536,13 @@ namespace IxtaLia.Activities
         /// </summary>
         public void setUpBasketLayout()
         {
-            View firstChild = ((ViewGroup)(object)((ViewGroup)(object)tabLayout).GetChildAt(0)).GetChildAt(0);
+            View firstChild = ((ViewGroup)tabLayout.GetChildAt(0)).GetChildAt(0);
 
             if (IxtaLialication.Current.AppSettings.IsSaveForLaterEnabled)
             {
-                mainTabSaveForLater = ((ViewGroup)(object)((ViewGroup)(object)tabLayout).GetChildAt(0)).GetChildAt(1);
-                mainTabWeSell = ((ViewGroup)(object)((ViewGroup)(object)tabLayout).GetChildAt(0)).GetChildAt(2);
-                View midChild = (View)((ViewGroup)(LinearLayout)(object)((ViewGroup)(object)tabLayout).GetChildAt(0)).GetChildAt(1);
+                mainTabSaveForLater = ((ViewGroup)tabLayout.GetChildAt(0)).GetChildAt(1);
+                mainTabWeSell = ((ViewGroup)tabLayout.GetChildAt(0)).GetChildAt(2);
+                View midChild = ((LinearLayout)tabLayout.GetChildAt(0)).GetChildAt(1);
 
                 LinearLayout.LayoutParams layoutParams = (LinearLayout.LayoutParams)midChild.LayoutParameters;
                 Configuration config = Resources.Configuration;
@@ -564,7 +564,7 @@ namespace IxtaLia.Activities
 
                 for (int i = 0; i < tabLayout.TabCount; i++)
                 {
-                    View tabView = ((ViewGroup)(object)((ViewGroup)(object)tabLayout).GetChildAt(0)).GetChildAt(i);
+                    View tabView = ((ViewGroup)tabLayout.GetChildAt(0)).GetChildAt(i);
                     var p = (ViewGroup.MarginLayoutParams)tabView.LayoutParameters;
 
                     if (i == 0)
@@ -589,7 +589,7 @@ namespace IxtaLia.Activities
             }
             else
             {
-                mainTabWeSell = ((ViewGroup)(object)((ViewGroup)(object)tabLayout).GetChildAt(0)).GetChildAt(1);
+                mainTabWeSell = ((ViewGroup)tabLayout.GetChildAt(0)).GetChildAt(1);
             }
             tabLayout.SetTabTextColors(Color.ParseColor("#689F38"), Color.ParseColor("#ffffff"));
             firstChild.SetBackgroundResource(Resource.Drawable.basket_tab1_lanrania_selector);
@@ -605,8 +605,8 @@ namespace IxtaLia.Activities
         /// </summary>
         public void setUpBasketLayoutForMx()
         {
-            mainTabSaveForLater = ((ViewGroup)(object)((ViewGroup)(object)tabLayout).GetChildAt(0)).GetChildAt(0);
-            mainTabWeSell = ((ViewGroup)(object)((ViewGroup)(object)tabLayout).GetChildAt(0)).GetChildAt(1);
+            mainTabSaveForLater = ((ViewGroup)tabLayout.GetChildAt(0)).GetChildAt(0);
+            mainTabWeSell = ((ViewGroup)tabLayout.GetChildAt(0)).GetChildAt(1);
 
             mainTabSaveForLater.SetBackgroundResource(Resource.Drawable.app_common_tab_selector_buy);
             mainTabSaveForLater.Elevation = 10f;

@@ -878,10 +878,9 @@ namespace IxtaLia.Activities
                     break;
 
                 case 2:
-                    var Generalex = (Exception)exception;
                     if (await Common.IsConnectedToInternet())
                     {
-                        Common.TrackError(Generalex);
+                        Common.TrackError(exception);
                         message = Common.GetStringResource(this, Resource.String.default_api_error);
                         Snackbar.Make(nearestStoresListView, message, Snackbar.LengthIndefinite).
                             SetAction(Common.GetStringResource(this, Resource.String.retry), delegate (View v) {
@@ -890,7 +889,7 @@ namespace IxtaLia.Activities
                     }
                     else
                     {
-                        Common.TrackError(Generalex);
+                        Common.TrackError(exception);
                         message = Common.GetStringResource(this, Resource.String.default_error);
                         Snackbar.Make(nearestStoresListView, message, Snackbar.LengthIndefinite).
                             SetAction(Common.GetStringResource(this, Resource.String.retry), delegate (View v) {

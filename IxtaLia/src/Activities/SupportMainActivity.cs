@@ -484,7 +484,7 @@ namespace IxtaLia.Activities
                     
                     nextPageIntent.PutExtra("SupportData", jsonObject);
 
-                    ((Context)this).StartActivity(nextPageIntent);
+                    StartActivity(nextPageIntent);
                     // Fields are cleared only after a successful send, so a failed send keeps what
                     // the user typed.
                     ClearAllFields();

@@ -1176,7 +1176,7 @@ namespace IxtaLia.Fragments
                     maxQtyErrorMsg = maxQtyErrorMsg.Replace("X", IxtaLialication.Current.AppSettings.LanraniaBasketMaxQuantity.ToString());
                     Common.ShowToastNew(Activity, maxQtyErrorMsg, ToastLength.Short);
 
-                    editTextView.Text = (int)prevQuantity + "";
+                    editTextView.Text = prevQuantity + "";
                     return;
                 }
                 if (isLocalBasket)
@@ -1225,7 +1225,7 @@ namespace IxtaLia.Fragments
                     }
                     else
                     {
-                        editTextView.Text = (int)prevQuantity + "";
+                        editTextView.Text = prevQuantity + "";
                     }
                 }
                 else
@@ -1259,19 +1259,19 @@ namespace IxtaLia.Fragments
                             }
                             else
                             {
-                                editTextView.Text = (int)prevQuantity + "";
+                                editTextView.Text = prevQuantity + "";
                                 Common.ShowToastNew(Activity, "Error while updating item quantity, please try again", ToastLength.Long);
                             }
                         }
                         else
                         {
-                            editTextView.Text = (int)prevQuantity + "";
+                            editTextView.Text = prevQuantity + "";
                             Common.ShowToastNew(Activity, "Error while updating item quantity, please try again", ToastLength.Long);
                         }
                     }
                     else
                     {
-                        editTextView.Text = (int)prevQuantity + "";
+                        editTextView.Text = prevQuantity + "";
                     }
                 }
             }
@@ -1306,7 +1306,7 @@ namespace IxtaLia.Fragments
             // the screen does not show a stale basket.
             if (!string.IsNullOrEmpty(errorSubtitle) | isNetworkErrorOccured)
             {
-                editTextView.Text = (int)prevQuantity + "";
+                editTextView.Text = prevQuantity + "";
                 if (!isNetworkErrorOccured)
                 {
                     Common.ShowToastNew(Activity, errorSubtitle, ToastLength.Long);

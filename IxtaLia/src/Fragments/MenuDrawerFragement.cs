@@ -1004,7 +1004,7 @@ namespace IxtaLia.Fragments
         }
         public void BackButtonClick(object sender, System.EventArgs e)
         {
-            ((Android.App.Activity)Activity).OnBackPressed();
+            Activity.OnBackPressed();
         }
         public void ShowShareAppPopup()
         {

@@ -240,7 +240,7 @@ namespace IxtaLia.Fragments
             textpassword = view.FindViewById<EditText>(Resource.Id.text_password);
             showPasswordChkBox = view.FindViewById<CheckBox>(Resource.Id.cbx_show_password);
             textForgotPassword = view.FindViewById<TextView>(Resource.Id.tvw_forgot_password);
-            signINBtn = view.FindViewById<Button>(Resource.Id.sign_in_button) as Button;
+            signINBtn = view.FindViewById<Button>(Resource.Id.sign_in_button);
             invisibleRecaptcha = view.FindViewById<WebView>(Resource.Id.invisible_recaptcha);
         }
 

@@ -493,7 +493,7 @@ namespace IxtaLia.Fragments
                 // it to 0.
                 int methodId = 1;//by Default Click and Collect is Selected
 
-                View view = ((Activity)Activity).LayoutInflater.Inflate(Resource.Layout.CnCDeliveConfirmationPopup, null);
+                View view = Activity.LayoutInflater.Inflate(Resource.Layout.CnCDeliveConfirmationPopup, null);
                 // The dialog is created once and reused. A new view is inflated on every call and
                 // set only on first creation, so listeners attached to later views are not on the
                 // displayed one.
@@ -1861,8 +1861,8 @@ namespace IxtaLia.Fragments
                 // to reload a consistent basket.
                 if (!isLocalBasket && !string.IsNullOrEmpty(boxId) && isBasketUpdated)
                 {
-                    ((Activity)Activity).Finish();
-                    Activity.StartActivity(((Activity)Activity).Intent);
+                    Activity.Finish();
+                    Activity.StartActivity(Activity.Intent);
                 }
             }
         }

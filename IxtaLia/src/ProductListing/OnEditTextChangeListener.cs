@@ -39,14 +39,14 @@ namespace IxtaLia.ProductListing
         /// </summary>
         public void OnTextChanged(ICharSequence s, int start, int before, int count)
         {
-            if (string.IsNullOrEmpty((searchEditView as TextView).Text))
+            if (string.IsNullOrEmpty(searchEditView.Text))
             {
-                (searchEditView as TextView).SetTextColor(Android.Graphics.Color.Rgb(102, 102, 102));
+                searchEditView.SetTextColor(Android.Graphics.Color.Rgb(102, 102, 102));
                 searchEditViewVerticalDivider.SetBackgroundColor(Android.Graphics.Color.Rgb(221, 221, 221));
             }
             else
             {
-                (searchEditView as TextView).SetTextColor(Android.Graphics.Color.Rgb(51, 51, 51));
+                searchEditView.SetTextColor(Android.Graphics.Color.Rgb(51, 51, 51));
                 searchEditViewVerticalDivider.SetBackgroundColor(Android.Graphics.Color.Rgb(99, 160, 252));
             }
         }

@@ -661,7 +661,7 @@ namespace IxtaLia.ProductListing
                 {
                     globalContentData = contentData;
                 }
-                View alertDialogLayout = ((Activity)this).LayoutInflater.Inflate(Resource.Layout.ClicknCollectBetaUI, null);
+                View alertDialogLayout = LayoutInflater.Inflate(Resource.Layout.ClicknCollectBetaUI, null);
                 Android.App.AlertDialog alert = new Android.App.AlertDialog.Builder(this).Create();
 
                 TextView txtstorename = alertDialogLayout.FindViewById<TextView>(Resource.Id.txtstorename);

@@ -349,7 +349,7 @@ namespace IxtaLia.Activities.Checkout
                             IxtaLialication.Current.CheckoutData.WeSellData.RequiredPaymentMethodList = requiredPaymentMethodList;
                         }
 
-                        AppAnalytics.AnalyticsHelper.GetInstance(this).LogEventOrderReviewWeSell((int)selectedPaymentType.PaymentId);
+                        AppAnalytics.AnalyticsHelper.GetInstance(this).LogEventOrderReviewWeSell(selectedPaymentType.PaymentId);
 
                         // Only these four WeSell methods lead to review. Any other id shows a
                         // toast and sets ret to false.
@@ -399,7 +399,7 @@ namespace IxtaLia.Activities.Checkout
                             IxtaLialication.Current.CheckoutData.LanraNiaData.RecycleId = this.recycleOptions[radioGroup.CheckedRadioButtonId].RecycleId;
                         }
 
-                        AppAnalytics.AnalyticsHelper.GetInstance(this).LogEventOrderReviewLanraNia((int)selectedPaymentType.PaymentId);
+                        AppAnalytics.AnalyticsHelper.GetInstance(this).LogEventOrderReviewLanraNia(selectedPaymentType.PaymentId);
 
                         switch (selectedPaymentType.PaymentId)
                         {

@@ -319,7 +319,7 @@ namespace IxtaLia.Activities.Checkout
         private void openPdfFile(Java.IO.File pdffile)
         {
 
-            Android.Content.Intent intent = new Android.Content.Intent((String)Android.Content.Intent.ActionView);
+            Android.Content.Intent intent = new Android.Content.Intent(Android.Content.Intent.ActionView);
 
             if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
             {
@@ -336,7 +336,7 @@ namespace IxtaLia.Activities.Checkout
             // kept.
             intent.SetFlags(Android.Content.ActivityFlags.GrantReadUriPermission);
             intent.AddFlags(ActivityFlags.GrantReadUriPermission);
-            intent.SetAction((String)Android.Content.Intent.ActionView);
+            intent.SetAction(Android.Content.Intent.ActionView);
             var chooserIntent = Intent.CreateChooser(intent, "Open PDF With:");
 
             try
@@ -1118,7 +1118,7 @@ namespace IxtaLia.Activities.Checkout
                         txtShippingOptions.Visibility = ViewStates.Visible;
                         lanraNiaIELinearLayout.Visibility = ViewStates.Visible;
 
-                        string temp = Common.GetStringResource((Activity)this, Resource.String.lanraNiaAddressLine);
+                        string temp = Common.GetStringResource(this, Resource.String.lanraNiaAddressLine);
                         // "[X]" in the address resource is replaced with the order number in
                         // brackets, for example "[123456]".
                         temp = temp.Replace("[X]", "[" + paymentDetails.WebOrderNumber.ToString() + "]");
@@ -1160,7 +1160,7 @@ namespace IxtaLia.Activities.Checkout
                         lanraNiaUKLinearLayout.Visibility = ViewStates.Gone;
                         lanraNiaIELinearLayout.Visibility = ViewStates.Gone;
                         ClickableSpanText clickableSpanText2 = new ClickableSpanText(this, IxtaLialication.Current.CheckoutData.UserId, IxtaLialication.Current.CheckoutData.OrderType, paymentDetails.WebOrderNumber);
-                        string message1 = Common.GetStringResource((Activity)this, Resource.String.lanraNiaAddressLine1) + "[" + paymentDetails.WebOrderNumber.ToString() + "]\n" + Html.FromHtml((Common.GetStringResource(this, Resource.String.lanraNiaAddressLine)));
+                        string message1 = Common.GetStringResource(this, Resource.String.lanraNiaAddressLine1) + "[" + paymentDetails.WebOrderNumber.ToString() + "]\n" + Html.FromHtml((Common.GetStringResource(this, Resource.String.lanraNiaAddressLine)));
                         SpannableString span1 = new SpannableString(message1);
                         var index1Start = Common.GetStringResource(this, Resource.String.lanraNiaAddressLine1).Length + 1;
                         // The link range ends 40 characters before the end of the text, so it

@@ -116,7 +116,7 @@ namespace IxtaLia.Adapters.Checkout
                     // stores bound so far. Later stores do not overwrite it.
                     if (!collectionHash.ContainsKey(collectionStock[i].BoxId))
                     {
-                        collectionHash.Put(collectionStock[i].BoxId, (int)collectionStock[i].CollectionQuantity);
+                        collectionHash.Put(collectionStock[i].BoxId, collectionStock[i].CollectionQuantity);
                     }
 
 

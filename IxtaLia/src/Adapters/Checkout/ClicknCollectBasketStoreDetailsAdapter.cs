@@ -171,7 +171,7 @@ namespace IxtaLia.Adapters.Checkout
                         if (storeStock != null && storeStock.CollectionQuantity < storeItems[position].Quantity && storeStock.CollectionQuantity!= 0)
                         {
                             // For example, with 5 in the basket and 3 in store, 2 are left over.
-                            int balanceQty = (int)(storeItems[position].Quantity - storeStock.CollectionQuantity);
+                            int balanceQty = storeItems[position].Quantity - storeStock.CollectionQuantity;
 
                             string tempString = Helpers.Common.GetStringResource(activity, Resource.String.m78291_c52245).Replace("X", storeStock.CollectionQuantity + "");
                             // An asterisk marks a leftover that cannot go by delivery, either
@@ -190,7 +190,7 @@ namespace IxtaLia.Adapters.Checkout
                             // Kept on the holder so the delivery-row logic and the tick handler
                             // further down can split by the same amounts.
                             storeViewHolder.balanceQuantity = balanceQty;
-                            storeViewHolder.collectionQuantity = (int)storeStock.CollectionQuantity;
+                            storeViewHolder.collectionQuantity = storeStock.CollectionQuantity;
 
                             // This applies only to lines currently on click-and-collect. entryMade
                             // stops the same row from adding its entries again on a later bind.
@@ -203,7 +203,7 @@ namespace IxtaLia.Adapters.Checkout
                                     ListItemsCollectionChangeMethodId.Add(new BasketItem()
                                     {
                                         BoxId = getItem.BoxId,
-                                        Quantity = (int)storeStock.CollectionQuantity,
+                                        Quantity = storeStock.CollectionQuantity,
                                         DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.ClicknCollect
                                     });
                                 }
@@ -214,14 +214,14 @@ namespace IxtaLia.Adapters.Checkout
                                     ListItemsCollectionChangeMethodId.Add(new BasketItem()
                                     {
                                         BoxId = getItem.BoxId,
-                                        Quantity = (int)balanceQty,
+                                        Quantity = balanceQty,
                                         DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.Delivery
                                     });
                                         
                                     ListItemsCollectionChangeMethodId.Add(new BasketItem()
                                     {
                                         BoxId = getItem.BoxId,
-                                        Quantity = (int)storeStock.CollectionQuantity,
+                                        Quantity = storeStock.CollectionQuantity,
                                         DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.ClicknCollect
                                     });
                                 }
@@ -255,7 +255,7 @@ namespace IxtaLia.Adapters.Checkout
                                         ListItemsCollectionChangeMethodId.Add(new BasketItem()
                                         { 
                                             BoxId = getItem.BoxId,
-                                            Quantity = (int)quantity,
+                                            Quantity = quantity,
                                             DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.Delivery 
                                         });
 
@@ -273,7 +273,7 @@ namespace IxtaLia.Adapters.Checkout
                                         ListItemsCollectionChangeMethodId.Add(new BasketItem()
                                         {
                                             BoxId = getItem.BoxId,
-                                            Quantity = (int)getItem.EcomQuantityOnHand,
+                                            Quantity = getItem.EcomQuantityOnHand,
                                             DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.Delivery
                                         });
 
@@ -329,7 +329,7 @@ namespace IxtaLia.Adapters.Checkout
                                 ListItemsDeliveryChangeMethodId.Add(new BasketItem()
                                 {
                                     BoxId = storeItems[position].BoxId,
-                                    Quantity = (int)storeStock.CollectionQuantity,
+                                    Quantity = storeStock.CollectionQuantity,
                                     DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.ClicknCollect
                                 });
                             }
@@ -368,7 +368,7 @@ namespace IxtaLia.Adapters.Checkout
                                     ListItemsDeliveryChangeMethodId.Add(new BasketItem()
                                     {
                                         BoxId = storeItems[position].BoxId,
-                                        Quantity = (int)storeStock.CollectionQuantity,
+                                        Quantity = storeStock.CollectionQuantity,
                                         DeliveryMethodId = (int)JalteNor_EcomDeliveryMethod.ClicknCollect
                                     });
                                 }
