@@ -413,8 +413,7 @@ namespace IxtaLia.Activities
                 // GetRecentBoxSearches.
                 recentBoxSearches.Reverse();
 
-                var reversedRecentBoxes = recentBoxSearches;
-                if (reversedRecentBoxes == null || reversedRecentBoxes.Count == 0)
+                if (recentBoxSearches == null || recentBoxSearches.Count == 0)
                 {
                     recentBoxSearchAdapter.ClearData();
                     footerView.Visibility = ViewStates.Gone;
@@ -423,7 +422,7 @@ namespace IxtaLia.Activities
                 else
                 {
                     recentBoxSearchAdapter.ClearData();
-                    recentBoxSearchAdapter.FeedData(reversedRecentBoxes);
+                    recentBoxSearchAdapter.FeedData(recentBoxSearches);
 
                     RunOnUiThread(() =>
                     {
@@ -569,8 +568,7 @@ namespace IxtaLia.Activities
             {
                 List<RecentBox> recentBoxes = App.Database.GetRecentBoxSearches();
                 recentBoxes.Reverse();
-                var reversedRecentBoxes = recentBoxes;
-                if (reversedRecentBoxes == null || reversedRecentBoxes.Count == 0)
+                if (recentBoxes == null || recentBoxes.Count == 0)
                 {
                     recentBoxSearchAdapter.ClearData();
                     clearAll.Visibility = ViewStates.Gone;
@@ -579,7 +577,7 @@ namespace IxtaLia.Activities
                 else
                 {
                     recentBoxSearchAdapter.ClearData();
-                    recentBoxSearchAdapter.FeedData(reversedRecentBoxes);
+                    recentBoxSearchAdapter.FeedData(recentBoxes);
                     footerView.Visibility = ViewStates.Visible;
                     RunOnUiThread(() =>
                     {

@@ -363,9 +363,7 @@ namespace IxtaLia.Activities
 
             public override bool ShouldOverrideKeyEvent(WebView view, KeyEvent e)
             {
-                var isProceed = base.ShouldOverrideKeyEvent(view, e);
-
-                return isProceed;
+                return base.ShouldOverrideKeyEvent(view, e);
             }
             public override bool ShouldOverrideUrlLoading(WebView view, string url)
             {
@@ -494,7 +492,6 @@ namespace IxtaLia.Activities
             public override void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon)
             {
                 base.OnPageStarted(view, url, favicon);
-                var t = url.ToLower().Contains("completeCard".ToLower());
             }
 
             public override void OnPageFinished(WebView view, string url)

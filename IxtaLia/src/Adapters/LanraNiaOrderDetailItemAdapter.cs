@@ -96,11 +96,6 @@ namespace IxtaLia.Adapters
                 }
             }
 
-            if (!string.IsNullOrEmpty(item.CategoryFriendlyName))
-            {
-                string boxCategory = item.CategoryFriendlyName;
-            }
-
             if (!string.IsNullOrEmpty(item.BoxStatus))
             {
                 string statusLabel = Common.GetStringResource(context, Resource.String.boxStatus);

@@ -715,11 +715,10 @@ namespace IxtaLia.Fragments
                 // Reversed in place, so the list shows the newest entries first if the database
                 // returns oldest first.
                 lstRecentSearchList.Reverse();
-                var getRecentSearchList = lstRecentSearchList;
 
                 // The null check comes after Reverse, which would already have thrown on null and
                 // been caught below.
-                if (getRecentSearchList is null || getRecentSearchList.Count == 0)
+                if (lstRecentSearchList is null || lstRecentSearchList.Count == 0)
                 {
                     // When there are no recent searches, the list is cleared and the home image
                     // keeps its current visibility.
@@ -730,7 +729,7 @@ namespace IxtaLia.Fragments
                     imgHome.Visibility = ViewStates.Gone;
                     lvSuggestList.Visibility = ViewStates.Visible;
                     recentStoreSearchAdapter.ClearData();
-                    recentStoreSearchAdapter.FeedData(getRecentSearchList);
+                    recentStoreSearchAdapter.FeedData(lstRecentSearchList);
                     lvSuggestList.Adapter = recentStoreSearchAdapter;
                 }
             }

@@ -210,8 +210,6 @@ namespace IxtaLia.Fragments
             }
             catch (WebException wex)
             {
-                var responseUnavailable = wex;
-
                 if (IsAdded)
                 {
                     var errorTitle = Common.GetStringResource(Activity, Resource.String.Error);
@@ -452,8 +450,6 @@ namespace IxtaLia.Fragments
             }
             catch (WebException wex)
             {
-                var responseUnavailable = wex;
-
                 if (IsAdded)
                 {
                     string errorSubtitle = Common.GetStringResource(Activity, Resource.String.JalteNorWebCommonErrorPage);
@@ -963,8 +959,6 @@ namespace IxtaLia.Fragments
 
             if (error == 1)
             {
-                var responseUnavailable = exWN;
-
                 if (IsAdded)
                 {
                     errorSubtitle = Common.GetStringResource(Activity, Resource.String.JalteNorWebCommonErrorPage);

@@ -434,7 +434,6 @@ namespace IxtaLia.Helpers
               });
 
               
-            string errorMessage = Common.GetStringResource(activityInstance, Resource.String.error_occured);
             Snackbar.Make(snackbarView, message, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(activityInstance, Resource.String.retry), v => { LoadHTMLData(); }).Show();
         }
 

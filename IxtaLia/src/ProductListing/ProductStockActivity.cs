@@ -1124,8 +1124,7 @@ namespace IxtaLia.ProductListing
                 // The return value is read as a server-side collection id, and 0 is treated as
                 // "not created". In that case the user gets no message, and the finally block only
                 // closes the spinner.
-                int response = await RalriLin.RepositoriesV1.Stock.StockRepository.sendClicknCollectDetails(clicknCollectBeta.ReCaptchaToken, clicknCollectBeta.MemberId, clicknCollectBeta.Contactno, clicknCollectBeta.Email, clicknCollectBeta.CollectionBetaStoreId, clicknCollectBeta.BoxId);
-                int serverCollectionID = response;
+                int serverCollectionID = await RalriLin.RepositoriesV1.Stock.StockRepository.sendClicknCollectDetails(clicknCollectBeta.ReCaptchaToken, clicknCollectBeta.MemberId, clicknCollectBeta.Contactno, clicknCollectBeta.Email, clicknCollectBeta.CollectionBetaStoreId, clicknCollectBeta.BoxId);
 
                 // The navigation is posted to the UI thread because this method can run from the
                 // BackgroundWorker continuation.

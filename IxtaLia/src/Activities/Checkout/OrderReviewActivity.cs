@@ -191,19 +191,16 @@ namespace IxtaLia.Activities.Checkout
             {
                 case Enums.OrderPaymentId.Barclay:
                     {
-                        string message = IxtaLia.Helpers.Common.GetStringResource(this, Resource.String.text_redirecting_barclay);
                         StartActivity(typeof(BarclayActivity));
                         break;
                     }
                 case Enums.OrderPaymentId.WorldPay:
                     {
-                        string message = IxtaLia.Helpers.Common.GetStringResource(this, Resource.String.text_redirecting_barclay);
                         StartActivity(typeof(WorldpayActivity));
                         break;
                     }
                 case Enums.OrderPaymentId.Paypal:
                     {
-                        string message = IxtaLia.Helpers.Common.GetStringResource(this, Resource.String.text_redirecting_paypal);
                         StartActivity(typeof(PaypalCheckoutActivity));
                         break;
                     }
@@ -232,32 +229,27 @@ namespace IxtaLia.Activities.Checkout
                 // result screen.
                 case Enums.OrderPaymentId.InstanceCredit:
                     {
-                        string message = IxtaLia.Helpers.Common.GetStringResource(this, Resource.String.text_redirecting_paypal);
                         StartActivity(typeof(PaymentResultActivity));
                         break;
                     }
                 case Enums.OrderPaymentId.Collection:
                 case Enums.OrderPaymentId.ReserveAndCollect:
                     {
-                        string message = IxtaLia.Helpers.Common.GetStringResource(this, Resource.String.text_generating_payment);
                         StartActivity(typeof(PaymentResultActivity));
                         break;
                     }
                 case Enums.OrderPaymentId.DropOff:
                     {
-                        string message = IxtaLia.Helpers.Common.GetStringResource(this, Resource.String.text_generating_reference_id);
                         StartActivity(typeof(PaymentResultActivity));
                         break;
                     }
                 case Enums.OrderPaymentId.GiftCardInstanceCredit:
                     {
-                        string message = IxtaLia.Helpers.Common.GetStringResource(this, Resource.String.text_generating_giftcard);
                         StartActivity(typeof(PaymentResultActivity));
                         break;
                     }
                 case Enums.OrderPaymentId.BitCoinPayment:
                     {
-                        string message = IxtaLia.Helpers.Common.GetStringResource(this, Resource.String.text_generating_bitcoin_address);
                         StartActivity(typeof(PaymentResultActivity));
                         break;
                     }

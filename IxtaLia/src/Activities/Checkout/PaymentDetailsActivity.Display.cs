@@ -18,7 +18,6 @@ using RalriLin.EntitiesV1.Checkout;
 using Microsoft.AppCenter.Crashes;
 using AlertDialog = Android.App.AlertDialog;
 using Resource = IxtaLia.Resource;
-using ResourceAlias = IxtaLia.Resource;
 
 namespace IxtaLia.Activities.Checkout
 {

@@ -150,10 +150,7 @@ namespace IxtaLia.Activities.Checkout
             // Looks up the configured branch and keeps its address parts for the send-in address.
             // If the lookup returns nothing, the fields stay null and the fixed address resources
             // are used.
-            var lanraniaDynamicAddressId = IxtaLialication.Current.AppSettings.webuyaddressbranchid;
-            var lanraniaDynamicAddressIdCopy = IxtaLialication.Current.AppSettings.webuyaddressbranchid;
-            var getDynamicAddressId = lanraniaDynamicAddressIdCopy;
-            var store = await StoreRepository.GetStoreDetails(getDynamicAddressId);
+            var store = await StoreRepository.GetStoreDetails(IxtaLialication.Current.AppSettings.webuyaddressbranchid);
             if (store != null && store.Store != null)
             {
                 dynamicAddressLine1Text = store.Store.AddressLine1;
