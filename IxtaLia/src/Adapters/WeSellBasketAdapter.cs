@@ -22,6 +22,7 @@ using IxtaLia.Fragments;
 using IxtaLia.Helpers;
 using IxtaLia.Helpers.Commons;
 using IxtaLia.Helpers.Models;
+using RalriLin.Entities;
 using RalriLin.EntitiesV1;
 using GarvaNo.Data;
 using Newtonsoft.Json;
@@ -231,7 +232,7 @@ namespace IxtaLia.Adapters
                 if (boxItem.BoxId != "-3")
                     allBoxlist.Put(boxItem.BoxId);
 
-                if (boxItem.DeliveryMethodId == 2 && boxItem.BoxId != "-3")
+                if (boxItem.DeliveryMethodId == (int)EnumDeliveryMethod.Collection && boxItem.BoxId != "-3")
                     collectionboxList.Put(boxItem.BoxId);
 
                 boxItem.addedIncollectionQuantity = true;
@@ -307,7 +308,7 @@ namespace IxtaLia.Adapters
                             // Counts real items chosen for collection (method 2), excluding "-3"
                             // rows; with zero such items the header switches to the plain
                             // collection-enabled text and the change-store button is hidden.
-                            int collectionTextSelectedCount = (weSellBasketItems.FindAll(p => p.BoxId != "-3" && p.DeliveryMethodId == 2)).Count();
+                            int collectionTextSelectedCount = (weSellBasketItems.FindAll(p => p.BoxId != "-3" && p.DeliveryMethodId == (int)EnumDeliveryMethod.Collection)).Count();
                             vh.btnChangeStore.Visibility = ViewStates.Visible;
                             string text = Common.GetStringResource(activity, Resource.String.collection_from_text);
                             string clickableText = "";
@@ -388,7 +389,7 @@ namespace IxtaLia.Adapters
                             if (item.BoxId != "-3")
                                 allBoxlist.Put(item.BoxId);
 
-                            if (item.DeliveryMethodId == 2 && item.BoxId != "-3")
+                            if (item.DeliveryMethodId == (int)EnumDeliveryMethod.Collection && item.BoxId != "-3")
                                 collectionboxList.Put(item.BoxId);
 
                             item.addedIncollectionQuantity = true;
@@ -442,7 +443,7 @@ namespace IxtaLia.Adapters
                         }
                         else
                         {
-                            if (item.DeliveryMethodId == 2)
+                            if (item.DeliveryMethodId == (int)EnumDeliveryMethod.Collection)
                             {
                                 if (item.SellPrice < IxtaLialication.Current.AppSettings.ItemDeliveryExemption && IxtaLialication.Current.AppSettings.ItemDeliveryChargeIncurred > 0)
                                 {
@@ -538,7 +539,7 @@ namespace IxtaLia.Adapters
                                 vh.BoxDeliveryCharge.Visibility = ViewStates.Gone;
                                 // Delivery methods 0 and 1 both count as delivery; 2 is
                                 // collection.
-                                if (item.DeliveryMethodId == 1 || item.DeliveryMethodId == 0)
+                                if (item.DeliveryMethodId == (int)EnumDeliveryMethod.Delivery || item.DeliveryMethodId == 0)
                                 {
                                     vh.rbDeliveryCharges.Checked = true;
                                 }
@@ -552,7 +553,7 @@ namespace IxtaLia.Adapters
                                 // current choice stays checked.
                                 if ((item.BoxSaleAllowed && !item.BoxWebSaleAllowed) || item.EcomQuantityOnHand <= 0)
                                 {
-                                    if (item.DeliveryMethodId == 2)
+                                    if (item.DeliveryMethodId == (int)EnumDeliveryMethod.Collection)
                                     {
                                         vh.rbCollectionBtn.Checked = true;
                                         vh.rbDeliveryCharges.SetText(Common.GetStringResource(activity, Resource.String.notavailable_cexsite_text), TextView.BufferType.Normal);
@@ -572,7 +573,7 @@ namespace IxtaLia.Adapters
                                 // holder is not recyclable.
                                 if (item.CollectionQuantity <= 0)
                                 {
-                                    if (item.DeliveryMethodId == 0 || item.DeliveryMethodId == 1)
+                                    if (item.DeliveryMethodId == 0 || item.DeliveryMethodId == (int)EnumDeliveryMethod.Delivery)
                                     {
                                         vh.rbDeliveryCharges.Checked = true;
                                         vh.rbCollectionBtn.Enabled = false;
@@ -782,9 +783,9 @@ namespace IxtaLia.Adapters
 
                                 // A request is sent only when the method actually changes, so
                                 // tapping the already-selected option does nothing.
-                                if (vh.basketVhItem.DeliveryMethodId != 2)
+                                if (vh.basketVhItem.DeliveryMethodId != (int)EnumDeliveryMethod.Collection)
                                 {
-                                    await updateItemDeliveryStatusAsync(vh.basketVhItem, 2, vh.rbDeliveryCharges, vh.rbCollectionBtn);
+                                    await updateItemDeliveryStatusAsync(vh.basketVhItem, (int)EnumDeliveryMethod.Collection, vh.rbDeliveryCharges, vh.rbCollectionBtn);
                                 }
 
 
@@ -794,9 +795,9 @@ namespace IxtaLia.Adapters
                         {
                             vh.rbDeliveryCharges.Click += async delegate
                             {
-                                if (vh.basketVhItem.DeliveryMethodId != 1)
+                                if (vh.basketVhItem.DeliveryMethodId != (int)EnumDeliveryMethod.Delivery)
                                 {
-                                    await updateItemDeliveryStatusAsync(vh.basketVhItem, 1,vh.rbDeliveryCharges,vh.rbCollectionBtn);
+                                    await updateItemDeliveryStatusAsync(vh.basketVhItem, (int)EnumDeliveryMethod.Delivery,vh.rbDeliveryCharges,vh.rbCollectionBtn);
                                 }
                             };
                         }
@@ -822,7 +823,7 @@ namespace IxtaLia.Adapters
                         // Find returns the first real collection item that is not flagged for
                         // deletion. A non-null result means at least one item is for store
                         // collection, which drives the store buttons.
-                        var deliveryBasketItems = weSellBasketData.BasketItems.Find(x => x.DeliveryMethodId == 2 && x.BoxId != "-3" && !x.collectionItemNeedToDelete);
+                        var deliveryBasketItems = weSellBasketData.BasketItems.Find(x => x.DeliveryMethodId == (int)EnumDeliveryMethod.Collection && x.BoxId != "-3" && !x.collectionItemNeedToDelete);
                         if (fH != null)
                         {
                             if (IxtaLialication.Current.CheckoutData.ClicknCollectDeliveryFallbackSelected && deliveryBasketItems != null)

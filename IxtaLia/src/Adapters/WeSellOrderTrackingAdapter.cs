@@ -164,7 +164,7 @@ namespace IxtaLia.Adapters
 
                             // A DeliveryMethodId of 1 shows the delivery label. Any other value is
                             // treated as collection and shows the store link.
-                            if (item.OrderInfo[0].DeliveryMethodId == 1)
+                            if (item.OrderInfo[0].DeliveryMethodId == (int)EnumDeliveryMethod.Delivery)
                                 vh.BoxStatus1.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
                             else
                             {
@@ -216,7 +216,7 @@ namespace IxtaLia.Adapters
                                 ImageLoadHelper.GetInstance().ImageLoad(item.OrderInfo[0].Image.large, Resource.Drawable.orderTracking_image1, Resource.Drawable.placeholder, vh.BoxImage1, ImageLoadSize.Medium);
                             }
 
-                            if (item.OrderInfo[0].DeliveryMethodId == 1)
+                            if (item.OrderInfo[0].DeliveryMethodId == (int)EnumDeliveryMethod.Delivery)
                                 vh.BoxStatus1.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
                             else if (item.OrderInfo[0].CollectionStoreName != null)
                             {
@@ -246,7 +246,7 @@ namespace IxtaLia.Adapters
                                 ImageLoadHelper.GetInstance().ImageLoad(item.OrderInfo[1].Image.large, Resource.Drawable.orderTracking_image1, Resource.Drawable.placeholder, vh.BoxImage2, ImageLoadSize.Medium);
                             }
 
-                            if (item.OrderInfo[1].DeliveryMethodId == 1)
+                            if (item.OrderInfo[1].DeliveryMethodId == (int)EnumDeliveryMethod.Delivery)
                                 vh.BoxStatus2.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
                             else if (item.OrderInfo[1].CollectionStoreName != null)
                             {
@@ -283,7 +283,7 @@ namespace IxtaLia.Adapters
                                 {
                                     ImageLoadHelper.GetInstance().ImageLoad(item.OrderInfo[0].Image.large, Resource.Drawable.orderTracking_image1, Resource.Drawable.placeholder, vh.BoxImage1, ImageLoadSize.Medium);
                                 }
-                                if (item.OrderInfo[0].DeliveryMethodId == 1)
+                                if (item.OrderInfo[0].DeliveryMethodId == (int)EnumDeliveryMethod.Delivery)
                                     vh.BoxStatus1.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
                                 else if (item.OrderInfo[0].CollectionStoreName != null)
                                 {
@@ -310,7 +310,7 @@ namespace IxtaLia.Adapters
                                 {
                                     ImageLoadHelper.GetInstance().ImageLoad(item.OrderInfo[1].Image.large, Resource.Drawable.orderTracking_image1, Resource.Drawable.placeholder, vh.BoxImage2, ImageLoadSize.Medium);
                                 }
-                                if (item.OrderInfo[1].DeliveryMethodId == 1)
+                                if (item.OrderInfo[1].DeliveryMethodId == (int)EnumDeliveryMethod.Delivery)
                                     vh.BoxStatus2.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
                                 else if (item.OrderInfo[1].CollectionStoreName != null)
                                 {
@@ -337,7 +337,7 @@ namespace IxtaLia.Adapters
                                 {
                                     ImageLoadHelper.GetInstance().ImageLoad(item.OrderInfo[2].Image.large, Resource.Drawable.orderTracking_image1, Resource.Drawable.placeholder, vh.BoxImage3, ImageLoadSize.Medium);
                                 }
-                                if (item.OrderInfo[2].DeliveryMethodId == 1)
+                                if (item.OrderInfo[2].DeliveryMethodId == (int)EnumDeliveryMethod.Delivery)
                                     vh.BoxStatus3.Text = Common.GetStringResource(activityInstance, Resource.String.Delivery);
                                 else if (item.OrderInfo[2].CollectionStoreName != null)
                                 {

@@ -149,7 +149,7 @@ namespace IxtaLia.Fragments
                 List<Dictionary<string, object>> boxList = new List<Dictionary<string, object>>();
                 for (int i = 0; i < IxtaLialication.Current.CheckoutData.WeSellData.weSellBasketItems.Count; i++)
                 {
-                    if (IxtaLialication.Current.CheckoutData.WeSellData.weSellBasketItems[i].DeliveryMethodId == 2)
+                    if (IxtaLialication.Current.CheckoutData.WeSellData.weSellBasketItems[i].DeliveryMethodId == (int)EnumDeliveryMethod.Collection)
                     {
                         // When the box flags setting is off, every item counts as allowed for web
                         // sale.

@@ -931,14 +931,14 @@ namespace IxtaLia.Fragments
                     // Delivery method 2 is chosen for items that are store-sale only or out of
                     // stock, and 1 otherwise. It is set before the wishlist call, so the saved
                     // wishlist item records it.
-                    item.DeliveryMethodId = 1;
+                    item.DeliveryMethodId = (int)EnumDeliveryMethod.Delivery;
                     if (item.BoxSaleAllowed == true && item.BoxWebSaleAllowed == false)
                     {
-                        item.DeliveryMethodId = 2;
+                        item.DeliveryMethodId = (int)EnumDeliveryMethod.Collection;
                     }
                     if (item.OutOfStock == 1)
                     {
-                        item.DeliveryMethodId = 2;
+                        item.DeliveryMethodId = (int)EnumDeliveryMethod.Collection;
                     }
 
                     int result = await FavouritesHelper.AddOrDeleteFavouritesAsync(Activity, item.BoxId, item);
@@ -983,7 +983,7 @@ namespace IxtaLia.Fragments
                     // general catch.
                     var newBox = lanraNiaBasketData.BasketItems.FirstOrDefault(box => box.BoxId.Equals(boxId, StringComparison.InvariantCultureIgnoreCase));
                     // A quantity of zero in the local database marks the row as removed.
-                    App.Database.UpdateBasketItem(newBox.BoxId, 1, 0);
+                    App.Database.UpdateBasketItem(newBox.BoxId, (int)Mode.LanraNia, 0);
                     lanraNiaBasketData.BasketItems.Remove(newBox);
                     Common.DecrementBasketCount(Activity, newBox.Quantity);
                     RefreshAdapterData();
@@ -1184,7 +1184,7 @@ namespace IxtaLia.Fragments
                     if (ValidateQuantity(quantity))
                     {
                         var newBox = lanraNiaBasketData.BasketItems.FirstOrDefault(box => box.BoxId.Equals(boxId, StringComparison.InvariantCultureIgnoreCase));
-                        App.Database.UpdateBasketItem(newBox.BoxId, 1, quantity);
+                        App.Database.UpdateBasketItem(newBox.BoxId, (int)Mode.LanraNia, quantity);
                         Common.ManageQuantityChangeForBasketCount(Activity, prevQuantity, quantity);
                         Common.addCommonSharedPreference(Activity, "SAVE_MODIFIED_DATE" + ((int)Mode.LanraNia).ToString());
 

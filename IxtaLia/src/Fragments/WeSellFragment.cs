@@ -684,7 +684,7 @@ namespace IxtaLia.Fragments
                     // either because collection stock is zero or less or because store sale is
                     // off, but that can still ship online because web stock is positive and web
                     // sale is allowed. These rows are the ones moved to delivery.
-                    var invalidItems = weSellBasketData.BasketItems.FindAll(e => (e.CollectionQuantity <= 0 || !e.BoxSaleAllowed) && e.DeliveryMethodId == 2 && e.EcomQuantityOnHand > 0 && e.BoxWebSaleAllowed).ToList();
+                    var invalidItems = weSellBasketData.BasketItems.FindAll(e => (e.CollectionQuantity <= 0 || !e.BoxSaleAllowed) && e.DeliveryMethodId == (int)EnumDeliveryMethod.Collection && e.EcomQuantityOnHand > 0 && e.BoxWebSaleAllowed).ToList();
                     // The move only runs when click-and-collect is switched on. Otherwise the
                     // items stay as they are.
                     if (invalidItems.Count > 0 && IxtaLialication.Current.AppSettings.IsClickandCollectEnabled)
@@ -880,7 +880,7 @@ namespace IxtaLia.Fragments
                 // charge of 1.5 and two such units, DeliveryCharge = 3.
                 if (IxtaLialication.Current.AppSettings.ItemDeliveryChargeIncurred != 0)
                 {
-                    weSellBasketData.DeliveryCharge = weSellBasketData.BasketItems.Where(objItem => (objItem.SellPrice < IxtaLialication.Current.AppSettings.ItemDeliveryExemption && (objItem.DeliveryMethodId == 1 || objItem.DeliveryMethodId == 0))).ToList()
+                    weSellBasketData.DeliveryCharge = weSellBasketData.BasketItems.Where(objItem => (objItem.SellPrice < IxtaLialication.Current.AppSettings.ItemDeliveryExemption && (objItem.DeliveryMethodId == (int)EnumDeliveryMethod.Delivery || objItem.DeliveryMethodId == 0))).ToList()
                                                         .Sum(objItem => (objItem.Quantity * IxtaLialication.Current.AppSettings.ItemDeliveryChargeIncurred));
                 }
                 else if (IxtaLialication.Current.AppSettings.OrderDeliveryChargeIncurred > 0)
@@ -928,7 +928,7 @@ namespace IxtaLia.Fragments
                     // Collection header. As a result, the Delivery section always comes first.
                     for (int i = 0; i < weSellBasketData.BasketItems.Count; i++)
                     {
-                        if (weSellBasketData.BasketItems[i].DeliveryMethodId == 1 || weSellBasketData.BasketItems[i].DeliveryMethodId == 0)
+                        if (weSellBasketData.BasketItems[i].DeliveryMethodId == (int)EnumDeliveryMethod.Delivery || weSellBasketData.BasketItems[i].DeliveryMethodId == 0)
                         {
                             isDeliveryPresent = true;
                             // The header is found by its BoxName text, so exactly one Delivery
@@ -1688,7 +1688,7 @@ namespace IxtaLia.Fragments
                 if (!(string.IsNullOrEmpty(errorSubtitle)))
                 {
                     Common.ShowToastNew(Activity, errorSubtitle, ToastLength.Long);
-                    if (deliveryMethodId == 1)
+                    if (deliveryMethodId == (int)EnumDeliveryMethod.Delivery)
                         rbCollection.Checked = true;
                     else rbDelivery.Checked = true;
                 }
@@ -1731,7 +1731,7 @@ namespace IxtaLia.Fragments
                     }
                     // The limit depends on the method. Id 1 rows are limited by web stock and id 2
                     // rows by store collection stock.
-                    if ((quantity > item.EcomQuantityOnHand && item.DeliveryMethodId == 1) || (quantity > item.CollectionQuantity && item.DeliveryMethodId == 2))
+                    if ((quantity > item.EcomQuantityOnHand && item.DeliveryMethodId == (int)EnumDeliveryMethod.Delivery) || (quantity > item.CollectionQuantity && item.DeliveryMethodId == (int)EnumDeliveryMethod.Collection))
                     {
                         string msg = Common.GetStringResource(Activity, Resource.String.QuantityExceededMessage);
                         Common.ShowToastNew(Activity, msg, ToastLength.Short);

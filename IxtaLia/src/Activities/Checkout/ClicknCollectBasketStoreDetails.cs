@@ -346,7 +346,7 @@ namespace IxtaLia.Activities.Checkout
                     // Items already set for collection (DeliveryMethodId 2) go under a header with
                     // BoxId "-2". The header is inserted at index 0, so it stays first even though
                     // it is only created when the first such item is met.
-                    if (weSellList[i].DeliveryMethodId == 2)
+                    if (weSellList[i].DeliveryMethodId == (int)JalteNor_EcomDeliveryMethod.ClicknCollect)
                     {
                         if (tempWeSellBasketItems.Find(x => x.BoxId == "-2") == null)
                         {
@@ -372,12 +372,12 @@ namespace IxtaLia.Activities.Checkout
                     // stock covers them on top of any collection entry for the same box. For
                     // example, stock 5, a collection entry of 2 and a delivery quantity of 3
                     // passes, while a delivery quantity of 4 is dropped.
-                    if (weSellList[index].DeliveryMethodId == 1
-                        || weSellList[index].DeliveryMethodId == 0)
+                    if (weSellList[index].DeliveryMethodId == (int)JalteNor_EcomDeliveryMethod.Delivery
+                        || weSellList[index].DeliveryMethodId == (int)JalteNor_EcomDeliveryMethod.Void)
                     {
                         //check if adequate stock is available
                         CollectionStock boxFromStock = collectionBoxList?.Find(x => x.BoxId == weSellList[index].BoxId);
-                        BasketItem tempItem = tempWeSellBasketItems.Find(x => x.BoxId == weSellList[index].BoxId && x.DeliveryMethodId == 2);
+                        BasketItem tempItem = tempWeSellBasketItems.Find(x => x.BoxId == weSellList[index].BoxId && x.DeliveryMethodId == (int)JalteNor_EcomDeliveryMethod.ClicknCollect);
                         int currentHasAddedItems = (tempItem != null) ? tempItem.Quantity : 0;
                         if (boxFromStock != null && boxFromStock.CollectionQuantity >= ((weSellList[index].Quantity) + currentHasAddedItems))
                         {

@@ -228,7 +228,7 @@ namespace IxtaLia.Activities.OrderTracking
                             for (int i = 0; i < result.WeSellOrderDetails.WeSellOrderBoxes.Count; i++)
                             {
                                 //Check for Delivery
-                                if (result.WeSellOrderDetails.WeSellOrderBoxes[i].DeliveryMethod == 1)    // 1 For Delivery
+                                if (result.WeSellOrderDetails.WeSellOrderBoxes[i].DeliveryMethod == (int)EnumDeliveryMethod.Delivery)    // 1 For Delivery
                                 {
                                     // Groups are detected by searching for the heading row's
                                     // BoxName, so the first box of a group adds its heading and
@@ -289,7 +289,7 @@ namespace IxtaLia.Activities.OrderTracking
                                 }
 
                                 //Check for Collection
-                                if (result.WeSellOrderDetails.WeSellOrderBoxes[i].DeliveryMethod == 2)    // 2 For COllection
+                                if (result.WeSellOrderDetails.WeSellOrderBoxes[i].DeliveryMethod == (int)EnumDeliveryMethod.Collection)    // 2 For COllection
                                 {
                                     if (orderDetailData.BoxDetails.Find(x => x.BoxName == "Collection") == null)
                                     {

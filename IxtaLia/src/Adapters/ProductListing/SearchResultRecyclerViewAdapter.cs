@@ -758,16 +758,16 @@ namespace IxtaLia.Adapters.ProductListing
             viewHolder.ImgHeart.Visibility = ViewStates.Gone;
             try
             {
-                tempItem.DeliveryMethodId = 1;
+                tempItem.DeliveryMethodId = (int)EnumDeliveryMethod.Delivery;
 
                 if (tempItem.BoxSaleAllowed && !tempItem.BoxWebSaleAllowed)
                 {
-                    tempItem.DeliveryMethodId = 2;
+                    tempItem.DeliveryMethodId = (int)EnumDeliveryMethod.Collection;
                 }
 
                 if (tempItem.OutOfStock == 1)
                 {
-                    tempItem.DeliveryMethodId = 2;
+                    tempItem.DeliveryMethodId = (int)EnumDeliveryMethod.Collection;
                 }
 
                 // The helper result codes handled are 1 added, 0 removed, 2 no connection and 4
