@@ -7,6 +7,7 @@ using IxtaLia.Activities.Checkout;
 using IxtaLia.Adapters;
 using IxtaLia.Helpers;
 using IxtaLia.Models;
+using RalriLin.Entities;
 using Google.Android.Material.Snackbar;
 using System.Collections.Generic;
 using System.Linq;
@@ -224,7 +225,7 @@ namespace IxtaLia.Activities
         {
             // Choosing to add a voucher sets PaymentId to 12 and drops any partial payment method
             // picked before. A radio button click later sets PaymentId back to 0.
-            IxtaLialication.Current.CheckoutData.PaymentId = 12;
+            IxtaLialication.Current.CheckoutData.PaymentId = (int)EnumPaymentType.Voucher;
             IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod = null;
             Intent CheckOutAddVoucherIntent = new Intent(ApplicationContext, typeof(CheckoutAddVoucherActivity));
             StartActivity(CheckOutAddVoucherIntent);
@@ -258,14 +259,14 @@ namespace IxtaLia.Activities
                     // until OnPause.
                     if (IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod != null)
                     {
-                        if (IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod.PaymentId == 18)
+                        if (IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod.PaymentId == (int)EnumPaymentType.Barclays_Card)
                         {
                             // First throws if RequiredPaymentMethodList has no entry with id 18.
-                            IxtaLialication.Current.CheckoutData.WeSellData.BarclaysSkinCode = IxtaLialication.Current.CheckoutData.WeSellData.RequiredPaymentMethodList.First(objMethod => objMethod.PaymentId == 18).SkinCode;
+                            IxtaLialication.Current.CheckoutData.WeSellData.BarclaysSkinCode = IxtaLialication.Current.CheckoutData.WeSellData.RequiredPaymentMethodList.First(objMethod => objMethod.PaymentId == (int)EnumPaymentType.Barclays_Card).SkinCode;
                             Intent CheckOutAddressIntent = new Intent(this, typeof(CheckoutAddressActivity));
                             StartActivity(CheckOutAddressIntent);
                         }
-                        else if (IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod.PaymentId == 8)
+                        else if (IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod.PaymentId == (int)EnumPaymentType.PayPal)
                         {
                             Intent CheckOutDisplayVouchersIntent = new Intent(this, typeof(PaypalCheckoutActivity));
                             StartActivity(CheckOutDisplayVouchersIntent);
@@ -403,12 +404,12 @@ namespace IxtaLia.Activities
                 {
                     // Id 12 is the same value OnAddAnotherVoucherClick stores as PaymentId, and it
                     // is left out of the choices.
-                    if (paymentMethodData.PaymentId != 12)
+                    if (paymentMethodData.PaymentId != (int)EnumPaymentType.Voucher)
                     {
                         RadioButton radioButton = new RadioButton(tempActivity);
                         radioButton.Click += (object sender, System.EventArgs e) =>
                         {
-                            IxtaLialication.Current.CheckoutData.PaymentId = 0;
+                            IxtaLialication.Current.CheckoutData.PaymentId = (int)EnumPaymentType.None;
                             // Each button's view Id is its PaymentId, so the checked button's id
                             // finds the matching payment method.
                             IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod = IxtaLialication.Current.CheckoutData.WeSellData.RequiredPaymentMethodList.Find(method => method.PaymentId == radioGroup.CheckedRadioButtonId);

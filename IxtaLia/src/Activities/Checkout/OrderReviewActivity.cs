@@ -71,7 +71,7 @@ namespace IxtaLia.Activities.Checkout
 
             // Only donations made with this payment id wait for an exchange rate before the basket
             // is shown. All other orders show it immediately.
-            if (IxtaLialication.Current.CheckoutData.PaymentId == 10 && IxtaLialication.Current.CheckoutData.LanraNiaData.Donate)
+            if (IxtaLialication.Current.CheckoutData.PaymentId == Enums.OrderPaymentId.BitCoinPayment && IxtaLialication.Current.CheckoutData.LanraNiaData.Donate)
             {
                 await GetBitCoinExchangeRate();
             }

@@ -137,7 +137,7 @@ namespace IxtaLia.Activities.Checkout
             else
             {
                 // With no address and id 8 selected, both address panels are hidden.
-                if (selectedPaymentId == 8)
+                if (selectedPaymentId == (int)EnumPaymentType.PayPal)
                 {
                     noAddressLinearLayout.Visibility = ViewStates.Gone;
                     addressLinearLayout.Visibility = ViewStates.Gone;
@@ -431,7 +431,7 @@ namespace IxtaLia.Activities.Checkout
                 {
                     // WeSell filter: id 18 needs the card setting and id 8 needs the PayPal
                     // setting. Ids 12 and 20 are always kept.
-                    if ((payment.PaymentId == 18 && IxtaLialication.Current.AppSettings.isWeSellCardEnabled) || ((payment.PaymentId == 8 && IxtaLialication.Current.AppSettings.isWeSellPaypalEnabled) || (payment.PaymentId == 12) || (payment.PaymentId == 20)))
+                    if ((payment.PaymentId == (int)EnumPaymentType.Barclays_Card && IxtaLialication.Current.AppSettings.isWeSellCardEnabled) || ((payment.PaymentId == (int)EnumPaymentType.PayPal && IxtaLialication.Current.AppSettings.isWeSellPaypalEnabled) || (payment.PaymentId == (int)EnumPaymentType.Voucher) || (payment.PaymentId == (int)EnumPaymentType.ApplePay)))
                     {
                         // Barclays sub types are checked before Worldpay ones. When both lists are
                         // present, only the Barclays ones become rows. Each sub type becomes its
@@ -475,7 +475,7 @@ namespace IxtaLia.Activities.Checkout
                             // Ids 18 and 20 produce rows only through their sub type lists.
                             // Without either list they are left out rather than shown as a bare
                             // row.
-                            if (payment.PaymentId == 18 || payment.PaymentId == 20)
+                            if (payment.PaymentId == (int)EnumPaymentType.Barclays_Card || payment.PaymentId == (int)EnumPaymentType.ApplePay)
                             {
                                 continue;
                             }
@@ -484,11 +484,11 @@ namespace IxtaLia.Activities.Checkout
                                 PaymentId = payment.PaymentId,
                                 NeedAddress = Convert.ToBoolean(payment.IsAddressRequired),
                                 PaymentTypeName = payment.PaymentTypeName,
-                                DisplayInfo = payment.PaymentId != 12,
-                                ImageResourceId = payment.PaymentId == 8 ? (displayDisabledImage == false ? Resource.Drawable.paypal_icon_v : Resource.Drawable.paypal_icon_v_disable) :
+                                DisplayInfo = payment.PaymentId != (int)EnumPaymentType.Voucher,
+                                ImageResourceId = payment.PaymentId == (int)EnumPaymentType.PayPal ? (displayDisabledImage == false ? Resource.Drawable.paypal_icon_v : Resource.Drawable.paypal_icon_v_disable) :
                                     payment.PaymentId == 11 ? (displayDisabledImage == false ? Resource.Drawable.payment_by_cheque : Resource.Drawable.payment_by_cheque_disable) :
-                                    payment.PaymentId == 20 ? (displayDisabledImage == false ? Resource.Drawable.card_payment_img : Resource.Drawable.card_payment_img_disabled) :
-                                    payment.PaymentId == 18 ? (displayDisabledImage == false ? Resource.Drawable.card_payment_img : Resource.Drawable.card_payment_img_disabled) : 0
+                                    payment.PaymentId == (int)EnumPaymentType.ApplePay ? (displayDisabledImage == false ? Resource.Drawable.card_payment_img : Resource.Drawable.card_payment_img_disabled) :
+                                    payment.PaymentId == (int)EnumPaymentType.Barclays_Card ? (displayDisabledImage == false ? Resource.Drawable.card_payment_img : Resource.Drawable.card_payment_img_disabled) : 0
                             };
                             requiredPaymentMethodList.Add(paymentType);
                         }
@@ -497,7 +497,7 @@ namespace IxtaLia.Activities.Checkout
                         // never resets it, so a true value from an earlier call carries over.
                         if (!isVoucherAvailableWeSell)
                         {
-                            isVoucherAvailableWeSell = payment.PaymentId == 12;
+                            isVoucherAvailableWeSell = payment.PaymentId == (int)EnumPaymentType.Voucher;
                         }
                     }
                 }
@@ -505,16 +505,16 @@ namespace IxtaLia.Activities.Checkout
                 {
                     // && binds tighter than ||, so payment id 1 is always kept whatever the
                     // settings. Ids 5, 3 and 6 each depend on their own LanraNia setting.
-                    if ((payment.PaymentId == 5 && IxtaLialication.Current.AppSettings.isLanraNiaPaypalEnabled) || (payment.PaymentId == 3 && IxtaLialication.Current.AppSettings.isLanraNiaChequePaymentEnabled) ||
-                        (payment.PaymentId == 6 && IxtaLialication.Current.AppSettings.isLanraNiaBankTransferEnabled || payment.PaymentId == 1))
+                    if ((payment.PaymentId == (int)EnumPaymentType.LanraNiaPayPal && IxtaLialication.Current.AppSettings.isLanraNiaPaypalEnabled) || (payment.PaymentId == (int)EnumPaymentType.Cheque && IxtaLialication.Current.AppSettings.isLanraNiaChequePaymentEnabled) ||
+                        (payment.PaymentId == (int)EnumPaymentType.BankTransfer && IxtaLialication.Current.AppSettings.isLanraNiaBankTransferEnabled || payment.PaymentId == (int)EnumPaymentType.Gift))
                     {
                         PaymentType paymentType = new PaymentType
                         {
                             PaymentId = payment.PaymentId,
                             NeedAddress = Convert.ToBoolean(payment.IsAddressRequired),
                             PaymentTypeName = payment.PaymentTypeName,
-                            DisplayInfo = payment.PaymentId != 1,
-                            ImageResourceId = payment.PaymentId == 3 ? Resource.Drawable.card_payment_img : payment.PaymentId == 5 ? Resource.Drawable.paypal_icon_v : payment.PaymentId == 6 ? Resource.Drawable.bank_transfer_img : 0
+                            DisplayInfo = payment.PaymentId != (int)EnumPaymentType.Gift,
+                            ImageResourceId = payment.PaymentId == (int)EnumPaymentType.Cheque ? Resource.Drawable.card_payment_img : payment.PaymentId == (int)EnumPaymentType.LanraNiaPayPal ? Resource.Drawable.paypal_icon_v : payment.PaymentId == (int)EnumPaymentType.BankTransfer ? Resource.Drawable.bank_transfer_img : 0
                         };
                         requiredPaymentMethodList.Add(paymentType);
                     }
@@ -523,7 +523,7 @@ namespace IxtaLia.Activities.Checkout
                     // filter above dropped. A payment with id 1 still sets the flag.
                     if (!isVoucherAvailableLanraNia)
                     {
-                        isVoucherAvailableLanraNia = payment.PaymentId == 1;
+                        isVoucherAvailableLanraNia = payment.PaymentId == (int)EnumPaymentType.Gift;
                     }
                 }
             }
@@ -566,8 +566,8 @@ namespace IxtaLia.Activities.Checkout
                 // id 12.
                 if (IxtaLialication.Current.CheckoutData.WeSellData.Vouchers == null || IxtaLialication.Current.CheckoutData.WeSellData.Vouchers.Count == 0)
                 {
-                    selectedPaymentId = 12;
-                    IxtaLialication.Current.CheckoutData.PaymentId = 12;
+                    selectedPaymentId = (int)EnumPaymentType.Voucher;
+                    IxtaLialication.Current.CheckoutData.PaymentId = (int)EnumPaymentType.Voucher;
                 }
                 // The sub payment is reset to 1 whenever the selection is refreshed after a
                 // removal.
@@ -654,7 +654,7 @@ namespace IxtaLia.Activities.Checkout
                     {
                         // LanraNia branch: id 6 shows the bank panel and id 5 shows the PayPal panel.
                         // Every other id hides both.
-                        if (selectedPaymentId == 6)
+                        if (selectedPaymentId == (int)EnumPaymentType.BankTransfer)
                         {
                             bankDetailsLinearLayout.Visibility = ViewStates.Visible;
                         }
@@ -663,7 +663,7 @@ namespace IxtaLia.Activities.Checkout
                             bankDetailsLinearLayout.Visibility = ViewStates.Gone;
                         }
 
-                        if (selectedPaymentId == 5)
+                        if (selectedPaymentId == (int)EnumPaymentType.LanraNiaPayPal)
                         {
                             actualPaypalDetailsLinearLayout.Visibility = ViewStates.Visible;
                             paypalShadowView.Visibility = ViewStates.Visible;

@@ -287,7 +287,7 @@ namespace IxtaLia.Activities.Checkout
                         // Sub-payments 18 and 20 share one payment id and differ only by
                         // sub-payment id, so both ids must match here. The loop keeps going after
                         // a match, so the last matching entry in the list wins.
-                        if (selectedPaymentId == 18)
+                        if (selectedPaymentId == (int)EnumPaymentType.Barclays_Card)
                         {
                             if (requiredPaymentMethodList[i].SubPaymentId == subPaymentId && requiredPaymentMethodList[i].PaymentId == selectedPaymentId)
                             {
@@ -296,7 +296,7 @@ namespace IxtaLia.Activities.Checkout
                             }
 
                         }
-                        else if (selectedPaymentId == 20)
+                        else if (selectedPaymentId == (int)EnumPaymentType.ApplePay)
                         {
                             if (requiredPaymentMethodList[i].SubPaymentId == subPaymentId && requiredPaymentMethodList[i].PaymentId == selectedPaymentId)
                             {

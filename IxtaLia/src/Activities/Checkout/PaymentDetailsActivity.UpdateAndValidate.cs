@@ -168,10 +168,10 @@ namespace IxtaLia.Activities.Checkout
             // The values -1, 12 and 1 mean a voucher-only choice or no choice at all, so the
             // voucher rows get the highlight and the adapter list is rebuilt. Any other id
             // highlights the selected adapter row instead.
-            if (selectedPaymentId != -1 && selectedPaymentId != 12 && selectedPaymentId != 1)
+            if (selectedPaymentId != -1 && selectedPaymentId != (int)EnumPaymentType.Voucher && selectedPaymentId != (int)EnumPaymentType.Gift)
             {
                 if (IxtaLialication.Current.CheckoutData.WeSellData != null && IxtaLialication.Current.CheckoutData.OrderType == EnumOrderType.WeSell &&
-                    IxtaLialication.Current.CheckoutData.WeSellData.Vouchers != null && IxtaLialication.Current.CheckoutData.WeSellData.Vouchers.Count > 0 && selectedPaymentId != 11 && selectedPaymentId != 12)
+                    IxtaLialication.Current.CheckoutData.WeSellData.Vouchers != null && IxtaLialication.Current.CheckoutData.WeSellData.Vouchers.Count > 0 && selectedPaymentId != 11 && selectedPaymentId != (int)EnumPaymentType.Voucher)
                 {
                     llDrawable = ContextCompat.GetDrawable(this, Resource.Drawable.pay_method_selected_background);
                     voucherLinearLayout.Background = llDrawable;
@@ -225,8 +225,8 @@ namespace IxtaLia.Activities.Checkout
                 // A stored 0 means a voucher-plus-partial-payment order, so the real method is
                 // read from PartialPaymentMethod. That object must not be null whenever PaymentId
                 // is 0, or this line throws.
-                selectedPaymentId = IxtaLialication.Current.CheckoutData.PaymentId == -1 ? 12 : (IxtaLialication.Current.CheckoutData.PaymentId == 0 ? IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod.PaymentId : IxtaLialication.Current.CheckoutData.PaymentId);
-                if (IxtaLialication.Current.CheckoutData.WeSellData.Vouchers != null && IxtaLialication.Current.CheckoutData.WeSellData.Vouchers.Count > 0 && selectedPaymentId != 12 && selectedPaymentId != 11)
+                selectedPaymentId = IxtaLialication.Current.CheckoutData.PaymentId == -1 ? (int)EnumPaymentType.Voucher : (IxtaLialication.Current.CheckoutData.PaymentId == (int)EnumPaymentType.None ? IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod.PaymentId : IxtaLialication.Current.CheckoutData.PaymentId);
+                if (IxtaLialication.Current.CheckoutData.WeSellData.Vouchers != null && IxtaLialication.Current.CheckoutData.WeSellData.Vouchers.Count > 0 && selectedPaymentId != (int)EnumPaymentType.Voucher && selectedPaymentId != 11)
                 {
                     addedVouchersNumber = "";
                     totalVoucherAmount = 0;
@@ -241,18 +241,18 @@ namespace IxtaLia.Activities.Checkout
                     // 50, the selection becomes 12.
                     if (totalVoucherAmount >= grandTotal)
                     {
-                        selectedPaymentId = 12;
+                        selectedPaymentId = (int)EnumPaymentType.Voucher;
                         IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod = null;
-                        IxtaLialication.Current.CheckoutData.PaymentId = 12;
+                        IxtaLialication.Current.CheckoutData.PaymentId = (int)EnumPaymentType.Voucher;
                     }
                 }
                 // A stored sub-method is reused only for method 20. Every other method is passed 1
                 // as its sub-id.
-                if (IxtaLialication.Current.CheckoutData.WeSellData.SubpaymentId != 0 && selectedPaymentId == 20)
+                if (IxtaLialication.Current.CheckoutData.WeSellData.SubpaymentId != 0 && selectedPaymentId == (int)EnumPaymentType.ApplePay)
                 {
                     subPaymentId = IxtaLialication.Current.CheckoutData.WeSellData.SubpaymentId;
                 }
-                if (selectedPaymentId == 20)
+                if (selectedPaymentId == (int)EnumPaymentType.ApplePay)
                 UpdateDataAsPerSelectedPaymentId(selectedPaymentId,subPaymentId);
                 else UpdateDataAsPerSelectedPaymentId(selectedPaymentId,1);
                 UpdateVoucherInfo();
@@ -429,7 +429,7 @@ namespace IxtaLia.Activities.Checkout
                     // PaymentId 0 marks a split payment, where vouchers are combined with the
                     // selected method held in PartialPaymentMethod. This is the state that
                     // PerformPostPaymentLoadingOperations reads back when the screen reloads.
-                    IxtaLialication.Current.CheckoutData.PaymentId = 0;
+                    IxtaLialication.Current.CheckoutData.PaymentId = (int)EnumPaymentType.None;
                     if (currentPaymentType != null)
                         IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod = currentPaymentType;
                 }
@@ -437,7 +437,7 @@ namespace IxtaLia.Activities.Checkout
                 {
                     // A selection of 0 with no partial method stored can't be resolved to a real
                     // method, so it is saved as -1, the "nothing selected" value.
-                    if (selectedPaymentId == 0 && IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod == null)
+                    if (selectedPaymentId == (int)EnumPaymentType.None && IxtaLialication.Current.CheckoutData.WeSellData.PartialPaymentMethod == null)
                     {
                         selectedPaymentId = -1;
                     }
@@ -506,7 +506,7 @@ namespace IxtaLia.Activities.Checkout
                 {
                     // In the sell flow, method 8 may continue without a saved address when the
                     // PayPal REST address setting is on. Any other method needs userData.
-                    if (selectedPaymentId == 8 && IxtaLialication.Current.AppSettings.IsPaypalRestAddressEnabled)
+                    if (selectedPaymentId == (int)EnumPaymentType.PayPal && IxtaLialication.Current.AppSettings.IsPaypalRestAddressEnabled)
                         return true;
                     if (showMessage)
                     {
@@ -517,7 +517,7 @@ namespace IxtaLia.Activities.Checkout
                 // Method 12 is valid only when there are vouchers and they cover the whole total.
                 // With no vouchers at all, the message depends on whether vouchers are offered in
                 // the sell flow at all.
-                if (selectedPaymentId == 12)
+                if (selectedPaymentId == (int)EnumPaymentType.Voucher)
                 {
                     if (IxtaLialication.Current.CheckoutData.WeSellData.Vouchers != null && IxtaLialication.Current.CheckoutData.WeSellData.Vouchers.Count > 0)
                     {
@@ -553,7 +553,7 @@ namespace IxtaLia.Activities.Checkout
                     }
                     return false;
                 }
-                if (selectedPaymentId == 1 && !isVoucherAvailableLanraNia)
+                if (selectedPaymentId == (int)EnumPaymentType.Gift && !isVoucherAvailableLanraNia)
                 {
                     if (showMessage)
                     {
@@ -561,7 +561,7 @@ namespace IxtaLia.Activities.Checkout
                     }
                     return false;
                 }
-                if (selectedPaymentId == 6 && bankDetails == null)
+                if (selectedPaymentId == (int)EnumPaymentType.BankTransfer && bankDetails == null)
                 {
                     if (showMessage)
                     {
@@ -569,7 +569,7 @@ namespace IxtaLia.Activities.Checkout
                     }
                     return false;
                 }
-                if (selectedPaymentId == 5 && string.IsNullOrEmpty(paypalAddress))
+                if (selectedPaymentId == (int)EnumPaymentType.LanraNiaPayPal && string.IsNullOrEmpty(paypalAddress))
                 {
                     if (showMessage)
                     {

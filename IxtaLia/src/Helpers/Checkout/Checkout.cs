@@ -243,7 +243,7 @@ namespace IxtaLia.Helpers.Checkout
                 Donate = IxtaLialication.Current.CheckoutData.LanraNiaData.Donate,
                 DonateAmount = IxtaLialication.Current.CheckoutData.LanraNiaData.DonateAmount,
                 CharityId = IxtaLialication.Current.CheckoutData.LanraNiaData.CharityId,
-                BitcoinExchangeRate = (IxtaLialication.Current.CheckoutData.PaymentId == 10) ? IxtaLialication.Current.CheckoutData.BitcoinInfo.ExchangeRate : 0.0M,
+                BitcoinExchangeRate = (IxtaLialication.Current.CheckoutData.PaymentId == Enums.OrderPaymentId.BitCoinPayment) ? IxtaLialication.Current.CheckoutData.BitcoinInfo.ExchangeRate : 0.0M,
                 GiftAid = IxtaLialication.Current.CheckoutData.LanraNiaData.GiftAid,
                 LanraNiaDeclarationConfirmed = IxtaLialication.Current.CheckoutData.LanraNiaData.LanraNiaDeclarationConfirmed,
                 PriceVarianceConsent = (IxtaLialication.Current.CheckoutData.OrderType == EnumOrderType.DropStore) ? IxtaLialication.Current.CheckoutData.PriceVarianceConsent : false,
