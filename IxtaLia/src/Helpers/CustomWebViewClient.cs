@@ -228,8 +228,7 @@ namespace IxtaLia.Helpers
                 string categoryID = queryParams.Get("categoryIds") ?? queryParams.Get("categoryId");
                 string isInStk = queryParams.Get("inStockOnline");
                 string superCatId = queryParams.Get("superCatId");
-                // Convert.ToInt32 throws on a value that is not numeric. A missing or non-numeric
-                // category id or stock flag becomes 0.
+                // A missing or non-numeric category id or stock flag becomes 0.
                 int isInStock = ParseIntOrZero(isInStk);
                 intent.PutExtra("SearchQuery", searchString);
                 intent.PutExtra("CategoryID", ParseIntOrZero(categoryID));

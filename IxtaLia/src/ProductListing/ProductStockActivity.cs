@@ -537,6 +537,8 @@ namespace IxtaLia.ProductListing
             storesDataListView.Visibility = ViewStates.Gone;
 
             storeResultList = new List<StockDetailEntities>();
+            // Every failure's "try again" loads the stock again.
+            Action reloadStock = async () => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); };
             try
             {
                 storeResultList = await RalriLin.RepositoriesV1.StoreStockRepository.GetProductStockInStore(boxID);
@@ -562,31 +564,31 @@ namespace IxtaLia.ProductListing
             {
                 Common.TrackError(ex);
                 errorSubtitle = Common.GetStringResource(this, Resource.String.loadingError);
-                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); }).Show();
+                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), v => reloadStock()).Show();
             }
             catch (System.Net.WebException wex)
             {
                 // When the network is down, CheckNetworkConnection shows its own snackbar, so only
                 // a WebException with a live connection is reported here.
-                bool connection = await CheckNetworkConnection(async () => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); });
+                bool connection = await CheckNetworkConnection(reloadStock);
                 if (connection)
                 {
                     Common.TrackError(wex);
                     errorSubtitle = Common.GetStringResource(this, Resource.String.WebExceptionMessage);;
-                    Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); }).Show();
+                    Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), v => reloadStock()).Show();
                 }
             }
             catch (ApplicationException ex)
             {
                 Common.TrackError(ex);
                 errorSubtitle = ex.Message;
-                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); }).Show();
+                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), v => reloadStock()).Show();
             }
             catch (Exception ex)
             {
                 Common.TrackError(ex);
                 errorSubtitle = Common.GetStringResource(this, Resource.String.commonErrorMessage);
-                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), async v => { progressBar.Visibility = ViewStates.Visible; await GetStoreStockDetailsByBoxID(boxID); }).Show();
+                Google.Android.Material.Snackbar.Snackbar.Make(storesDataListView, errorSubtitle, Google.Android.Material.Snackbar.Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this, Resource.String.try_again), v => reloadStock()).Show();
             }
             // isDataDisplayed being set tells the location paths that they may hide the progress
             // bar; before the first load finishes, those paths leave it visible.
