@@ -374,6 +374,9 @@ namespace IxtaLia.Tests
                 Phone.Type("edittxtPassword", Account.Password);
                 Phone.Tap("btnUpdatePassword");
                 Assert.Contains("tvHeader TextView \"" + Phone.Front.GetString(Resource.String.signUpPendingDialogTitle) + "\"", Phone.Screen());
+                // Its close button, created while the member's details load, closes it.
+                Phone.Tap("btnCancelAlert");
+                Assert.DoesNotContain("tvHeader", Phone.Screen());
             }
             finally
             {

@@ -88,8 +88,8 @@ namespace IxtaLia.Activities
             FindControls();
             InitVariables();
             // SetupActivityAsync is async void, so OnCreate returns before it finishes. The alert
-            // views and the worker are only created after its await on GetMemberDetails, which
-            // means OnResume can run while they are still null.
+            // views and the worker are created before its await on GetMemberDetails, so OnResume
+            // and the Update button find them.
             SetupActivityAsync();
 
         }
@@ -248,10 +248,6 @@ namespace IxtaLia.Activities
         {
             subTitleTextView.Text = Common.GetStringResource(this, Resource.String.UpdateEmailLbl);
             GetIntentData();
-            if (IxtaLialication.Current.AppSettings.isMyAccountEmailVerificationEnabled)
-            {
-                await GetMemberDetails(this);
-            }
             currentEmailAddressTextView.Text = emailId;
             signUpAlert = new Android.App.AlertDialog.Builder(this).Create();
             View view = this.LayoutInflater.Inflate(Resource.Layout.sign_up_router, null);
@@ -268,6 +264,10 @@ namespace IxtaLia.Activities
             };
             sendEmailConfirmationWorker.DoWork += SenEmailConfirmation;
             sendEmailConfirmationWorker.RunWorkerCompleted += RunWorkerCompleted;
+            if (IxtaLialication.Current.AppSettings.isMyAccountEmailVerificationEnabled)
+            {
+                await GetMemberDetails(this);
+            }
         }
 
         /// <summary>
@@ -621,12 +621,12 @@ namespace IxtaLia.Activities
         /// Call Api to update email and call email verification service
         /// </summary>
         /// <param name="userPassword"></param>
-        private void updateNewEmail(string userPassword,string newEmail) {
-            // Order of steps: show the spinner, start the token revoke, hide the note, build
-            // memberDetails, then start the worker. The worker reads the memberDetails field, so
+        private async void updateNewEmail(string userPassword,string newEmail) {
+            // Order of steps: show the spinner, revoke the token and wait for it, hide the note,
+            // build memberDetails, then start the worker. The worker reads the memberDetails field, so
             // that field must be set before RunWorkerAsync is called.
             ShowProgressDialog();
-            revokeToken();
+            await revokeToken();
             textNewEmailVerificationNote.Visibility = ViewStates.Gone;
             memberDetails = new RalriLin.Member
             {
@@ -869,12 +869,11 @@ namespace IxtaLia.Activities
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private async void SenEmailConfirmation(object sender, System.ComponentModel.DoWorkEventArgs e)
+        private void SenEmailConfirmation(object sender, System.ComponentModel.DoWorkEventArgs e)
         {            
-            // BackgroundWorker treats DoWork as finished as soon as this async void handler
-            // returns, which is at the first await that does not complete at once. From then on
-            // UpdateEmailID carries on without the worker, and IsBusy no longer reflects it.
-            await UpdateEmailID(memberDetails);
+            // The update touches views, so it runs on the UI thread. The worker is finished as
+            // soon as it is posted, and IsBusy does not reflect the update.
+            RunOnUiThread(async () => await UpdateEmailID(memberDetails));
         }
         private void RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
