@@ -104,9 +104,6 @@ namespace IxtaLia.Activities
                 };
 
                 await UpdatePassword(userDetail, currentPasswordEditText.Text, emailID);
-                // Runs after UpdatePassword whether it succeeded or failed, and is not awaited, so
-                // its errors surface only through its own snackbars.
-                revokeToken();
             }
         }
 
@@ -238,8 +235,11 @@ namespace IxtaLia.Activities
 
                 // Dynamic result is evaluated as a boolean; false leaves the customer on this
                 // screen with no message.
+                // The token is revoked only once the password is changed, before the local
+                // session is cleared; its errors surface only through its own snackbars.
                 if (result)
                 {
+                    await revokeToken();
                     ClearSharedPreferences(emailID);
                 }
             }
