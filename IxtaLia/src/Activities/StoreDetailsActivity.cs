@@ -216,7 +216,7 @@ namespace IxtaLia.Activities
                         // are posted back to it.
                         RunOnUiThread(() =>
             {
-                if (!string.IsNullOrEmpty(contentData.First().content.ToString()))
+                if (!string.IsNullOrEmpty(contentData.First().content?.ToString()))
                 {
                     StoreAnnouncementText.Visibility = ViewStates.Visible;
 
@@ -292,7 +292,7 @@ namespace IxtaLia.Activities
                             // first returned item. After that, each item is matched by its key, so
                             // the order of the results does not matter. Any of the four keys that
                             // is missing or empty simply leaves its view unchanged.
-                            if (!string.IsNullOrEmpty(contentData.First().content.ToString()))
+                            if (!string.IsNullOrEmpty(contentData.First().content?.ToString()))
                             {
                                 appointmentlinearLayout.Visibility = ViewStates.Visible;
                                 for (int i = 0; i < contentData.Count; i++)
@@ -701,10 +701,13 @@ namespace IxtaLia.Activities
     class PicassoCallback : Java.Lang.Object, ICallback
     {
         public ImageView imageView;
+        // When set, the loaded image is also put at the start of this text.
+        public TextView textView;
         public void OnSuccess()
         {
             imageView.SetScaleType(ScaleType.FitXy);
             imageView.Visibility = ViewStates.Visible;
+            textView?.SetCompoundDrawablesWithIntrinsicBounds(imageView.Drawable, null, null, null);
         }
 
         public void OnError()

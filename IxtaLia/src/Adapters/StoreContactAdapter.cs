@@ -45,10 +45,11 @@ vh.storeNameText.Text = storeContactItems[position].StoreName;
 vh.storeNameText.SetCompoundDrawablesWithIntrinsicBounds(Resource.Drawable.imageviewwithstoreleft, 0, 0, 0);
 vh.position = position;
 // A throwaway ImageView takes the region image; its drawable is read right after the load call, so
-// it holds whatever is already there when that call returns.
+// it holds the placeholder until the callback puts the loaded image on the row.
 ImageView img = new ImageView(activity);
 PicassoCallback callback = new PicassoCallback();
 callback.imageView = img;
+callback.textView = vh.storeNameText;
 if (storeContactItems[position].RegionImageUrls != null)
 {
 // Only the first region image URL is used; an empty, non-null list throws.
@@ -160,6 +161,7 @@ vh.position = position;
 ImageView img = new ImageView(activity);
 PicassoCallback callback = new PicassoCallback();
 callback.imageView = img;
+callback.textView = vh.storeNameText;
 if (storeContactItems[position].RegionImageUrls != null)
 {
 ImageLoadHelper.GetInstance().ImageLoadDoorStep(storeContactItems[position].RegionImageUrls[0], Resource.Drawable.imageviewwithstore, img, callback, 2);

@@ -211,7 +211,7 @@ namespace IxtaLia.ProductListing
                     {
                         // Only applied when the returned item is the tooltip key, so another key's
                         // text is never shown as the tooltip.
-                        if (!string.IsNullOrEmpty(contentData.First().content.ToString()) && contentData[0].contentKey.Equals("pdp/cnc/tooltip"))
+                        if (!string.IsNullOrEmpty(contentData.First().content?.ToString()) && contentData[0].contentKey.Equals("pdp/cnc/tooltip"))
                         {
                             tooltipText = contentData.First().content.ToString();
                         }
