@@ -123,12 +123,12 @@ namespace IxtaLia.Fragments
 		}
 
 		/// <summary>
-		/// Runs the load on the worker thread. UI changes inside it are posted through
-		/// RunOnUiThread.
+		/// Runs the load on the worker thread and waits for it, so the worker stays busy until the
+		/// load ends. UI changes inside it are posted through RunOnUiThread.
 		/// </summary>
-		async void LoadStoreData(object sender, DoWorkEventArgs e)
+		void LoadStoreData(object sender, DoWorkEventArgs e)
 		{
-			GetAndDisplayAllStores();
+			GetAndDisplayAllStores().Wait();
 		}
 
 		void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -303,7 +303,7 @@ namespace IxtaLia.Fragments
 			{
 				try
 				{
-					GetStoreData();
+					await GetStoreData();
 				}
 				catch (TimeoutException ex)
 				{

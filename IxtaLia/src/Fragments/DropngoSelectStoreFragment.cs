@@ -139,12 +139,11 @@ namespace IxtaLia.Fragments
 
 
         /// <summary>
-        /// Calls the loader without awaiting it, so the worker completes while the load continues
-        /// asynchronously.
+        /// Waits for the loader, so the worker stays busy until the load ends.
         /// </summary>
-        private async void LoadStoreData(object sender, DoWorkEventArgs e)
+        private void LoadStoreData(object sender, DoWorkEventArgs e)
         {
-            this.GetAndDisplayAllStores();
+            this.GetAndDisplayAllStores().Wait();
         }
 
         private void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
