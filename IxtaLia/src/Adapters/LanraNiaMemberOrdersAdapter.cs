@@ -73,9 +73,9 @@ namespace IxtaLia.Adapters
                 rowView = context.LayoutInflater.Inflate(Resource.Layout.track_order_group_item, null);
             }
 
-            // Any status other than "active" or "completed" falls through to the abandoned title,
-            // including "dropOrders".
-            rowView.FindViewById<TextView>(Resource.Id.textViewOrderCategoriesTitle).Text = memberOrderList[groupPosition].TrackingStatus == "active" ? Common.GetStringResource(context, Resource.String.orders_tracking_status_active) : (memberOrderList[groupPosition].TrackingStatus == "completed" ? Common.GetStringResource(context, Resource.String.orders_tracking_status_completed) : Common.GetStringResource(context, Resource.String.orders_tracking_status_abandoned));
+            // "dropOrders" gets the trade-in box title; any other status than "active" or
+            // "completed" falls through to the abandoned title.
+            rowView.FindViewById<TextView>(Resource.Id.textViewOrderCategoriesTitle).Text = memberOrderList[groupPosition].TrackingStatus == "active" ? Common.GetStringResource(context, Resource.String.orders_tracking_status_active) : (memberOrderList[groupPosition].TrackingStatus == "completed" ? Common.GetStringResource(context, Resource.String.orders_tracking_status_completed) : (memberOrderList[groupPosition].TrackingStatus == "dropOrders" ? Common.GetStringResource(context, Resource.String.trade_in_box_status) : Common.GetStringResource(context, Resource.String.orders_tracking_status_abandoned)));
 
             if (isExpanded)
             {

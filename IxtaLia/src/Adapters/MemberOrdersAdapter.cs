@@ -122,8 +122,8 @@ view.FindViewById<TextView>(Resource.Id.webOrderDate).Text = item.Date.ToString(
 view.FindViewById<TextView>(Resource.Id.webOrderStatus).Text = item.OrderStatus;
 }
 
-// The last child of a group is drawn as the footer instead of an order row, so the final order in
-// each group is never shown as an order.
+// The last child of a group is drawn as the footer instead of an order row: it is the placeholder
+// (WebOrderNumber -1) that the fragments add after each group's orders.
 if (memberOrderList != null && memberOrderList.Count > 0 && childPosition == GetChildrenCount(groupPosition) - 1)
 {
 

@@ -627,9 +627,8 @@ namespace IxtaLia.Fragments
         public async Task addLanraNiaWeSellItemAsync(RalriLin.Entities.Mode basketMode, FavouriteBoxes boxData, int pos)
         {
             // This flag lets only one add-to-basket action run at a time. It is cleared in the
-            // finally blocks of AddItemToServerBasket and AddItemToLocalBasketAsync, and when the
-            // box may not go to that basket. If product creation or the connectivity check stops
-            // the flow before either of those runs, the flag stays set.
+            // finally blocks of AddItemToServerBasket and AddItemToLocalBasketAsync, when the box
+            // may not go to that basket, and in the finally block below whatever stopped the flow.
             if (!isProcessingDone)
             {
                 isProcessingDone = true;
@@ -738,6 +737,7 @@ namespace IxtaLia.Fragments
                 }
                 finally
                 {
+                    isProcessingDone = false;
                     DismissDialog();
                 }
 

@@ -107,7 +107,7 @@ namespace IxtaLia.Activities.Content
 
 			CultureInfo culture = new CultureInfo(Constants.Culture);
 			// The date is parsed with the app's fixed culture, not the device culture; a string
-			// that does not parse throws here and is caught as the generic failure.
+			// that does not parse throws here and GetPressFeed catches it as the generic failure.
 			DateTime myDate = Convert.ToDateTime(pressFeed.PublishedDate, culture);
 
 			// Title and date are HTML-encoded because they are put straight into the page markup,
@@ -160,11 +160,11 @@ namespace IxtaLia.Activities.Content
 
 				if (pressFeed != null)
 				{
+					DisplayPressData(pressFeed.Content, pressFeed.Title, pressFeed.PublishedDate);
 					RunOnUiThread(() =>
 					{
 						pbrPressClippingProgress.Visibility = ViewStates.Gone;
 						wbClippingDetails.Visibility = ViewStates.Visible;
-						DisplayPressData(pressFeed.Content, pressFeed.Title, pressFeed.PublishedDate);
 					});
 				}
 				else

@@ -329,9 +329,9 @@ namespace IxtaLia.Adapters.ProductListing
                 // buttons those checks made visible.
                 if (!IxtaLialication.Current.AppSettings.IsLanraniaEnabled)
                 {
-                    sellLayoutParams.SetMargins(0, 20, 0, 20);
                     if (viewHolder.BuyButton != null)
                     {
+                        sellLayoutParams.SetMargins(0, 20, 0, 20);
                         viewHolder.BuyButton.Visibility = ViewStates.Gone;
                         viewHolder.rlSellBtns.Visibility = ViewStates.Gone;
                     }
@@ -339,9 +339,9 @@ namespace IxtaLia.Adapters.ProductListing
 
                 if (!IxtaLialication.Current.AppSettings.IsWeSellEnabled)
                 {
-                    buyLayoutParams.SetMargins(0, 20, 0, 20);
                     if (viewHolder.SellButton != null)
                     {
+                        buyLayoutParams.SetMargins(0, 20, 0, 20);
                         viewHolder.SellButton.Visibility = ViewStates.Gone;
                     }
                 }
