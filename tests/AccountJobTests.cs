@@ -374,7 +374,7 @@ namespace IxtaLia.Tests
                 Phone.Type("edittxtPassword", Account.Password);
                 Phone.Tap("btnUpdatePassword");
                 Assert.Contains("tvHeader TextView \"" + Phone.Front.GetString(Resource.String.signUpPendingDialogTitle) + "\"", Phone.Screen());
-                // Its close button, created while the member's details load, closes it.
+                // Its close button closes it, though the member's details were still loading at the resume.
                 Phone.Tap("btnCancelAlert");
                 Assert.DoesNotContain("tvHeader", Phone.Screen());
             }

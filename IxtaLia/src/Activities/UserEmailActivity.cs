@@ -623,8 +623,8 @@ namespace IxtaLia.Activities
         /// <param name="userPassword"></param>
         private async void updateNewEmail(string userPassword,string newEmail) {
             // Order of steps: show the spinner, revoke the token and wait for it, hide the note,
-            // build memberDetails, then start the worker. The worker reads the memberDetails field, so
-            // that field must be set before RunWorkerAsync is called.
+            // build memberDetails, then start the worker. The worker reads the memberDetails
+            // field, so that field must be set before RunWorkerAsync is called.
             ShowProgressDialog();
             await revokeToken();
             textNewEmailVerificationNote.Visibility = ViewStates.Gone;
