@@ -102,6 +102,10 @@ namespace IxtaLia.Tests
                 Assert.Contains("txtRegionName TextView \"North West\"", stores);
                 Phone.Tap("llMapView");
                 Assert.Contains("\"Store: Manchester - Market Street\" (53.4831,-2.2386)", Phone.Screen());
+                // The map shows the stores that a search leaves, once each.
+                Phone.Type("searchEditTextView", "Manchester");
+                Assert.Contains("markers: [0] \"Store: Manchester - Market Street\" (53.4831,-2.2386)\n", Phone.Screen());
+                Phone.Tap("search_clear_button");
                 Phone.Tap("llMapView");
                 Phone.Row("availableStoresListView", 3);
                 Assert.Contains("address_line1 TextView \"40 Market Street\"", Phone.Screen());

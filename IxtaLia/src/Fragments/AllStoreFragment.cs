@@ -530,7 +530,7 @@ namespace IxtaLia.Fragments
 				{
 					Common.TrackError(ex);
 					errorMessage = Common.GetStringResource(Activity, Resource.String.TimeOutError);
-					Snackbar.Make(availableStoresListView, errorMessage, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), v => RetrySearch()).Show();
+					Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, errorMessage, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), v => RetrySearch()).Show());
 				}
 			}
 			catch (WebException ex)
@@ -541,7 +541,7 @@ namespace IxtaLia.Fragments
 					if (await CheckNetworkConnection())
 					{
 						errorMessage = Common.GetStringResource(Activity, Resource.String.WebServiceNotFoundError);
-						Snackbar.Make(availableStoresListView, errorMessage, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), v => RetrySearch()).Show();
+						Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, errorMessage, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), v => RetrySearch()).Show());
 					}
 				}
 			}
@@ -551,7 +551,7 @@ namespace IxtaLia.Fragments
 				{
 					Common.TrackError(ex);
 					errorMessage = ex.Message;
-					Snackbar.Make(availableStoresListView, errorMessage, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), v => RetrySearch()).Show();
+					Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, errorMessage, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), v => RetrySearch()).Show());
 				}
 			}
 			catch (Exception ex)
@@ -560,7 +560,7 @@ namespace IxtaLia.Fragments
 				{
 					Common.TrackError(ex);
 					errorMessage = Common.GetStringResource(Activity, Resource.String.CollectStoreListApplicationExceptionError);
-					Snackbar.Make(availableStoresListView, errorMessage, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), v => RetrySearch()).Show();
+					Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, errorMessage, Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), v => RetrySearch()).Show());
 				}
 			}
 
@@ -593,7 +593,7 @@ namespace IxtaLia.Fragments
 			isSuccess = await Common.IsConnectedToInternet();
 			if (isSuccess == false)
 			{
-				Snackbar.Make(availableStoresListView, Common.GetStringResource(Activity, Resource.String.InternetConnectionError), Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), action => RetrySearch()).Show();
+				Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, Common.GetStringResource(Activity, Resource.String.InternetConnectionError), Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(Activity, Resource.String.Retry), action => RetrySearch()).Show());
 				return false;
 			}
 			return true;

@@ -321,8 +321,8 @@ namespace IxtaLia.Fragments
                         // Matching is a case-insensitive substring test on either the store name
                         // or the region name. Stores with an empty name and region never match.
                         storesFilterData = storesData.FindAll(strdtl => (!string.IsNullOrEmpty(strdtl.StoreName) && strdtl.StoreName.ToLower().Contains(searchEditView.Text.ToLower())) || (!string.IsNullOrEmpty(strdtl.RegionName) && strdtl.RegionName.ToLower().Contains(searchEditView.Text.ToLower())));
-                        // When nothing matches, the list is left empty. textSearchMessage is not
-                        // set on this path.
+                        // When nothing matches, the list and the map are left empty.
+                        // textSearchMessage is not set on this path.
                         if (storesFilterData != null && storesFilterData.Count > 0)
                         {
                             this.availableStoresAdapter.ClearData();
@@ -333,6 +333,7 @@ namespace IxtaLia.Fragments
                         {
                             this.availableStoresAdapter.ClearData();
                             this.availableStoresResult.Clear();
+                            googleMap?.Clear();
                             return;
                         }
                     }
@@ -548,10 +549,10 @@ namespace IxtaLia.Fragments
                 {
                     Common.TrackError(ex);
                     message = Common.GetStringResource(this.Activity, Resource.String.OfflineMessage);
-                    Snackbar.Make(availableStoresListView, message, Snackbar.LengthLong).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (v) =>
+                    this.Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, message, Snackbar.LengthLong).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (v) =>
                     {
                         RetrySearch();
-                    }).Show();
+                    }).Show());
                 }
             }
             catch (WebException ex)
@@ -562,10 +563,10 @@ namespace IxtaLia.Fragments
                     if (await CheckNetworkConnection())
                     {
                         message = Common.GetStringResource(this.Activity, Resource.String.ServerNotReachedMessage);
-                        Snackbar.Make(availableStoresListView, message, Snackbar.LengthLong).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (v) =>
+                        this.Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, message, Snackbar.LengthLong).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (v) =>
                         {
                             RetrySearch();
-                        }).Show();
+                        }).Show());
                     }
                 }
             }
@@ -575,10 +576,10 @@ namespace IxtaLia.Fragments
                 {
                     Common.TrackError(ex);
                     message = ex.Message;
-                    Snackbar.Make(availableStoresListView, message, Snackbar.LengthLong).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (v) =>
+                    this.Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, message, Snackbar.LengthLong).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (v) =>
                     {
                         RetrySearch();
-                    }).Show();
+                    }).Show());
                 }
             }
             catch (Exception ex)
@@ -587,10 +588,10 @@ namespace IxtaLia.Fragments
                 {
                     Common.TrackError(ex);
                     message = Common.GetStringResource(this.Activity, Resource.String.ResponseFailMessage);
-                    Snackbar.Make(availableStoresListView, message, Snackbar.LengthLong).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (v) =>
+                    this.Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, message, Snackbar.LengthLong).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (v) =>
                     {
                         RetrySearch();
-                    }).Show();
+                    }).Show());
                 }
             }
 
@@ -629,10 +630,10 @@ namespace IxtaLia.Fragments
             }
             else
             {
-                Snackbar.Make(availableStoresListView, Common.GetStringResource(this.Activity, Resource.String.NoInternetConnection), Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (action) =>
+                this.Activity.RunOnUiThread(() => Snackbar.Make(availableStoresListView, Common.GetStringResource(this.Activity, Resource.String.NoInternetConnection), Snackbar.LengthIndefinite).SetAction(Common.GetStringResource(this.Activity, Resource.String.RetryText), (action) =>
                 {
                     RetrySearch();
-                }).Show();
+                }).Show());
                 return false;
             }
         }
@@ -672,6 +673,10 @@ namespace IxtaLia.Fragments
 
         private void plotMarkerOnMap()
         {
+            // The map and its bounds start again from the list now shown, so a search or reload
+            // leaves no markers of the list before it.
+            googleMap?.Clear();
+            builderMap = new LatLngBounds.Builder();
             for (var i = 0; i < this.availableStoresResult.Count; i++)
             {
                 // The coordinates are copied into a StoreDetail as the text they are, because
@@ -714,8 +719,8 @@ namespace IxtaLia.Fragments
                 googleMap.AddMarker(new MarkerOptions().SetPosition(latLong1).SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.map_completed_icon)).SetTitle(string.Format(Common.GetStringResource(this.Activity, Resource.String.StorePinLabel) + ": " + storeDetails.Store.StoreName)));
                 if (storeDetails.Store.Latitude != "0" && storeDetails.Store.Longitude != "0")
                 {
-                    // builderMap is created once per view and never reset, so the bounds cover
-                    // every point included since then, across reloads and searches.
+                    // plotMarkerOnMap starts builderMap again for each list, so the bounds cover
+                    // the stores listed now.
                     builderMap.Include(latLong1);
                 }
             }

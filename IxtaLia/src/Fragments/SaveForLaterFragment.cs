@@ -890,9 +890,9 @@ namespace IxtaLia.Fragments
                     BoxWebBuyAllowed = basketItemData.BoxWebBuyAllowed,
                     ImageUrls = new ProductImageUrl
                     {
-                        LargeImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls.LargeImageURL,
-                        MediumImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls.MediumImageURL,
-                        SmallImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls.SmallImageURL
+                        LargeImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls?.LargeImageURL,
+                        MediumImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls?.MediumImageURL,
+                        SmallImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls?.SmallImageURL
                     },
                     DeliveryMethodId = basketItemData.DeliveryMethodId,
                     CollectionQuantity = basketItemData.CollectionQuantity,
@@ -1013,9 +1013,9 @@ namespace IxtaLia.Fragments
                         BoxWebBuyAllowed = basketItemData.BoxWebBuyAllowed,
                         ImageUrls = new ProductImageUrl
                         {
-                            LargeImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls.LargeImageURL,
-                            MediumImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls.MediumImageURL,
-                            SmallImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls.SmallImageURL
+                            LargeImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls?.LargeImageURL,
+                            MediumImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls?.MediumImageURL,
+                            SmallImageURL = basketItemData.ImageUrl != null ? basketItemData.ImageUrl : basketItemData.ImageUrls?.SmallImageURL
                         },
                         DeliveryMethodId = basketItemData.DeliveryMethodId != 0 ? basketItemData.DeliveryMethodId : 1,
                         CollectionQuantity = basketItemData.CollectionQuantity,

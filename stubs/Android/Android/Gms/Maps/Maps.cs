@@ -159,6 +159,13 @@ namespace Android.Gms.Maps
             return marker;
         }
 
+        // Takes every marker off the map.
+        public void Clear()
+        {
+            view.CheckThread();
+            Markers.Clear();
+        }
+
         public void MoveCamera(CameraUpdate update)
         {
             view.CheckThread();
